@@ -1,0 +1,190 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using ZaldeTia;
+using UnityEngine;
+
+/// <summary>
+/// Helper picker: uses the helpers cached on the game controller, or fetches them once and caches
+/// the result.
+/// </summary>
+public class HelperSelectView : NavigationView
+{
+	private MenuSceneGUIController guiController;
+
+	[SerializeField]
+	private HelperListController helperListController;
+
+	[SerializeField]
+	private GameObject loadingIcon;
+
+	private HelperModel[] helpersList;
+
+	private QuestMode questMode;
+
+	private int mstStageId;
+
+	private RoomMode roomMode;
+
+	private MultiPlayController.Mode multiModeCategory;
+
+	private IEnumerator getHelperCoroutine;
+
+	private HelperModelHandler helperModelHandler;
+
+	public void OnClickBackButton()
+	{
+		guiController.onTransitionView = guiController.BackPreviousView;
+		guiController.ChangeView();
+	}
+
+	public void OnClickHelpButton()
+	{
+		Action<ViewController> loadCompleted = delegate(ViewController vc)
+		{
+			if (helperModelHandler != null)
+			{
+				helperModelHandler.Suspend();
+			}
+		};
+		Action<ViewController> backButtonTapped = delegate(ViewController vc)
+		{
+			UnityEngine.Object.Destroy(vc.gameObject);
+			// If the first fetch failed and left the list empty, closing help tries again.
+			if (helpersList == null || helpersList.Length <= 0)
+			{
+				Initialize();
+			}
+		};
+		if (questMode == QuestMode.Solo)
+		{
+			guiController.ShowHelpView(HelpUrlList.Supporter, loadCompleted, backButtonTapped);
+		}
+		else
+		{
+			guiController.ShowHelpView(HelpUrlList.HelperBattle, loadCompleted, backButtonTapped);
+		}
+	}
+
+	public void Initialize(MenuSceneGUIController guiController, QuestMode questMode, int mstStageId, RoomMode roomMode, MultiPlayController.Mode multiModeCategory)
+	{
+		this.guiController = guiController;
+		this.questMode = questMode;
+		this.mstStageId = mstStageId;
+		this.roomMode = roomMode;
+		this.multiModeCategory = multiModeCategory;
+		Initialize();
+	}
+
+	private void Initialize()
+	{
+		// A cached list skips the network entirely, so helpers stay the same until that cache is
+		// cleared.
+		if (SingletonMonoBehaviour<GameController>.Instance.helpers != null)
+		{
+			helpersList = SingletonMonoBehaviour<GameController>.Instance.helpers;
+			UpdateView(mstStageId, helpersList, roomMode, multiModeCategory);
+			return;
+		}
+		loadingIcon.SetActive(value: true);
+		getHelperCoroutine = GetHelpers();
+		StartCoroutine(getHelperCoroutine);
+	}
+
+	private void UpdateView(int mstStageId, HelperModel[] helpers, RoomMode roomMode, MultiPlayController.Mode multiModeCategory)
+	{
+		loadingIcon.SetActive(value: false);
+		HelperModel[] helpersList;
+		// Solo puts friends first; multi puts helpers within ten levels of the player first. Each
+		// group keeps its incoming order, e.g. at level 30 a level 40 helper goes before a level
+		// 41 one.
+		if (questMode == QuestMode.Solo)
+		{
+			List<HelperModel> list = new List<HelperModel>();
+			List<HelperModel> list2 = new List<HelperModel>();
+			HelperModel[] array = helpers;
+			foreach (HelperModel helperModel in array)
+			{
+				if (helperModel.friend)
+				{
+					list.Add(helperModel);
+				}
+				else
+				{
+					list2.Add(helperModel);
+				}
+			}
+			list.AddRange(list2);
+			helpersList = list.ToArray();
+		}
+		else
+		{
+			List<HelperModel> list3 = new List<HelperModel>();
+			List<HelperModel> list4 = new List<HelperModel>();
+			int level = SingletonMonoBehaviour<GameController>.Instance.user.level;
+			HelperModel[] array = helpers;
+			foreach (HelperModel helperModel2 in array)
+			{
+				if (level - 10 <= helperModel2.level && helperModel2.level <= level + 10)
+				{
+					list3.Add(helperModel2);
+				}
+				else
+				{
+					list4.Add(helperModel2);
+				}
+			}
+			list3.AddRange(list4);
+			helpersList = list3.ToArray();
+		}
+		float campaignHelperCoefficient = CampaignUtil.GetCampaignHelperCoefficient(questMode, multiModeCategory);
+		helperListController.Initialize(guiController, helpersList, questMode, roomMode, mstStageId, campaignHelperCoefficient);
+	}
+
+	private IEnumerator GetHelpers()
+	{
+		HelperModel[] helpers = null;
+		bool isFinished = false;
+		// Either callback sets the flag; the failure callback leaves helpers null, which is
+		// handled the same way as an empty result.
+		helperModelHandler = new HelperModelHandler(delegate(HelperModel[] list)
+		{
+			isFinished = true;
+			helpers = list;
+		}, delegate
+		{
+			isFinished = true;
+		});
+		helperModelHandler.GetHelpers();
+		while (!isFinished)
+		{
+			yield return 0;
+		}
+		// An empty result is not cached, so the next Initialize fetches again.
+		if (helpers != null && helpers.Length > 0)
+		{
+			SingletonMonoBehaviour<GameController>.Instance.helpers = helpers;
+			helpersList = helpers;
+			UpdateView(mstStageId, helpersList, roomMode, multiModeCategory);
+		}
+		else
+		{
+			ConfirmDialog.Generate(base.navigationController, Localization.Format(LocalizationKey.ErrorTitle), Localization.Format(LocalizationKey.ErrorMessageCommunication), ConfirmDialog.ButtonStyle.Ok, isForceShow: false);
+		}
+	}
+
+	/// <summary>
+	/// Suspends the request and stops the polling loop so callbacks do not reach a destroyed view.
+	/// </summary>
+	private void OnDestroy()
+	{
+		if (helperModelHandler != null)
+		{
+			helperModelHandler.Suspend();
+		}
+		if (getHelperCoroutine != null)
+		{
+			StopCoroutine(getHelperCoroutine);
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// DBで管理しているマスタデータと1対1に対応し、MST更新時に更新されるデータクラス。
+/// </summary>
+[System.Serializable]
+public class MstStageAreaCompleteReward : BaseModel {
+	public int				mst_stage_area_id;
+	public int?				mst_character_id;
+	public int?				mst_item_id;
+	public int?				character_level;
+	public int?				count;
+	public int?				zeni;
+	public int?				diamond;
+
+	/// <summary>
+	/// Test-only factory. It copies every argument as given, so a null reward field stays null
+	/// rather than becoming zero.
+	/// </summary>
+	public static MstStageAreaCompleteReward CreateDummyForTest(int _mstStageAreaId, int? _mstCharacterId, int? _mstItemId, int? _characterLevel, int? _count, int? _zeni, int? _diamond) {
+		return new MstStageAreaCompleteReward() {
+			mst_stage_area_id = _mstStageAreaId,
+			mst_character_id = _mstCharacterId,
+			mst_item_id = _mstItemId,
+			character_level = _characterLevel,
+			count = _count,
+			zeni = _zeni,
+			diamond = _diamond,
+		};
+	}
+}

@@ -1,0 +1,21 @@
+public class StageBattlePointController : UnityEngine.MonoBehaviour
+{
+    private int stageTotalBattlePoint;
+
+    /// <summary>難易度別の名声マスター</summary>
+    private MstFameDifficulty mstFameDifficult;
+
+    public void Initialize(int difficulty)
+    {
+        mstFameDifficult = MstFameDifficulty.FindById(difficulty);
+    }
+
+	/// <summary>
+	/// Reads the master loaded by Initialize, so Initialize must be called first or this throws
+	/// whenever noDead is true.
+	/// </summary>
+	public int GetNoDeadBonusPoint(bool noDead)
+	{
+        return noDead ? mstFameDifficult.all_alive_point : 0;
+	}
+}

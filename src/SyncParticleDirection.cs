@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[RequireComponent (typeof (ParticleSystem))]
+public class SyncParticleDirection : MonoBehaviour {
+	/// <summary>
+	/// Runs once; later rotation changes are not copied.
+	/// </summary>
+	void Start () 
+	{
+		particleSystem.startRotation = transform.rotation.z;
+		Debug.Log ("SyncDegree : " + transform.rotation.z);
+	}
+}
