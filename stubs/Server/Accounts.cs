@@ -118,8 +118,7 @@ namespace GameServerStub
             a.logged_in_at = DateTime.UtcNow.AddHours(-a.id % 30);
             foreach (var kv in s["fame_points"].AsObject()) a.famePoints[int.Parse(kv.Key)] = (int)kv.Value.GetValue<double>();
             foreach (var c in s["characters"].AsArray()) {
-                var uc = AddCharacter(a, (int)c[0].GetValue<double>(), out _);
-                uc.level = (int)c[1].GetValue<double>();
+                AddCharacter(a, (int)c[0].GetValue<double>(), out _, (int)c[1].GetValue<double>());
             }
             var party = a.parties[0];
             party.user_character1_id = a.characters.ElementAtOrDefault(0)?.id;

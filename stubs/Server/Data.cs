@@ -61,13 +61,22 @@ namespace GameServerStub
         public static int? NI(this JsonObject o, string key)
         {
             if (o == null || !o.TryGetPropertyValue(key, out var n) || n == null) return null;
-            return (int)n.GetValue<double>();
+            return (int)Num(n);
+        }
+
+        private static double Num(JsonNode n)
+        {
+            var v = n.AsValue();
+            if (v.TryGetValue(out double d)) return d;
+            if (v.TryGetValue(out int i)) return i;
+            if (v.TryGetValue(out float f)) return f;
+            return v.GetValue<long>();
         }
 
         public static float F(this JsonObject o, string key)
         {
             if (o == null || !o.TryGetPropertyValue(key, out var n) || n == null) return 0f;
-            return (float)n.GetValue<double>();
+            return (float)Num(n);
         }
 
         public static string S(this JsonObject o, string key)

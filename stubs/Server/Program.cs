@@ -30,6 +30,7 @@ namespace GameServerStub
     {
         public static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions {
             IncludeFields = true, PropertyNamingPolicy = null, DefaultIgnoreCondition = JsonIgnoreCondition.Never,
+            Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
         };
 
         public static WebApplication Build(string[] args)
