@@ -128,6 +128,7 @@ namespace GameServerStub
         {
             var answer = new Dictionary<string, object> { ["login_user"] = null, ["last_prefecture_rank"] = null };
             if (IsToday(a.logged_in_at)) return answer;
+            DateTime now = DateTime.UtcNow;   // the client tells a campaign day given today by logged_in_at == campaign_logged_in_at
             var logins = Data.Rows("MstLogin").OrderBy(l => l.I("mst_login_sheet_id")).ThenBy(l => l.I("day")).ToList();
             if (logins.Count > 0) {
                 int at = a.mst_login_id.HasValue ? logins.FindIndex(l => l.I("id") == a.mst_login_id.Value) : -1;
@@ -135,14 +136,14 @@ namespace GameServerStub
                 a.mst_login_id = login.I("id");
                 foreach (var r in Data.Rows("MstLoginReward").Where(r => r.I("mst_login_id") == login.I("id"))) Grant(a, r);
             }
-            a.logged_in_at = DateTime.UtcNow;
+            a.logged_in_at = now;
             var campaign = Data.Active("MstCampaign").FirstOrDefault(x => x.B("login_campaign"));
             if (campaign != null && !IsToday(a.campaign_logged_in_at)) {
                 var days = Data.Rows("MstCampaignLogin").Where(l => l.I("mst_campaign_id") == campaign.I("id")).OrderBy(l => l.I("day")).ToList();
                 int at = a.mst_campaign_login_id.HasValue ? days.FindIndex(l => l.I("id") == a.mst_campaign_login_id.Value) : -1;
                 if (at + 1 < days.Count) {
                     a.mst_campaign_login_id = days[at + 1].I("id");
-                    a.campaign_logged_in_at = DateTime.UtcNow;
+                    a.campaign_logged_in_at = now;
                     foreach (var r in Data.Rows("MstCampaignLoginReward").Where(r => r.I("mst_campaign_login_id") == a.mst_campaign_login_id)) Grant(a, r);
                 }
             }
