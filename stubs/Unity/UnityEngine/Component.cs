@@ -55,7 +55,7 @@ namespace UnityEngine
 		internal override void DestroyNow()
 		{
 			if (destroyed) return;
-			if (this is Transform) { go.DestroyNow(); return; }
+			if (this is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
 			if (go.activeInHierarchy) Deactivated();
 			DestroyComponent();
 		}

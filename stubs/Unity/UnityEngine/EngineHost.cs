@@ -72,7 +72,7 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (var g in gameObjects.ToArray()) if (!g.destroyed && g.transform.parent is null) g.DestroyNow();
+			foreach (var g in gameObjects.ToArray()) if (!g.destroyed && g.transform.parent is null) Guard(g.DestroyNow);
 			gameObjects.Clear();
 			behaviours.Clear();
 			destroys.Clear();
