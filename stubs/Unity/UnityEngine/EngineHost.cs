@@ -97,6 +97,10 @@ namespace UnityEngine
 			}
 		}
 
+		// A prefab asset: a root outside the scene. It and its children get no messages, are not found by Find,
+		// survive scene loads, and Instantiate makes live scene copies of it.
+		public static GameObject CreatePrefab(string name) { return new GameObject(name) { isAsset = true }; }
+
 		internal static void Register(GameObject g) { gameObjects.Add(g); }
 		internal static void Register(MonoBehaviour b) { behaviours.Add(b); }
 		internal static IEnumerable<GameObject> LiveGameObjects()
@@ -161,7 +165,7 @@ namespace UnityEngine
 			pendingScene = null;
 			pendingOp = null;
 			foreach (var g in gameObjects.ToArray())
-				if (!g.destroyed && g.transform.parent is null && !g.dontDestroyOnLoad) Guard(g.DestroyNow);
+				if (!g.destroyed && g.transform.parent is null && !g.dontDestroyOnLoad && !g.isAsset) Guard(g.DestroyNow);
 			destroys.RemoveAll(d => d.Key.destroyed);
 			Compact();
 			Application.SceneLoaded(name);

@@ -11,7 +11,7 @@ namespace UnityEngine
 	public sealed partial class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool dontDestroyOnLoad;
+		internal bool dontDestroyOnLoad, isAsset;
 		bool self = true;
 		public int layer;
 		public string tag = "Untagged";
@@ -33,7 +33,7 @@ namespace UnityEngine
 		public bool activeSelf { get { return self; } }
 		public bool activeInHierarchy
 		{
-			get { return self && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy); }
+			get { return self && !destroyed && (transform.parent is null ? !isAsset : transform.parent.gameObject.activeInHierarchy); }
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool CompareTag(string t) { return tag == t; }
@@ -131,7 +131,7 @@ namespace UnityEngine
 			foreach (var c in components) if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
 			return null;
 		}
-		public Component[] GetComponents(Type type) { var l = new List<Component>(); Collect(type, l, false, true); return l.ToArray(); }
+		public Component[] GetComponents(Type type) { var l = new List<Component>(); Collect(type, l); return l.ToArray(); }
 		public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); foreach (var c in components) if (c is T t && !c.destroyed) results.Add(t); }
 
@@ -164,15 +164,14 @@ namespace UnityEngine
 			results.Clear();
 			foreach (var c in l) results.Add((T)(object)c);
 		}
-		void Collect(Type type, List<Component> into, bool onlyActive, bool all)
+		void Collect(Type type, List<Component> into)
 		{
-			if (onlyActive && !activeInHierarchy) return;
 			foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) into.Add(c);
 		}
 		void CollectChildren(Type type, List<Component> into, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) return;
-			Collect(type, into, false, true);
+			Collect(type, into);
 			foreach (var t in transform.children) t.gameObject.CollectChildren(type, into, includeInactive);
 		}
 
@@ -190,7 +189,7 @@ namespace UnityEngine
 		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
 		{
 			var l = new List<Component>();
-			for (var t = transform; t != null; t = t.parent) t.gameObject.Collect(type, l, !includeInactive, true);
+			for (var t = transform; t != null; t = t.parent) if (includeInactive || t.gameObject.activeInHierarchy) t.gameObject.Collect(type, l);
 			return l.ToArray();
 		}
 		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
