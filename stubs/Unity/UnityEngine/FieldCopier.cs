@@ -13,15 +13,19 @@ namespace UnityEngine
 		static readonly ConcurrentDictionary<Type, FieldInfo[]> cache = new ConcurrentDictionary<Type, FieldInfo[]>();
 
 		// Serialized fields: public or [SerializeField], not static, readonly, const or [NonSerialized].
+		// Unity's own (native) components are copied whole: every field of the stand-ins in namespace UnityEngine.
 		static FieldInfo[] Fields(Type type)
 		{
 			return cache.GetOrAdd(type, t =>
 			{
 				var list = new List<FieldInfo>();
 				for (; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+				{
+					var native = t.Namespace == "UnityEngine" && t.Assembly == typeof(Object).Assembly;
 					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType))
+						if (!f.IsInitOnly && !f.IsNotSerialized && (native || f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType))
 							list.Add(f);
+				}
 				return list.ToArray();
 			});
 		}
@@ -63,7 +67,9 @@ namespace UnityEngine
 				foreach (var x in list) r.Add(Value(x, et, map, depth + 1));
 				return r;
 			}
-			var copy = Activator.CreateInstance(v.GetType(), true);
+			var ct = v.GetType();
+			var copy = ct.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(ct, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ct);
 			CopyFields(v, copy, map, depth + 1);
 			return copy;
 		}
