@@ -272,6 +272,8 @@ namespace UnityEngine
 			clone.name = name + "(Clone)";
 			foreach (var pair in map)
 				if (pair.Key is Component src && !(src is Transform)) FieldCopier.Copy(src, (Component)pair.Value, map);
+			clone.transform.localPosition = transform.position;
+			clone.transform.localRotation = transform.rotation;
 			place?.Invoke(clone.transform);
 			if (clone.activeInHierarchy) clone.Activate();
 			return clone;
