@@ -51,26 +51,17 @@ namespace UnityEngine
 		internal abstract bool WorldCircle(out Vector2 center, out float radius);
 		internal abstract Vector2[] WorldPolygon();
 
-		internal Rigidbody2D body { get { return GetComponentInParent<Rigidbody2D>(); } }
-
 		public Bounds bounds
 		{
 			get
 			{
-				Vector2 min, max;
-				if (WorldCircle(out var c, out var r)) { min = c - new Vector2(r, r); max = c + new Vector2(r, r); }
-				else
-				{
-					var ps = WorldPolygon();
-					if (ps.Length == 0) return new Bounds(transform.position, Vector3.zero);
-					min = max = ps[0];
-					foreach (var p in ps) { min = new Vector2(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y)); max = new Vector2(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y)); }
-				}
-				return new Bounds(new Vector3((min.x + max.x) / 2, (min.y + max.y) / 2, transform.position.z), new Vector3(max.x - min.x, max.y - min.y, 0));
+				var sh = new Physics2D.Shape(this);
+				if (sh.empty) return new Bounds(transform.position, Vector3.zero);
+				return new Bounds(new Vector3((sh.min.x + sh.max.x) / 2, (sh.min.y + sh.max.y) / 2, transform.position.z), new Vector3(sh.max.x - sh.min.x, sh.max.y - sh.min.y, 0));
 			}
 		}
 
-		public bool OverlapPoint(Vector2 point) { return Physics2D.Overlaps(this, point, 0f); }
+		public bool OverlapPoint(Vector2 point) { return Physics2D.Overlaps(new Physics2D.Shape(this), point, 0f); }
 
 		internal Vector2 World(Vector2 local) { return transform.TransformPoint(new Vector3(local.x, local.y, 0)); }
 		internal float WorldScale { get { var s = transform.lossyScale; return Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
@@ -111,12 +102,36 @@ namespace UnityEngine
 		[System.Runtime.CompilerServices.ModuleInitializer]
 #pragma warning restore CA2255
 		internal static void Hook() { EngineHost.FixedStepHook += () => Step(Time.fixedDeltaTime); }
+
 		public static bool raycastsHitTriggers { get; set; } = true;
+
+		// A collider's outline in world space, taken once: a circle or a polygon, with its bounding box.
+		internal sealed class Shape
+		{
+			public readonly Collider2D c;
+			public Rigidbody2D body;
+			public readonly bool circle, empty;
+			public readonly Vector2 center, min, max;
+			public readonly float r;
+			public readonly Vector2[] poly;
+			public Shape(Collider2D c)
+			{
+				this.c = c;
+				circle = c.WorldCircle(out center, out r);
+				if (circle) { min = center - new Vector2(r, r); max = center + new Vector2(r, r); return; }
+				poly = c.WorldPolygon();
+				empty = poly.Length < 3;
+				if (empty) return;
+				min = max = poly[0];
+				foreach (var p in poly) { min = Vector2.Min(min, p); max = Vector2.Max(max, p); }
+				center = (min + max) / 2;
+			}
+		}
 
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask)
 		{
 			var found = new List<Collider2D>();
-			foreach (var c in Colliders(layerMask, true)) if (Overlaps(c, point, radius)) found.Add(c);
+			foreach (var s in Shapes(layerMask, true)) if (Overlaps(s, point, radius)) found.Add(s.c);
 			return found.ToArray();
 		}
 
@@ -131,25 +146,27 @@ namespace UnityEngine
 			return Cast(origin, radius, direction.normalized, distance, layerMask);
 		}
 
-		static List<Collider2D> Colliders(int layerMask, bool triggers)
+		static List<Shape> Shapes(int layerMask, bool triggers)
 		{
-			var list = new List<Collider2D>();
-			foreach (Collider2D c in Object.FindObjectsOfType(typeof(Collider2D)))
-				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && (triggers || !c.isTrigger)) list.Add(c);
+			var list = new List<Shape>();
+			foreach (var o in EngineHost.LiveObjects())
+				if (o is Collider2D c && c.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0 && (triggers || !c.isTrigger))
+					list.Add(new Shape(c));
 			return list;
 		}
 
 		static RaycastHit2D[] Cast(Vector2 o, float r, Vector2 d, float length, int layerMask)
 		{
 			var hits = new List<RaycastHit2D>();
-			foreach (var c in Colliders(layerMask, raycastsHitTriggers))
+			foreach (var s in Shapes(layerMask, raycastsHitTriggers))
 			{
+				if (s.empty) continue;
 				float best = float.MaxValue; Vector2 n = -d;
-				if (Overlaps(c, o, r)) best = 0;
-				else if (c.WorldCircle(out var cc, out var cr)) CastCircle(o, d, cc, cr + r, ref best, ref n);
+				if (Overlaps(s, o, r)) best = 0;
+				else if (s.circle) CastCircle(o, d, s.center, s.r + r, ref best, ref n);
 				else
 				{
-					var ps = c.WorldPolygon();
+					var ps = s.poly;
 					float sign = Area(ps) >= 0 ? 1 : -1;
 					for (int i = 0; i < ps.Length; i++)
 					{
@@ -161,7 +178,7 @@ namespace UnityEngine
 				}
 				if (best > length) continue;
 				var centroid = o + d * best;
-				hits.Add(new RaycastHit2D { collider = c, centroid = centroid, normal = n, point = centroid - n * r, distance = best });
+				hits.Add(new RaycastHit2D { collider = s.c, centroid = centroid, normal = n, point = centroid - n * r, distance = best });
 			}
 			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
 			return hits.ToArray();
@@ -219,60 +236,51 @@ namespace UnityEngine
 			return best;
 		}
 
-		// Whether the collider overlaps a circle (radius 0: a point).
-		internal static bool Overlaps(Collider2D c, Vector2 p, float r)
+		// Whether the shape overlaps a circle (radius 0: a point).
+		internal static bool Overlaps(Shape s, Vector2 p, float r)
 		{
-			if (c.WorldCircle(out var cc, out var cr)) return (p - cc).magnitude <= cr + r;
-			var ps = c.WorldPolygon();
-			if (ps.Length < 3) return false;
-			return Inside(ps, p) || (r > 0 && (Closest(ps, p) - p).magnitude <= r);
+			if (s.circle) return (p - s.center).magnitude <= s.r + r;
+			if (s.empty) return false;
+			return Inside(s.poly, p) || (r > 0 && (Closest(s.poly, p) - p).magnitude <= r);
 		}
 
 		// Contact of a against b: the normal points from b toward a; depth is how far they overlap.
-		static bool Contact(Collider2D a, Collider2D b, out Vector2 point, out Vector2 normal, out float depth)
+		static bool Contact(Shape a, Shape b, out Vector2 point, out Vector2 normal, out float depth)
 		{
 			point = normal = Vector2.zero; depth = 0;
-			bool ac = a.WorldCircle(out var ca, out var ra), bc = b.WorldCircle(out var cb, out var rb);
-			if (ac && bc)
+			if (a.empty || b.empty || a.max.x < b.min.x || b.max.x < a.min.x || a.max.y < b.min.y || b.max.y < a.min.y) return false;
+			if (a.circle && b.circle)
 			{
-				var d = ca - cb; float m = d.magnitude;
-				if (m > ra + rb) return false;
-				normal = m > 0 ? d / m : Vector2.up; depth = ra + rb - m; point = cb + normal * rb;
+				var d = a.center - b.center; float m = d.magnitude;
+				if (m > a.r + b.r) return false;
+				normal = m > 0 ? d / m : Vector2.up; depth = a.r + b.r - m; point = b.center + normal * b.r;
 				return true;
 			}
-			if (ac || bc)
+			if (a.circle || b.circle)
 			{
-				var circle = ac ? ca : cb; float r = ac ? ra : rb;
-				var ps = (ac ? b : a).WorldPolygon();
-				if (ps.Length < 3) return false;
-				var q = Closest(ps, circle); var d = circle - q; float m = d.magnitude;
-				bool inside = Inside(ps, circle);
-				if (!inside && m > r) return false;
-				normal = m > 0 ? (inside ? -d / m : d / m) : Vector2.up; depth = inside ? r + m : r - m; point = q;
-				if (!ac) normal = -normal;
+				var round = a.circle ? a : b;
+				var ps = (a.circle ? b : a).poly;
+				var q = Closest(ps, round.center); var d = round.center - q; float m = d.magnitude;
+				bool inside = Inside(ps, round.center);
+				if (!inside && m > round.r) return false;
+				normal = m > 0 ? (inside ? -d / m : d / m) : Vector2.up; depth = inside ? round.r + m : round.r - m; point = q;
+				if (!a.circle) normal = -normal;
 				return true;
 			}
-			var pa = a.WorldPolygon(); var pb = b.WorldPolygon();
-			if (pa.Length < 3 || pb.Length < 3) return false;
 			Vector2 sum = Vector2.zero; int n = 0;
-			foreach (var p in pa) if (Inside(pb, p)) { sum += p; n++; }
-			foreach (var p in pb) if (Inside(pa, p)) { sum += p; n++; }
-			if (n == 0)
+			foreach (var p in a.poly) if (Inside(b.poly, p)) { sum += p; n++; }
+			foreach (var p in b.poly) if (Inside(a.poly, p)) { sum += p; n++; }
+			for (int i = 0; i < a.poly.Length && n == 0; i++)
 			{
-				for (int i = 0; i < pa.Length && n == 0; i++)
-					for (int j = 0; j < pb.Length; j++)
-					{
-						var e = pa[(i + 1) % pa.Length] - pa[i];
-						if (SegmentHit(pa[i], e.normalized, pb[j], pb[(j + 1) % pb.Length], out var t) && t <= e.magnitude) { sum = pa[i] + e.normalized * t; n = 1; break; }
-					}
-				if (n == 0) return false;
+				var e = a.poly[(i + 1) % a.poly.Length] - a.poly[i];
+				for (int j = 0; j < b.poly.Length; j++)
+					if (SegmentHit(a.poly[i], e.normalized, b.poly[j], b.poly[(j + 1) % b.poly.Length], out var t) && t <= e.magnitude) { sum = a.poly[i] + e.normalized * t; n = 1; break; }
 			}
+			if (n == 0) return false;
 			point = sum / n;
-			normal = (Centre(pa) - Centre(pb)).normalized;
+			normal = (a.center - b.center).normalized;
 			return true;
 		}
-
-		static Vector2 Centre(Vector2[] ps) { Vector2 s = Vector2.zero; foreach (var p in ps) s += p; return s / ps.Length; }
 
 		class Pair { public Collider2D a, b; public bool trigger, seen; }
 		static readonly Dictionary<long, Pair> pairs = new Dictionary<long, Pair>();
@@ -280,38 +288,45 @@ namespace UnityEngine
 		// One fixed step: move the bodies, then raise Enter/Stay/Exit for the pairs that touch.
 		internal static void Step(float dt)
 		{
-			foreach (Rigidbody2D rb in Object.FindObjectsOfType(typeof(Rigidbody2D)))
+			var bodies = new List<Rigidbody2D>();
+			var colliders = new List<Collider2D>();
+			foreach (var o in EngineHost.LiveObjects())
 			{
-				if (rb.isKinematic) continue;
+				if (o is Rigidbody2D rb && rb.gameObject.activeInHierarchy) bodies.Add(rb);
+				else if (o is Collider2D c && c.enabled && c.gameObject.activeInHierarchy) colliders.Add(c);
+			}
+			if (bodies.Count == 0 && pairs.Count == 0) return;
+			foreach (var rb in bodies)
+			{
 				var v = rb.velocity;
-				if (v == Vector2.zero) continue;
-				var t = rb.transform;
-				t.position = t.position + new Vector3(v.x * dt, v.y * dt, 0);
+				if (rb.isKinematic || v == Vector2.zero) continue;
+				rb.transform.position = rb.transform.position + new Vector3(v.x * dt, v.y * dt, 0);
 			}
 
-			var all = Colliders(~0, true);
+			var all = colliders.ConvertAll(c => new Shape(c) { body = bodies.Count > 0 ? c.GetComponentInParent<Rigidbody2D>() : null });
 			var events = new List<Action>();
 			foreach (var p in pairs.Values) p.seen = false;
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
 				{
-					Collider2D a = all[i], b = all[j];
+					Shape a = all[i], b = all[j];
 					Rigidbody2D ba = a.body, bb = b.body;
 					if (ba == null && bb == null || ba == bb) continue;
-					bool trigger = a.isTrigger || b.isTrigger;
+					bool trigger = a.c.isTrigger || b.c.isTrigger;
 					bool dynA = ba != null && !ba.isKinematic, dynB = bb != null && !bb.isKinematic;
 					if (!trigger && !dynA && !dynB) continue;
 					if (!Contact(a, b, out var point, out var normal, out var depth)) continue;
-					if (!trigger) Resolve(ba, dynA, bb, dynB, normal, depth, Mathf.Max(a.sharedMaterial?.bounciness ?? 0, b.sharedMaterial?.bounciness ?? 0));
-					long key = Key(a, b);
+					if (!trigger) Resolve(ba, dynA, bb, dynB, normal, depth, Mathf.Max(a.c.sharedMaterial?.bounciness ?? 0, b.c.sharedMaterial?.bounciness ?? 0));
+					long key = Key(a.c, b.c);
 					string phase = "Stay";
 					if (!pairs.TryGetValue(key, out var pair) || pair.trigger != trigger)
 					{
-						pairs[key] = pair = new Pair { a = a, b = b, trigger = trigger };
+						pairs[key] = pair = new Pair { a = a.c, b = b.c, trigger = trigger };
 						phase = "Enter";
 					}
 					pair.seen = true;
-					events.Add(() => Raise(a, b, trigger, phase, point, normal));
+					Collider2D ca = a.c, cb = b.c;
+					events.Add(() => Raise(ca, cb, trigger, phase, point, normal));
 				}
 			foreach (var kv in new List<KeyValuePair<long, Pair>>(pairs))
 			{
@@ -352,13 +367,12 @@ namespace UnityEngine
 
 		static void Send(Collider2D self, Collider2D other, bool trigger, string phase, Vector2 point, Vector2 normal)
 		{
-			if (self == null) return;
+			if (self == null || trigger && other == null) return;
 			object arg = trigger ? (object)other : new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { point = point, normal = normal } } };
-			if (trigger && other == null) return;
 			string method = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
 			var go = self.gameObject;
 			go.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
-			var body = self.body;
+			var body = self.GetComponentInParent<Rigidbody2D>();
 			if (body != null && body.gameObject != go) body.gameObject.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
 		}
 	}
