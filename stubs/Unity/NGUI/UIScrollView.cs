@@ -61,8 +61,6 @@ public class UICenterOnChild : MonoBehaviour
 	public OnCenterCallback onCenter;
 	public SpringPanel.OnFinished onFinished;
 
-	public GameObject centeredObject { get; private set; }
-
 	// Springs the scroll view above so that target comes to its centre.
 	public void CenterOn(Transform target)
 	{
@@ -75,8 +73,7 @@ public class UICenterOnChild : MonoBehaviour
 			Vector3 pos = st.localPosition - new Vector3(offset.x, offset.y, 0f);
 			SpringPanel.Begin(scrollView.gameObject, pos, springStrength).onFinished = onFinished;
 		}
-		centeredObject = target.gameObject;
-		if (onCenter != null) onCenter(centeredObject);
+		if (onCenter != null) onCenter(target.gameObject);
 	}
 }
 
