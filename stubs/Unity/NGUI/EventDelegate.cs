@@ -1,6 +1,7 @@
 // Stand-in for NGUI's EventDelegate: a callback, or a method named on a MonoBehaviour and found by reflection, that Execute runs.
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 public class EventDelegate
@@ -35,7 +36,8 @@ public class EventDelegate
 		{
 			MethodInfo method = type.GetMethod(mMethodName, flags, null, System.Type.EmptyTypes, null);
 			if (method == null) continue;
-			method.Invoke(mTarget, null);
+			try { method.Invoke(mTarget, null); }
+			catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
 			return true;
 		}
 		return false;
