@@ -108,7 +108,7 @@ battle.SetCurrentStep(battleDataReadable);
 /// Earlier steps are padded with null so that mapInfos keeps the step index as its array index.
 /// With startStepIndex 2 the result looks like [null, null, map2, map3, ...].
 /// </summary>
-private IObservable<Unit> SetupMapInfos(int startStepIndex, List<MapSetting> useMapSettings)
+private IObservable<UniRx.Unit> SetupMapInfos(int startStepIndex, List<MapSetting> useMapSettings)
 {
 var infos = new List<MapInfo>();
 for(int i = 0; i < startStepIndex; ++i)
@@ -126,7 +126,7 @@ infos.AddRange(mapInfos);
 // progress.
 self.mapInfos = infos.ToArray();
 })
-.Select(_ => Unit.Default);
+.Select(_ => UniRx.Unit.Default);
 }
 
 private IObservable<MapInfo> InstantiateMapInfo(MapSetting mapSetting)

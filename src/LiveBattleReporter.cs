@@ -32,7 +32,7 @@ public class LiveBattleReporter : IDisposable
 			return SelectSync<ShootSync>(BattleSyncAsObservable).Buffer(from _ in Observable.EveryFixedUpdate()
 			                                                             where SingletonMonoBehaviour<BattleController>.Instance != null
 			                                                                                   && SingletonMonoBehaviour<BattleController>.Instance.shooter.shootStatus == ShooterController.ShootStatus.Shot
-			                                                             select Unit.Default).Select(
+			                                                             select UniRx.Unit.Default).Select(
 				(IList<ShootSync> syncList) => syncList[0]).Do(_ => RestartFixedUpdateSinceShotObservable());
 		}
 	}
@@ -70,7 +70,7 @@ public class LiveBattleReporter : IDisposable
 			                                                                           where SingletonMonoBehaviour<BattleController>.Instance != null
 			                                                                                                     && SingletonMonoBehaviour<BattleController>.Instance.focusedUnit != null
 			                                                                                                     && SingletonMonoBehaviour<BattleController>.Instance.focusedUnit.unit.status.isNotIdle
-			                                                                           select Unit.Default).Select(
+			                                                                           select UniRx.Unit.Default).Select(
 				(IList<TapStopSync> syncs) => syncs[0]);
 		}
 	}
@@ -85,7 +85,7 @@ public class LiveBattleReporter : IDisposable
 			                                                                                where SingletonMonoBehaviour<BattleController>.Instance != null
 			                                                                                                          && SingletonMonoBehaviour<BattleController>.Instance.focusedUnit != null
 			                                                                                                          && SingletonMonoBehaviour<BattleController>.Instance.focusedUnit.unit.status.isNotIdle
-			                                                                                select Unit.Default).Select(
+			                                                                                select UniRx.Unit.Default).Select(
 				(IList<StopMovingSync> syncs) => syncs[0]);
 		}
 	}
@@ -205,7 +205,7 @@ public class LiveBattleReporter : IDisposable
 		}
 	}
 
-	public IObservable<Unit> MultiplayDestroyedAsObservable
+	public IObservable<UniRx.Unit> MultiplayDestroyedAsObservable
 	{
 		get
 		{

@@ -545,7 +545,7 @@ public class MultiPlayController : SingletonMonoBehaviour<MultiPlayController>
 		state = State.Disconnected;
 	}
 
-	public UniRx.IObservable<NodeSync> OnUpdateRoomOrRingStateAsObservable()
+	public IObservable<NodeSync> OnUpdateRoomOrRingStateAsObservable()
 	{
 		return Observable.FromEvent<NodeSync>(h => onUpdateRoomOrRingState += h, h => onUpdateRoomOrRingState -= h);
 	}

@@ -60,7 +60,7 @@ public static class MultiPlayControllerExtensionAsObservable
     /// <summary>
     /// 誰かが「ルーム退室」しルーム破壊イベントを発生させたら作動
     /// </summary>
-    public static IObservable<Unit> OnDestroyedRoomAsObservable(this MultiPlayController multiPlay)
+    public static IObservable<UniRx.Unit> OnDestroyedRoomAsObservable(this MultiPlayController multiPlay)
     {
         return Observable.FromEvent(
             h => multiPlay.onDestroyedRoom += h,

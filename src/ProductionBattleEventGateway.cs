@@ -72,19 +72,19 @@ public class ProductionBattleEventGateway : BattleEventGateway, IDisposable
         // 回線の状況によって受信時に発生するエラー
         var read_error = SingletonMonoBehaviour<SocketIoManager>.Instance.ClientErrorAsObservable()
             .Where(e => e.Message.Contains("An exception has occurred while receiving a message"))
-            .Select(_ => Unit.Default);
+            .Select(_ => UniRx.Unit.Default);
 
         // 回線の状況と接続先サーバからのメッセージによって発生するエラー
         var connection_check_error = SingletonMonoBehaviour<SocketIoManager>.Instance.ClientErrorAsObservable()
             .Where(e => e.Message == "heartbeat_timeout")
             .Scan(0, (count, _) => count + 1)
             .Where(count => count >= HEARTBEAT_TIMEOUT_COUNT_TO_DISCONNECT)
-            .Select(_ => Unit.Default);
+            .Select(_ => UniRx.Unit.Default);
 
         // Checked every frame against the reachability captured when the watch was set up, so any
         // change of reachability, even one that gains a connection, counts as a disconnection.
         var change = UniRx.Observable.EveryUpdate()
-            .Select(_ => Unit.Default)
+            .Select(_ => UniRx.Unit.Default)
             .Where(_ => networkReachability != (int)UnityEngine.Application.internetReachability)
             .Do(_ => UnityEngine.Debug.LogWarning("connectStateChange"));
 

@@ -25,7 +25,7 @@ public class ShooterController : MonoBehaviour {
     /// current state at once.
     /// </summary>
     private UniRx.BehaviorSubject<ShootStatus> shootStatusSubject = new UniRx.BehaviorSubject<ShootStatus>(ShootStatus.Initializing);
-    public UniRx.IObservable<ShootStatus> shootStatusAsObservable { get { return shootStatusSubject; } }
+    public IObservable<ShootStatus> shootStatusAsObservable { get { return shootStatusSubject; } }
     public ShootStatus shootStatus { get { return shootStatusSubject.Value; } }
     public bool isShootStatusInitializing { get { return shootStatusSubject.Value == ShootStatus.Initializing; } }
     public bool isShootStatusIdle { get { return shootStatusSubject.Value == ShootStatus.Idle; } }

@@ -166,10 +166,10 @@ public partial class SocketIoManager : SingletonMonoBehaviour<SocketIoManager>
         );
     }
 
-    public IObservable<Unit> SocketConnectitonClosedAsObservable()
+    public IObservable<UniRx.Unit> SocketConnectitonClosedAsObservable()
     {
-        return Observable.FromEvent<EventHandler, Unit>(
-            handler => (_, args) => handler(Unit.Default),
+        return Observable.FromEvent<EventHandler, UniRx.Unit>(
+            handler => (_, args) => handler(UniRx.Unit.Default),
             handler => client.SocketConnectionClosed += handler,
             handler =>
             {

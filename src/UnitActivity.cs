@@ -64,7 +64,7 @@ public class UnitActivity
     }
 
     public StateEnum state { get { return stateSubject.Value; } }
-    public UniRx.IObservable<StateEnum> stateAsObservable { get { return stateSubject; } }
+    public IObservable<StateEnum> stateAsObservable { get { return stateSubject; } }
 
     public enum StateEnum
     {

@@ -30,7 +30,7 @@ public partial class Unit
             // only so the state shows in the inspector.
             set { stateSubject.OnNext(value); _stateForDebug = value; }
         }
-        public UniRx.IObservable<State> StateAsObservable(){
+        public IObservable<State> StateAsObservable(){
             return stateSubject;
         }
         [SerializeField]
