@@ -48,7 +48,7 @@ namespace MsgPack
                 {
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!f.IsNotSerialized) list.Add(f);
+                        if (!f.IsDefined(typeof(NonSerializedAttribute), false)) list.Add(f);
                     }
                 }
                 return list.ToArray();
