@@ -1,5 +1,6 @@
-// Stand-in for Easy Save 2: saves, loads, checks and deletes real files. A relative path lies under
-// the data folder (EngineHost.DataPath); an absolute one is used as it is. Values are stored as text.
+// Stand-in for Easy Save 2: saves, loads, checks and deletes real files under the data folder. A
+// relative path lies under Application.persistentDataPath; an absolute one is used as it is. Values
+// are stored as text.
 using System;
 using System.Globalization;
 using System.IO;
@@ -9,7 +10,7 @@ public class ES2
 {
     static string FullPath(string path)
     {
-        return Path.IsPathRooted(path) ? path : Path.Combine(EngineHost.DataPath, path);
+        return Path.IsPathRooted(path) ? path : Path.Combine(Application.persistentDataPath, path);
     }
 
     public static void Save<T>(T data, string path)
