@@ -1,5 +1,4 @@
-// Stand-in for the CyPushManager push-notification SDK glue: there is no push service here, so it
-// reports ready on Start, keeps the settings it is given and sends nothing.
+// Stand-in for the CyPushManager push-notification glue: no push service here, so it reports ready on Start, keeps the settings it is given and sends nothing.
 using System;
 using UnityEngine;
 

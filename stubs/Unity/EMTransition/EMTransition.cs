@@ -1,5 +1,4 @@
-// Stand-in for the EMTransition screen-transition component: draws nothing; a played transition
-// lasts `duration` seconds of frame time and then sends OnTransitionComplete to its object.
+// Stand-in for the EMTransition screen-transition component: draws nothing; a played transition lasts `duration` seconds of frame time, then sends OnTransitionComplete to its object.
 using UnityEngine;
 
 public class EMTransition : MonoBehaviour

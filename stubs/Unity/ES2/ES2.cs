@@ -1,6 +1,4 @@
-// Stand-in for Easy Save 2: saves, loads, checks and deletes real files under the data folder. A
-// relative path lies under Application.persistentDataPath; an absolute one is used as it is. Values
-// are stored as text.
+// Stand-in for Easy Save 2: saves, loads, checks and deletes real files (as text); a relative path lies under Application.persistentDataPath, an absolute one is used as it is.
 using System;
 using System.Globalization;
 using System.IO;

@@ -1,5 +1,4 @@
-// Stand-in for FingerGestures: the gesture and finger event objects the game's handlers receive.
-// There is no touch screen: they keep the state they are given and are raised only by the game and tests.
+// Stand-in for FingerGestures: the gesture and finger event objects the game's handlers receive; no touch screen here, so they keep the state they are given and only the game and tests raise them.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,6 +1,4 @@
-// Stand-in for the Google in-app billing plug-in: no store here, so it answers unpaid. A purchase
-// fails as "not paid" unless a test itself sets GoogleIAB.TestPurchaseSucceeds. Answers arrive on a
-// later frame, as a store's would.
+// Stand-in for the Google in-app billing plug-in: no store here, so it answers unpaid (a purchase fails as "not paid" unless a test sets GoogleIAB.TestPurchaseSucceeds); answers come on a later frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for the MsgPack ObjectPacker: packs an object's fields (public and private, not
-// properties) into MessagePack and back, handed on to the MessagePack package.
+// Stand-in for the MsgPack ObjectPacker: packs an object's fields (public and private, not properties) into MessagePack and back, handed on to the MessagePack package.
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;

@@ -1,6 +1,4 @@
-// Stand-in for Thread Ninja: StartCoroutineAsync runs a coroutine's first part on a worker thread;
-// after `yield return Ninja.JumpToUnity` it goes on as an ordinary coroutine on the frame loop, and
-// `yield return Ninja.JumpBack` sends it back to a worker thread.
+// Stand-in for Thread Ninja: StartCoroutineAsync runs a coroutine on a worker thread until it yields Ninja.JumpToUnity, then on the frame loop until it yields Ninja.JumpBack.
 using System;
 using System.Collections;
 using System.Runtime.ExceptionServices;

@@ -1,6 +1,4 @@
-// Stand-in for UniRx's Observable: the factories and operators the game calls, handed on to
-// System.Reactive; the frame-loop ones (EveryUpdate, EveryFixedUpdate, ObserveOnMainThread,
-// StartAsCoroutine) run on the engine's frame loop.
+// Stand-in for UniRx's Observable: the factories and operators the game calls, handed on to System.Reactive; EveryUpdate, EveryFixedUpdate, ObserveOnMainThread and StartAsCoroutine run on the frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;

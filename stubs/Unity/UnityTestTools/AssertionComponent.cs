@@ -1,5 +1,4 @@
-// Stand-in for Unity Test Tools' assertion component: holds an action that compares and counts
-// the checks run on it; a failed check is logged as an error.
+// Stand-in for Unity Test Tools' AssertionComponent: holds an action that compares and counts the checks run on it; a failed check is logged as an error.
 using UnityEngine;
 
 namespace UnityTest

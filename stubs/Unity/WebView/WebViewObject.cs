@@ -1,5 +1,4 @@
-// Stand-in for the web view plug-in's WebViewObject: there is no native web view here, so it keeps
-// the URL, visibility and margins it is given and draws nothing.
+// Stand-in for the web view plug-in's WebViewObject: no native web view here, so it keeps the URL, visibility and margins it is given and draws nothing.
 using System;
 using UnityEngine;
 
