@@ -1,5 +1,4 @@
-// Stand-in for Frankfort.Threading's Loom: work from other threads is handed to the engine's frame
-// loop (EngineHost.Post), which is the main thread here.
+// Stand-in for Frankfort.Threading's Loom: work from other threads is handed to the engine's frame loop (EngineHost.Post), which is the main thread here.
 using System;
 using UnityEngine;
 
