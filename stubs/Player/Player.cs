@@ -1,0 +1,100 @@
+// Stand-in for the Unity player: loads the first scene, runs frames until the scene is idle and calls button handlers as taps.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace GamePlayer
+{
+	public static class Player
+	{
+		public const string FirstScene = "Title";
+		// Frames the scene must stay quiet before it counts as idle, so polling loops and timers settle.
+		public static int SettleFrames = 60;
+
+		// Registers the scene table and loads the first scene (it is built at the end of the next frame).
+		public static void Start()
+		{
+			Placeholders.Clear();
+			EngineHost.SceneLoader = Scenes.Build;
+			Application.LoadLevel(FirstScene);
+		}
+
+		// Runs frames until nothing is pending for SettleFrames frames in a row; false when maxFrames ran out first.
+		public static bool RunUntilIdle(int maxFrames = 9000)
+		{
+			int quiet = 0;
+			for (int i = 0; i < maxFrames; i++)
+			{
+				EngineHost.Frame();
+				if (Busy() != null)
+				{
+					quiet = 0;
+					// Work on other threads (HTTP, sockets) runs in real time: let it, rather than spin game time ahead.
+					if (!EngineHost.Idle) Thread.Sleep(1);
+				}
+				else if (++quiet >= SettleFrames) return true;
+			}
+			return false;
+		}
+
+		// What keeps the scene from being idle, or null: a request or load in flight, the loading screen, an input lock, a fade.
+		public static string Busy()
+		{
+			if (!EngineHost.Idle) return "work in flight";
+			var loading = Placeholders.GameType("NowLoadingGUIController");
+			var instance = loading?.GetField("Instance", BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as Component;
+			if (instance != null && instance.gameObject.activeSelf) return "loading screen";
+			var locks = Placeholders.GameType("OperationLockManager");
+			if (locks != null)
+				foreach (var m in Object.FindObjectsOfType(locks))
+				{
+					var list = locks.GetField("retainCountList", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(m) as IList;
+					if (list != null && list.Count > 0) return "input locked";
+				}
+			foreach (var t in Object.FindObjectsOfType<EMTransition>()) if (t.isPlaying) return "fading";
+			return null;
+		}
+
+		// A tap on a button: calls Type.Method on the first active object of that type, with default arguments.
+		public static void Tap(string typeDotMethod)
+		{
+			var dot = typeDotMethod.LastIndexOf('.');
+			if (dot <= 0) throw new ArgumentException("a tap is Type.Method: " + typeDotMethod);
+			var type = Placeholders.GameType(typeDotMethod.Substring(0, dot));
+			if (type == null) throw new ArgumentException("no type " + typeDotMethod.Substring(0, dot));
+			var name = typeDotMethod.Substring(dot + 1);
+			MethodInfo method = null;
+			for (var t = type; t != null && method == null; t = t.BaseType)
+				foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name == name && !m.IsGenericMethodDefinition) { method = m; break; }
+			if (method == null) throw new ArgumentException("no method " + typeDotMethod);
+			var target = Object.FindObjectOfType(type);
+			if (target == null) throw new InvalidOperationException("no active " + type.Name + " to tap");
+			var ps = method.GetParameters();
+			var args = new object[ps.Length];
+			for (int i = 0; i < ps.Length; i++)
+				args[i] = ps[i].HasDefaultValue ? ps[i].DefaultValue : ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
+			Console.WriteLine("[player] tap " + typeDotMethod);
+			try { method.Invoke(target, args); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+		}
+
+		// The scene and the views open on each navigation stack, as a user would see them.
+		public static string Screen()
+		{
+			var views = new List<string>();
+			var nav = Placeholders.GameType("UINavigationController");
+			if (nav != null)
+				foreach (var n in Object.FindObjectsOfType(nav))
+				{
+					var names = nav.GetProperty("viewNames")?.GetValue(n) as string[];
+					if (names != null && names.Length > 0) views.Add(string.Join(" > ", names));
+				}
+			return Application.loadedLevelName + (views.Count > 0 ? ": " + string.Join("; ", views) : "");
+		}
+	}
+}

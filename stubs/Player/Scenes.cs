@@ -1,0 +1,199 @@
+// Stand-in for the game's Unity scenes: for each scene the code loads, the root objects and components it starts with.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GamePlayer
+{
+	public static class Scenes
+	{
+		// Scene name -> its root objects, each the components one root GameObject carries (named after the first).
+		public static readonly Dictionary<string, string[][]> Roots = new Dictionary<string, string[][]>
+		{
+			["Title"] = new[]
+			{
+				new[] { "GameController" },
+				new[] { "TitleController" },
+				new[] { "TitleSceneGUIController" },
+				new[] { "OperationLockManager" },
+				new[] { "AssetBundleManager" },
+				new[] { "AssetBundlePreloadManager" },
+				new[] { "SharedPrefabCommon" },
+				new[] { "BgmManager" },
+				new[] { "SeManager" },
+			},
+			["Load"] = new[]
+			{
+				new[] { "SceneLoader" },
+				new[] { "NowLoadingGUIController" },
+			},
+			["Menu"] = new[]
+			{
+				new[] { "InitializeManager", "Buildinfo" },
+				new[] { "MstDataInitializer" },
+				new[] { "TutorialManager" },
+				new[] { "MenuController" },
+				new[] { "MenuSceneGUIController" },
+				new[] { "OperationLockManager" },
+				new[] { "NowLoadingGUIController" },
+				new[] { "UIAssetBundleTextureLoader" },
+				new[] { "TutorialPreloadAssetsSelecter" },
+				new[] { "MultiPlayController", "SocketIoManager" },
+			},
+			["Tutorial"] = new[]
+			{
+				new[] { "InitializeManager", "Buildinfo" },
+				new[] { "TutorialManager" },
+				new[] { "TutorialSceneGUIController" },
+				new[] { "OperationLockManager" },
+				new[] { "NowLoadingGUIController" },
+				new[] { "TutorialPreloadAssetsSelecter" },
+			},
+			["Gacha"] = new[]
+			{
+				new[] { "InitializeManager", "Buildinfo" },
+				new[] { "GachaController" },
+				new[] { "GachaSceneGUIController" },
+				new[] { "OperationLockManager" },
+				new[] { "NowLoadingGUIController" },
+			},
+			["Battle"] = new[]
+			{
+				new[] { "BattleController" },
+				new[] { "BattleSceneGUIController" },
+				new[] { "OperationLockManager" },
+				new[] { "NowLoadingGUIController" },
+				new[] { "SharedPrefabBattle" },
+				new[] { "GameParameter" },
+				new[] { "RandomForDamage" },
+				new[] { "BattleEventGatewayController" },
+				new[] { "BattleLogController" },
+				new[] { "BattleDataStore" },
+				new[] { "ViewportConverter" },
+			},
+			["Result"] = new[]
+			{
+				new[] { "InitializeManager", "Buildinfo" },
+				new[] { "BattleResultController" },
+				new[] { "ResultSceneGUIController" },
+				new[] { "OperationLockManager" },
+				new[] { "NowLoadingGUIController" },
+			},
+		};
+
+		// InitializeManager.initializers of each scene, in the order they run.
+		public static readonly Dictionary<string, string[]> Initializers = new Dictionary<string, string[]>
+		{
+			["Menu"] = new[] { "MstDataInitializer", "TutorialManager", "MenuController" },
+			["Tutorial"] = new[] { "TutorialManager", "TutorialSceneGUIController" },
+			["Gacha"] = new[] { "GachaController" },
+			["Result"] = new[] { "BattleResultController" },
+		};
+
+		// Singletons whose dontDestroyOnLoad box is ticked: they live on from the scene that made them.
+		public static readonly HashSet<string> Persistent = new HashSet<string>
+		{
+			"AssetBundleManager", "AssetBundlePreloadManager", "SharedPrefabCommon", "MultiPlayController", "SocketIoManager",
+		};
+
+		// The prefab fields whose view is not the field's name less "Prefab" ("Class.field" or "field" -> view).
+		public static readonly Dictionary<string, string> Views = new Dictionary<string, string>
+		{
+			["titleViewPrefab"] = "TitleMainView",
+			["connectionWaitViewPrefab"] = "OperationLockView",
+			["mailLinkViewPrefab"] = "MailLinkMainView",
+			["userDataInheritDialogPrefab"] = "DataTakeoverDialog",
+			["announcementsItem"] = "AnnouncementsItemView",
+			["bonusCharacterPrefab"] = "LoginBonusCharacter",
+			["bonusItemNamePrefab"] = "LoginBonusItemLabel",
+			["loginBonusRewardPrefab"] = "LoginBonusRewardDialog",
+			["GimmickDetailDialogPrefab"] = "GimmickDetialDialog",
+			["activeUnitIndicatorPrefab"] = "FollowView",
+			["battleConversationViewPrefab"] = "BattleConversationDialog",
+			["castleAttackPromotionCutinViewPrefab"] = "CutinView",
+			["matchCutinWinViewPrefab"] = "CutinView",
+			["matchCutinLoseViewPrefab"] = "CutinView",
+			["characterListViewPrefab"] = "CharacterListStatusView",
+			["combinationBattleEventFriendBoadLevelViewPrefab"] = "FriendBondLevelView",
+			["continuePurchaseDialogPrefab"] = "ShopPurchaseView",
+			["contributionRankingCellPrefab"] = "ContributionRankingWidget",
+			["entryRoomListPrefab"] = "EntryRoomListView",
+			["gachaResultWidgetPrefab"] = "GachaResultWidgetController",
+			["gameClearViewPrefab"] = "StageClearDialog",
+			["giveupConfirmViewPrefab"] = "GiveupConfirmDialog",
+			["levelupResultAnimationPrefab"] = "LevelupResultDialog",
+			["matchRankAnimationViewPrefab"] = "MatchRankUpAnimationView",
+			["matchRequestInfomationViewPrefab"] = "MatchRequestInfomation",
+			["partyItemViewPrefab"] = "QuestPartyItemView",
+			["partyMenbersWidgetPrefab"] = "PartyMembersWidget",
+			["pictureBookViewPrefab"] = "PictureBookMainView",
+			["prefectureIconSlotPrefab"] = "TutorialPrefectureIconSlot",
+			["purchaseButtonPrefab"] = "DiamondPurchaseButton",
+			["purchaseButtonSmallPrefab"] = "DiamondPurchaseButton",
+			["questPartySelectionViewPrefab"] = "QuestPartySelectView",
+			["rankingButtonPrefab"] = "TrainingRankingButton",
+			["scoreAttackEventRewardListButtonPrefab"] = "ScoreAttackEventRankingRewardListButton",
+			["settingViewPrefab"] = "SystemSettingView",
+			["shopViewPrefab"] = "ShopMainView",
+			["statusViewPrefab"] = "GimmickStatusView",
+			["tradeLowDialogPrefab"] = "SpecifiedCommercialTransactionsDialog",
+			["tutorialGachaFocusViewPrefab"] = "TutorialSlideShowView",
+			["unitCutinViewPrefab"] = "SkillCutinView",
+			["unitSubWindowPrefab"] = "UIUnitSubWindowController",
+			["canHitFilter"] = "LeaderSkillCanHitFilter",
+			["hittableFilter"] = "LeaderSkillHittableFilter",
+			["leaderSkillDetailPrefab"] = "MenuLeaderSkillDialog",
+			["BattleSceneGUIController.leaderSkillDetailPrefab"] = "LeaderSkillDetailView",
+		};
+
+		// Arrays the inspector fills that the code looks entries up in ("Class.field" -> entries, "name=View" or "View").
+		public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]>
+		{
+			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
+		};
+
+		// What a placeholder of these components carries besides them, as the scene's object would.
+		public static readonly Dictionary<string, string[]> Extras = new Dictionary<string, string[]>
+		{
+			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
+		};
+
+		// Builds the named scene's roots: inactive while their fields are filled, then woken in order.
+		public static void Build(string scene)
+		{
+			string[][] roots;
+			if (!Roots.TryGetValue(scene, out roots))
+			{
+				Debug.LogError("Player: no scene '" + scene + "'");
+				return;
+			}
+			var built = new List<Component>();
+			var objects = new List<GameObject>();
+			foreach (var root in roots)
+			{
+				var go = new GameObject(root[0]);
+				go.SetActive(false);
+				foreach (var name in root)
+				{
+					var type = Placeholders.GameType(name);
+					if (type == null) { Debug.LogWarning("Player: scene " + scene + ": no type " + name + " in the build"); continue; }
+					built.Add(go.GetComponent(type) ?? go.AddComponent(type));
+				}
+				objects.Add(go);
+			}
+			Placeholders.SceneObjects = built;
+			try
+			{
+				foreach (var c in built)
+				{
+					Placeholders.SetPersistent(c);
+					Placeholders.Fill(c, 0);
+				}
+				string[] initializers;
+				if (Initializers.TryGetValue(scene, out initializers)) Placeholders.SetInitializers(built, initializers);
+			}
+			finally { Placeholders.SceneObjects = null; }
+			foreach (var go in objects) go.SetActive(true);
+		}
+	}
+}
