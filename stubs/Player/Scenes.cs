@@ -150,12 +150,26 @@ namespace GamePlayer
 		public static readonly Dictionary<string, string[]> Lists = new Dictionary<string, string[]>
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
+			["TipsContainer.tips"] = new[] { "" },
+			["MenuHomeView.characterNameBgColor"] = new[] { "", "", "", "", "", "", "", "" },
+		};
+
+		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
+		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+		{
+			["OperationLockView.viewColliderMode"] = "CollisionCover",
+			["*Dialog.viewColliderMode"] = "CollisionCover",
 		};
 
 		// What a placeholder of these components carries besides them, as the scene's object would.
 		public static readonly Dictionary<string, string[]> Extras = new Dictionary<string, string[]>
 		{
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
+			["BaseView"] = new[] { "UIPanel" },
+			["BgmManager"] = new[] { "AudioSource" },
+			["SeManager"] = new[] { "AudioSource" },
+			["HomeBannerController"] = new[] { "BoxCollider" },
+			["IconSlot"] = new[] { "UISprite" },
 		};
 
 		// Builds the named scene's roots: inactive while their fields are filled, then woken in order.
@@ -178,6 +192,7 @@ namespace GamePlayer
 					var type = Placeholders.GameType(name);
 					if (type == null) { Debug.LogWarning("Player: scene " + scene + ": no type " + name + " in the build"); continue; }
 					built.Add(go.GetComponent(type) ?? go.AddComponent(type));
+					Placeholders.Carry(go, type);
 				}
 				objects.Add(go);
 			}
@@ -188,6 +203,7 @@ namespace GamePlayer
 				{
 					Placeholders.SetPersistent(c);
 					Placeholders.Fill(c, 0);
+					Placeholders.SetValues(c);
 				}
 				string[] initializers;
 				if (Initializers.TryGetValue(scene, out initializers)) Placeholders.SetInitializers(built, initializers);
