@@ -336,6 +336,7 @@ namespace UnityEngine
 		float mx, my, mw, mh;
 		public Rect(float x, float y, float width, float height) { mx = x; my = y; mw = width; mh = height; }
 		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+		public Rect(Rect source) : this(source.mx, source.my, source.mw, source.mh) { }
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
 		public float x { get { return mx; } set { mx = value; } }
 		public float y { get { return my; } set { my = value; } }
