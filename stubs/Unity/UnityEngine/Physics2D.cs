@@ -14,6 +14,7 @@ namespace UnityEngine
 
 	public sealed class Rigidbody2D : Component
 	{
+		public Rigidbody2D() { Physics2D.anyBody = true; }
 		public Vector2 velocity { get; set; }
 		public bool isKinematic { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
@@ -286,8 +287,10 @@ namespace UnityEngine
 		static readonly Dictionary<long, Pair> pairs = new Dictionary<long, Pair>();
 
 		// One fixed step: move the bodies, then raise Enter/Stay/Exit for the pairs that touch.
+		internal static bool anyBody;
 		internal static void Step(float dt)
 		{
+			if (!anyBody) return;
 			var bodies = new List<Rigidbody2D>();
 			var colliders = new List<Collider2D>();
 			foreach (var o in EngineHost.LiveObjects())
