@@ -23,6 +23,9 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			// While work from other threads is in flight, a frame waits for it up to a frame's real time,
+			// so that game-time timeouts run at the pace of the answers they wait for.
+			lock (gate) if (Volatile.Read(ref work) > 0 && posted.Count == 0) Monitor.Wait(gate, 33);
 			Time.BeginFrame();
 			Compact();
 			RunStarts();
@@ -62,7 +65,7 @@ namespace UnityEngine
 			return done();
 		}
 
-		public static void Post(Action action) { lock (gate) posted.Add(action); }
+		public static void Post(Action action) { lock (gate) { posted.Add(action); Monitor.PulseAll(gate); } }
 		public static void BeginWork() { Interlocked.Increment(ref work); }
 		public static void EndWork() { if (Interlocked.Decrement(ref work) < 0) Interlocked.Exchange(ref work, 0); }
 		public static bool Idle
