@@ -84,6 +84,8 @@ namespace GameServerStub
             RoutesSocial.Map(app, store);
             RoutesContent.Map(app, store);
             RoutesRanking.Map(app, store);
+            RoutesBattle.Map(app, store);
+            RoutesWeb.Map(app, store);
             return app;
         }
     }

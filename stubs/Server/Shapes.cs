@@ -148,8 +148,8 @@ namespace GameServerStub
         {
             bool cleared = a.clearedStages.Contains(s.I("id"));
             return new Dictionary<string, object> {
-                ["mst_stage_id"] = s.I("id"), ["new"] = !cleared, ["cleared"] = cleared, ["character_event1_cleared"] = false,
-                ["character_event2_cleared"] = false, ["character_event3_cleared"] = false, ["campaign_action_point"] = null,
+                ["mst_stage_id"] = s.I("id"), ["new"] = !cleared, ["cleared"] = cleared, ["character_event1_cleared"] = CharacterEventCleared(a, s, 1),
+                ["character_event2_cleared"] = CharacterEventCleared(a, s, 2), ["character_event3_cleared"] = CharacterEventCleared(a, s, 3), ["campaign_action_point"] = null,
                 ["special_skill_campaign"] = false, ["day_of_week_campaign"] = false,
             };
         }
@@ -166,7 +166,7 @@ namespace GameServerStub
             d["leader_character"] = leader == null ? null : CharacterJson(leader);
             d["logined_at"] = Time(other.logged_in_at ?? other.created_at);
             d["created_at"] = Time(me.friends.TryGetValue(other.id, out var since) ? since : other.created_at);
-            if (!requestId.HasValue) d["bond_level"] = 1;
+            if (!requestId.HasValue) d["bond_level"] = BondLevel(me.id, other.id);
             return d;
         }
 
@@ -176,7 +176,7 @@ namespace GameServerStub
             var leader = Leader(other);
             return new object[] { other.id, other.code, other.mst_prefecture_id ?? 1, other.level, other.name, other.ring_rank,
                 leader == null ? null : CharacterRow(leader), Time(other.logged_in_at ?? other.created_at),
-                Time(me.friends.TryGetValue(other.id, out var since) ? since : other.created_at), 1 };
+                Time(me.friends.TryGetValue(other.id, out var since) ? since : other.created_at), BondLevel(me.id, other.id) };
         }
 
         /// <summary>ParseMyPageFriendRequestModel: the request id, then the other user's friend row without the bond level.</summary>
