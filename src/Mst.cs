@@ -307,7 +307,7 @@ public class Mst : BaseModel
 
         //　　チュートリアルフロー終了していない場合はチュートリアルMstを取得.
 
-        if ( (int) SingletonMonoBehaviour<GameController>.Instance.user.tutorialState < (int)TutorialState.IDs.TUTORIAL_ALL_COMPLATE )
+        if ( (int) SingletonMonoBehaviour<GameController>.Instance.user.tutorialState < (int)TutorialManager.TutorialState.CHECK_POINT_4 )
         {
             
             //	MstTutorial
