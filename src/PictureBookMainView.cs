@@ -226,7 +226,7 @@ public class PictureBookMainView : NavigationView
 		else
 		{
 			// 通信エラーが発生しました
-			DialogBase dialog = ConfirmDialog.Generate(navigationController, Localization.Format(LocalizationKey.ErrorTitle), Localization.Format(LocalizationKey.ErrorMessageCommunication), ConfirmDialog.ButtonStyle.Ok, false);
+			ConfirmDialog dialog = ConfirmDialog.Generate(navigationController, Localization.Format(LocalizationKey.ErrorTitle), Localization.Format(LocalizationKey.ErrorMessageCommunication), ConfirmDialog.ButtonStyle.Ok, false);
 		}
 	}
 
