@@ -266,6 +266,10 @@ public enum BannerType
 public enum BannerLink
 {
 	INVALID = 0,
+	Gacha,
+	QuestSelect,
+	Character,
+	DiamondPurchase,
 }
 
 /// <summary>
@@ -291,10 +295,11 @@ public enum TreasureType
 }
 
 /// <summary>
-/// Stage event types by MstStageEvent.type_id.
+/// Stage event types by MstStageEvent.type_id (score attack is 5 in UserStagesModel, the
+/// deposit event with bond levels 6 in QuestResultView).
 /// </summary>
 public enum MstStageEventTypeId
 {
-	ドロップアイテム預かり = 1,
-	ScoreAttack,
+	ScoreAttack = 5,
+	ドロップアイテム預かり = 6,
 }

@@ -199,7 +199,7 @@ public class EventQuestButton : ViewController
 		Action<ViewController> prepareViewCallback = delegate(ViewController vc) {
 			MstStage[] stages = MstStage.FindByEventID (eventID);
 
-			if (mstStageEvent.type_id == (int)MstStageEvent.Type.ScoreAttack) { // スコア特務
+			if (mstStageEvent.type_id == (int)MstStageEventTypeId.ScoreAttack) { // スコア特務
 				ScoreAttackEventMainView nextView = vc as ScoreAttackEventMainView;
 				if (stages != null) {
 					nextView.stages = stages;
@@ -215,7 +215,7 @@ public class EventQuestButton : ViewController
 		// battle.
 		if (_playableEvent) {
 			guiController.questSelectNavigator.Add (new QuestSelectStep (eventID, SingletonMonoBehaviour<GameController>.Instance.viewMapCycle));
-			if (mstStageEvent.type_id == (int)MstStageEvent.Type.ScoreAttack) { // スコア特務
+			if (mstStageEvent.type_id == (int)MstStageEventTypeId.ScoreAttack) { // スコア特務
 				guiController.onTransitionView = guiController.ShowScoreAttackEventMainView;
 			} else {
 				guiController.onTransitionView = guiController.ShowStageSelectView;//ステージ一覧表示

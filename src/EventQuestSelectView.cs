@@ -124,7 +124,7 @@ public class EventQuestSelectView : NavigationView
 		for (int i = 0; i < mstEventStages.Length; i++) {
 			// スコア特務はマルチプレイヤーでは実施できない
 			if (questMode == QuestMode.Multi) {
-				if (mstEventStages [i].type_id == (int)MstStageEvent.Type.ScoreAttack) { // スコア特務
+				if (mstEventStages [i].type_id == (int)MstStageEventTypeId.ScoreAttack) { // スコア特務
 					continue;
 				}
 			}

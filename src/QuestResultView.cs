@@ -287,7 +287,7 @@ public class QuestResultView : NavigationView
     private void CollectPartyMemberInfo(out Dictionary<int, Vector3> outPositions, out int outIconCount, out GameObject[] outContainers)
     {
         // Single play shows three icon slots; every other mode shows four.
-        if (SingletonMonoBehaviour<GameController>.Instance.battleSetting.questMode == MultiPlayController.Mode.SinglePlay) {
+        if (SingletonMonoBehaviour<GameController>.Instance.battleSetting.questMode == QuestMode.Solo) {
             outIconCount = 3;
             outContainers = threeMemberIconContainers;
             threeMemberContainer.SetActive(true);
@@ -357,7 +357,7 @@ public class QuestResultView : NavigationView
         }
         // Single play with step points goes to the score attack clear view, which then handles the
         // friend request itself.
-        if (SingletonMonoBehaviour<GameController>.Instance.battleSetting.questMode == MultiPlayController.Mode.SinglePlay) {
+        if (SingletonMonoBehaviour<GameController>.Instance.battleSetting.questMode == QuestMode.Solo) {
             if (battleResult.stepTotalPoints != null && battleResult.stepTotalPoints.Length > 0) {
                 guiController.ShowScoreAttackEventClearView();
                 return;

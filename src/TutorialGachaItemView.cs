@@ -13,7 +13,7 @@ public class TutorialGachaItemView : ViewController
     public void Initialize()
     {
         // The banner always comes from the first tutorial master row, so the row must exist.
-        string bannerImageName = Mst.Instance.mstTutorials[0].gacha_banner_id;
+        int bannerImageName = Mst.Instance.mstTutorials[0].gacha_banner_id;
         StartCoroutine(BannerUtil.LoadBannerTexture(BannerType.Gacha, bannerImageName, (tex) => 
         {
             this.bannerTexture.mainTexture = tex;
