@@ -81,7 +81,7 @@ public class CharacterIconFrame : MonoBehaviour {
 				if( this.typeIconPlayer != null ) { this.typeIconPlayer.gameObject.SetActive( this.charaIconSlot.isShowFormerFrame ); }
 				if( this.typeIconEnemy  != null ) { this.typeIconEnemy.gameObject.SetActive( this.charaIconSlot.isShowLatterFrame ); }
 
-			} else if( this.charaIconSlot.iconSlotMode == CharacterIconSlot.IconSlotMode.Normal ) {
+			} else if( this.charaIconSlot.iconSlotMode == CharacterIconSlot.IconSlotMode.Menu ) {
 				if( this.typeIconKanto != null ) { this.typeIconKanto.gameObject.SetActive( ( this.charaIconSlot.character.prefectureRegion == PrefectureRegion.Kanto ) ? true : false ); }
 				if( this.typeIconTohokuHokkaido != null ) { this.typeIconTohokuHokkaido.gameObject.SetActive( ( this.charaIconSlot.character.prefectureRegion == PrefectureRegion.Hokkaido_Tohoku ) ? true : false ); }
 				if( this.typeIconKinki != null ) { this.typeIconKinki.gameObject.SetActive( ( this.charaIconSlot.character.prefectureRegion == PrefectureRegion.Kinki ) ? true : false ); }

@@ -42,7 +42,7 @@ public class CharacterIconFrameLight : CharacterIconFrame {
 						}
 					}
 
-				} else if( this.charaIconSlot.iconSlotMode == CharacterIconSlot.IconSlotMode.Normal ) {
+				} else if( this.charaIconSlot.iconSlotMode == CharacterIconSlot.IconSlotMode.Menu ) {
 					// An Independent or unmatched region never changes the shared sprite, so it
 					// keeps its last name and visibility.
 					if( this.typeIconKanto != null ) {

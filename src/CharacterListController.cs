@@ -312,7 +312,7 @@ public class CharacterListController : ViewController
 
     // The lock partition keeps the sorted order inside each group. It only applies when the full
     // list exists, so the enemy and master lists are never partitioned.
-    if (lockSortMode == LockSortMode.FrontLockedCharacter)
+    if (lockSortMode == LockSortMode.On)
     {
       List<Character> lockCharacter = new List<Character>();
       List<Character> unLockCharacter = new List<Character>();

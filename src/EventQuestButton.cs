@@ -89,7 +89,7 @@ public class EventQuestButton : ViewController
 			eventCampaignBalloon.UpdateLabel ();
 		}
 
-		if (questMode == QuestMode.SinglePlayer) {
+		if (questMode == QuestMode.Solo) {
 			CampaignUtil.UpdateBalloonVisualForCommon (
 				eventCampaignBalloon,
 				CampaignUtil.CampaignKind.FriendPointUpSoloStageHelper

@@ -62,7 +62,7 @@ public class MailLinkDialog : NavigationView {
 					// Only the first constant row is read, so the response must hold at least one
 					// element.
 					ContactMailerBoot (mstDataResult[0].contact_text, userModel);
-				});
+				}, null);
 				return true;
 			};
 

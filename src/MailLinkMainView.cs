@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ChoiceResultType = ConfirmDialog.ChoiceResultType;
 
 /**********************************************************************
 /* 					お問い合わせメール処理

@@ -567,7 +567,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
     private IEnumerator CheckSoloBattleRetry(BattleSettingData battleSettingData, System.Action<BattleStageStatusModel> onComplete) {
         var showStatusComplete = false;
 
-        BattleStageStatusModel.ShowBattleForSolo(battleSettingName:battleSettingData.userStageBattle.id, onSuccess:model => {
+        BattleStageStatusModel.ShowBattleForSolo(modelId:battleSettingData.userStageBattle.id, onSuccess:model => {
             onComplete(model);
             showStatusComplete = true;
         }, onFinish:null);
@@ -583,7 +583,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
 
         RoomStageStatusModel statusModel = null;
 
-        RoomStageStatusModel.ShowBattleForMulti(battleSettingName:battleSettingData.roomStageBattle.id, onSuccess:model => {
+        RoomStageStatusModel.ShowBattleForMulti(modelId:battleSettingData.roomStageBattle.id, onSuccess:model => {
             statusModel = model;
             showStatusComplete = true;
         }, onFinish: (http) => {

@@ -1465,6 +1465,12 @@ public class MenuSceneGUIController : SceneGUIController
         viewController.Show();
     }
 
+    // For onTransitionView, which takes two callbacks.
+    public void ShowPlayerProfileView(Action<ViewController> onAppeared, Action<ViewController> onDisappeared)
+    {
+        ShowPlayerProfileView(onAppeared, onDisappeared, false);
+    }
+
     /// <summary>
     /// 設定画面表示
     /// </summary>

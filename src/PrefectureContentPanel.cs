@@ -30,7 +30,7 @@ public class PrefectureContentPanel : ViewController {
 		loadingIcon.SetActive(false);
 
 		foreach (RankingPrefectureModel ranking in prefectureRanking) {
-			PrefectureRankingCell prefecturePlazaCell = InstantiateView<PrefectureRankingCell>(uiGrid.gameObject, prefectureRankingCellPrefab.gameObject);
+			PrefectureRankingCell prefecturePlazaCell = InstantiateView(uiGrid.gameObject, prefectureRankingCellPrefab.gameObject) as PrefectureRankingCell;
 			prefecturePlazaCell.Initialize(ranking.rank.Value, ranking.score, ranking.mst_prefecture_id);
 		}
 

@@ -60,7 +60,7 @@ public class RankingRewardContainer : NavigationView
 	{
 
 		viewMode = mode;
-		if (mode == RankingRewardModel.RewartType.Wave) {
+		if (mode == RankingRewardModel.RewartType.Prefecture) {
 			title.text = Localization.Format(LocalizationKey.PrefectureRankingReward);
 		} else if (mode == RankingRewardModel.RewartType.Contribution) {
 			title.text = Localization.Format(LocalizationKey.ContributionRankingReward);

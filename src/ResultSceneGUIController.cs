@@ -155,7 +155,7 @@ public class ResultSceneGUIController : SceneGUIController
             else
             {
                 // Solo quests and matches against the CPU share the quest result flow.
-                if (battleResult.battle.setting.questMode == QuestMode.QUEST || battleResult.battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu)
+                if (battleResult.battle.setting.questMode == QuestMode.Solo || battleResult.battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu)
                 {
                     // Without a stage result there are no first-clear or character event rewards
                     // to show, so go straight to the quest result.

@@ -89,7 +89,7 @@ public class TitleSceneGUIController : SceneGUIController
     {
         var panel = navigationController.InstantiateView(dataTakeoverDialogPrefab) as DataTakeoverDialog;
         panel.SetAnchorsTransform(operationView);
-        panel.Initialize(this);
+        panel.Initialize(this, true);
         panel.Show();
     }
 

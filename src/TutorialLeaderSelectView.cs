@@ -129,9 +129,9 @@ public class TutorialLeaderSelectView : NavigationView
                 vc.Remove();
             };
 
-            // Only a player still at START saves checkpoint 1. Others only reload their data, so
+            // Only a player still at CHECK_POINT_0 saves checkpoint 1. Others only reload their data, so
             // tapping the button again does not save twice.
-            if (SingletonMonoBehaviour<GameController>.Instance.user.tutorialState == TutorialManager.TutorialState.START)
+            if (SingletonMonoBehaviour<GameController>.Instance.user.tutorialState == TutorialManager.TutorialState.CHECK_POINT_0)
             {
                 StartCoroutine(CallUpdateTutorialStatusAPI(callBack));
             }
@@ -307,7 +307,7 @@ public class TutorialLeaderSelectView : NavigationView
         {
             // The local status is updated by hand so it matches the server without a reload of
             // that status.
-            SingletonMonoBehaviour<GameController>.Instance.user.tutorial_status_id = (int?)TutorialManager.TutorialState.POSTER2F_1;
+            SingletonMonoBehaviour<GameController>.Instance.user.tutorial_status_id = (int?)TutorialManager.TutorialState.CHECK_POINT_1;
             StartCoroutine(CallReloadUserInformationAPI(onComplete));
         }
     }

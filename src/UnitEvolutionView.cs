@@ -858,7 +858,7 @@ public class UnitEvolutionView : NavigationView
 
                 view.onClickOKButton = () =>
                 {
-                    UserTutorialStatusModel.Update(TutorialManager.TutorialState.CHECK_POINT_8, callback: (_) =>
+                    UserTutorialStatusModel.Update(TutorialManager.TutorialState.CHECK_POINT_8, onSuccess: (_) =>
                     {
                         SingletonMonoBehaviour<GameController>.Instance.user.tutorial_evolution_status = true;
                     });

@@ -325,7 +325,7 @@ public class UnitPositionEditView : NavigationView
 					});
 				};
 			};
-			guiController.ShowTutorialDescriptionDialog (onAfterShow);
+			guiController.ShowTutorialDescriptionDialog (onAfterShow, null);
 		}
 	}
 	
