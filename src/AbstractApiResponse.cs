@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of the typed replies of the API.
+/// </summary>
+public abstract class AbstractApiResponse
+{
+}
