@@ -53,7 +53,7 @@ public class BattleStageStatusModel : BaseModel
         // the id.
         Net.HTTP.GetAndParse<BattleStageStatusModel>(
             path: ResourcePathForSolo + "/" + modelId,
-            getParams: null,
+            param: null,
             onSuccess: successCallback,
             onError: delegate( HTTP http ) {
                 if ( onError != null ) {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Battle;
+using static Battle;
 
 [System.Serializable]
 public class CastleDamageSync : DamageSync

@@ -35,7 +35,7 @@ public class CharacterRankingModel : BaseModel
         };
         Net.HTTP.GetAndParse<CharacterRankingModel[]>(
             path: ResourcePath + charactermasterid,
-            getParams: null,
+            param: null,
             onSuccess: successCallback,
             onError: delegate (HTTP http) {
                 if (onError != null)
@@ -62,7 +62,7 @@ public class CharacterRankingModel : BaseModel
         };
         Net.HTTP.GetAndParse<CharacterRankingModel[]>(
             path: ResourcePath + charactermasterid + "&page=" + rankingpage,
-            getParams: null,
+            param: null,
             onSuccess: successCallback,
             onError: delegate (HTTP http)
             {

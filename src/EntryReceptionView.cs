@@ -1483,13 +1483,13 @@ public class EntryReceptionView : NavigationView
 	private IEnumerator CancelWaitingMatchingRoomRing()
 	{
 		bool isFinished = false;
-		PlayNext.HTTP err = null;
+		ZaldeTia.HTTP err = null;
 		SingletonMonoBehaviour<OperationLockManager>.Instance.RequestOperationLock(base.gameObject);
 		SingletonMonoBehaviour<MultiPlayController>.Instance.CancelWaitingMatchingRoom(delegate(RoomMembers updatedRoomMembers)
 		{
 			isFinished = true;
 			roomMembers = updatedRoomMembers;
-		}, delegate(PlayNext.HTTP error)
+		}, delegate(ZaldeTia.HTTP error)
 		{
 			isFinished = true;
 			err = error;

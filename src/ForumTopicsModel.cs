@@ -22,7 +22,7 @@ public class ForumTopicsModel : BaseModel {
 
         Net.HTTP.GetAndParse<ForumTopicsModel[]>(
             path: ResourcePath + "/",
-            getParams: null,
+            param: null,
             onSuccess: successCallback,
             onError: delegate( HTTP response ) {
                 if ( onError != null ) {

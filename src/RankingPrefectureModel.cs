@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using ZaldeTia;
+using HTTP = ZaldeTia.HTTP;
 using Net;
 using Football;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ZaldeTia;
+using HTTP = ZaldeTia.HTTP;
 using System;
 using Net;
 using Newtonsoft.Json;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ZaldeTia;
+using HTTP = ZaldeTia.HTTP;
 using Net;
 using System;
 using Newtonsoft.Json;

@@ -7,7 +7,7 @@ using UnityEngine;
 using Frankfort.Threading;
 using WebSocketSharp;
 using UniRx;
-using Battle;
+using static Battle;
 using System.Text.RegularExpressions;
 #pragma warning disable 618
 

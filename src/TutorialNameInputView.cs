@@ -91,7 +91,7 @@ public class TutorialNameInputView : TutorialSlideShowView
     private IEnumerator CallUpdateTutorialStatusAPI(string inputPlayerName)
     {
         var isFinished = false;
-        PlayNext.HTTP errorResponse = null;
+        ZaldeTia.HTTP errorResponse = null;
 
         SingletonMonoBehaviour<OperationLockManager>.Instance.RequestOperationLock(gameObject);
 
@@ -123,7 +123,7 @@ public class TutorialNameInputView : TutorialSlideShowView
             // is.
             if (errorResponse.response.StatusCode == 409)
             {
-                PlayNext.HTTP.Error error = Newtonsoft.Json.JsonConvert.DeserializeObject<PlayNext.HTTP.Error>(errorResponse.response.DataAsText);
+                ZaldeTia.HTTP.Error error = Newtonsoft.Json.JsonConvert.DeserializeObject<ZaldeTia.HTTP.Error>(errorResponse.response.DataAsText);
                 ShowErrorDialog(error.error.message);
             }
             else

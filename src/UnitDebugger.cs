@@ -1,5 +1,5 @@
 using UnityEngine;
-using Battle;
+using static Battle;
 
 /// <summary>
 /// Debug-only helper: its inspector toggles act as one-shot buttons on the sibling UnitController.

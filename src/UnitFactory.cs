@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using UniRx;
-using Battle;
+using static Battle;
 
 /// <summary>
 /// Builds one unit. Each call gets its own throwaway factory object, which hosts the loading

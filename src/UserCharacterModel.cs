@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZaldeTia;
-using ZaldeTia.HTTP;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
@@ -352,7 +351,7 @@ public class UserCharacterModel : BaseModel
 		};
 
 		Net.HTTP.PutAndParse< UserCharacterModel >( ResourcePath + "/own/" + userCharacterId.ToString(), null, character => { if ( onSuccess != null ) onSuccess( character ); return true; }, 
-		                                          null, onError: failure, overwriteForm: createWWWForm);
+		                                          null, onError: failure, onBeforeSend: createWWWForm);
 	}
 	
 }

@@ -1,5 +1,4 @@
 using ZaldeTia;
-using ZaldeTia.HTTP;
 
 /// <summary>
 /// Server reply to a sale; sale_zeni is the coins credited for it.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ZaldeTia.HTTP;
 using Net;
 
 //強化結果

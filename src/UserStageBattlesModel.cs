@@ -200,7 +200,7 @@ public class UserStageBattlesModel : BaseModel{
                 return true;
             }, 
             onError: defaultOnError, 
-            setHeader: modifyHttp);
+            onBeforeSend: modifyHttp);
     }
 	// コンティニュー処理
 	public static void BattleContinue(int stageId, Action<UserStageBattlesModel> onSuccess)
@@ -245,7 +245,7 @@ public class UserStageBattlesModel : BaseModel{
 				return true;
 			}, 
 			onError: null, 
-			setHeader: requestSetting);
+			onBeforeSend: requestSetting);
 		
 	}
 }

@@ -67,7 +67,8 @@ namespace ZaldeTia
 
 		/// <summary>
 		/// The form goes in the body, except for GET and HEAD, which carry its fields in the query
-		/// string. onBeforeSend runs once, before the first send, and may change the request.
+		/// string. onBeforeSend runs once, before the first send, and may change the request; when it
+		/// returns false the form is left out (the hook has set the body itself).
 		/// </summary>
 		public static HTTP Request(Uri uri,
 		                           HTTPMethods method,
@@ -87,14 +88,12 @@ namespace ZaldeTia
 				uri = builder.Uri;
 			}
 			http.request = new HTTPRequest(uri, method, http.OnFinished);
-			if (param != null && !inQuery) {
-				http.request.SetFields(param);
-			}
 			if (onProgress != null) {
 				http.request.OnProgress = (req, downloaded, length) => onProgress(downloaded, length);
 			}
-			if (onBeforeSend != null) {
-				onBeforeSend(http);
+			bool addForm = (onBeforeSend == null) || onBeforeSend(http);
+			if (param != null && !inQuery && addForm) {
+				http.request.SetFields(param);
 			}
 			http.Send();
 			return http;
