@@ -330,7 +330,7 @@ namespace Net
 				if (shouldReAuthenticate(http)) {
 					Func<ZaldeTia.HTTP, bool> e = onError;
 					Authenticate (()=>{
-						Request(path, method, param, onSuccess,onConflict, onError, onBeforeSend, onComplete, onProgress);
+						reconstructHeadersForRetry(http, param); http.Retry(0);
 					},null,null,null,e);
 					return false;
 				}

@@ -100,6 +100,17 @@ public class HttpTests : IDisposable
 		Net.HTTP.OnMaintenanceGlobal = null;
 	}
 
+	/// <summary>Runs frames until done, for at most ten seconds of real time (replies come from another thread).</summary>
+	static bool Wait(Func<bool> done)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		return EngineHost.RunUntil(() => {
+			if (done()) return true;
+			Thread.Sleep(1);
+			return clock.Elapsed.TotalSeconds > 10;
+		}) && done();
+	}
+
 	static Tuple<int, string> Answer(int status, string body) { return Tuple.Create(status, body); }
 
 	static string Token(Seen s)
@@ -124,7 +135,7 @@ public class HttpTests : IDisposable
 	{
 		bool done = false;
 		Net.HTTP.Authenticate(() => done = true, null, null, null, http => { done = true; return false; });
-		Assert.True(EngineHost.RunUntil(() => done, 3000));
+		Assert.True(Wait(() => done));
 	}
 
 	[Fact]
@@ -150,7 +161,7 @@ public class HttpTests : IDisposable
 		bool? result = null;
 		Net.HTTP.PostAndParse<BaseModel.Result>("/api/users/own/items", form, r => { result = r.result; return true; }, null,
 			http => { result = false; return false; });
-		Assert.True(EngineHost.RunUntil(() => result != null, 3000));
+		Assert.True(Wait(() => result != null));
 		Assert.True(result.Value);
 
 		var post = server.Seen_()[1];
@@ -166,7 +177,7 @@ public class HttpTests : IDisposable
 		string message = null;
 		bool errorCalled = false;
 		Net.HTTP.Put("/api/rooms/1/join", new WWWForm(), null, m => message = m, http => { errorCalled = true; return false; });
-		Assert.True(EngineHost.RunUntil(() => message != null, 3000));
+		Assert.True(Wait(() => message != null));
 		Assert.Equal("party is full", message);
 		Assert.False(errorCalled);
 	}
@@ -186,10 +197,25 @@ public class HttpTests : IDisposable
 		bool ok = false, failed = false;
 		Net.HTTP.GetAndParse<BaseModel.Result>("/api/users/own", null, r => { ok = r.result; return true; }, null,
 			http => { failed = true; return false; });
-		Assert.True(EngineHost.RunUntil(() => ok || failed, 3000));
+		Assert.True(Wait(() => ok || failed));
 		Assert.True(ok);
 		var paths = Array.ConvertAll(server.Seen_(), s => s.Path + " " + Token(s));
 		Assert.Equal(new[] { "/api/authentications ", "/api/users/own tok1", "/api/authentications ", "/api/users/own tok2" }, paths);
+	}
+
+	[Fact]
+	public void UnauthorizedStopsAfterTheRetriesAndReachesOnError()
+	{
+		int tokens = 0;
+		Start(s => s.Path == "/api/authentications" ? Answer(200, "{\"token\":\"tok" + (++tokens) + "\"}") : Answer(401, "{}"));
+		SignIn();
+		ZaldeTia.HTTP failed = null;
+		Net.HTTP.Get("/api/users/own", null, http => true, null, http => { failed = http; return false; });
+		Assert.True(Wait(() => failed != null));
+		Assert.Equal(401, failed.response.StatusCode);
+		// The first try and three replays, each after a new sign-in.
+		Assert.Equal(4, Array.FindAll(server.Seen_(), s => s.Path == "/api/users/own").Length);
+		Assert.Equal(4, tokens);
 	}
 
 	[Fact]
@@ -200,7 +226,7 @@ public class HttpTests : IDisposable
 		bool errorCalled = false;
 		Net.HTTP.OnMaintenanceGlobal = b => body = b;
 		Net.HTTP.Get("/api/mst_constants", null, http => true, null, http => { errorCalled = true; return false; });
-		Assert.True(EngineHost.RunUntil(() => body != null, 3000));
+		Assert.True(Wait(() => body != null));
 		Assert.Equal("{\"maintenance\":\"until 12:00\"}", body);
 		Assert.False(errorCalled);
 	}
@@ -212,7 +238,7 @@ public class HttpTests : IDisposable
 			+ "\"user_announcements_mypage\":[],\"ranking_prefectures\":[],\"user_mission_dailies\":[],\"user_missions\":[],\"users_banners\":[]}"));
 		MyPage2Model page = null;
 		MyPage2Model.GetMyPage2(m => page = m, http => false);
-		Assert.True(EngineHost.RunUntil(() => page != null, 3000));
+		Assert.True(Wait(() => page != null));
 		Assert.Equal("/api/users/own/mypage2", server.Seen_()[0].Path);
 
 		var gachas = UserGachaModel.ParseMyPageGachaModel(page.user_gachas_active);
