@@ -697,7 +697,7 @@ public class UnitCompositionView : NavigationView
         bool isSuccess = false;
 
         // API通信が成功するまでYieldで待つので同時に複数のメソッド呼び出しを防ぐためにここでロックする
-        Extensions.OperationLockManager.Instance.RequestOperationLock(this.gameObject);
+        OperationLockManager.Instance.RequestOperationLock(this.gameObject);
 
         UserCharacterStrengthenModel strengthenModel = null;
         UserCharacterStrengthenModel.PostUserCharacterStrengthen(
@@ -716,7 +716,7 @@ public class UnitCompositionView : NavigationView
         // 失敗したらロック解除して処理を止める
         if (isFailed)
         {
-            Extensions.OperationLockManager.Instance.UnrequestOperationLock(this.gameObject);
+            OperationLockManager.Instance.UnrequestOperationLock(this.gameObject);
             yield break;
         }
 
@@ -759,7 +759,7 @@ public class UnitCompositionView : NavigationView
         }
 
         // 全部終わったらロック解除してonFinished呼ぶ
-        Extensions.OperationLockManager.Instance.UnrequestOperationLock(this.gameObject);
+        OperationLockManager.Instance.UnrequestOperationLock(this.gameObject);
         if (onFinished != null)
         {
             onFinished(strengthenModel);
