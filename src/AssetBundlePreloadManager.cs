@@ -3,27 +3,14 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Downloads asset bundles into the cache ahead of use: the bundles the versions file marks for
-/// preload, or the ones named by the scene. Downloads run one after another.
+/// Downloads asset bundles into the cache ahead of use: the ones the version list marks for
+/// preload, or the ones named. Each finished bundle, loaded or failed, counts once.
 /// </summary>
 public class AssetBundlePreloadManager : SingletonMonoBehaviour<AssetBundlePreloadManager>
 {
-	private int loadingCount = 0;
+	private int remaining = 0;
 
-	public bool IsLoadEnd()
-	{
-		return loadingCount == 0;
-	}
-
-	public void PreloadOnBackGround()
-	{
-		PreloadOnBackGround(null, null);
-	}
-
-	/// <summary>
-	/// onCounted gets the number of bundles to fetch, onProgress runs after each one.
-	/// </summary>
-	public void PreloadOnBackGround(Action<int> onCounted, Action onProgress)
+	public void PreloadOnBackGround(Action<int> onCounted = null, Action onProgress = null)
 	{
 		Preload(SingletonMonoBehaviour<AssetBundleManager>.Instance.GetPreloadPairs(), onCounted, onProgress);
 	}
@@ -33,23 +20,31 @@ public class AssetBundlePreloadManager : SingletonMonoBehaviour<AssetBundlePrelo
 		Preload(SingletonMonoBehaviour<AssetBundleManager>.Instance.GetVersionPairsByNames(names), null, null);
 	}
 
+	public bool IsLoadEnd()
+	{
+		return remaining == 0;
+	}
+
 	private void Preload(AssetBundleVersion.Pair[] pairs, Action<int> onCounted, Action onProgress)
 	{
 		// Unknown names come back as null pairs and are skipped.
 		pairs = Array.FindAll(pairs, pair => pair != null);
-		loadingCount++;
-		if (onCounted != null) onCounted(pairs.Length);
-		StartCoroutine(PreloadRoutine(pairs, onProgress));
+		remaining += pairs.Length;
+		if (onCounted != null) {
+			onCounted(pairs.Length);
+		}
+		foreach (var pair in pairs) {
+			StartCoroutine(Download(pair, onProgress));
+		}
 	}
 
-	private IEnumerator PreloadRoutine(AssetBundleVersion.Pair[] pairs, Action onProgress)
+	private IEnumerator Download(AssetBundleVersion.Pair pair, Action onProgress)
 	{
-		var assetBundleManager = SingletonMonoBehaviour<AssetBundleManager>.Instance;
-		foreach (var pair in pairs)
-		{
-			yield return StartCoroutine(assetBundleManager.DownloadAsset(assetBundleManager.GetAssetBundleUrl(pair.name), pair.version, null));
-			if (onProgress != null) onProgress();
+		var manager = SingletonMonoBehaviour<AssetBundleManager>.Instance;
+		yield return StartCoroutine(manager.DownloadAsset(manager.GetAssetBundleUrl(pair.name), pair.version, null));
+		remaining--;
+		if (onProgress != null) {
+			onProgress();
 		}
-		loadingCount--;
 	}
 }

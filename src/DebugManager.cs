@@ -1,26 +1,21 @@
 using UnityEngine;
 
 /// <summary>
-/// Debug menu: opens the debug window on the current scene's navigation and keeps the debug
-/// switches that the window edits.
+/// Holds the debug switches and opens the debug window on the scene's navigation stack.
 /// </summary>
 public class DebugManager : SingletonMonoBehaviour<DebugManager>
 {
-	[SerializeField]
-	private Prefab debugWindowPrefab;
+	[SerializeField] private Prefab debugWindowPrefab;
 
-	/// <summary>
-	/// Show the units' status overlay in battle.
-	/// </summary>
+	/// <summary>Whether units show their status in battle; set from the debug window.</summary>
 	public bool debugStatus;
 
 	public void ShowDebugWindow()
 	{
-		var gui = GameController.GetCurrentSceneGUI();
-		if (gui == null || debugWindowPrefab == null || debugWindowPrefab.gameObject == null)
-		{
+		var navigation = FindObjectOfType(typeof(UINavigationController)) as UINavigationController;
+		if (navigation == null || debugWindowPrefab == null || debugWindowPrefab.gameObject == null) {
 			return;
 		}
-		gui.navigationController.InstantiateView(debugWindowPrefab, true);
+		navigation.InstantiateView(debugWindowPrefab, true);
 	}
 }

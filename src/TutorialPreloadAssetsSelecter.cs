@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Names the asset bundles the tutorial scene needs before it starts.
+/// Names the asset bundles the tutorial scene preloads before it starts.
 /// </summary>
 public class TutorialPreloadAssetsSelecter : MonoBehaviour
 {
