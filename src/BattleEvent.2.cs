@@ -1,4 +1,4 @@
-public class BattleEvent
+public partial class BattleEvent
 {
 	//
 	// constructors

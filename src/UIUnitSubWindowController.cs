@@ -151,7 +151,7 @@ public class UIUnitSubWindowController : NavigationView
 				
 				// Buffs flagged for removal are skipped; entries whose kind is the default value
 				// are always shown.
-				if(health.bufferKind != default(UnitHealth.HelthBufferKind) && UnitHealth.RemovingBufferCheck(health)) continue;
+				if(health.bufferKind != default(UnitHealth.BufferKind) && UnitHealth.RemovingBufferCheck(health)) continue;
 				
 				GameObject newItem = null;
 				// Buffers go to the status grid and ailments to the changing-state grid; any other
