@@ -61,7 +61,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 		loadedAssets.Clear();
 	}
 
-	public IEnumerator DownloadVersions(System.Action onLoad)
+	public IEnumerator DownloadVersions(System.Action onLoad = null)
 	{
 
 		if (useResources)

@@ -979,7 +979,7 @@ public class CharacterDetailView : NavigationView
 
 	private void LeaveRoom()
 	{
-		exitRoomConfirmDialog = ConfirmDialog.Generate(navigationController, Localization.Get(LocalizationKey.MultiPlayRoomExitConfirm));
+		exitRoomConfirmDialog = ConfirmDialog.Generate(navigationController, Localization.Get(LocalizationKey.MultiPlayRoomExitConfirm), ConfirmDialog.ButtonStyle.YesNo);
 		exitRoomConfirmDialog.onYes = (viewController) => {
 			// The lock stays on until OnLeaveRoomOwnByFooter releases it.
 			SingletonMonoBehaviour<OperationLockManager>.Instance.RequestOperationLock(gameObject);

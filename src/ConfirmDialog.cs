@@ -111,12 +111,12 @@ public class ConfirmDialog : NavigationView
   }
 
   public static ConfirmDialog Generate(UINavigationController navigationController
-  , string titleText, string contentText, ButtonStyle style, bool isModal = false)
+  , string titleText, string contentText, ButtonStyle style, bool isForceShow = false)
   {
     var confirmDialog = navigationController.InstantiateView(SingletonMonoBehaviour<SharedPrefabCommon>.Instance.GetConfirmDialogPrefab()) as ConfirmDialog;
 
     // titleText is passed in but SetViewContent never uses it.
-    confirmDialog.SetViewContent(titleText, contentText, style, isModal);
+    confirmDialog.SetViewContent(titleText, contentText, style, isForceShow);
     confirmDialog.UpdateVisual();
     confirmDialog.Show();
 

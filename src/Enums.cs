@@ -273,28 +273,6 @@ public enum BannerLink
 }
 
 /// <summary>
-/// How a gimmick wears out.
-/// </summary>
-public enum GimmickAgingType
-{
-	Invalid,
-	DontVanish,
-	HitAging,
-	PassingAging,
-	TurnAging,
-}
-
-/// <summary>
-/// Kinds of treasure box reward.
-/// </summary>
-public enum TreasureType
-{
-	Character,
-	Item,
-	Zeni,
-}
-
-/// <summary>
 /// Stage event types by MstStageEvent.type_id (score attack is 5 in UserStagesModel, the
 /// deposit event with bond levels 6 in QuestResultView).
 /// </summary>

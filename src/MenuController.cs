@@ -313,7 +313,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
 
     private void ShowRetry(System.Action toRetry, System.Action stayMenu)
     {
-        var confirmDialog = ConfirmDialog.Generate(guiController.navigationController, Localization.Format(LocalizationKey.ResumptionConfirm), Localization.Format(LocalizationKey.QuestStopDataResumption));
+        var confirmDialog = ConfirmDialog.Generate(guiController.navigationController, Localization.Format(LocalizationKey.ResumptionConfirm), Localization.Format(LocalizationKey.QuestStopDataResumption), ConfirmDialog.ButtonStyle.YesNo);
 		confirmDialog.onYes = (vc) => {
 			BattleContinue();
 			if (toRetry != null) {
@@ -570,7 +570,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
         BattleStageStatusModel.ShowBattleForSolo(modelId:battleSettingData.userStageBattle.id, onSuccess:model => {
             onComplete(model);
             showStatusComplete = true;
-        }, onFinish:null);
+        }, onError:null);
 
         while (!showStatusComplete) {
             yield return null;
@@ -586,7 +586,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
         RoomStageStatusModel.ShowBattleForMulti(modelId:battleSettingData.roomStageBattle.id, onSuccess:model => {
             statusModel = model;
             showStatusComplete = true;
-        }, onFinish: (http) => {
+        }, onError: (http) => {
             showStatusComplete = true;
             isShowBattleError = true;
             return false;

@@ -190,7 +190,7 @@ public class MissionListView : NavigationView {
 		Action<ViewController> onDestroyCallback = delegate(ViewController vc) {
 			Destroy(vc.gameObject);
 		};
-		guiController.ShowHelpView(HelpUrlList.Misson, helpView: null, onDestroyCallback: onDestroyCallback);
+		guiController.ShowHelpView(HelpUrlList.Misson, null, onDestroyCallback);
 	}
 	
 	#endregion

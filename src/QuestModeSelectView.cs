@@ -248,7 +248,7 @@ public class QuestModeSelectView : MenuNavigationView
 		}
 		if (questSelectStep.roomMode == RoomMode.New)
 		{
-			if (questSelectStep.questType == QuestType.Story)
+			if (questSelectStep.questType == QuestSelectStep.QuestType.Story)
 			{
 				OnClickStoryButton();
 			}

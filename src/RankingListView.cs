@@ -381,7 +381,7 @@ public class RankingListView : NavigationView
 			}
 			Destroy(vc.gameObject);
 		};
-		guiController.ShowHelpView(HelpUrlList.BattleRanking, helpView: null, onDestroyCallback: onDestroyCallback);
+		guiController.ShowHelpView(HelpUrlList.BattleRanking, null, onDestroyCallback);
 	}
 
 	#endregion

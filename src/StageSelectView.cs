@@ -144,7 +144,7 @@ public class StageSelectView : NavigationView {
 		} else {
 			Action<ViewController> onAppeared = (viewController) => {
 				HelperSelectView helperSelectView = viewController as HelperSelectView;
-				helperSelectView.Initialize(guiController, questMode, selectedStageId, roomMode);
+				helperSelectView.Initialize(guiController, questMode, selectedStageId, roomMode, MultiPlayController.Mode.Invalid);
 			};
 			guiController.onTransitionView = guiController.ShowHelperSelectView;
 			guiController.ChangeView(onAppeared);

@@ -46,7 +46,7 @@ public class TitleController : SingletonMonoBehaviour<TitleController>
 	private void OnGameStart()
 	{
 		// 最新バンドルバージョンの取得
-		StartCoroutine(AssetBundleManager.Instance.DownloadVersions(null));
+		StartCoroutine(AssetBundleManager.Instance.DownloadVersions());
 
 		if (GameController.Instance.user.finishedMainTutorialFlow == false)
 		{

@@ -193,7 +193,7 @@ public class ViewController : MonoBehaviour {
 	/// <summary>
 	/// UIWidgetの四方向をアンカーする
 	/// </summary>
-	public static void SetAnchorsToWidget(UIWidget widget, GameObject anchorTarget, int left, int bottom, int right, int top)
+	public static void SetAnchorsToWidget(UIWidget widget, GameObject anchorTarget, int left = 0, int bottom = 0, int right = 0, int top = 0)
 	{
 		widget.SetAnchor(anchorTarget , left, bottom, right, top);
 	}
