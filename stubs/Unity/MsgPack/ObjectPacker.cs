@@ -1,5 +1,4 @@
-// Stand-in for the MsgPack ObjectPacker: packs an object's fields (public and private, not
-// properties) into MessagePack and back, handed on to the MessagePack package.
+// Stand-in for the MsgPack ObjectPacker: packs an object's fields (public and private, not properties) into MessagePack and back, handed on to the MessagePack package.
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;
@@ -48,7 +47,7 @@ namespace MsgPack
                 {
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!f.IsNotSerialized) list.Add(f);
+                        if (!f.IsDefined(typeof(NonSerializedAttribute), false)) list.Add(f);
                     }
                 }
                 return list.ToArray();
