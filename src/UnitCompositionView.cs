@@ -786,7 +786,7 @@ public class UnitCompositionView : NavigationView
                 controller.onClickOKButton = () => {
                     UserTutorialStatusModel.Update(
                         TutorialManager.TutorialState.CHECK_POINT_7,
-                        success: (status) => {
+                        onSuccess: (status) => {
                             GameController.Instance.user.tutorial_composition_status = true;
                         });
                 };
