@@ -57,6 +57,8 @@ public class Mst : BaseModel
     public MstCampaignLoginRewards[]        mstCampaignLoginRewards;
     
     public MstTutorial[]                    mstTutorials;
+    public MstInvitation[]                  mstInvitations;
+    public MstInvitationReward[]            mstInvitationRewards;
     
     
     

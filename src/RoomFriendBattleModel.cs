@@ -268,7 +268,7 @@ public class RoomFriendBattleModel : BaseModel {
 	/// <summary>
 	/// バトル開始API
 	/// </summary>
-	public static void Start (int roomFriendBattleId, Action<SocketIoManager.PlayersInRingModel> onSuccess, Action<HTTP> onError) {
+	public static void Start (int roomFriendBattleId, Action<SocketIoManager.PlayersInRingModel> onSuccess, Action<HTTP> onError = null) {
 		var resource = string.Format (BattleStartResourcePath, roomFriendBattleId);
 
 		Func<SocketIoManager.StartRingRes, bool> onClause = (model) => {

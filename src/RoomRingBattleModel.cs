@@ -312,7 +312,7 @@ public class RoomRingBattleModel : BaseModel
     }
 
 	// リング対戦開始処理開始.
-    public static void Start(int roomRingBattleId, Action<SocketIoManager.PlayersInRingModel> onSuccess, Action<HTTP> onError)
+    public static void Start(int roomRingBattleId, Action<SocketIoManager.PlayersInRingModel> onSuccess, Action<HTTP> onError = null)
     {
         var resource = string.Format(BattleStartResourcePath, roomRingBattleId);
         // Only the players list from the start reply reaches the caller.

@@ -28,7 +28,7 @@ public class RoomRingResultModel : BaseModel
     }
 
     /// <summary>
-    /// Rank goes 1 to 3; the four rewards cover a character, friend points, a friend and an item.
+    /// Rank goes 1 to 3; the four rewards cover a character, zeni, diamonds and an item.
     /// </summary>
     public static RoomRingResultModel CreateDummyRankUp()
     {
@@ -37,10 +37,10 @@ public class RoomRingResultModel : BaseModel
         result.after_user_status = UserRankStatus.CreateDummyForTest(3,550,200);
         result.rank_up_rewards = new RankUpRewardModel[4]
         {
-            RankUpRewardModel.CreateDummyForTest(mst_character_id : 2,character_level : 1, mst_friend_id:0, mst_item_id:0),
-            RankUpRewardModel.CreateDummyForTest(friend_point_1 : 1,character_level : 5, mst_friend_id:0, mst_item_id:0),
-            RankUpRewardModel.CreateDummyForTest(mst_friend_id : 10,mst_item_id:0),
-            RankUpRewardModel.CreateDummyForTest(mst_item_id:20),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : 2, mstItemId : null, count : 1, zeni : 0, diamond : 0),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : null, mstItemId : null, count : 0, zeni : 1, diamond : 0),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : null, mstItemId : null, count : 0, zeni : 0, diamond : 10),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : null, mstItemId : 20, count : 1, zeni : 0, diamond : 0),
         };
         return result;
     }

@@ -251,10 +251,10 @@ public class UserCharacterModel : BaseModel
 	/// Fetches every character owned by the current user; the success callback always reports
 	/// handled.
 	/// </summary>
-	public static void ShowOwn( Action<UserCharacterModel[]> onSuccess, Func<HTTP, bool> onError )
+	public static void ShowOwn( Action<UserCharacterModel[]> onSuccess, Func<HTTP, bool> onError = null )
 	{
 		Func<UserCharacterModel[], bool> successAction = model => { onSuccess( model ); return true; };
-		Net.HTTP.GetAndParse<UserCharacterModel[]>( ResourcePath + "/own", null, successAction, onError: http => onError (http) );
+		Net.HTTP.GetAndParse<UserCharacterModel[]>( ResourcePath + "/own", null, successAction, onError: onError );
 	}
 
 	/// <summary>

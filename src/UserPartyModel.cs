@@ -130,7 +130,7 @@ public class UserPartyModel : BaseModel {
 	/// Apis
 	/// </summary>
 	private static readonly string ResourcePath = "/api/user_parties";
-	public static void ShowOwn(System.Action<UserPartyModel[]> onSuccess, System.Action onError) {
+	public static void ShowOwn(System.Action<UserPartyModel[]> onSuccess, System.Action onError = null) {
 		Show(ResourcePath + "/own", onSuccess, onError);
 	}
 	public static void Show(int userId, System.Action<UserPartyModel[]> onSuccess, System.Action onError) {

@@ -86,6 +86,7 @@ namespace UnityEngine
 		public bool IsName(string name) { return true; }
 		public int nameHash { get { return 0; } }
 		public float length { get { return 0f; } }
+		public float normalizedTime { get { return 1f; } }
 	}
 
 	public sealed class Animator : Behaviour
@@ -105,6 +106,8 @@ namespace UnityEngine
 		public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+		public bool IsInTransition(int layerIndex) { return false; }
+		public void Play(string stateName, int layer, float normalizedTime) { }
 	}
 
 	public sealed class Animation : Behaviour
