@@ -37,10 +37,10 @@ public class RoomRingResultModel : BaseModel
         result.after_user_status = UserRankStatus.CreateDummyForTest(3,550,200);
         result.rank_up_rewards = new RankUpRewardModel[4]
         {
-            RankUpRewardModel.CreateDummyForTest(2, null, 1, 0, 0),
-            RankUpRewardModel.CreateDummyForTest(null, null, 0, 500, 0),
-            RankUpRewardModel.CreateDummyForTest(null, null, 0, 0, 10),
-            RankUpRewardModel.CreateDummyForTest(null, 20, 1, 0, 0),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : 2, mstItemId : null, count : 1, zeni : 0, diamond : 0),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : null, mstItemId : null, count : 0, zeni : 1, diamond : 0),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : null, mstItemId : null, count : 0, zeni : 0, diamond : 10),
+            RankUpRewardModel.CreateDummyForTest(mstCharacterId : null, mstItemId : 20, count : 1, zeni : 0, diamond : 0),
         };
         return result;
     }

@@ -254,7 +254,7 @@ public class UserCharacterModel : BaseModel
 	public static void ShowOwn( Action<UserCharacterModel[]> onSuccess, Func<HTTP, bool> onError = null )
 	{
 		Func<UserCharacterModel[], bool> successAction = model => { onSuccess( model ); return true; };
-		Net.HTTP.GetAndParse<UserCharacterModel[]>( ResourcePath + "/own", null, successAction, onError: http => onError == null || onError (http) );
+		Net.HTTP.GetAndParse<UserCharacterModel[]>( ResourcePath + "/own", null, successAction, onError: onError );
 	}
 
 	/// <summary>
