@@ -26,7 +26,9 @@ public class Battle {
     TurnChanging,
     GameOver,
     GameClear,
-    MultiBattleEnd
+    MultiBattleEnd,
+    StartStep,
+    Suspend
   }
 
   public int remainTurn;

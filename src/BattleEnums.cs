@@ -90,21 +90,3 @@ public enum ReasonTypeId
 	Disconnected = 5,
 }
 
-public enum GimmickAgingType
-{
-	Invalid,
-	DontVanish,
-	HitAging,
-	PassingAging,
-	TurnAging,
-}
-
-/// <summary>
-/// The reward kinds of a treasure box; the values match IconSlot.IconType.
-/// </summary>
-public enum TreasureType
-{
-	Character = IconSlot.IconType.Character,
-	Item = IconSlot.IconType.Item,
-	Zeni = IconSlot.IconType.Zeni,
-}

@@ -2,6 +2,10 @@ public class StageBattlePointController : UnityEngine.MonoBehaviour
 {
     private int stageTotalBattlePoint;
 
+    // Damage dealt in the step and the step's battle point, kept by BattleController.
+    public int totalDamage;
+    public int totalStapBattlePoint;
+
     /// <summary>難易度別の名声マスター</summary>
     private MstFameDifficulty mstFameDifficult;
 
