@@ -23,6 +23,9 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
+			// While work from other threads is in flight, a frame waits for it up to a frame's real time,
+			// so that game-time timeouts run at the pace of the answers they wait for.
+			lock (gate) if (Volatile.Read(ref work) > 0 && posted.Count == 0) Monitor.Wait(gate, 33);
 			Time.BeginFrame();
 			Compact();
 			RunStarts();
@@ -62,7 +65,7 @@ namespace UnityEngine
 			return done();
 		}
 
-		public static void Post(Action action) { lock (gate) posted.Add(action); }
+		public static void Post(Action action) { lock (gate) { posted.Add(action); Monitor.PulseAll(gate); } }
 		public static void BeginWork() { Interlocked.Increment(ref work); }
 		public static void EndWork() { if (Interlocked.Decrement(ref work) < 0) Interlocked.Exchange(ref work, 0); }
 		public static bool Idle
@@ -72,7 +75,7 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (var g in gameObjects.ToArray()) if (!g.destroyed && g.transform.parent is null) g.DestroyNow();
+			foreach (var g in gameObjects.ToArray()) if (!g.destroyed && g.transform.parent is null) Guard(g.DestroyNow);
 			gameObjects.Clear();
 			behaviours.Clear();
 			destroys.Clear();
@@ -96,6 +99,10 @@ namespace UnityEngine
 				return System.IO.Path.GetFullPath(dir);
 			}
 		}
+
+		// A prefab asset: a root outside the scene. It and its children get no messages, are not found by Find,
+		// survive scene loads, and Instantiate makes live scene copies of it.
+		public static GameObject CreatePrefab(string name) { return new GameObject(name) { isAsset = true }; }
 
 		internal static void Register(GameObject g) { gameObjects.Add(g); }
 		internal static void Register(MonoBehaviour b) { behaviours.Add(b); }
@@ -161,7 +168,7 @@ namespace UnityEngine
 			pendingScene = null;
 			pendingOp = null;
 			foreach (var g in gameObjects.ToArray())
-				if (!g.destroyed && g.transform.parent is null && !g.dontDestroyOnLoad) Guard(g.DestroyNow);
+				if (!g.destroyed && g.transform.parent is null && !g.dontDestroyOnLoad && !g.isAsset) Guard(g.DestroyNow);
 			destroys.RemoveAll(d => d.Key.destroyed);
 			Compact();
 			Application.SceneLoaded(name);
