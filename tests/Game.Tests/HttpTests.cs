@@ -19,7 +19,7 @@ public class HttpTests : IDisposable
 	/// <summary>A request as the listener saw it.</summary>
 	class Seen
 	{
-		public string Method, Path, Query, Body, Authorization, ContentMD5, VendorId;
+		public string Method, Path, Query, Body, Authorization, ContentMD5, VendorId, ContentType;
 	}
 
 	/// <summary>Answers each request with the status and body the test's handler gives.</summary>
@@ -61,6 +61,7 @@ public class HttpTests : IDisposable
 					Authorization = req.Headers["Authorization"],
 					ContentMD5 = req.Headers["Content-MD5"],
 					VendorId = req.Headers["X-Vendor-Id"],
+					ContentType = req.ContentType,
 				};
 				Tuple<int, string> answer;
 				lock (Requests) {
@@ -168,6 +169,22 @@ public class HttpTests : IDisposable
 		Assert.Equal("Token token=\"tok1\"", post.Authorization);
 		Assert.Equal(Hmac("/api/users/own/items", post.Body, "tok1"), post.ContentMD5);
 		Assert.Contains("name=abc", post.Body);
+	}
+
+	[Fact]
+	public void LockingACharacterSendsItsJsonBodyInsteadOfAForm()
+	{
+		Start(s => Answer(200, "{\"id\":7,\"locked\":true}"));
+		UserCharacterModel locked = null;
+		UserCharacterModel.LockCharacter(7, true, m => locked = m, http => { });
+		Assert.True(Wait(() => locked != null));
+		Assert.True(locked.locked);
+		var sent = server.Seen_()[0];
+		Assert.Equal("PUT", sent.Method);
+		Assert.Equal("/api/user_characters/own/7", sent.Path);
+		Assert.Equal("{\"locked\":true}", sent.Body);
+		Assert.Equal("application/json", sent.ContentType);
+		Assert.Null(sent.ContentMD5);
 	}
 
 	[Fact]
