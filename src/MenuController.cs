@@ -313,7 +313,7 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
 
     private void ShowRetry(System.Action toRetry, System.Action stayMenu)
     {
-        var confirmDialog = ConfirmDialog.Generate(guiController.navigationController, Localization.Format(LocalizationKey.ResumptionConfirm), Localization.Format(LocalizationKey.QuestStopDataResumption));
+        var confirmDialog = ConfirmDialog.Generate(guiController.navigationController, Localization.Format(LocalizationKey.ResumptionConfirm), Localization.Format(LocalizationKey.QuestStopDataResumption), ConfirmDialog.ButtonStyle.YesNo);
 		confirmDialog.onYes = (vc) => {
 			BattleContinue();
 			if (toRetry != null) {
@@ -567,10 +567,10 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
     private IEnumerator CheckSoloBattleRetry(BattleSettingData battleSettingData, System.Action<BattleStageStatusModel> onComplete) {
         var showStatusComplete = false;
 
-        BattleStageStatusModel.ShowBattleForSolo(battleSettingName:battleSettingData.userStageBattle.id, onSuccess:model => {
+        BattleStageStatusModel.ShowBattleForSolo(modelId:battleSettingData.userStageBattle.id, onSuccess:model => {
             onComplete(model);
             showStatusComplete = true;
-        }, onFinish:null);
+        }, onError:null);
 
         while (!showStatusComplete) {
             yield return null;
@@ -583,10 +583,10 @@ public class MenuController : SingletonMonoBehaviour<MenuController>, IInitializ
 
         RoomStageStatusModel statusModel = null;
 
-        RoomStageStatusModel.ShowBattleForMulti(battleSettingName:battleSettingData.roomStageBattle.id, onSuccess:model => {
+        RoomStageStatusModel.ShowBattleForMulti(modelId:battleSettingData.roomStageBattle.id, onSuccess:model => {
             statusModel = model;
             showStatusComplete = true;
-        }, onFinish: (http) => {
+        }, onError: (http) => {
             showStatusComplete = true;
             isShowBattleError = true;
             return false;

@@ -57,6 +57,8 @@ public class Mst : BaseModel
     public MstCampaignLoginRewards[]        mstCampaignLoginRewards;
     
     public MstTutorial[]                    mstTutorials;
+    public MstInvitation[]                  mstInvitations;
+    public MstInvitationReward[]            mstInvitationRewards;
     
     
     
@@ -307,7 +309,7 @@ public class Mst : BaseModel
 
         //　　チュートリアルフロー終了していない場合はチュートリアルMstを取得.
 
-        if ( (int) SingletonMonoBehaviour<GameController>.Instance.user.tutorialState < (int)TutorialState.IDs.TUTORIAL_ALL_COMPLATE )
+        if ( (int) SingletonMonoBehaviour<GameController>.Instance.user.tutorialState < (int)TutorialManager.TutorialState.CHECK_POINT_4 )
         {
             
             //	MstTutorial

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ZaldeTia;
+using HTTP = ZaldeTia.HTTP;
 using System;
 using Net;
 using Newtonsoft.Json;
@@ -268,7 +268,7 @@ public class RoomFriendBattleModel : BaseModel {
 	/// <summary>
 	/// バトル開始API
 	/// </summary>
-	public static void Start (int roomFriendBattleId, Action<SocketIoManager.PlayersInRingModel> onSuccess, Action<HTTP> onError) {
+	public static void Start (int roomFriendBattleId, Action<SocketIoManager.PlayersInRingModel> onSuccess, Action<HTTP> onError = null) {
 		var resource = string.Format (BattleStartResourcePath, roomFriendBattleId);
 
 		Func<SocketIoManager.StartRingRes, bool> onClause = (model) => {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ZaldeTia;
-using ZaldeTia.HTTP;
 using Newtonsoft.Json;
 using System;
 using UnityEngine;
@@ -252,10 +251,10 @@ public class UserCharacterModel : BaseModel
 	/// Fetches every character owned by the current user; the success callback always reports
 	/// handled.
 	/// </summary>
-	public static void ShowOwn( Action<UserCharacterModel[]> onSuccess, Func<HTTP, bool> onError )
+	public static void ShowOwn( Action<UserCharacterModel[]> onSuccess, Func<HTTP, bool> onError = null )
 	{
 		Func<UserCharacterModel[], bool> successAction = model => { onSuccess( model ); return true; };
-		Net.HTTP.GetAndParse<UserCharacterModel[]>( ResourcePath + "/own", null, successAction, onError: http => onError (http) );
+		Net.HTTP.GetAndParse<UserCharacterModel[]>( ResourcePath + "/own", null, successAction, onError: onError );
 	}
 
 	/// <summary>
@@ -352,7 +351,7 @@ public class UserCharacterModel : BaseModel
 		};
 
 		Net.HTTP.PutAndParse< UserCharacterModel >( ResourcePath + "/own/" + userCharacterId.ToString(), null, character => { if ( onSuccess != null ) onSuccess( character ); return true; }, 
-		                                          null, onError: failure, overwriteForm: createWWWForm);
+		                                          null, onError: failure, onBeforeSend: createWWWForm);
 	}
 	
 }
