@@ -273,6 +273,28 @@ public enum BannerLink
 }
 
 /// <summary>
+/// How a gimmick wears out.
+/// </summary>
+public enum GimmickAgingType
+{
+	Invalid,
+	DontVanish,
+	HitAging,
+	PassingAging,
+	TurnAging,
+}
+
+/// <summary>
+/// The reward kinds of a treasure box; the values match IconSlot.IconType.
+/// </summary>
+public enum TreasureType
+{
+	Character = IconSlot.IconType.Character,
+	Item = IconSlot.IconType.Item,
+	Zeni = IconSlot.IconType.Zeni,
+}
+
+/// <summary>
 /// Stage event types by MstStageEvent.type_id (score attack is 5 in UserStagesModel, the
 /// deposit event with bond levels 6 in QuestResultView).
 /// </summary>
