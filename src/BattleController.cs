@@ -207,7 +207,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		unit.onHeal = OnUnitHeal;
 		unit.onCollision = OnUnitCollision;
 		unit.onPartyHit = OnUnitCollision;
-		unit.unitControllerEvent.Subscribe(OnUnitControllerEvent).AddTo(unit.gameObject);
+		unit.unitControllerEvent.Subscribe(OnUnitControllerEvent).AddTo(disposables);
 	}
 
 	/// <summary>
@@ -680,7 +680,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			multiPlay.EndBattle_VsMultiPlayers(ownWin, reason, maxTurn - remainTurn, log, ownUnits, result => ToResult(new BattleResult(battle, result)));
 			break;
 		case MultiPlayController.Mode.VsFriend:
-			multiPlay.EndBattle_VsFriend(ownWin, reason, maxTurn - remainTurn, log, ownUnits, _ => ToResult(new BattleResult(battle)));
+			multiPlay.EndBattle_VsFriend(ownWin, reason, maxTurn - remainTurn, log, ownUnits, () => ToResult(new BattleResult(battle)));
 			break;
 		}
 	}

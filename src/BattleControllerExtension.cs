@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using gputil;
 using rallaren;
@@ -244,7 +245,7 @@ if (battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu && battle.set
 self.TransitToSoloMode();
 }
 }
-if (battle.setting.questMode == QuestMode.MultiPlay || battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu)
+if (battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu)
 {
 ResetLatterPartyAsComputer();
 }

@@ -44,7 +44,7 @@ public class BattleControllerUnitCreation
 		{
 			foreach (var unit in battle.allUnits)
 			{
-				if (unit != null) Object.Destroy(unit.gameObject);
+				if (unit != null) UnityEngine.Object.Destroy(unit.gameObject);
 			}
 		}
 

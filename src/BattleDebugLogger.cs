@@ -55,7 +55,7 @@ public class BattleDebugLogger : SingletonMonoBehaviour<BattleDebugLogger> {
 	/// </summary>
 	private int GetForcusedUnitIndex() {
 		BattleController battleController = SingletonMonoBehaviour<BattleController>.Instance;
-		if (battleController.side == Battle.Side.FORMER) {
+		if (battleController.side == Battle.Side.Former) {
 			return battleController.battle.match.former.GetUnitIndex (battleController.battle.turnFocus.focusedUnit);
 		} else {
 			return battleController.battle.match.latter.GetUnitIndex (battleController.battle.turnFocus.focusedUnit);
@@ -114,7 +114,7 @@ public class BattleDebugLogger : SingletonMonoBehaviour<BattleDebugLogger> {
 		BattleController battleController = SingletonMonoBehaviour<BattleController>.Instance;
 		StringBuilder stringBuilder = new StringBuilder();
 		// ステージ情報
-		if(battleController.battle.setting.questMode == Battle.QuestMode.MAIN || 
+		if(battleController.battle.setting.questMode == QuestMode.Solo || 
 			battleController.battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu) {
 			stringBuilder.AppendLine("========= Stage ====================");
 			int mstStageId = battleController.battle.setting.stageSetting.mstStageId;

@@ -105,7 +105,7 @@ public class BattleResult
     private void Initialize(Battle battle, UserStageResultModel resultModel, int[] stepPoints = null, int noDeadBonus = 0)
     {
         this.battle = battle;
-        if (this.battle.setting.questMode == QuestMode.ClassMap)
+        if (this.battle.setting.questMode == QuestMode.Solo)
         {
             this.userStageResult = resultModel;
             if (stepPoints != null && stepPoints.Length > 0)

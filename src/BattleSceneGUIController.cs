@@ -296,7 +296,7 @@ public class BattleSceneGUIController : SceneGUIController
 		};
 		// In normal quests and VsCpu matches only Former-side units speak a line. In every other
 		// mode both sides do.
-		if (battle.setting.questMode == QuestMode.Normal || battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu) {
+		if (battle.setting.questMode == QuestMode.Solo || battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu) {
 			if (unitController.side == Battle.Side.Former) {
 				ShowSerifView(unitController);
 			}
@@ -308,7 +308,7 @@ public class BattleSceneGUIController : SceneGUIController
 
 	public void ShowChangeSideView_Cut( UnitController unitController )
 	{
-		if (battle.setting.questMode == QuestMode.Normal || battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu) {
+		if (battle.setting.questMode == QuestMode.Solo || battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu) {
 			if (unitController.side == Battle.Side.Former) {
 				ShowSerifView(unitController);
 			}

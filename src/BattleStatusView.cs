@@ -63,7 +63,7 @@ public class BattleStatusView : ViewController
 
         // Each map stores win conditions by Former and Latter, so they are mapped onto own and
         // enemy here by the own side.
-        if (battle.setting.ownSide == Side.Former)
+        if (battle.setting.ownSide == Battle.Side.Former)
         {
             ownWinCondition = battleController.currentMapInfo.formerWinCondition;
             enemyWinCondition = battleController.currentMapInfo.latterWinCondition;

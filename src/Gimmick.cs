@@ -456,7 +456,9 @@ public class Gimmick
 		AilmentPlace,
 		Wind,
 		FireFence,
-		All
+		All,
+		Break,
+		None
 	}
 
 	public enum TriggerType

@@ -605,16 +605,16 @@ public class GimmickController : MonoBehaviour {
 				break;
 			case GimmickHitResult.ValueTarget.HpCure:
 				SingletonMonoBehaviour<BattleActionDispController>.Instance.OnHealByGimmick(contactedUnit.side);
-				contactedUnit.HealByLiveEvent((int)hitResult.val);
+				contactedUnit.HealByLiveEvent((int)hitResult.val, false);
 				break;
 			case GimmickHitResult.ValueTarget.HpCureAtRate:
 				SingletonMonoBehaviour<BattleActionDispController>.Instance.OnHealByGimmick(contactedUnit.side);
 				float hpHealValue = CalcRateToHp(contactedUnit.unit.bufferedMaxHp, hitResult.val);
 				int healValue = (int)Mathf.Clamp(hpHealValue, 0, 999999f);
-				contactedUnit.HealByLiveEvent(healValue);
+				contactedUnit.HealByLiveEvent(healValue, false);
 				break;
 			case GimmickHitResult.ValueTarget.Health:
-				contactedUnit.healthController.SetUnitHealthFromOtherTiming(new UnitHealth(hitResult.health));
+				contactedUnit.healthController.SetUnitHealthFromOtherTiming(new UnitHealth(hitResult.health), null);
 				break;
 			}
 		}

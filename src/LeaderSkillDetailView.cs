@@ -64,7 +64,7 @@ public class LeaderSkillDetailView : NavigationView
             return;
         }
 
-        if (type != UINavigationController.ActionType.PopView)
+        if (type != UINavigationController.ActionType.Pop)
         {
             return;
         }
@@ -154,7 +154,7 @@ public class LeaderSkillDetailView : NavigationView
         MstCharacterLeaderSkill helperLeaderSkill = helperModel.leader_character.mstCharacter.mstCharacterLeaderSkill;
 
         // リーダースキル発動条件のチェック
-        if (battle.setting.multiPlayMode == MultiPlayController.Mode.Vs && battle.setting.questMode == QuestMode.Story)
+        if (battle.setting.questMode == QuestMode.Solo)
         {
             // 自分がマルチ、クエスト対戦(ストーリー）の場合はヘルパーやフレンドの状態によって表示を変える
             helperPlayer.gameObject.SetActive(true);

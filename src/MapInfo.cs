@@ -226,7 +226,7 @@ public class MapInstance : MonoBehaviour
 {
 	public string prefabGUID;
 
-	public void Show()
+	public virtual void Show()
 	{
 		// Clears old children first so repeated Show calls do not stack map copies.
 		Hide();

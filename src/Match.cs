@@ -1,5 +1,6 @@
 using UnityEngine;
 using rallaren;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 

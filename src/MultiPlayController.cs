@@ -564,7 +564,7 @@ public class MultiPlayController : SingletonMonoBehaviour<MultiPlayController>
 		case NodeSync.ModelName.Ring:
 			OnUpdateRingState(sync);
 			break;
-		case NodeSync.ModelName.Undefined:
+		case NodeSync.ModelName.Invalid:
 		default:
 			break;
 		}
@@ -1316,7 +1316,7 @@ public class MultiPlayController : SingletonMonoBehaviour<MultiPlayController>
 		}
 
 		//参加ユーザーがリングの所属リストに参加し終わっていることを、クラッシュを出さず確認できる
-		RoomRingBattleModel.Start(ringBattleModel.id, onSuccess);
+		RoomRingBattleModel.Start(ringBattleModel.id, onSuccess, null);
 	}
 
 	public void EndBattle_VsMultiPlayers(
@@ -1442,7 +1442,7 @@ public class MultiPlayController : SingletonMonoBehaviour<MultiPlayController>
 		}
 
 		//参加ユーザーがリングの所属リストに参加し終わっていることを、クラッシュを出さず確認できる
-		RoomFriendBattleModel.Start(friendBattleModel.id, onSuccess);
+		RoomFriendBattleModel.Start(friendBattleModel.id, onSuccess, null);
 	}
 
 

@@ -1,4 +1,5 @@
 using rallaren;
+using System.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -71,7 +71,7 @@ public class PauseMenuDialog : NavigationView
         var currentState = SingletonMonoBehaviour<BattleController>.Instance.state;
         // Giving up is blocked before the battle starts, while waiting for the other player, and
         // after a clear.
-        var allowGiveUpFlag = currentState != Battle.State.Init && currentState != Battle.State.WaitOtherPlayer && currentState != Battle.State.GameClear;
+        var allowGiveUpFlag = currentState != Battle.State.Initializing && currentState != Battle.State.WaitOtherPlayer && currentState != Battle.State.GameClear;
         giveupButton.isEnabled = allowGiveUpFlag;
 
         if (!SingletonMonoBehaviour<BattleController>.Instance.isScoreAttackEvent)

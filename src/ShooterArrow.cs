@@ -9,7 +9,6 @@ public class ShooterArrow : MonoBehaviour
     ShooterController shooterController;
     bool _canSkillAreaShow;
 
-    [HideInInspector]
     public bool canSkillAreaShow
     {
         get { return _canSkillAreaShow; }

@@ -118,7 +118,7 @@ public class ShooterDriver
         var b = battleController.battle;
         // Versus opponents see the field mirrored, so their drag is turned 180 degrees; co-op, CPU
         // play and one's own side stay as sent.
-        if (b.setting.questMode == Battle.QuestMode.Multi
+        if (!b.setting.IsMultiPlay()
             || b.setting.multiPlayMode == MultiPlayController.Mode.VsCpu
             || battleController.side == b.setting.ownSide) {
             return sync.dragVector;

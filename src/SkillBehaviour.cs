@@ -1161,7 +1161,7 @@ public class SkillBehaviour : MonoBehaviour
             // A single-target missile stops at the first enemy that is not stunned, or at a
             // blocking gimmick of another side or neutral. Either way, the hit filter below still
             // runs for that contact.
-            if (hitFillter.pluralType == SkillHitFilter.PluralType.Single)
+            if (hitFillter.pluralType == SkillHitFilter.PluralType.SingleFirst)
             {
                 if (otherCollider.gameObject.GetComponent<UnitController>() != null)
                 {
@@ -1647,7 +1647,7 @@ public class SkillBehaviour : MonoBehaviour
 
         yield return new WaitForSeconds(hitEffectWaitTime);
 
-        if (hitResult.damageType == SkillHitResult.DamageType.ConstValueDamage)
+        if (hitResult.damageType == SkillHitResult.DamageType.ConstPointDamage)
         {
 
             int damage = UnitController.CalcDamage_Skill(owner.unit.bufferedAttack, unit.unit.bufferedDefense, hitResult.val, unit.unit.isStayAntiDefenceArea, unit.unit.isStayOwnDefenceArea, owner.unit.type, unit.unit.type, unit.isLatter);
@@ -1749,7 +1749,7 @@ public class SkillBehaviour : MonoBehaviour
 					// step with the effect.
 					yield return new WaitForSeconds(hitEffectWaitTime);
 
-	                if (hitResult.damageType == SkillHitResult.DamageType.ConstValueDamage)
+	                if (hitResult.damageType == SkillHitResult.DamageType.ConstPointDamage)
 	                {
 	                    int damage = UnitController.CalcDamage_Skill(owner.unit.bufferedAttack, contactedUnit.unit.bufferedDefense, hitResult.val, contactedUnit.unit.isStayAntiDefenceArea, contactedUnit.unit.isStayOwnDefenceArea, owner.unit.type, contactedUnit.unit.type, contactedUnit.isLatter);
 	                    SingletonMonoBehaviour<BattleLogController>.Instance.OnUnitDamage(contactedUnit, damage, false, true, false);
@@ -2108,7 +2108,7 @@ public class SkillBehaviour : MonoBehaviour
         switch (hitResult.valueTarget)
         {
             case SkillHitResult.ValueTarget.HpDamage:
-                if (hitResult.damageType == SkillHitResult.DamageType.ConstValueDamage)
+                if (hitResult.damageType == SkillHitResult.DamageType.ConstPointDamage)
                 {
                     // A constant-value hit sends the owner's castle attack and lets
                     // DealSkillDamage scale it by val. Rate hits send the finished amount, rounded

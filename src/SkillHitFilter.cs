@@ -27,6 +27,7 @@ public class SkillHitFilter {
 		All,					// 最初に当たったもの全て
 		UnitPickUp,				// 最初に当たったユニットのみ（敵城と敵建造物にはダメージを与えない）
 		SingleFirstNotStop,		// 重なったものうち、最初に当たった1体のみ(他のものにあたらないまで判定を続行)
+		TouchUnit,
 	}
 	
 	public enum PickUpCategory {

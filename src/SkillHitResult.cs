@@ -57,6 +57,7 @@ public class SkillHitResult {
 		TransHealth,
 		ReviveTurnAddByBeat,
 		HealthAndDamage,
+		Gimmick,
 	}
 	
 	public enum SelfDamageType {

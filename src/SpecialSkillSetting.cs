@@ -979,7 +979,7 @@ public class SpecialSkillSetting : MonoBehaviour
         UnitController[] hitTargets;
         // Outside Normal mode, units no longer in allUnits are dropped. The result follows
         // allUnits order, not the order of units.
-        if (SingletonMonoBehaviour<BattleController>.Instance.battle.setting.questMode != BattleSetting.QuestModeType.Normal)
+        if (SingletonMonoBehaviour<BattleController>.Instance.battle.setting.questMode != QuestMode.Solo)
         {
             List<UnitController> survivalUnits = new List<UnitController>();
             //削除発動したユニットはAllUnitsから除外される

@@ -13,7 +13,7 @@ public class TurnCutinView : CutinView
 	{
         // The side sprite is picked from the unit's status side before the base view loads the
         // image and name.
-        if (unit.status.side == Side.Former)
+        if (unit.status.side == Battle.Side.Former)
 		{
 			sideLabel.sprite2D = formerLabelSprite;
 		}

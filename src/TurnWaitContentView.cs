@@ -60,7 +60,7 @@ public class TurnWaitContentView : ViewController {
 		this.battle = battle;
 		unitController = uc;
 
-		if (unitController.unit.status.side == Unit.Side.Player) {
+		if (unitController.unit.status.side == battle.setting.ownSide) {
 			plate.color = Color.blue;
 		} else {
 			plate.color = Color.red;

@@ -143,7 +143,7 @@ public class UIDebugWindowController : NavigationView {
 	}
 
 	public void OnRelaodSceneButtonClicked() {
-		BgmManager.instance.Play(null);
+		BgmManager.instance.Play((string)null);
 		SceneLoader.LoadLevel("Title");
 	}
 

@@ -1,4 +1,5 @@
 using rallaren;
+using System.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -536,7 +537,7 @@ public class UnitController : MonoBehaviour
         //other
         else
         {
-            if (specialSkillArea.primitive == SkillArea.ColliderPrimitive.Rect)
+            if (specialSkillArea.primitive == SkillArea.ColliderPrimitive.Box)
             {
                 areaSprite = SingletonMonoBehaviour<SharedPrefabBattle>.Instance.InstantiateSkillArea_Square(transform);
                 specialSkill.SkillAreaParentSetting(areaSprite);
@@ -926,7 +927,7 @@ public class UnitController : MonoBehaviour
         // runs ExecuteShoot.
         if (SingletonMonoBehaviour<BattleController>.Instance.liveBattleReporter.IsResponsibleForThisTurn())
         {
-            if(SingletonMonoBehaviour<BattleController>.Instance.battle.setting.questMode != QuestMode.SCORE_ATTEAK)
+            if(!SingletonMonoBehaviour<BattleController>.Instance.isScoreAttackEvent)
                 randomNumber = UnityEngine.Random.Range(0, 4);
 
             SingletonMonoBehaviour<BattleController>.Instance.liveBattleReporter.BroadcastShoot(ShootSync.Create(SingletonMonoBehaviour<GameController>.Instance.user, vector, SingletonMonoBehaviour<RandomForDamage>.Instance.CalcDamageRange(), randomNumber));
@@ -2530,7 +2531,7 @@ public class UnitController : MonoBehaviour
             }
         });
 
-        specialSkill.Emit();
+        specialSkill.Emit(null);
     }
 
     /// <summary>
@@ -2640,7 +2641,7 @@ public class UnitController : MonoBehaviour
             }
         });
 
-        specialSkill.Emit();
+        specialSkill.Emit(null);
     }
 
     bool isTapSkillEnd = true;
@@ -2684,7 +2685,7 @@ public class UnitController : MonoBehaviour
             isTapSkillEnd = true;
         });
 
-        specialSkill.Emit();
+        specialSkill.Emit(null);
     }
 
     void TryEmitTouchSpecialSkill(GameObject touched)
@@ -2831,7 +2832,7 @@ public class UnitController : MonoBehaviour
         {
             // Here the effect distance and combo multipliers are fixed at 1.
             float correcter = (1 + mc.character_affinity_coefficient) * mc.character_god_coefficient * effectDistanceValue * comboValue;
-            damageImage *= correcter * mc.getRandomNumber();
+            damageImage *= correcter * mc.getRandomNumber(true);
         }
 
         int intDamage = (int)damageImage;
@@ -2904,7 +2905,7 @@ public class UnitController : MonoBehaviour
             // Every multiplier is applied together. Example: base 100, affinity 0.5, god
             // coefficient 1, combo multiplier 0.9, random 1, buff and area sum 0.2 gives
             // 100*1.5*0.9*1.2 = 162.
-            damageImage *= correcter * mc.getRandomNumber() * (1 + buffRate + effectCompare);
+            damageImage *= correcter * mc.getRandomNumber(true) * (1 + buffRate + effectCompare);
         }
 
         // Truncation can reach 0, so a landed hit is always raised to at least 1.
@@ -3007,7 +3008,7 @@ public class UnitController : MonoBehaviour
             float correcter = (1 + affinityValue) * mc.character_god_coefficient;
             // skillDamageRate is a percentage added to 1. Example: 50 gives a 1.5x multiplier, and
             // -100 gives 0, which is then raised to 1.
-            damageImage *= correcter * mc.getRandomNumber() * (1 + effectCompare) * (1 + (skillDamageRate * 0.01f));
+            damageImage *= correcter * mc.getRandomNumber(true) * (1 + effectCompare) * (1 + (skillDamageRate * 0.01f));
         }
 
         int intDamage = (int)damageImage;

@@ -55,7 +55,7 @@ public class UnitDebugger : MonoBehaviour {
             if (SingletonMonoBehaviour<BattleController>.Instance.side == unitController.antiSide &&
                 SingletonMonoBehaviour<BattleController>.Instance.state == State.Shooting)
             {
-                var damage = unitController.CalcDamage(999999, 0.0f, 1.0f, CharacterType.Jitsuzai);
+                var damage = unitController.CalcDamage(999999, 0.0f, 1.0f, CharacterType.Jitsuzai, unitController.isLatter);
                 unitController.DealFixedDamage(damage);
                 // The flag is cleared after the first hit, so the reserve kills once.
                 reserveDeath = false;
@@ -89,7 +89,7 @@ public class UnitDebugger : MonoBehaviour {
 
         if (reviveTest)
         {
-            unitController.Revive(attachBuff: false);
+            unitController.Revive(false);
             reviveTest = false;
         }
 

@@ -272,7 +272,7 @@ public class UnitStatusView : FollowView {
 	private void UpdatePlayerName() {
 		if (!gameObject.activeSelf) { return; }
 		var battle = BattleController.Instance;
-		if (battle.battle.setting.questMode == QuestMode.Single) {
+		if (battle.battle.setting.questMode == QuestMode.Solo) {
 			HidePlayerNameView();
 			return;
 		}

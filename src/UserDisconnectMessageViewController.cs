@@ -17,7 +17,7 @@ public class UserDisconnectMessageViewController : SingletonMonoBehaviour<UserDi
 	public void Enqueue(UserDisconnectMessageData data)
 	{
 		// Drops the notice rather than queueing it in these cases, so it is never shown later.
-		if (SingletonMonoBehaviour<BattleController>.Instance.battle.setting.questMode == MultiPlayController.QuestMode.Normal)
+		if (SingletonMonoBehaviour<BattleController>.Instance.battle.setting.questMode == QuestMode.Solo)
 		{
 			return; // 通常クエストではメッセージ表示不要（相手がいない）
 		}

@@ -1,6 +1,7 @@
 using UniRx;
 using UnityEngine;
 using gotanda;
+using System.Linq;
 
 /// <summary>
 /// 誰かが離脱した通知
