@@ -66,6 +66,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	private bool countdownStarted;
 	private float timeLimit;
 	private bool battleEnded;
+	private ReasonTypeId lastEndReason;
 
 	#region Accessors
 	public Battle.State state
@@ -74,7 +75,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		private set
 		{
 			battle.state = value;
-			guiController.UpdateViewOnStateChanged();
+			// The GUI is set up within the first step's start, so it follows the states after it.
+			if (value != Battle.State.StartStep) guiController.UpdateViewOnStateChanged();
 		}
 	}
 
@@ -215,16 +217,15 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	/// </summary>
 	public void BindGimmicks()
 	{
-		var bound = new List<GimmickController>(battle.fieldObjects);
-		var gimmicks = currentMapInfo.GetComponentsInChildren<GimmickController>();
-		foreach (var gimmick in gimmicks)
+		var gimmicks = new List<GimmickController>(battle.fieldObjects);
+		foreach (var gimmick in currentMapInfo.FindUnmanagedGimmicks(battle.fieldObjects))
 		{
-			if (bound.Contains(gimmick)) continue;
 			gimmick.onBreaked = OnFieldObjectBreak;
 			gimmick.onDamaged = OnFieldObjectDamaged;
 			if (gimmick.statusView == null) guiController.AddStatusView(gimmick);
+			gimmicks.Add(gimmick);
 		}
-		battle.fieldObjects = gimmicks;
+		battle.fieldObjects = gimmicks.ToArray();
 	}
 
 	public GimmickController[] GetAllGimmicks()
@@ -276,7 +277,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 				yield break;
 			}
 			unit.Revive(false);
-			yield return guiController.ShowReviveCutinView(unit);
+			yield return StartCoroutine(WaitCoroutine(guiController.ShowReviveCutinView(unit), CUTIN_LIMIT_SECONDS));
 		}
 
 		yield return StartCoroutine(WaitCallback(done => guiController.ShowChangeSideView(unit, done), CUTIN_LIMIT_SECONDS));
@@ -373,7 +374,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		{
 			if (unit.unit.status.isWillStun)
 			{
-				yield return guiController.ShowFaintCutinView(unit);
+				yield return StartCoroutine(WaitCoroutine(guiController.ShowFaintCutinView(unit), CUTIN_LIMIT_SECONDS));
 				unit.OnEndStunCutin();
 				guiController.UpdateFaintStatusOnFooterCharacter(unit);
 				if (!unit.isEnemy) noDead = false;
@@ -385,7 +386,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			}
 			else if (unit.unit.status.isWillRetreat)
 			{
-				yield return guiController.ShowRetreatCutinView(unit);
+				yield return StartCoroutine(WaitCoroutine(guiController.ShowRetreatCutinView(unit), CUTIN_LIMIT_SECONDS));
 				unit.OnEndRetreatCutin();
 				if (!unit.isEnemy) noDead = false;
 			}
@@ -511,6 +512,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	{
 		shooter.SwitchControllable(false);
 		countdownStarted = false;
+		lastEndReason = reason;
 		if (!ownWin)
 		{
 			StartCoroutine(GameOverRoutine(reason));
@@ -608,6 +610,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		}
 		var castle = battle.GetOwnCastle();
 		castle.castle.hp = castle.castle.maxHp;
+		// The turn that lost goes on to the next unit; after a turn-over the next unit is in front.
+		if (lastEndReason != ReasonTypeId.TurnOver) battle.turnFocus.Next();
 		remainTurn = maxTurn;
 		isOwnSideUnitWipeOut = false;
 		guiController.UpdateViewAfterAttack();
@@ -1135,6 +1139,26 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		return result;
 	}
 	#endregion
+
+	/// <summary>
+	/// Waits for a cut-in's coroutine, or until the limit has passed.
+	/// </summary>
+	private IEnumerator WaitCoroutine(Coroutine coroutine, float limitSeconds)
+	{
+		bool done = false;
+		StartCoroutine(WaitThen(coroutine, () => done = true));
+		float end = Time.time + limitSeconds;
+		while (!done && Time.time < end)
+		{
+			yield return null;
+		}
+	}
+
+	private IEnumerator WaitThen(Coroutine coroutine, Action then)
+	{
+		yield return coroutine;
+		then();
+	}
 
 	/// <summary>
 	/// Runs a view that reports its end through a callback, going on when it does or when the
