@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 
 /// <summary>
@@ -20,6 +21,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	const float GAME_START_VIEW_SECONDS = 2f;
 	const float COMPUTER_THINK_SECONDS = 0.5f;
 	const float SELECT_TIME_LIMIT_SECONDS = 30f;
+	const float WAIT_OTHER_PLAYER_SECONDS = 60f;
 
 	[SerializeField] private BattleSceneGUIController guiController;
 	[SerializeField] private ShooterController _shooter;
@@ -163,6 +165,10 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		// A restarted battle goes on from the saved turn of the saved step.
 		int currentTurn = battle.setting.restart ? readable.GetSharedData().currentTurn : 0;
 		yield return StartCoroutine(StepRoutine(currentTurn));
+		if (battle.setting.IsMultiPlay())
+		{
+			yield return StartCoroutine(WaitOtherPlayersRoutine(CommonTimingSync.Kind.StartingGate));
+		}
 
 		if (TutorialManager.Instance != null && TutorialManager.Instance.inMainTutorial)
 		{
@@ -248,6 +254,50 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		}).AddTo(disposables);
 		reporter.SelectTimeUpSyncAsObservable.WhereSameStepTurnContinue(this).Subscribe(_ => OnSelectTimeUp()).AddTo(disposables);
 		reporter.InterruptSyncAsObservable.WhereSameStepTurnContinue(this).Subscribe(OnInterruptSync).AddTo(disposables);
+		reporter.UserLeftSyncAsObservable.Subscribe(sync => OnUserLeft(sync.leftUserId)).AddTo(disposables);
+	}
+
+	/// <summary>
+	/// マルチ: every player reports reaching the point, and play goes on once all connected players
+	/// have (or after the wait's limit).
+	/// </summary>
+	private IEnumerator WaitOtherPlayersRoutine(CommonTimingSync.Kind kind)
+	{
+		state = Battle.State.WaitOtherPlayer;
+		var arrived = new HashSet<int>();
+		arrived.Add(SingletonMonoBehaviour<GameController>.Instance.user.id);
+		var subscription = liveBattleReporter.CommonTimingSyncAsObservable.Where(sync => sync.kind == kind).Subscribe(sync => arrived.Add(sync.userId));
+		var view = guiController.ShowWaitOtherPlayerView();
+		liveBattleReporter.BroadcastCommonTimingSync(kind);
+		float end = Time.time + WAIT_OTHER_PLAYER_SECONDS;
+		while (Time.time < end && battle.GetAllRealUsers().Any(user => !user.disconnected && !arrived.Contains(user.id)))
+		{
+			yield return null;
+		}
+		subscription.Dispose();
+		view.Remove();
+	}
+
+	/// <summary>
+	/// A player left: the units pass to the side's other players. A side with nobody left loses.
+	/// </summary>
+	private void OnUserLeft(int userId)
+	{
+		foreach (var party in new[] { battle.match.former, battle.match.latter })
+		{
+			var user = party.users.Find(u => u.id == userId && !u.disconnected);
+			if (user == null) continue;
+			if (party.GetConnectingUsers().Count() > 1)
+			{
+				party.DisconnectUserAndReallocateUnits(userId);
+				continue;
+			}
+			user.Disconnect();
+			if (!battleEnded && user.isRealPlayer)
+			{
+				EndStep(party != battle.match.GetOwnParty(), ReasonTypeId.Disconnected);
+			}
+		}
 	}
 	#endregion
 
@@ -675,6 +725,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			return;
 		}
 		var multiPlay = SingletonMonoBehaviour<MultiPlayController>.Instance;
+		state = Battle.State.MultiBattleEnd;
 		switch (setting.multiPlayMode)
 		{
 		case MultiPlayController.Mode.VsCpu:
