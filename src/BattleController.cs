@@ -195,9 +195,11 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		runningUnitSkills = 0;
 		yield return StartCoroutine(new BattleControllerStepInitialization(this, CurrentMapSetting(), currentTurn).Execute(guiController));
 
-		if (currentTurn == 0)
+		// A step restarted from the resume data already has its log.
+		var logController = SingletonMonoBehaviour<BattleLogController>.Instance;
+		if (logController.GetStageLog().stepLogList.Count <= battle.currentStepIndex)
 		{
-			SingletonMonoBehaviour<BattleLogController>.Instance.OnStepStart(currentMstStageStep.id);
+			logController.OnStepStart(currentMstStageStep.id);
 		}
 		if (BgmManager.instance != null && !string.IsNullOrEmpty(currentMstStageStep.bgm_name))
 		{

@@ -302,7 +302,8 @@ public class BattleLogController : SingletonMonoBehaviour<BattleLogController>
     {
         // Only the client responsible for the turn records it, and never for computer turns. Every
         // turn is therefore logged once across all clients.
-        return SingletonMonoBehaviour<BattleController>.Instance.state != Battle.State.Suspend
+        return SingletonMonoBehaviour<BattleController>.Instance.state != Battle.State.StartStep
+        && SingletonMonoBehaviour<BattleController>.Instance.state != Battle.State.Suspend
         && SingletonMonoBehaviour<BattleController>.Instance.state != Battle.State.WaitOtherPlayer
         && SingletonMonoBehaviour<BattleController>.Instance.liveBattleReporter.IsResponsibleForThisTurn()
         && !SingletonMonoBehaviour<BattleController>.Instance.battle.currentPlayer.isComputer;
