@@ -593,7 +593,14 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	private IEnumerator GameClearRoutine(ReasonTypeId reason)
 	{
 		state = Battle.State.GameClear;
-		yield return StartCoroutine(WaitCallback(done => guiController.ShowGameClearView(null, done), CUTIN_LIMIT_SECONDS));
+		if (IsVsCPU())
+		{
+			yield return StartCoroutine(WaitCallback(done => guiController.ShowGameClearView(null, done), CUTIN_LIMIT_SECONDS));
+		}
+		else
+		{
+			yield return StartCoroutine(WaitCallback(done => guiController.ShowMatchWinView(done), CUTIN_LIMIT_SECONDS));
+		}
 		AddStepBattlePoint();
 		ReportEnd(true, reason);
 	}
@@ -602,7 +609,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	{
 		state = Battle.State.GameOver;
 		SingletonMonoBehaviour<BattleLogController>.Instance.OnGameover(maxTurn - remainTurn);
-		if (!battle.setting.IsMultiPlay() || battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu)
+		if (IsVsCPU())
 		{
 			yield return StartCoroutine(WaitCallback(done => guiController.ShowGameOverView(null, done), CUTIN_LIMIT_SECONDS));
 			ShowGameOver(GetBattleDataReadable(), GetBattleDataWritable());
