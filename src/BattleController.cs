@@ -105,7 +105,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		castleWallMoveDistanceRate = 1f;
 		noDead = true;
 		battlePointList = new List<int>();
-		dataStore = GetComponent<BattleDataStore>();
+		// The scene's store, or one of its own when the scene has none.
+		dataStore = SingletonMonoBehaviour<BattleDataStore>.Instance;
 		if (dataStore == null) dataStore = gameObject.AddComponent<BattleDataStore>();
 	}
 
