@@ -1,0 +1,232 @@
+// Stand-in for the socket.io client (0.9-style frames "type:id:endpoint:data"): events by name with JSON arguments and acks, over a WebSocket to the node.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using SocketIOClient.Messages;
+using UnityEngine;
+using WebSocketSharp;
+
+namespace SocketIOClient
+{
+	public class ErrorEventArgs : EventArgs
+	{
+		public string Message { get; private set; }
+		public Exception Exception { get; private set; }
+
+		public ErrorEventArgs(string message, Exception exception = null)
+		{
+			Message = message;
+			Exception = exception;
+		}
+	}
+
+	public class MessageEventArgs : EventArgs
+	{
+		public IMessage Message { get; private set; }
+
+		public MessageEventArgs(IMessage message) { Message = message; }
+	}
+
+	/// <summary>
+	/// Connects to "{url}/socket.io/1/websocket/{query}". The node answers "1::" once it takes the
+	/// connection (ReadyState is Open from then on), "2::" to each heartbeat, "5:::{event}" for its
+	/// pushes and "6:::{id}+[args]" to an emit that asked for an ack. Handlers and ack callbacks run
+	/// on the socket's thread; the game hands them on to the frame loop itself.
+	/// </summary>
+	public class Client : IDisposable
+	{
+		/// <summary>Time between heartbeats; one left unanswered by the next is a "heartbeat_timeout" error.</summary>
+		public static int HeartBeatMilliseconds = 15000;
+
+		readonly Uri uri;
+		readonly object gate = new object();
+		readonly Dictionary<string, Action<IMessage>> handlers = new Dictionary<string, Action<IMessage>>();
+		readonly Dictionary<int, Action<object>> acks = new Dictionary<int, Action<object>>();
+		WebSocket socket;
+		bool connected, connecting, heartBeatAnswered = true;
+		int lastAckId;
+		Timer heartBeat;
+
+		public event EventHandler<MessageEventArgs> Message;
+		public event EventHandler<ErrorEventArgs> Error;
+		public event EventHandler SocketConnectionClosed;
+		public event EventHandler HeartBeatTimerEvent;
+
+		public Client(string url, string query)
+		{
+			var http = new UriBuilder(url.TrimEnd('/') + "/socket.io/1/websocket/" + query);
+			http.Scheme = http.Scheme == "https" ? "wss" : "ws";
+			uri = http.Uri;
+		}
+
+		public WebSocketState ReadyState
+		{
+			get
+			{
+				if (socket == null) return WebSocketState.Closed;
+				var state = socket.ReadyState;
+				return state == WebSocketState.Open && !connected ? WebSocketState.Connecting : state;
+			}
+		}
+
+		/// <summary>Starts connecting and returns; the frame loop counts the connection as work until the node answers.</summary>
+		public void Connect()
+		{
+			lock (gate) {
+				if (socket != null) return;
+				socket = new WebSocket(uri.ToString());
+				connecting = true;
+			}
+			socket.Log.Output = (data, file) => { };
+			socket.OnMessage += (sender, e) => Receive(e.Data);
+			socket.OnError += (sender, e) => RaiseError(e.Message, e.Exception);
+			socket.OnClose += (sender, e) => Closed();
+			EngineHost.BeginWork();
+			socket.ConnectAsync();
+		}
+
+		public void On(string eventName, Action<IMessage> action)
+		{
+			lock (gate) handlers[eventName] = action;
+		}
+
+		/// <summary>Sends the event; with a callback the node's ack is handed to it as a JsonEncodedEventMessage.</summary>
+		public void Emit(string eventName, object payload, string endPoint, Action<object> callBack)
+		{
+			string id = "";
+			if (callBack != null) {
+				lock (gate) {
+					acks[++lastAckId] = callBack;
+					id = lastAckId + "+";
+				}
+				EngineHost.BeginWork();
+			}
+			if (!Send("5:" + id + ":" + endPoint + ":" + new JsonEncodedEventMessage(eventName, payload).ToJsonString()) && callBack != null) {
+				lock (gate) acks.Remove(lastAckId);
+				EngineHost.EndWork();
+			}
+		}
+
+		public void StartHeartBeat(bool sendNow)
+		{
+			StopHeartBeat();
+			heartBeatAnswered = true;
+			heartBeat = new Timer(_ => HeartBeat(), null, sendNow ? 0 : HeartBeatMilliseconds, HeartBeatMilliseconds);
+		}
+
+		public void StopHeartBeat()
+		{
+			var timer = Interlocked.Exchange(ref heartBeat, null);
+			if (timer != null) timer.Dispose();
+		}
+
+		public void Close()
+		{
+			StopHeartBeat();
+			var s = socket;
+			if (s == null) return;
+			if (s.ReadyState == WebSocketState.Open) Send("0::");
+			s.CloseAsync();
+			Closed();
+		}
+
+		public void Dispose() { Close(); }
+
+		void HeartBeat()
+		{
+			if (!heartBeatAnswered) RaiseError("heartbeat_timeout");
+			heartBeatAnswered = false;
+			Send("2::");
+			if (HeartBeatTimerEvent != null) HeartBeatTimerEvent(this, EventArgs.Empty);
+		}
+
+		bool Send(string frame)
+		{
+			var s = socket;
+			if (s == null || s.ReadyState != WebSocketState.Open) {
+				RaiseError("The socket is not connected.");
+				return false;
+			}
+			s.Send(frame);
+			return true;
+		}
+
+		void Receive(string frame)
+		{
+			string[] parts = frame.Split(new[] { ':' }, 4);
+			try {
+				switch (parts[0]) {
+				case "1":
+					connected = true;
+					StartHeartBeat(false);
+					EndConnecting();
+					break;
+				case "2":
+					heartBeatAnswered = true;
+					break;
+				case "5":
+					var message = new EventMessage(frame, parts[3]);
+					if (Message != null) Message(this, new MessageEventArgs(message));
+					Action<IMessage> handler;
+					lock (gate) handlers.TryGetValue(message.Json.name ?? "", out handler);
+					if (handler != null) handler(message);
+					break;
+				case "6":
+					int plus = parts[3].IndexOf('+');
+					int id = int.Parse(plus < 0 ? parts[3] : parts[3].Substring(0, plus));
+					Action<object> callBack;
+					lock (gate) {
+						if (acks.TryGetValue(id, out callBack)) acks.Remove(id);
+					}
+					if (callBack == null) break;
+					try {
+						callBack(JsonEncodedEventMessage.ParseArgs(plus < 0 ? "[]" : parts[3].Substring(plus + 1)));
+					} finally {
+						EngineHost.EndWork();
+					}
+					break;
+				case "7":
+					RaiseError(parts.Length > 3 ? parts[3] : frame);
+					break;
+				case "0":
+					socket.CloseAsync();
+					break;
+				}
+			} catch (Exception e) {
+				RaiseError("An exception has occurred while receiving a message", e);
+			}
+		}
+
+		void RaiseError(string message, Exception exception = null)
+		{
+			if (Error != null) Error(this, new ErrorEventArgs(message, exception));
+			if (socket != null && socket.ReadyState != WebSocketState.Open && socket.ReadyState != WebSocketState.Connecting) EndConnecting();
+		}
+
+		/// <summary>The connection is over: the work it counted ends, acks still awaited are dropped.</summary>
+		void Closed()
+		{
+			bool wasConnected;
+			int pending;
+			lock (gate) {
+				wasConnected = connected || connecting;
+				connected = false;
+				pending = acks.Count;
+				acks.Clear();
+			}
+			StopHeartBeat();
+			EndConnecting();
+			for (int i = 0; i < pending; i++) EngineHost.EndWork();
+			if (wasConnected && SocketConnectionClosed != null) SocketConnectionClosed(this, EventArgs.Empty);
+		}
+
+		void EndConnecting()
+		{
+			lock (gate) {
+				if (!connecting) return;
+				connecting = false;
+			}
+			EngineHost.EndWork();
+		}
+	}
+}
