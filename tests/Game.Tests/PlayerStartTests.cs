@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using GamePlayer;
+using UnityEngine;
+using Xunit;
+
+// The start job through the player's scene table: a new install shows the title, its start button
+// signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
+[Collection("Engine")]
+public class PlayerStartTests : IDisposable
+{
+	readonly Microsoft.AspNetCore.Builder.WebApplication server;
+	readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
+	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+
+	public PlayerStartTests()
+	{
+		server = GameServerStub.GameServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
+		server.StartAsync().GetAwaiter().GetResult();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		EngineHost.Reset();
+	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
+		server.StopAsync().GetAwaiter().GetResult();
+		try { Directory.Delete(dataDir, true); } catch (IOException) { }
+	}
+
+	[Fact]
+	public void NewInstallSignsInFromTheTitleAndMeetsTheAgreementDialog()
+	{
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Equal("Title", Application.loadedLevelName);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TitleMainView>());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<AgreementDialog>());
+
+		Player.Tap("TitleMainView.OnClickOnlineStartButton");
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+
+		Assert.True(GameController.Instance.isSignIn);
+		Assert.Equal(TutorialManager.TutorialState.CHECK_POINT_0, GameController.Instance.user.tutorialState);
+		Assert.Equal("Title", Application.loadedLevelName);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<AgreementDialog>());
+	}
+}
