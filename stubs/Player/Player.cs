@@ -15,12 +15,30 @@ namespace GamePlayer
 		// Frames the scene must stay quiet before it counts as idle, so polling loops and timers settle.
 		public static int SettleFrames = 60;
 
+		// Asset bundles whose main asset is one of the game's data objects, served as JSON (bundle name -> type).
+		public static readonly Dictionary<string, string> DataBundles = new Dictionary<string, string>
+		{
+			["versions"] = "AssetBundleVersion",
+		};
+
 		// Registers the scene table and loads the first scene (it is built at the end of the next frame).
 		public static void Start()
 		{
 			Placeholders.Clear();
 			EngineHost.SceneLoader = Scenes.Build;
+			AssetBundle.MainAssetLoader = DataAsset;
 			Application.LoadLevel(FirstScene);
+		}
+
+		static Object DataAsset(AssetBundle bundle)
+		{
+			string typeName;
+			var type = DataBundles.TryGetValue(bundle.name, out typeName) ? Placeholders.GameType(typeName) : null;
+			if (type == null) return null;
+			var asset = ScriptableObject.CreateInstance(type);
+			asset.name = bundle.name;
+			Newtonsoft.Json.JsonConvert.PopulateObject(System.Text.Encoding.UTF8.GetString(bundle.bytes), asset);
+			return asset;
 		}
 
 		// Runs frames until nothing is pending for SettleFrames frames in a row; false when maxFrames ran out first.

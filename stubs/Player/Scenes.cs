@@ -151,6 +151,12 @@ namespace GamePlayer
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
 			["TipsContainer.tips"] = new[] { "" },
+			["UIDB.uis"] = new[]
+			{
+				"Tutorial_01=TutorialSlideShowView", "Tutorial_02=TutorialAreaSelectView", "Tutorial_03=TutorialPrefectureSelectView",
+				"Tutorial_04=TutorialLeaderSelectView", "Tutorial_05=TutorialSlideShowView", "Tutorial_06=TutorialSlideShowView",
+				"Tutorial_07=TutorialSlideShowView",
+			},
 			["MenuHomeView.characterNameBgColor"] = new[] { "", "", "", "", "", "", "", "" },
 		};
 
