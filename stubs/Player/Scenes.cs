@@ -144,6 +144,26 @@ namespace GamePlayer
 			["hittableFilter"] = "LeaderSkillHittableFilter",
 			["leaderSkillDetailPrefab"] = "MenuLeaderSkillDialog",
 			["BattleSceneGUIController.leaderSkillDetailPrefab"] = "LeaderSkillDetailView",
+			["gameOverViewPrefab"] = "BattleEndView",
+			["stepClearViewPrefab"] = "BattleEndView",
+			["interruptViewPrefab"] = "BattleEndView",
+			["faintCuntinViewPrefab"] = "NewCutinView",
+			["reviveCuntinViewPrefab"] = "NewCutinView",
+			["retreatCuntinViewPrefab"] = "NewCutinView",
+			["ownColumnPrefab"] = "BattleActionColumn",
+			["enemyColumnPrefab"] = "BattleActionColumn",
+			["characterIconslotPrefab"] = "CharacterIconSlot",
+			["characterIconPrefab"] = "CharacterIconSlot",
+			["loginNextDayBonusPrefab"] = "LoginNextDayBonusItem",
+			["entryReceptionItemPrefab"] = "EntryReceptionItemView",
+			["FormStepItemController.itemPrefab"] = "BattleStepItemViewController",
+			["matchBattleResultPlayerItemPrefab"] = "MatchBattleResultUserItem",
+			["matchBattleResultEnemyItemPrefab"] = "MatchBattleResultUserItem",
+			["systemSettingContentPrefab"] = "SystemSettingContents",
+			["footerIconSlotPrefab"] = "FooterIconSlotController",
+			["leaderConfirmViewPrefab"] = "TutorialLeaderConfirmView",
+			["messageViewPrefab"] = "UserDisconnectMessageView",
+			["debugWindowPrefab"] = "UIDebugWindowController",
 		};
 
 		// Arrays the inspector fills that the code looks entries up in ("Class.field" -> entries, "name=View" or "View").
@@ -167,7 +187,7 @@ namespace GamePlayer
 			["*Dialog.viewColliderMode"] = "CollisionCover",
 		};
 
-		// What a placeholder of these components carries besides them, as the scene's object would.
+		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
 		public static readonly Dictionary<string, string[]> Extras = new Dictionary<string, string[]>
 		{
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
@@ -176,6 +196,9 @@ namespace GamePlayer
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
 			["IconSlot"] = new[] { "UISprite" },
+			["ShooterArrow"] = new[] { "Animator" },
+			["ShooterStartPoint"] = new[] { "Animator" },
+			["ComboGauge.contents"] = new[] { "UISprite" },
 		};
 
 		// Builds the named scene's roots: inactive while their fields are filled, then woken in order.
