@@ -191,11 +191,12 @@ namespace GamePlayer
 		public static readonly Dictionary<string, string[]> Extras = new Dictionary<string, string[]>
 		{
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
+			["ViewController"] = new[] { "UIWidget" },
 			["BaseView"] = new[] { "UIPanel" },
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
-			["IconSlot"] = new[] { "UISprite" },
+			["CharacterIconSlot"] = new[] { "BoxCollider" },
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
