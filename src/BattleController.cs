@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 
 /// <summary>
@@ -20,6 +21,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	const float GAME_START_VIEW_SECONDS = 2f;
 	const float COMPUTER_THINK_SECONDS = 0.5f;
 	const float SELECT_TIME_LIMIT_SECONDS = 30f;
+	const float WAIT_OTHER_PLAYER_SECONDS = 60f;
 
 	[SerializeField] private BattleSceneGUIController guiController;
 	[SerializeField] private ShooterController _shooter;
@@ -66,6 +68,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	private bool countdownStarted;
 	private float timeLimit;
 	private bool battleEnded;
+	private ReasonTypeId lastEndReason;
 
 	#region Accessors
 	public Battle.State state
@@ -74,7 +77,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		private set
 		{
 			battle.state = value;
-			guiController.UpdateViewOnStateChanged();
+			// The GUI is set up within the first step's start, so it follows the states after it.
+			if (value != Battle.State.StartStep) guiController.UpdateViewOnStateChanged();
 		}
 	}
 
@@ -101,7 +105,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		castleWallMoveDistanceRate = 1f;
 		noDead = true;
 		battlePointList = new List<int>();
-		dataStore = GetComponent<BattleDataStore>();
+		// The scene's store, or one of its own when the scene has none.
+		dataStore = SingletonMonoBehaviour<BattleDataStore>.Instance;
 		if (dataStore == null) dataStore = gameObject.AddComponent<BattleDataStore>();
 	}
 
@@ -161,6 +166,10 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		// A restarted battle goes on from the saved turn of the saved step.
 		int currentTurn = battle.setting.restart ? readable.GetSharedData().currentTurn : 0;
 		yield return StartCoroutine(StepRoutine(currentTurn));
+		if (battle.setting.IsMultiPlay())
+		{
+			yield return StartCoroutine(WaitOtherPlayersRoutine(CommonTimingSync.Kind.StartingGate));
+		}
 
 		if (TutorialManager.Instance != null && TutorialManager.Instance.inMainTutorial)
 		{
@@ -187,9 +196,11 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		runningUnitSkills = 0;
 		yield return StartCoroutine(new BattleControllerStepInitialization(this, CurrentMapSetting(), currentTurn).Execute(guiController));
 
-		if (currentTurn == 0)
+		// A step restarted from the resume data already has its log.
+		var logController = SingletonMonoBehaviour<BattleLogController>.Instance;
+		if (logController.GetStageLog().stepLogList.Count <= battle.currentStepIndex)
 		{
-			SingletonMonoBehaviour<BattleLogController>.Instance.OnStepStart(currentMstStageStep.id);
+			logController.OnStepStart(currentMstStageStep.id);
 		}
 		if (BgmManager.instance != null && !string.IsNullOrEmpty(currentMstStageStep.bgm_name))
 		{
@@ -207,7 +218,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		unit.onHeal = OnUnitHeal;
 		unit.onCollision = OnUnitCollision;
 		unit.onPartyHit = OnUnitCollision;
-		unit.unitControllerEvent.Subscribe(OnUnitControllerEvent).AddTo(unit.gameObject);
+		unit.unitControllerEvent.Subscribe(OnUnitControllerEvent).AddTo(disposables);
 	}
 
 	/// <summary>
@@ -215,16 +226,15 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	/// </summary>
 	public void BindGimmicks()
 	{
-		var bound = new List<GimmickController>(battle.fieldObjects);
-		var gimmicks = currentMapInfo.GetComponentsInChildren<GimmickController>();
-		foreach (var gimmick in gimmicks)
+		var gimmicks = new List<GimmickController>(battle.fieldObjects);
+		foreach (var gimmick in currentMapInfo.FindUnmanagedGimmicks(battle.fieldObjects))
 		{
-			if (bound.Contains(gimmick)) continue;
 			gimmick.onBreaked = OnFieldObjectBreak;
 			gimmick.onDamaged = OnFieldObjectDamaged;
 			if (gimmick.statusView == null) guiController.AddStatusView(gimmick);
+			gimmicks.Add(gimmick);
 		}
-		battle.fieldObjects = gimmicks;
+		battle.fieldObjects = gimmicks.ToArray();
 	}
 
 	public GimmickController[] GetAllGimmicks()
@@ -247,6 +257,50 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		}).AddTo(disposables);
 		reporter.SelectTimeUpSyncAsObservable.WhereSameStepTurnContinue(this).Subscribe(_ => OnSelectTimeUp()).AddTo(disposables);
 		reporter.InterruptSyncAsObservable.WhereSameStepTurnContinue(this).Subscribe(OnInterruptSync).AddTo(disposables);
+		reporter.UserLeftSyncAsObservable.Subscribe(sync => OnUserLeft(sync.leftUserId)).AddTo(disposables);
+	}
+
+	/// <summary>
+	/// マルチ: every player reports reaching the point, and play goes on once all connected players
+	/// have (or after the wait's limit).
+	/// </summary>
+	private IEnumerator WaitOtherPlayersRoutine(CommonTimingSync.Kind kind)
+	{
+		state = Battle.State.WaitOtherPlayer;
+		var arrived = new HashSet<int>();
+		arrived.Add(SingletonMonoBehaviour<GameController>.Instance.user.id);
+		var subscription = liveBattleReporter.CommonTimingSyncAsObservable.Where(sync => sync.kind == kind).Subscribe(sync => arrived.Add(sync.userId));
+		var view = guiController.ShowWaitOtherPlayerView();
+		liveBattleReporter.BroadcastCommonTimingSync(kind);
+		float end = Time.time + WAIT_OTHER_PLAYER_SECONDS;
+		while (Time.time < end && battle.GetAllRealUsers().Any(user => !user.disconnected && !arrived.Contains(user.id)))
+		{
+			yield return null;
+		}
+		subscription.Dispose();
+		view.Remove();
+	}
+
+	/// <summary>
+	/// A player left: the units pass to the side's other players. A side with nobody left loses.
+	/// </summary>
+	private void OnUserLeft(int userId)
+	{
+		foreach (var party in new[] { battle.match.former, battle.match.latter })
+		{
+			var user = party.users.Find(u => u.id == userId && !u.disconnected);
+			if (user == null) continue;
+			if (party.GetConnectingUsers().Count() > 1)
+			{
+				party.DisconnectUserAndReallocateUnits(userId);
+				continue;
+			}
+			user.Disconnect();
+			if (!battleEnded && user.isRealPlayer)
+			{
+				EndStep(party != battle.match.GetOwnParty(), ReasonTypeId.Disconnected);
+			}
+		}
 	}
 	#endregion
 
@@ -276,7 +330,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 				yield break;
 			}
 			unit.Revive(false);
-			yield return guiController.ShowReviveCutinView(unit);
+			yield return StartCoroutine(WaitCoroutine(guiController.ShowReviveCutinView(unit), CUTIN_LIMIT_SECONDS));
 		}
 
 		yield return StartCoroutine(WaitCallback(done => guiController.ShowChangeSideView(unit, done), CUTIN_LIMIT_SECONDS));
@@ -373,7 +427,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		{
 			if (unit.unit.status.isWillStun)
 			{
-				yield return guiController.ShowFaintCutinView(unit);
+				yield return StartCoroutine(WaitCoroutine(guiController.ShowFaintCutinView(unit), CUTIN_LIMIT_SECONDS));
 				unit.OnEndStunCutin();
 				guiController.UpdateFaintStatusOnFooterCharacter(unit);
 				if (!unit.isEnemy) noDead = false;
@@ -385,7 +439,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			}
 			else if (unit.unit.status.isWillRetreat)
 			{
-				yield return guiController.ShowRetreatCutinView(unit);
+				yield return StartCoroutine(WaitCoroutine(guiController.ShowRetreatCutinView(unit), CUTIN_LIMIT_SECONDS));
 				unit.OnEndRetreatCutin();
 				if (!unit.isEnemy) noDead = false;
 			}
@@ -511,6 +565,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	{
 		shooter.SwitchControllable(false);
 		countdownStarted = false;
+		lastEndReason = reason;
 		if (!ownWin)
 		{
 			StartCoroutine(GameOverRoutine(reason));
@@ -539,7 +594,14 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	private IEnumerator GameClearRoutine(ReasonTypeId reason)
 	{
 		state = Battle.State.GameClear;
-		yield return StartCoroutine(WaitCallback(done => guiController.ShowGameClearView(null, done), CUTIN_LIMIT_SECONDS));
+		if (IsVsCPU())
+		{
+			yield return StartCoroutine(WaitCallback(done => guiController.ShowGameClearView(null, done), CUTIN_LIMIT_SECONDS));
+		}
+		else
+		{
+			yield return StartCoroutine(WaitCallback(done => guiController.ShowMatchWinView(done), CUTIN_LIMIT_SECONDS));
+		}
 		AddStepBattlePoint();
 		ReportEnd(true, reason);
 	}
@@ -548,7 +610,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	{
 		state = Battle.State.GameOver;
 		SingletonMonoBehaviour<BattleLogController>.Instance.OnGameover(maxTurn - remainTurn);
-		if (!battle.setting.IsMultiPlay() || battle.setting.multiPlayMode == MultiPlayController.Mode.VsCpu)
+		if (IsVsCPU())
 		{
 			yield return StartCoroutine(WaitCallback(done => guiController.ShowGameOverView(null, done), CUTIN_LIMIT_SECONDS));
 			ShowGameOver(GetBattleDataReadable(), GetBattleDataWritable());
@@ -608,6 +670,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		}
 		var castle = battle.GetOwnCastle();
 		castle.castle.hp = castle.castle.maxHp;
+		// The turn that lost goes on to the next unit; after a turn-over the next unit is in front.
+		if (lastEndReason != ReasonTypeId.TurnOver) battle.turnFocus.Next();
 		remainTurn = maxTurn;
 		isOwnSideUnitWipeOut = false;
 		guiController.UpdateViewAfterAttack();
@@ -671,6 +735,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			return;
 		}
 		var multiPlay = SingletonMonoBehaviour<MultiPlayController>.Instance;
+		state = Battle.State.MultiBattleEnd;
 		switch (setting.multiPlayMode)
 		{
 		case MultiPlayController.Mode.VsCpu:
@@ -680,7 +745,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			multiPlay.EndBattle_VsMultiPlayers(ownWin, reason, maxTurn - remainTurn, log, ownUnits, result => ToResult(new BattleResult(battle, result)));
 			break;
 		case MultiPlayController.Mode.VsFriend:
-			multiPlay.EndBattle_VsFriend(ownWin, reason, maxTurn - remainTurn, log, ownUnits, _ => ToResult(new BattleResult(battle)));
+			multiPlay.EndBattle_VsFriend(ownWin, reason, maxTurn - remainTurn, log, ownUnits, () => ToResult(new BattleResult(battle)));
 			break;
 		}
 	}
@@ -1135,6 +1200,26 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		return result;
 	}
 	#endregion
+
+	/// <summary>
+	/// Waits for a cut-in's coroutine, or until the limit has passed.
+	/// </summary>
+	private IEnumerator WaitCoroutine(Coroutine coroutine, float limitSeconds)
+	{
+		bool done = false;
+		StartCoroutine(WaitThen(coroutine, () => done = true));
+		float end = Time.time + limitSeconds;
+		while (!done && Time.time < end)
+		{
+			yield return null;
+		}
+	}
+
+	private IEnumerator WaitThen(Coroutine coroutine, Action then)
+	{
+		yield return coroutine;
+		then();
+	}
 
 	/// <summary>
 	/// Runs a view that reports its end through a callback, going on when it does or when the
