@@ -47,6 +47,8 @@ namespace GameServerStub
 
             var app = builder.Build();
             var gate = new SemaphoreSlim(1, 1);
+            // Every answer names the master data's version, which the game compares with the one it loaded.
+            string masterVersion = JsonDocument.Parse(store.Data.Text("MasterVersions")).RootElement.GetProperty("master_version").ToString();
 
             // The client sends some paths with a double slash ("/own//{id}"), and some with a trailing
             // one: routing sees them collapsed, the signature check the path as it was sent.
@@ -69,6 +71,7 @@ namespace GameServerStub
                         ctx.Items["body"] = ms.ToArray();
                     }
                     ctx.Request.Body.Position = 0;
+                    ctx.Response.Headers["X-Master-Version"] = masterVersion;
                     if (!store.Admit(ctx)) {
                         ctx.Response.StatusCode = 401;
                         await ctx.Response.WriteAsync("{\"error\":{\"message\":\"unauthorized\"}}");
