@@ -64,17 +64,6 @@ public class ServerTests : IDisposable
 	}
 
 	[Fact]
-	public void NewDeviceGetsAnAccountAtTheFirstCheckPoint()
-	{
-		SignIn();
-		var user = Show();
-		Assert.True(user.id > 0);
-		Assert.Equal(TutorialManager.TutorialState.CHECK_POINT_0, user.tutorialState);
-		Assert.False(user.finishedMainTutorialFlow);
-		Assert.Empty(Characters());
-	}
-
-	[Fact]
 	public void DrawAddsItsCharacterAndSpendsItsDiamonds()
 	{
 		SignIn();
@@ -110,5 +99,26 @@ public class ServerTests : IDisposable
 		}
 		Assert.Empty(Characters());
 		Assert.Equal(diamonds, Show().totalDiamond);
+	}
+
+	// Issues "The stand-in game server" and "GameController and the flow types": a new device signs in
+	// through the game's own sign-in, as the title starts it.
+	[Fact]
+	public void SignInEndsAtTheFirstCheckPointWithMasterDataAndTellsAChangedMasterVersion()
+	{
+		var game = new GameObject("GameController").AddComponent<GameController>();
+		game.SignIn();
+		Wait(() => game.isSignIn);
+		Assert.Equal(TutorialManager.TutorialState.CHECK_POINT_0, game.user.tutorialState);
+		Assert.Equal(1, Mst.Instance.GetMasterVersion());
+		Assert.NotEmpty(Mst.Instance.mstStages);
+
+		BestHTTP.HTTPResponse response = null;
+		Net.HTTP.Get("/api/users/own", onSuccess: http => { response = http.response; return true; });
+		Wait(() => response != null);
+		Assert.False(GameController.IsUpdateMasterVersion(response, "/api/users/own"));
+		response.Headers["X-Master-Version"] = new System.Collections.Generic.List<string> { "2" };
+		Assert.True(GameController.IsUpdateMasterVersion(response, "/api/users/own"));
+		Assert.False(GameController.IsUpdateMasterVersion(response, "/api/mst_constants"));
 	}
 }
