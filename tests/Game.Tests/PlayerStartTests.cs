@@ -20,6 +20,8 @@ public class PlayerStartTests : IDisposable
 		server = GameServerStub.GameServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
 		server.StartAsync().GetAwaiter().GetResult();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
+		// The HTTP layer reads the setting once per process; another test may have read it first.
+		Net.HTTP.BaseUrl = server.Urls.First();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineHost.Reset();
 	}
