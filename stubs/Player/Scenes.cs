@@ -54,6 +54,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "GachaController" },
 				new[] { "GachaSceneGUIController" },
+				new[] { "TutorialManager" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 			},
@@ -61,6 +62,7 @@ namespace GamePlayer
 			{
 				new[] { "BattleController" },
 				new[] { "BattleSceneGUIController" },
+				new[] { "TutorialManager" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "SharedPrefabBattle" },
@@ -76,6 +78,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "BattleResultController" },
 				new[] { "ResultSceneGUIController" },
+				new[] { "TutorialManager" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 			},
@@ -171,6 +174,8 @@ namespace GamePlayer
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
 			["TipsContainer.tips"] = new[] { "" },
+			["SharedPrefabBattle.auras"] = Numbered("Aura", 12),
+			["SharedPrefabBattle.perticles"] = Numbered("Particle", 12),
 			["UIDB.uis"] = new[]
 			{
 				"Tutorial_01=TutorialSlideShowView", "Tutorial_02=TutorialAreaSelectView", "Tutorial_03=TutorialPrefectureSelectView",
@@ -201,6 +206,14 @@ namespace GamePlayer
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
 		};
+
+		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
+		static string[] Numbered(string name, int count)
+		{
+			var names = new string[count];
+			for (int i = 0; i < count; i++) names[i] = name + (i + 1);
+			return names;
+		}
 
 		// Builds the named scene's roots: inactive while their fields are filled, then woken in order.
 		public static void Build(string scene)
