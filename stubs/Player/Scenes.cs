@@ -174,6 +174,7 @@ namespace GamePlayer
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
 			["TipsContainer.tips"] = new[] { "" },
+			["PrefectureRankCutInView.rankBackgroundTextures"] = Numbered("RankBackground", 4),
 			["SharedPrefabBattle.auras"] = Numbered("Aura", 12),
 			["SharedPrefabBattle.perticles"] = Numbered("Particle", 12),
 			["UIDB.uis"] = new[]
