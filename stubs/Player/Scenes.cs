@@ -103,6 +103,7 @@ namespace GamePlayer
 		public static readonly Dictionary<string, string> Views = new Dictionary<string, string>
 		{
 			["titleViewPrefab"] = "TitleMainView",
+			["otherMenuViewPrefab"] = "OtherMenuDialog",
 			["connectionWaitViewPrefab"] = "OperationLockView",
 			["mailLinkViewPrefab"] = "MailLinkMainView",
 			["userDataInheritDialogPrefab"] = "DataTakeoverDialog",
@@ -147,6 +148,11 @@ namespace GamePlayer
 			["hittableFilter"] = "LeaderSkillHittableFilter",
 			["leaderSkillDetailPrefab"] = "MenuLeaderSkillDialog",
 			["BattleSceneGUIController.leaderSkillDetailPrefab"] = "LeaderSkillDetailView",
+			["turnCutinViewPrefab"] = "NewCutinView",
+			["faintViewPrefab"] = "FollowView",
+			["CharacterListController.iconSlotPrefab"] = "CharacterIconSlot",
+			["QuestResultView.iconSlotPrefab"] = "CharacterIconSlot",
+			["TutorialGachaView.gachaItemViewPrefab"] = "TutorialGachaItemView",
 			["gameOverViewPrefab"] = "BattleEndView",
 			["stepClearViewPrefab"] = "BattleEndView",
 			["interruptViewPrefab"] = "BattleEndView",
