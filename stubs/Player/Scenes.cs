@@ -149,6 +149,8 @@ namespace GamePlayer
 			["leaderSkillDetailPrefab"] = "MenuLeaderSkillDialog",
 			["BattleSceneGUIController.leaderSkillDetailPrefab"] = "LeaderSkillDetailView",
 			["turnCutinViewPrefab"] = "NewCutinView",
+			["TutorialPrefectureSelectView.prefectureButtonPrefab"] = "TutorialPrefectureButton",
+			["guideLinePrefab"] = "LineRenderer",
 			["faintViewPrefab"] = "FollowView",
 			["CharacterListController.iconSlotPrefab"] = "CharacterIconSlot",
 			["QuestResultView.iconSlotPrefab"] = "CharacterIconSlot",
