@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -48,12 +47,7 @@ namespace GamePlayer
 			for (int i = 0; i < maxFrames; i++)
 			{
 				EngineHost.Frame();
-				if (Busy() != null)
-				{
-					quiet = 0;
-					// Work on other threads (HTTP, sockets) runs in real time: let it, rather than spin game time ahead.
-					if (!EngineHost.Idle) Thread.Sleep(1);
-				}
+				if (Busy() != null) quiet = 0;
 				else if (++quiet >= SettleFrames) return true;
 			}
 			return false;
