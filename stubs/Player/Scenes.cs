@@ -191,7 +191,7 @@ namespace GamePlayer
 				"Tutorial_04=TutorialLeaderSelectView", "Tutorial_05=TutorialSlideShowView", "Tutorial_06=TutorialSlideShowView",
 				"Tutorial_07=TutorialSlideShowView",
 			},
-			["MenuHomeView.characterNameBgColor"] = new[] { "", "", "", "", "", "", "", "" },
+			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
