@@ -10,6 +10,7 @@ public static class BundleInfo
 {
 	private const string UdidFile = "udid.txt";
 	private static string udid;
+	private static string udidPath;
 
 	public static string Identifier {
 		get { return "com.example.game"; }
@@ -21,8 +22,11 @@ public static class BundleInfo
 
 	public static string Udid {
 		get {
-			if (udid == null) {
-				string path = Path.Combine(EngineHost.DataPath, UdidFile);
+			// Read again when the data folder changes (another device's data, as in tests).
+			string path = Path.Combine(EngineHost.DataPath, UdidFile);
+			if (udid == null || path != udidPath) {
+				udidPath = path;
+				udid = null;
 				if (File.Exists(path)) {
 					udid = File.ReadAllText(path).Trim();
 				}

@@ -104,6 +104,7 @@ namespace GamePlayer
 		{
 			["titleViewPrefab"] = "TitleMainView",
 			["otherMenuViewPrefab"] = "OtherMenuDialog",
+			["InfiniteScrollBase._prefab"] = "FriendButton",
 			["connectionWaitViewPrefab"] = "OperationLockView",
 			["mailLinkViewPrefab"] = "MailLinkMainView",
 			["userDataInheritDialogPrefab"] = "DataTakeoverDialog",
@@ -192,6 +193,10 @@ namespace GamePlayer
 				"Tutorial_07=TutorialSlideShowView",
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
+			["StageButton.iconSprites"] = Numbered("Icon", 3),
+			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
+			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
 		};
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
@@ -214,6 +219,7 @@ namespace GamePlayer
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).

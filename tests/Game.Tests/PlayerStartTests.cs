@@ -5,17 +5,15 @@ using GamePlayer;
 using UnityEngine;
 using Xunit;
 
-// The start job through the player's scene table: a new install shows the title, its start button
-// signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
-[Collection("Engine")]
-public class PlayerStartTests : IDisposable
+// The in-process server on a free loopback port and a fresh data folder, for the tests that run the player.
+sealed class PlayerSession : IDisposable
 {
-	readonly Microsoft.AspNetCore.Builder.WebApplication server;
+	internal readonly Microsoft.AspNetCore.Builder.WebApplication server;
 	readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
-	public PlayerStartTests()
+	internal PlayerSession()
 	{
 		server = GameServerStub.GameServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
 		server.StartAsync().GetAwaiter().GetResult();
@@ -26,6 +24,30 @@ public class PlayerStartTests : IDisposable
 		EngineHost.Reset();
 	}
 
+	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
+	// and signs in to the menu's home view, closing the dialogs of the day's first login.
+	internal void StartAtHome(string vendorId)
+	{
+		Directory.CreateDirectory(dataDir);
+		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Tap("TitleMainView.OnClickOnlineStartButton");
+		foreach (var close in new[] { "LoginSheetDialog.Remove", "CampaignLoginSheetDialog.Remove", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" })
+			if (UnityEngine.Object.FindObjectOfType(Placeholders.GameType(close.Split('.')[0])) != null) Tap(close);
+		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
+	}
+
+	// Taps each handler in turn, waiting for the scene to settle after each.
+	internal static void Tap(params string[] taps)
+	{
+		foreach (var tap in taps)
+		{
+			Player.Tap(tap);
+			Assert.True(Player.RunUntilIdle(), tap + ": " + Player.Busy());
+		}
+	}
+
 	public void Dispose()
 	{
 		EngineHost.Reset();
@@ -34,6 +56,16 @@ public class PlayerStartTests : IDisposable
 		server.StopAsync().GetAwaiter().GetResult();
 		try { Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
+}
+
+// The start job through the player's scene table: a new install shows the title, its start button
+// signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
+[Collection("Engine")]
+public class PlayerStartTests : IDisposable
+{
+	readonly PlayerSession session = new PlayerSession();
+
+	public void Dispose() { session.Dispose(); }
 
 	[Fact]
 	public void NewInstallSignsInFromTheTitleAndMeetsTheAgreementDialog()
