@@ -59,6 +59,7 @@ namespace GameServerStub
                 ctx.Request.Path = path;
                 await next();
             });
+            Node.Use(app, store);
             app.UseRouting();
             app.Use(async (ctx, next) => {
                 await gate.WaitAsync();
@@ -86,6 +87,7 @@ namespace GameServerStub
             RoutesRanking.Map(app, store);
             RoutesBattle.Map(app, store);
             RoutesWeb.Map(app, store);
+            RoutesRooms.Map(app, store);
             return app;
         }
     }
