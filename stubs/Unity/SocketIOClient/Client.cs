@@ -1,10 +1,13 @@
-// Stand-in for the socket.io client (0.9-style frames "type:id:endpoint:data"): events by name with JSON arguments and acks, over a WebSocket to the node.
+// Stand-in for the socket.io client (0.9-style frames "type:id:endpoint:data"): events by name with JSON arguments and acks, over .NET's ClientWebSocket to the node.
 using System;
 using System.Collections.Generic;
+using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using SocketIOClient.Messages;
 using UnityEngine;
-using WebSocketSharp;
+using WebSocketState = WebSocketSharp.WebSocketState;
 
 namespace SocketIOClient
 {
@@ -31,7 +34,9 @@ namespace SocketIOClient
 	/// Connects to "{url}/socket.io/1/websocket/{query}". The node answers "1::" once it takes the
 	/// connection (ReadyState is Open from then on), "2::" to each heartbeat, "5:::{event}" for its
 	/// pushes and "6:::{id}+[args]" to an emit that asked for an ack. Handlers and ack callbacks run
-	/// on the socket's thread; the game hands them on to the frame loop itself.
+	/// on the socket's thread; the game hands them on to the frame loop itself. (websocket-sharp, whose
+	/// WebSocketState the game reads, cannot carry the transport on .NET: it dispatches a message that
+	/// comes with the handshake through Delegate.BeginInvoke, which .NET does not support.)
 	/// </summary>
 	public class Client : IDisposable
 	{
@@ -42,7 +47,8 @@ namespace SocketIOClient
 		readonly object gate = new object();
 		readonly Dictionary<string, Action<IMessage>> handlers = new Dictionary<string, Action<IMessage>>();
 		readonly Dictionary<int, Action<object>> acks = new Dictionary<int, Action<object>>();
-		WebSocket socket;
+		ClientWebSocket socket;
+		readonly object sending = new object();
 		bool connected, connecting, heartBeatAnswered = true;
 		int lastAckId;
 		Timer heartBeat;
@@ -64,8 +70,14 @@ namespace SocketIOClient
 			get
 			{
 				if (socket == null) return WebSocketState.Closed;
-				var state = socket.ReadyState;
-				return state == WebSocketState.Open && !connected ? WebSocketState.Connecting : state;
+				switch (socket.State) {
+				case System.Net.WebSockets.WebSocketState.Open: return connected ? WebSocketState.Open : WebSocketState.Connecting;
+				case System.Net.WebSockets.WebSocketState.None:
+				case System.Net.WebSockets.WebSocketState.Connecting: return WebSocketState.Connecting;
+				case System.Net.WebSockets.WebSocketState.CloseSent:
+				case System.Net.WebSockets.WebSocketState.CloseReceived: return WebSocketState.Closing;
+				default: return WebSocketState.Closed;
+				}
 			}
 		}
 
@@ -74,15 +86,29 @@ namespace SocketIOClient
 		{
 			lock (gate) {
 				if (socket != null) return;
-				socket = new WebSocket(uri.ToString());
+				socket = new ClientWebSocket();
 				connecting = true;
 			}
-			socket.Log.Output = (data, file) => { };
-			socket.OnMessage += (sender, e) => Receive(e.Data);
-			socket.OnError += (sender, e) => RaiseError(e.Message, e.Exception);
-			socket.OnClose += (sender, e) => Closed();
 			EngineHost.BeginWork();
-			socket.ConnectAsync();
+			var s = socket;
+			Task.Run(async () => {
+				try {
+					await s.ConnectAsync(uri, CancellationToken.None);
+					var buffer = new byte[8192];
+					var text = new System.IO.MemoryStream();
+					while (s.State == System.Net.WebSockets.WebSocketState.Open) {
+						var r = await s.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+						if (r.MessageType == WebSocketMessageType.Close) break;
+						text.Write(buffer, 0, r.Count);
+						if (!r.EndOfMessage) continue;
+						Receive(Encoding.UTF8.GetString(text.ToArray()));
+						text.SetLength(0);
+					}
+				} catch (Exception e) {
+					if (s.State != System.Net.WebSockets.WebSocketState.Aborted) RaiseError(e.Message, e);
+				}
+				Closed();
+			});
 		}
 
 		public void On(string eventName, Action<IMessage> action)
@@ -93,16 +119,13 @@ namespace SocketIOClient
 		/// <summary>Sends the event; with a callback the node's ack is handed to it as a JsonEncodedEventMessage.</summary>
 		public void Emit(string eventName, object payload, string endPoint, Action<object> callBack)
 		{
-			string id = "";
+			int n = 0;
 			if (callBack != null) {
-				lock (gate) {
-					acks[++lastAckId] = callBack;
-					id = lastAckId + "+";
-				}
+				lock (gate) acks[n = ++lastAckId] = callBack;
 				EngineHost.BeginWork();
 			}
-			if (!Send("5:" + id + ":" + endPoint + ":" + new JsonEncodedEventMessage(eventName, payload).ToJsonString()) && callBack != null) {
-				lock (gate) acks.Remove(lastAckId);
+			if (!Send("5:" + (n > 0 ? n + "+" : "") + ":" + endPoint + ":" + new JsonEncodedEventMessage(eventName, payload).ToJsonString()) && n > 0) {
+				lock (gate) acks.Remove(n);
 				EngineHost.EndWork();
 			}
 		}
@@ -125,8 +148,10 @@ namespace SocketIOClient
 			StopHeartBeat();
 			var s = socket;
 			if (s == null) return;
-			if (s.ReadyState == WebSocketState.Open) Send("0::");
-			s.CloseAsync();
+			if (s.State == System.Net.WebSockets.WebSocketState.Open) {
+				Send("0::");
+				s.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).ContinueWith(t => s.Abort());
+			}
 			Closed();
 		}
 
@@ -143,12 +168,13 @@ namespace SocketIOClient
 		bool Send(string frame)
 		{
 			var s = socket;
-			if (s == null || s.ReadyState != WebSocketState.Open) {
-				RaiseError("The socket is not connected.");
+			try {
+				lock (sending) s.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(frame)), WebSocketMessageType.Text, true, CancellationToken.None).GetAwaiter().GetResult();
+				return true;
+			} catch (Exception e) {
+				RaiseError("The socket is not connected.", e is NullReferenceException ? null : e);
 				return false;
 			}
-			s.Send(frame);
-			return true;
 		}
 
 		void Receive(string frame)
@@ -189,7 +215,7 @@ namespace SocketIOClient
 					RaiseError(parts.Length > 3 ? parts[3] : frame);
 					break;
 				case "0":
-					socket.CloseAsync();
+					socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
 					break;
 				}
 			} catch (Exception e) {
@@ -200,7 +226,6 @@ namespace SocketIOClient
 		void RaiseError(string message, Exception exception = null)
 		{
 			if (Error != null) Error(this, new ErrorEventArgs(message, exception));
-			if (socket != null && socket.ReadyState != WebSocketState.Open && socket.ReadyState != WebSocketState.Connecting) EndConnecting();
 		}
 
 		/// <summary>The connection is over: the work it counted ends, acks still awaited are dropped.</summary>
