@@ -409,9 +409,11 @@ namespace GameServerStub
             b.characters = RoomCharacters(room1).Concat(RoomCharacters(room2)).ToArray();
             foreach (var r in new[] { room1, room2 }) { r.status_id = 3; Touch(r); }
             if (!friend) {
+                int minutes = Math.Max(1, Data.Rows("MstConstant").First().I("battle_point_recover_minute", 20));
                 foreach (var a in b.ring.origin.Select(User)) {
                     int bp = NowBattlePoint(a);
-                    if (bp >= a.battle_point_max || !a.battle_point_updated_at.HasValue) a.battle_point_updated_at = DateTime.UtcNow;
+                    a.battle_point_updated_at = bp >= a.battle_point_max || !a.battle_point_updated_at.HasValue
+                        ? DateTime.UtcNow : a.battle_point_updated_at.Value.AddMinutes((bp - a.battle_point) * minutes);
                     a.battle_point = Math.Max(0, bp - 1);
                 }
             }
