@@ -283,10 +283,10 @@ namespace GameServerStub
 
         // ---- pushes from the node and from the API (callers hold the lock on store.Rooms) ----
 
-        public void PushRoom(int roomId, string verb, object data, NodeConnection except = null)
+        public void PushRoom(int roomId, string verb, object data, NodeConnection except = null, int exceptUser = 0)
         {
             string frame = Event("room", JsonSerializer.Serialize(new Dictionary<string, object> { ["model"] = "room", ["verb"] = verb, ["data"] = data }, GameServer.JsonOptions));
-            foreach (var c in connections) if (c != except && c.RoomId == roomId) c.Send(frame);
+            foreach (var c in connections) if (c != except && c.UserId != exceptUser && c.RoomId == roomId) c.Send(frame);
         }
 
         public void PushRing(RingState ring, string verb, object data, NodeConnection except = null)

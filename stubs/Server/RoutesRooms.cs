@@ -98,7 +98,7 @@ namespace GameServerStub
             app.MapPut("/api/rooms/{id:int}/leave", (HttpContext c) => locked(() => {
                 var r = room(c);
                 if (r == null) return Conflict("No such room.");
-                s.RemoveMember(r, Me(c).id);
+                s.RemoveMember(r, Me(c).id, true);
                 return Json(s.MembersJson(r));
             }));
             app.MapPut("/api/rooms/{id:int}/missed", (HttpContext c) => locked(() => {
@@ -125,7 +125,7 @@ namespace GameServerStub
             app.MapPut("/api/rooms/{id:int}/close", (HttpContext c) => locked(() => {
                 var r = room(c);
                 if (r == null || !r.members.Any(m => m.userId == Me(c).id) && r.user_id != Me(c).id) return Conflict("No such room.");
-                s.CloseRoom(r);
+                s.CloseRoom(r, Me(c).id);
                 return Json(true);
             }));
             app.MapPut("/api/rooms/{id:int}/cancel_matching", (HttpContext c) => locked(() => {
@@ -264,20 +264,21 @@ namespace GameServerStub
 
         public void Touch(RoomState r) { r.lock_version++; r.updated_at = DateTime.UtcNow; }
 
-        /// <summary>A player leaves; the host leaving closes the room.</summary>
-        public void RemoveMember(RoomState r, int userId)
+        /// <summary>A player leaves, or is reported missing; the host gone closes the room.</summary>
+        public void RemoveMember(RoomState r, int userId, bool self = false)
         {
             r.members.RemoveAll(m => m.userId == userId);
             Touch(r);
-            if (userId == r.user_id || r.members.Count == 0) CloseRoom(r);
+            if (userId == r.user_id || r.members.Count == 0) CloseRoom(r, self ? userId : 0);
         }
 
-        public void CloseRoom(RoomState r)
+        /// <summary>The room's players are told it is gone, but for the one who closes it, who leaves its node room himself.</summary>
+        public void CloseRoom(RoomState r, int byUser = 0)
         {
             if (r.closed) return;
             r.closed = true;
             Touch(r);
-            Node.PushRoom(r.id, "destroyed", new Dictionary<string, object> { ["id"] = r.id });
+            Node.PushRoom(r.id, "destroyed", new Dictionary<string, object> { ["id"] = r.id }, null, byUser);
         }
 
         private Party MemberParty(RoomState r, int userId)
@@ -428,7 +429,7 @@ namespace GameServerStub
             return b;
         }
 
-        /// <summary>A room's four fighters: each player's leader, then the host's other party characters and the room's helper, then the others' characters.</summary>
+        /// <summary>A room's four fighters: each player's leader, then the host's other party characters and the room's helper, then the others' characters; short of four, the first ones again.</summary>
         private IEnumerable<Dictionary<string, object>> RoomCharacters(RoomState r)
         {
             var lists = r.members.Select(m => PartyCharacters(User(m.userId), MemberParty(r, m.userId)).Select(CharacterJson).ToList()).ToList();
@@ -438,7 +439,7 @@ namespace GameServerStub
             var helperCharacter = helper?.characters.FirstOrDefault(x => x.mst_character_id == r.helper.I("mst_character_id"));
             if (helperCharacter != null) list.Add(CharacterJson(helperCharacter));
             foreach (var l in lists.Skip(1)) list.AddRange(l.Skip(1));
-            while (list.Count < 4 && list.Count > 0) list.Add(list[list.Count % Math.Max(1, list.Count)]);
+            for (int n = 0; list.Count < 4; n++) list.Add(list.Count == 0 ? null : list[n]);
             return list.Take(4);
         }
 
@@ -475,7 +476,7 @@ namespace GameServerStub
                         j["room" + room + "_user" + n + "_friend_point"] = null;
                     }
                     var character = b.characters[(room - 1) * 4 + n - 1];
-                    j["room" + room + "_mst_character" + n + "_id"] = character["mst_character_id"];
+                    j["room" + room + "_mst_character" + n + "_id"] = character == null ? 0 : character["mst_character_id"];
                 }
             }
             foreach (var kv in RingExtras(b)) j[kv.Key] = kv.Value;
