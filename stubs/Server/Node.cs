@@ -270,16 +270,14 @@ namespace GameServerStub
             return ring.origin.Where(u => connections.Any(c => c.RingId == ring.id && c.UserId == u)).ToArray();
         }
 
-        private Dictionary<string, object> RingPlayers(RingState ring)
+        /// <summary>SocketIoManager.PlayersInRingModel: who of the ring is online, who has left it, who belongs to it.</summary>
+        public Dictionary<string, object> RingPlayers(RingState ring)
         {
             var online = RingOnline(ring);
             return new Dictionary<string, object> {
                 ["online"] = online, ["left"] = ring.joined.Where(u => !online.Contains(u)).ToArray(), ["origin"] = ring.origin,
             };
         }
-
-        /// <summary>For SocketIoManager.StartRingRes: who of the ring is online, who has left, who belongs.</summary>
-        public Dictionary<string, object> RingPlayersOf(RingState ring) { return RingPlayers(ring); }
 
         // ---- pushes from the node and from the API (callers hold the lock on store.Rooms) ----
 

@@ -496,7 +496,7 @@ namespace GameServerStub
             if (b == null) return Conflict("No such battle.");
             b.ring.started = true;
             b.updated_at = DateTime.UtcNow;
-            return Json(new Dictionary<string, object> { ["status"] = 200, ["channel"] = b.ring.channel, ["players"] = Node.RingPlayersOf(b.ring) });
+            return Json(new Dictionary<string, object> { ["status"] = 200, ["channel"] = b.ring.channel, ["players"] = Node.RingPlayers(b.ring) });
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace SocketIOClient
 	/// WebSocketState the game reads, cannot carry the transport on .NET: it dispatches a message that
 	/// comes with the handshake through Delegate.BeginInvoke, which .NET does not support.)
 	/// </summary>
-	public class Client : IDisposable
+	public class Client
 	{
 		/// <summary>Time between heartbeats; one left unanswered by the next is a "heartbeat_timeout" error.</summary>
 		public static int HeartBeatMilliseconds = 15000;
@@ -154,8 +154,6 @@ namespace SocketIOClient
 			}
 			Closed();
 		}
-
-		public void Dispose() { Close(); }
 
 		void HeartBeat()
 		{
