@@ -31,4 +31,21 @@ public class QuestJobTests : IDisposable
 		Assert.Equal(GameController.Instance.user.parties[0].id, setting.formerPartyModel.id);
 		Assert.Equal(GameController.Instance.helpers[0].id, setting.formerHelper.id);
 	}
+
+	[Fact]
+	public void StageStartWithTooLittleActionPointOffersTheRecovery()
+	{
+		// The account has spent its action points just now.
+		var store = (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store));
+		var me = store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
+		me.action_point = 1;
+		me.action_point_updated_at = DateTime.Now;
+		session.StartAtHome("npc-1001");
+		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton",
+			"StageButton.OnClickStageButton");
+		var dialog = Object.FindObjectOfType<ConfirmDialog>();
+		Assert.Equal(Localization.Format(LocalizationKey.ActionPointLessMessage, Localization.Format(LocalizationKey.Diamond),
+			Mst.Instance.mstConstants[0].recover_action_point_need_diamond), dialog.content);
+		Assert.Null(Object.FindObjectOfType<HelperSelectView>());
+	}
 }
