@@ -39,6 +39,7 @@ namespace GamePlayer
 				new[] { "UIAssetBundleTextureLoader" },
 				new[] { "TutorialPreloadAssetsSelecter" },
 				new[] { "MultiPlayController", "SocketIoManager" },
+				new[] { "BattleEventGatewayController" },
 			},
 			["Tutorial"] = new[]
 			{
@@ -97,6 +98,7 @@ namespace GamePlayer
 		public static readonly HashSet<string> Persistent = new HashSet<string>
 		{
 			"AssetBundleManager", "AssetBundlePreloadManager", "SharedPrefabCommon", "MultiPlayController", "SocketIoManager",
+			"BattleEventGatewayController",
 		};
 
 		// The prefab fields whose view is not the field's name less "Prefab" ("Class.field" or "field" -> view).
