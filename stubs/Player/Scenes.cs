@@ -199,6 +199,8 @@ namespace GamePlayer
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
+			["EntryReceptionView.fourPlayerSlots"] = Numbered("Slot", 4),
+			["EntryReceptionView.twoPlayerSlots"] = Numbered("Slot", 2),
 		};
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
