@@ -26,7 +26,7 @@ namespace GamePlayer
 		{
 			Placeholders.Clear();
 			EngineHost.SceneLoader = Scenes.Build;
-			AssetBundle.MainAssetLoader = DataAsset;
+			AssetBundle.MainAssetLoader = b => DataAsset(b) ?? BattleAssets.Build(b); BattleAssets.Register();
 			Application.LoadLevel(FirstScene);
 		}
 

@@ -174,6 +174,10 @@ namespace GameServerStub
                 a.mst_prefecture_id = pref;
                 a.parties[0].user_character1_id = c.id;
                 a.parties[0].leader_number = 1;
+                // The tutorial battle fights with a full first party: two more starters join the chosen leader.
+                var starters = Data.Rows("MstCharacter").Where(m => m.B("tutorial") && m.I("id") != mst.I("id")).Take(2).ToList();
+                if (starters.Count > 0) a.parties[0].user_character2_id = AddCharacter(a, starters[0].I("id"), out _).id;
+                if (starters.Count > 1) a.parties[0].user_character3_id = AddCharacter(a, starters[1].I("id"), out _).id;
                 break;
             }
             case 20: {

@@ -57,6 +57,9 @@ namespace GameServerStub
             app.MapGet("/assets/assetbundle_versions/android/current.txt", () => Results.Text(s.Data.Obj("AssetVersion").S("current"), "text/plain"));
             app.MapGet("/assets/assetbundle_versions/android/{version}/versions.unity3d", (string version) =>
                 version == s.Data.Obj("AssetVersion").S("current") ? Json(new { pairs = s.AssetPairs() }) : Results.NotFound());
+            app.MapGet("/assets/assetbundle_versions/android/{version}/{name}.unity3d", (string version, string name) =>
+                version == s.Data.Obj("AssetVersion").S("current") && (s.Data.Obj("AssetVersion")["served_pairs"].AsArray().Any(p => p.ToString() == name) || s.ServedBundles().Any(f => f.Value.Any(id => f.Key.Replace("%06d", id.ToString("D6", CultureInfo.InvariantCulture)) == name)))
+                    ? Results.Bytes(new byte[0], "application/octet-stream") : Results.NotFound());
 
             // ---- gachas ----
             app.MapGet("/api/user_gachas/own/active", () => Json(s.ActiveGachas().Select(g => s.GachaJson(g))));
@@ -157,13 +160,24 @@ namespace GameServerStub
             var v = Data.Obj("AssetVersion");
             var pairs = v["pairs"].AsArray().Select(p => new Dictionary<string, object> {
                 ["name"] = p.AsObject().S("name"), ["version"] = p.AsObject().I("version"), ["preload"] = p.AsObject().B("preload") }).ToList();
-            void Add(string format, IEnumerable<int> ids) {
+            void Add(string format, IEnumerable<int> ids, int version = 0) {
                 foreach (int id in ids.Distinct()) pairs.Add(new Dictionary<string, object> {
-                    ["name"] = format.Replace("%06d", id.ToString("D6", CultureInfo.InvariantCulture)), ["version"] = 0, ["preload"] = false });
+                    ["name"] = format.Replace("%06d", id.ToString("D6", CultureInfo.InvariantCulture)), ["version"] = version, ["preload"] = false });
             }
             foreach (var f in v["per_character"].AsArray()) Add(f.ToString(), Data.Rows("MstCharacter").Select(r => r.I("image_id")));
             foreach (var f in v["per_item"].AsArray()) Add(f.ToString(), Data.Rows("MstItem").Select(r => r.I("image_id")));
+            foreach (var f in ServedBundles()) Add(f.Key, f.Value, 1);
             return pairs;
+        }
+
+        /// <summary>The battle's bundles (maps, units, skills) that are served, as blank bundles the player fills with placeholders: format -> ids ("Table.column").</summary>
+        public IEnumerable<KeyValuePair<string, IEnumerable<int>>> ServedBundles()
+        {
+            foreach (var f in Data.Obj("AssetVersion")["served"].AsArray())
+                yield return new KeyValuePair<string, IEnumerable<int>>(f["format"].ToString(), f["ids"].AsArray().SelectMany(c => {
+                    var parts = c.ToString().Split('.');
+                    return Data.Rows(parts[0]).Select(r => r.I(parts[1])).Where(id => id != 0);
+                }).Distinct().ToList());
         }
 
         public IEnumerable<JsonObject> CampaignDays(int? campaignLoginId)
