@@ -11,15 +11,42 @@ namespace GamePlayer
 		// The field: castles at the bottom and top, side walls left and right (world units).
 		const float FieldHalfWidth = 3f, FieldHalfHeight = 5f, Thickness = 1f, UnitRadius = 0.5f;
 
+		// What the objects that scene fields hold carry besides ("Type.field" -> components).
+		static readonly Dictionary<string, string[]> FieldExtras = new Dictionary<string, string[]>
+		{
+			["TurnWaitView.rootView"] = new[] { "Animator" },
+			["SharedPrefabBattle.defenseAreaPrefab"] = new[] { "SpriteRenderer" },
+			["SharedPrefabBattle.skillAreaSquarePrefab"] = new[] { "SpriteRenderer" },
+			["SharedPrefabBattle.skillAreaCirclePrefab"] = new[] { "SpriteRenderer" },
+			["SharedPrefabBattle.skillAreaSectorPrefab"] = new[] { "SpriteRenderer" },
+		};
+
+		// Objects the battle makes as it runs: a scene field of their type starts empty, as in the inspector.
+		static readonly string[] RuntimeTypes = { "UnitController", "CastleController", "MapInfo", "GimmickController" };
+
 		// The battle scene's inspector entries, added to the tables beside the scenes.
 		public static void Register()
 		{
+			var build = EngineHost.SceneLoader;
+			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); } };
 			Scenes.Views["smashPrefab"] = "SkillBehaviour";
-			Scenes.Views["defenseAreaPrefab"] = "SpriteRenderer";
-			Scenes.Views["skillAreaSquarePrefab"] = "SpriteRenderer";
-			Scenes.Views["skillAreaCirclePrefab"] = "SpriteRenderer";
-			Scenes.Views["skillAreaSectorPrefab"] = "SpriteRenderer";
+			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
 			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
+			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
+			Scenes.Lists["SharedPrefabBattle.auras"] = Blank("aura", 12);
+			Scenes.Lists["SharedPrefabBattle.perticles"] = Blank("particle", 12);
+			Scenes.Lists["SharedPrefabBattle.effects"] = new[]
+			{
+				"autocure", "blessing", "castleDamage", "castleExplosion", "death", "invincibleShield", "normalHit", "penetrateHit",
+				"piyo", "revive", "shot", "skillmove", "skillstandby", "tap", "vitality", "wallHit",
+			};
+		}
+
+		static string[] Blank(string name, int n)
+		{
+			var entries = new string[n];
+			for (int i = 0; i < n; i++) entries[i] = name + (i + 1);
+			return entries;
 		}
 
 		// The main asset of a served battle bundle, by its name: a map, a unit, a special skill, a skill part or a combo skill.
@@ -30,6 +57,8 @@ namespace GamePlayer
 			if (name.StartsWith("Unit")) return Unit(name);
 			if (name.StartsWith("SpecialSkillSet")) return SpecialSkillSet(name);
 			if (name.StartsWith("SpecialSkill") || name.StartsWith("ComboSkill")) return Skill(name);
+			if (name.StartsWith("LeaderSkillSet")) return Fill(Prefab(name, "LeaderSkillSetting"));
+			if (name == "LeaderSkillBehaviour") return Fill(Prefab(name, "LeaderSkillBehaviour"));
 			if (name == "SharedAssetBundle") return Prefab(name, "SharedAssetBundle");
 			return null;
 		}
@@ -106,8 +135,12 @@ namespace GamePlayer
 			var controller = unit.AddComponent(Placeholders.GameType("UnitController"));
 			unit.AddComponent(Placeholders.GameType("UnitHealthController"));
 			unit.AddComponent(Placeholders.GameType("UnitIntelligence"));
-			unit.AddComponent<CircleCollider2D>().radius = UnitRadius;
-			unit.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			var trigger = unit.AddComponent<CircleCollider2D>();
+			trigger.radius = UnitRadius;
+			trigger.isTrigger = true;
+			var body = unit.AddComponent<Rigidbody2D>();
+			body.gravityScale = 0f;
+			body.isKinematic = true;
 			var wall = Child(unit, "ForWallCollision", 0, 0);
 			var circle = wall.AddComponent<CircleCollider2D>();
 			circle.radius = UnitRadius;
@@ -138,6 +171,44 @@ namespace GamePlayer
 			var skill = Prefab(name, "SkillBehaviour");
 			Fill(skill);
 			return skill;
+		}
+
+		static void EmptyRuntimeFields()
+		{
+			var types = Array.ConvertAll(RuntimeTypes, Placeholders.GameType);
+			foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+				foreach (var c in go.GetComponents<Component>())
+					for (var t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+						foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						{
+							if (Array.IndexOf(types, f.FieldType) < 0) continue;
+							var placeholder = f.GetValue(c) as Component;
+							if (placeholder == null || placeholder.transform.parent != c.transform) continue;
+							f.SetValue(c, null);
+							UnityEngine.Object.Destroy(placeholder.gameObject);
+						}
+		}
+
+		static void AddFieldExtras()
+		{
+			foreach (var pair in FieldExtras)
+			{
+				var dot = pair.Key.IndexOf('.');
+				var type = Placeholders.GameType(pair.Key.Substring(0, dot));
+				foreach (var c in UnityEngine.Object.FindObjectsOfType(type))
+				{
+					object value = null;
+					for (var t = type; t != null && value == null; t = t.BaseType)
+						value = t.GetField(pair.Key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.GetValue(c);
+					var go = value as GameObject ?? (value as Component)?.gameObject ?? value?.GetType().GetProperty("gameObject")?.GetValue(value) as GameObject;
+					if (go == null) continue;
+					foreach (var name in pair.Value)
+					{
+						var extra = Placeholders.GameType(name);
+						if (go.GetComponent(extra) == null) go.AddComponent(extra);
+					}
+				}
+			}
 		}
 
 		static GameObject Fill(GameObject prefab)

@@ -28,6 +28,7 @@ public class BattleTests : IDisposable
 		server.StartAsync().GetAwaiter().GetResult();
 		store = server.Services.GetRequiredService<Store>();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
+		Net.HTTP.BaseUrl = server.Urls.First();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineHost.Reset();
 	}
