@@ -28,10 +28,12 @@ namespace GamePlayer
 		public static void Register()
 		{
 			var build = EngineHost.SceneLoader;
-			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); } };
+			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteCutins(); AddSlots("TurnWaitView", "slots", 8); } };
 			Scenes.Views["smashPrefab"] = "SkillBehaviour";
 			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
+			Scenes.Lists["NewCutinView.contents"] = new[] { "Player", "Enemy", "Friend" };
 			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
+			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
 			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
 			Scenes.Lists["SharedPrefabBattle.auras"] = Blank("aura", 12);
 			Scenes.Lists["SharedPrefabBattle.perticles"] = Blank("particle", 12);
@@ -205,9 +207,65 @@ namespace GamePlayer
 					foreach (var name in pair.Value)
 					{
 						var extra = Placeholders.GameType(name);
-						if (go.GetComponent(extra) == null) go.AddComponent(extra);
+						var added = go.GetComponent(extra) ?? go.AddComponent(extra);
+						// What the owner's Awake took from that object before the extra was there.
+						foreach (var own in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+							if (own.FieldType == extra && (Component)own.GetValue(c) == null) own.SetValue(c, added);
 					}
 				}
+			}
+		}
+
+		// The GUI's camera draws the interface layer (5); the battle camera is the main one.
+		static void AddCameras()
+		{
+			var gui = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleSceneGUIController")) as Component;
+			var ui = new GameObject("UICamera");
+			ui.layer = 5;
+			ui.transform.parent = gui.transform;
+			ui.AddComponent<Camera>();
+			ui.AddComponent<UICamera>();
+			// The turn order sits in the bottom menu.
+			var turns = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("TurnWaitView")) as Component;
+			var menu = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleBottomMenuView")) as Component;
+			if (turns != null && menu != null) turns.transform.parent = menu.transform;
+			var battleCamera = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleCamera")) as Component;
+			if (battleCamera != null) battleCamera.gameObject.tag = "MainCamera";
+		}
+
+		// Each kind of cut-in (player, enemy, friend) shows its own root, picture and name on the cut-in views the GUI instantiates.
+		static void CompleteCutins()
+		{
+			var gui = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleSceneGUIController"));
+			var cutin = Placeholders.GameType("NewCutinView");
+			foreach (var f in gui.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+			{
+				var prefab = f.GetValue(gui);
+				var go = prefab?.GetType().GetProperty("gameObject")?.GetValue(prefab) as GameObject;
+				var view = go != null ? go.GetComponent(cutin) : null;
+				if (view == null) continue;
+				var contents = (Array)cutin.GetField("contents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+				foreach (var entry in contents)
+					foreach (var ef in entry.GetType().GetFields())
+					{
+						if (ef.FieldType == typeof(GameObject) && (GameObject)ef.GetValue(entry) != null && ((GameObject)ef.GetValue(entry)).transform.parent == null)
+							ef.SetValue(entry, Child(go, ef.Name, 0, 0));
+						else if (typeof(Component).IsAssignableFrom(ef.FieldType) && ef.Name.StartsWith("unit") && (Component)ef.GetValue(entry) == null)
+							ef.SetValue(entry, Child(go, ef.Name, 0, 0).AddComponent(ef.FieldType));
+					}
+			}
+		}
+
+		// Inspector-filled arrays of transforms: one blank child each.
+		static void AddSlots(string typeName, string field, int count)
+		{
+			var type = Placeholders.GameType(typeName);
+			var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			foreach (var c in UnityEngine.Object.FindObjectsOfType(type))
+			{
+				var slots = new Transform[count];
+				for (int i = 0; i < count; i++) slots[i] = Child(((Component)c).gameObject, field + i, 0, 0).transform;
+				f.SetValue(c, slots);
 			}
 		}
 
