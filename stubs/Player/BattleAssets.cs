@@ -33,6 +33,7 @@ namespace GamePlayer
 			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
 			Scenes.Lists["NewCutinView.contents"] = new[] { "Player", "Enemy", "Friend" };
 			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
+			Scenes.Extras["BattleSceneGUIController"] = new[] { "UIRoot" };
 			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
 			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
 			Scenes.Lists["SharedPrefabBattle.auras"] = Blank("aura", 12);

@@ -317,7 +317,7 @@ namespace UnityEngine
 					if (ba == null && bb == null || ba == bb) continue;
 					bool trigger = a.c.isTrigger || b.c.isTrigger;
 					bool dynA = ba != null && !ba.isKinematic, dynB = bb != null && !bb.isKinematic;
-					if (!trigger && !dynA && !dynB) continue;
+					if (!dynA && !dynB) continue; // as in Box2D: no contact, trigger or not, without a moving (dynamic) body
 					if (!Contact(a, b, out var point, out var normal, out var depth)) continue;
 					if (!trigger) Resolve(ba, dynA, bb, dynB, normal, depth, Mathf.Max(a.c.sharedMaterial?.bounciness ?? 0, b.c.sharedMaterial?.bounciness ?? 0));
 					long key = Key(a.c, b.c);
