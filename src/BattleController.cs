@@ -179,6 +179,15 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		{
 			yield return StartCoroutine(WaitCallback(done => guiController.ShowGameStartView(done, GAME_START_VIEW_SECONDS), GAME_START_VIEW_SECONDS + 1f));
 		}
+		// The auto battle setting (SystemSettingContents): the computer plays the local player's turns until it is cancelled.
+		if (PlayerPrefs.GetInt("BattleAutoEnable", 0) == 1)
+		{
+			foreach (var user in battle.match.GetOwnParty().users)
+			{
+				if (user.isLocalPlayer) user.userType = BattleUser.UserType.AutoLocalPlayer;
+			}
+			guiController.ShowAutoBattleCancelButton();
+		}
 		StartTurn();
 	}
 
@@ -334,8 +343,9 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		}
 
 		yield return StartCoroutine(WaitCallback(done => guiController.ShowChangeSideView(unit, done), CUTIN_LIMIT_SECONDS));
-		SingletonMonoBehaviour<BattleLogController>.Instance.OnTurnStart(maxTurn - remainTurn, currentPlayer.id);
 		StartSelecting();
+		// Logged once selecting has begun: a step's first turn starts while the step is still starting, when nothing is logged.
+		SingletonMonoBehaviour<BattleLogController>.Instance.OnTurnStart(maxTurn - remainTurn, currentPlayer.id);
 	}
 
 	private void StartSelecting()
@@ -371,8 +381,21 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		{
 			Debug.Log("BattleController : tactics state " + TacticsStateAnalyzer.Analyze(this));
 		}
-		var approach = TacticsIntelligence.CalcApproach(this);
+		// The tactics tables come only with the encrypted master bundle; without them the unit
+		// shoots straight at the nearest enemy, or at the enemy castle when none is left.
+		var approach = MstTacticsCharacterData.instance != null ? TacticsIntelligence.CalcApproach(this) : ApproachWithoutTables(focusedUnit);
 		focusedUnit.intelligence.Run(approach, battle, shooter);
+	}
+
+	private ApproachCase ApproachWithoutTables(UnitController unit)
+	{
+		UnitController nearest = null;
+		foreach (var enemy in battle.match.GetPartyAtOppositeSideOf(unit.side).GetAliveUnits())
+		{
+			if (nearest == null || (enemy.transform.position - unit.transform.position).sqrMagnitude < (nearest.transform.position - unit.transform.position).sqrMagnitude) nearest = enemy;
+		}
+		if (nearest != null) return new ApproachCase(0, nearest, unit, TacticsPlan.AttackToUnitByDamage, ApproachCase.Behaviour.Shoot);
+		return new ApproachCase(0, unit.side == Battle.Side.Former ? battle.latterCastle : battle.formerCastle, unit, TacticsPlan.AttackToCastle, ApproachCase.Behaviour.Shoot);
 	}
 
 	/// <summary>

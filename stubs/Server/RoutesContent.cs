@@ -164,7 +164,7 @@ namespace GameServerStub
                 foreach (int id in ids.Distinct()) pairs.Add(new Dictionary<string, object> {
                     ["name"] = format.Replace("%06d", id.ToString("D6", CultureInfo.InvariantCulture)), ["version"] = version, ["preload"] = false });
             }
-            foreach (var f in v["per_character"].AsArray()) Add(f.ToString(), Data.Rows("MstCharacter").Select(r => r.I("image_id")));
+            foreach (var f in v["per_character"].AsArray()) Add(f.ToString(), Data.Rows("MstCharacter").Concat(Data.Rows("MstCharacterEnemy")).Select(r => r.I("image_id")));
             foreach (var f in v["per_item"].AsArray()) Add(f.ToString(), Data.Rows("MstItem").Select(r => r.I("image_id")));
             foreach (var f in ServedBundles()) Add(f.Key, f.Value, 1);
             return pairs;

@@ -65,6 +65,7 @@ public class BattleTests : IDisposable
 	{
 		var a = PlayedAccount();
 		output.WriteLine("chars " + a.characters.Count + " party " + a.parties[0].user_character1_id + "," + a.parties[0].user_character2_id);
+		PlayerPrefs.SetInt("BattleAutoEnable", 1);
 		Player.Start();
 		var idle = Player.RunUntilIdle();
 		output.WriteLine(idle + " " + Player.Busy() + " " + Player.Screen());
@@ -76,10 +77,10 @@ public class BattleTests : IDisposable
 		Player.RunUntilIdle();
 		output.WriteLine("helpers " + helpers.Length);
 		UnityEngine.Object.FindObjectOfType<MenuSceneGUIController>().OnWillBattleStart(1, UserPartyModel.FindByIndex(0), helpers[0]);
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < 40; i++)
 		{
 			idle = Player.RunUntilIdle(900);
-			output.WriteLine(idle + " " + Player.Busy() + " " + Player.Screen() + " " + (BattleController.Instance != null ? BattleController.Instance.state.ToString() : ""));
+			output.WriteLine(idle + " " + Player.Busy() + " " + Player.Screen() + " " + (BattleController.Instance != null && BattleController.Instance.battle != null ? BattleController.Instance.state + " turn " + BattleController.Instance.remainTurn + " castles " + BattleController.Instance.battle.formerCastle.hp + "/" + BattleController.Instance.battle.latterCastle.hp : ""));
 		}
 	}
 }
