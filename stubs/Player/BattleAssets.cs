@@ -60,6 +60,7 @@ namespace GamePlayer
 			if (name.StartsWith("Unit")) return Unit(name);
 			if (name.StartsWith("SpecialSkillSet")) return SpecialSkillSet(name);
 			if (name.StartsWith("SpecialSkill") || name.StartsWith("ComboSkill")) return Skill(name);
+			if (name.StartsWith("Gimmick")) return Gimmick(name);
 			if (name.StartsWith("LeaderSkillSet")) return Fill(Prefab(name, "LeaderSkillSetting"));
 			if (name == "LeaderSkillBehaviour") return Fill(Prefab(name, "LeaderSkillBehaviour"));
 			if (name == "SharedAssetBundle") return Prefab(name, "SharedAssetBundle");
@@ -156,6 +157,16 @@ namespace GamePlayer
 			Set(controller, "unitSprite", sprite);
 			Fill(unit);
 			return unit;
+		}
+
+		// A field gimmick: a small block units bounce off.
+		static GameObject Gimmick(string name)
+		{
+			var gimmick = Prefab(name, "GimmickController");
+			// The serializer makes the controller's gimmick data without calling its constructor.
+			Set(gimmick.GetComponent(Placeholders.GameType("GimmickController")), "gimmick", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(Placeholders.GameType("Gimmick")));
+			Box(Child(gimmick, "Wall", 0, 0, (int)Def.Layer.Unit0), 1f, 0.5f);
+			return Fill(gimmick);
 		}
 
 		// A special skill of one part (the skill's own id), charged in three turns at every level.

@@ -77,7 +77,7 @@ public class BattleTests : IDisposable
 		Player.RunUntilIdle();
 		output.WriteLine("helpers " + helpers.Length);
 		UnityEngine.Object.FindObjectOfType<MenuSceneGUIController>().OnWillBattleStart(1, UserPartyModel.FindByIndex(0), helpers[0]);
-		for (int i = 0; i < 40; i++)
+		for (int i = 0; i < 150 && (i < 3 || Application.loadedLevelName != "Menu"); i++)
 		{
 			idle = Player.RunUntilIdle(900);
 			output.WriteLine(idle + " " + Player.Busy() + " " + Player.Screen() + " " + (BattleController.Instance != null && BattleController.Instance.battle != null ? BattleController.Instance.state + " turn " + BattleController.Instance.remainTurn + " castles " + BattleController.Instance.battle.formerCastle.hp + "/" + BattleController.Instance.battle.latterCastle.hp : ""));
