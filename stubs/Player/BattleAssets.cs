@@ -29,6 +29,11 @@ namespace GamePlayer
 		{
 			var build = EngineHost.SceneLoader;
 			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteCutins(); AddSlots("TurnWaitView", "slots", 8); } };
+			// The result scene asks the tutorial's manager whether the main tutorial is on, as the battle scene does.
+			if (Array.FindIndex(Scenes.Roots["Result"], r => r[0] == "TutorialManager") < 0)
+				Scenes.Roots["Result"] = new List<string[]>(Scenes.Roots["Result"]) { new[] { "TutorialManager" } }.ToArray();
+			if (Array.FindIndex(Scenes.Roots["Battle"], r => r[0] == "TutorialManager") < 0)
+				Scenes.Roots["Battle"] = new List<string[]>(Scenes.Roots["Battle"]) { new[] { "TutorialManager" } }.ToArray();
 			Scenes.Views["smashPrefab"] = "SkillBehaviour";
 			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
 			Scenes.Lists["NewCutinView.contents"] = new[] { "Player", "Enemy", "Friend" };
