@@ -48,6 +48,11 @@ public class BattleControllerUnitCreation
 			}
 		}
 
+		// A spawner in absolute coordinates (the stage's enemies) stands where its setting says, on the map.
+		var mapSetting = battle.setting.stageSetting.mapSettings[battle.currentStepIndex];
+		PlaceAbsoluteSpawns(mapSetting.formerSettings, formerSpawns);
+		PlaceAbsoluteSpawns(mapSetting.latterSettings, latterSpawns);
+
 		List<UnitController> formerUnits = null;
 		List<UnitController> latterUnits = null;
 		yield return CreateUnits(formerCharacters, formerSpawns, false).Do(units => formerUnits = units).StartAsCoroutine();
@@ -82,6 +87,18 @@ public class BattleControllerUnitCreation
 			}));
 		}
 		return Observable.WhenAll(creations.ToArray()).Select(units => new List<UnitController>(units));
+	}
+
+	private static void PlaceAbsoluteSpawns(UnitSpawnerSetting[] settings, Transform[] spawns)
+	{
+		if (settings == null) return;
+		for (int i = 0; i < settings.Length && i < spawns.Length; i++)
+		{
+			if (settings[i] != null && settings[i].coordinate == UnitSpawnerSetting.Coordinate.absolute)
+			{
+				spawns[i].localPosition = new Vector3(settings[i].positionX, settings[i].positionY, 0f);
+			}
+		}
 	}
 
 	private void SetUnitParty(Party party, List<UnitController> units, Battle.Side side)

@@ -30,7 +30,10 @@ public class TutorialParameter : SingletonMonoBehaviour<TutorialParameter>
 		new StepPositions() { enemies = new MstStagePositionGroup[] { Enemy(3, 2, 0f, 3f, true, true) } },
 	};
 
-	public UserPartyModel partyPositionData = new UserPartyModel();
+	public UserPartyModel partyPositionData = new UserPartyModel() {
+		character1_position_x = 0.5f, character1_position_y = 0.8f, character2_position_x = 0.2f, character2_position_y = 0.5f,
+		character3_position_x = 0.8f, character3_position_y = 0.5f, helper_character_position_x = 0.5f, helper_character_position_y = 0.2f,
+	};
 
 	private static MstStageStep TutorialStep(int id)
 	{

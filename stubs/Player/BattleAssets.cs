@@ -9,7 +9,7 @@ namespace GamePlayer
 	public static class BattleAssets
 	{
 		// The field: castles at the bottom and top, side walls left and right (world units).
-		const float FieldHalfWidth = 3f, FieldHalfHeight = 5f, Thickness = 1f, UnitRadius = 0.5f;
+		const float FieldHalfWidth = 3f, FieldHalfHeight = 5f, Thickness = 1f, UnitRadius = 0.5f, DefenseDepth = 3f;
 
 		// What the objects that scene fields hold carry besides ("Type.field" -> components).
 		static readonly Dictionary<string, string[]> FieldExtras = new Dictionary<string, string[]>
@@ -128,11 +128,14 @@ namespace GamePlayer
 			Set(info, "formerRespawnPoint", Child(map, "FormerRespawnPoint", 0, -FieldHalfHeight / 2).transform);
 			Set(info, "latterRespawnPoint", Child(map, "LatterRespawnPoint", 0, FieldHalfHeight / 2).transform);
 			var area = Placeholders.GameType("DefenseArea");
-			var formerArea = Child(map, "FormerDefenseArea", 0, -FieldHalfHeight + 1f);
-			Box(formerArea, 2 * FieldHalfWidth, 2f, true);
+			// A defense area's scale is its size: the units of its side start within it.
+			var formerArea = Child(map, "FormerDefenseArea", 0, -FieldHalfHeight + DefenseDepth / 2);
+			formerArea.transform.localScale = new Vector3(2 * FieldHalfWidth, DefenseDepth, 1);
+			Box(formerArea, 1, 1, true);
 			Set(info, "formerDefenseArea", formerArea.AddComponent(area));
-			var latterArea = Child(map, "LatterDefenseArea", 0, FieldHalfHeight - 1f);
-			Box(latterArea, 2 * FieldHalfWidth, 2f, true);
+			var latterArea = Child(map, "LatterDefenseArea", 0, FieldHalfHeight - DefenseDepth / 2);
+			latterArea.transform.localScale = new Vector3(2 * FieldHalfWidth, DefenseDepth, 1);
+			Box(latterArea, 1, 1, true);
 			Set(info, "latterDefenseArea", latterArea.AddComponent(area));
 			return map;
 		}

@@ -24,8 +24,9 @@ namespace GameServerStub
     {
         public int id, user_id, party_number, leader_number = 1;
         public int? user_character1_id, user_character2_id, user_character3_id;
-        public float character1_position_x = -1f, character1_position_y = 1f, character2_position_x, character2_position_y = 1f,
-            character3_position_x = 1f, character3_position_y = 1f, helper_character_position_x, helper_character_position_y;
+        // Where each member starts within its side's defense area: 0 to 1 across and up, 0.5 the middle.
+        public float character1_position_x = 0.2f, character1_position_y = 0.7f, character2_position_x = 0.5f, character2_position_y = 0.7f,
+            character3_position_x = 0.8f, character3_position_y = 0.7f, helper_character_position_x = 0.5f, helper_character_position_y = 0.3f;
         public DateTime created_at = DateTime.UtcNow, updated_at = DateTime.UtcNow;
     }
 

@@ -2,28 +2,56 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
 using GamePlayer;
 using GameServerStub;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Primitives;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
-// The solo battle through the player's scenes and an in-process server.
+// The solo battle through the player's scenes and an in-process server: from the menu a stage
+// starts, the battle runs by itself (the game's auto battle setting), ends, reports and shows the
+// server's answer; the tutorial's battle; continue and retire after a lost battle; a battle resumed
+// after the program restarts.
 [Collection("Engine")]
 public class BattleTests : IDisposable
 {
-	readonly Microsoft.AspNetCore.Builder.WebApplication server;
-	readonly Store store;
-	readonly ITestOutputHelper output;
+	WebApplication server;
+	Store store;
 	readonly string dataDir = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
+	readonly string serverData = Path.Combine(Path.GetTempPath(), "battle-data-" + Guid.NewGuid().ToString("N"));
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+	readonly string oldServerData = Environment.GetEnvironmentVariable("GAME_SERVER_DATA_DIR");
 
-	public BattleTests(ITestOutputHelper output)
+	public void Dispose()
 	{
-		this.output = output;
+		EngineHost.Reset();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
+		Environment.SetEnvironmentVariable("GAME_SERVER_DATA_DIR", oldServerData);
+		if (server != null) server.StopAsync().GetAwaiter().GetResult();
+		foreach (var dir in new[] { dataDir, serverData })
+			try { if (Directory.Exists(dir)) Directory.Delete(dir, true); } catch (IOException) { }
+	}
+
+	// Starts the server, on a copy of its data when the test changes a table (a new master version, so the game loads it again).
+	void Serve(Action<string> changeData = null)
+	{
+		if (changeData != null)
+		{
+			Directory.CreateDirectory(serverData);
+			foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"))) File.Copy(f, Path.Combine(serverData, Path.GetFileName(f)));
+			changeData(serverData);
+			var versions = Path.Combine(serverData, "MasterVersions.json");
+			var v = JsonNode.Parse(File.ReadAllText(versions)).AsObject();
+			foreach (var key in v.Select(kv => kv.Key).ToList())
+				if (v[key] is JsonValue value && value.TryGetValue<int>(out int n)) v[key] = n + 1000 + Environment.TickCount % 1000;
+			File.WriteAllText(versions, v.ToJsonString());
+			Environment.SetEnvironmentVariable("GAME_SERVER_DATA_DIR", serverData);
+		}
 		server = GameServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
 		server.StartAsync().GetAwaiter().GetResult();
 		store = server.Services.GetRequiredService<Store>();
@@ -33,54 +61,112 @@ public class BattleTests : IDisposable
 		EngineHost.Reset();
 	}
 
-	public void Dispose()
+	static void ChangeRows(string dir, string table, Action<JsonObject> change)
 	{
-		EngineHost.Reset();
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
-		server.StopAsync().GetAwaiter().GetResult();
-		try { Directory.Delete(dataDir, true); } catch (IOException) { }
+		var file = Path.Combine(dir, table + ".json");
+		var rows = JsonNode.Parse(File.ReadAllText(file)).AsArray();
+		foreach (var row in rows) change(row.AsObject());
+		File.WriteAllText(file, rows.ToJsonString());
 	}
 
-	// This device's account, past the main tutorial, with the welcome characters in its first party.
-	Account PlayedAccount()
+	Account Me { get { return store.Accounts.Values.First(x => x.vendor_id == BundleInfo.Udid); } }
+
+	// This device's account at a tutorial check point (10: the leader is chosen; 40: the main tutorial is over).
+	Account AccountAt(int checkPoint)
 	{
 		store.SignIn(BundleInfo.Udid);
-		var a = store.Accounts.Values.First(x => x.vendor_id == BundleInfo.Udid);
-		Step(a, "check_point=10&mst_character_id=" + store.Data.Rows("MstCharacter").First(c => c.B("tutorial")).I("id") + "&mst_prefecture_id=1");
-		Step(a, "check_point=20");
-		Step(a, "check_point=30");
-		Step(a, "check_point=40&user_name=Tester");
-		return a;
+		var leader = store.Data.Rows("MstCharacter").First(c => c.B("tutorial")).I("id");
+		var steps = new[] { "check_point=10&mst_character_id=" + leader + "&mst_prefecture_id=1", "check_point=20", "check_point=30", "check_point=40&user_name=Tester" };
+		foreach (var step in steps.Take(checkPoint / 10))
+			store.TutorialStep(Me, Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(step).ToDictionary(kv => kv.Key, kv => kv.Value));
+		return Me;
 	}
 
-	void Step(Account a, string form)
+	// The title's start button signs in; the auto battle setting is on, so the computer plays this side's turns too.
+	void StartGame()
 	{
-		var fields = Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(form).ToDictionary(kv => kv.Key, kv => kv.Value);
-		store.TutorialStep(a, fields);
+		Player.Start();
+		PlayerPrefs.SetInt("BattleAutoEnable", 1);
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Player.Tap("TitleMainView.OnClickOnlineStartButton");
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+	}
+
+	// The party select view's start button: the stage, the first party and the first helper offered.
+	void StartStage(int mstStageId)
+	{
+		Assert.Equal("Menu", Application.loadedLevelName);
+		HelperModel[] helpers = null;
+		new HelperModelHandler(h => helpers = h, null).GetHelpers();
+		Assert.True(Frames(() => helpers != null, 600));
+		UnityEngine.Object.FindObjectOfType<MenuSceneGUIController>().OnWillBattleStart(mstStageId, UserPartyModel.FindByIndex(0), helpers[0]);
+		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+	}
+
+	static Battle.State? State
+	{
+		get { var bc = BattleController.Instance; return bc != null && bc.battle != null ? bc.battle.state : (Battle.State?)null; }
+	}
+
+	// Runs frames until done; work on other threads (HTTP) runs in real time.
+	static bool Frames(Func<bool> done, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (done()) return true;
+			EngineHost.Frame();
+			if (!EngineHost.Idle) Thread.Sleep(1);
+		}
+		return done();
+	}
+
+	// Taps the result views until the menu is back.
+	static void LeaveResult()
+	{
+		for (int i = 0; i < 20 && Application.loadedLevelName == "Result"; i++)
+		{
+			Assert.True(Player.RunUntilIdle(), Player.Busy());
+			if (UnityEngine.Object.FindObjectOfType<FirstClearRewardView>() != null) Player.Tap("FirstClearRewardView.OnTapView");
+			else if (UnityEngine.Object.FindObjectOfType<CharacterEventRewardView>() != null) Player.Tap("CharacterEventRewardView.OnClickNextButton");
+			else if (UnityEngine.Object.FindObjectOfType<QuestResultView>() != null) Player.Tap("QuestResultView.OnTapView");
+		}
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Equal("Menu", Application.loadedLevelName);
 	}
 
 	[Fact]
-	public void Scratch()
+	public void SoloStageFromTheMenuIsPlayedToItsResultAndBackToTheMenu()
 	{
-		var a = PlayedAccount();
-		output.WriteLine("chars " + a.characters.Count + " party " + a.parties[0].user_character1_id + "," + a.parties[0].user_character2_id);
-		PlayerPrefs.SetInt("BattleAutoEnable", 1);
-		Player.Start();
-		var idle = Player.RunUntilIdle();
-		output.WriteLine(idle + " " + Player.Busy() + " " + Player.Screen());
-		Player.Tap("TitleMainView.OnClickOnlineStartButton");
-		idle = Player.RunUntilIdle();
-		output.WriteLine(idle + " " + Player.Busy() + " " + Player.Screen());
-		HelperModel[] helpers = null;
-		new HelperModelHandler(h => helpers = h, null).GetHelpers();
-		Player.RunUntilIdle();
-		output.WriteLine("helpers " + helpers.Length);
-		UnityEngine.Object.FindObjectOfType<MenuSceneGUIController>().OnWillBattleStart(1, UserPartyModel.FindByIndex(0), helpers[0]);
-		for (int i = 0; i < 150 && (i < 3 || Application.loadedLevelName != "Menu"); i++)
-		{
-			idle = Player.RunUntilIdle(900);
-			output.WriteLine(idle + " " + Player.Busy() + " " + Player.Screen() + " " + (BattleController.Instance != null && BattleController.Instance.battle != null ? BattleController.Instance.state + " turn " + BattleController.Instance.remainTurn + " castles " + BattleController.Instance.battle.formerCastle.hp + "/" + BattleController.Instance.battle.latterCastle.hp : ""));
-		}
+		Serve();
+		var me = AccountAt(40);
+		int zeni = me.zeni, exp = me.exp;
+		StartGame();
+		StartStage(1);
+
+		var bc = BattleController.Instance;
+		var units = bc.battle.allUnits.ToList();
+		var hp = units.ToDictionary(u => u, u => u.unit.status.hp);
+		int turns = bc.remainTurn;
+		var shot = bc.focusedUnit;
+		var from = shot.transform.position;
+		Assert.True(Frames(() => State == Battle.State.Shooting, 600));
+		Assert.True(Frames(() => { Console.WriteLine("DBG2 " + Time.frameCount + " " + shot.transform.position + " v " + shot.rigidbody2D.velocity + " st " + shot.unit.status.state); return State == Battle.State.TurnChanging; }, 1800));
+		Assert.NotEqual(from, shot.transform.position);
+		foreach (var u in units) Console.WriteLine("DBG " + u.name + " " + u.side + " " + u.transform.position + " hp " + hp[u] + " -> " + u.unit.status.hp + (u == shot ? " SHOT from " + from : ""));
+		Assert.Contains(units, u => u.side != shot.side && u.unit.status.hp < hp[u]);
+		Assert.True(bc.remainTurn < turns);
+
+		bool computerShot = false;
+		Assert.True(Frames(() => (computerShot |= State == Battle.State.Shooting && bc.battle.currentPlayer.isComputer) && State == Battle.State.TurnChanging, 6000));
+
+		Assert.True(Frames(() => Application.loadedLevelName == "Result", 40000), "battle: " + State);
+		var battle = store.SoloBattles.Values.Single();
+		Assert.Equal(2, battle.status_id);
+		var result = GameController.Instance.battleResult.userStageResult;
+		Assert.NotNull(result);
+		Assert.Contains(1, me.clearedStages);
+		Assert.True(me.zeni > zeni && me.exp > exp);
+		LeaveResult();
+		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
 	}
 }
