@@ -28,15 +28,16 @@ namespace GamePlayer
 		public static void Register()
 		{
 			var build = EngineHost.SceneLoader;
-			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteCutins(); AddSlots("TurnWaitView", "slots", 8); } };
+			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteViewEntries("BattleSceneGUIController"); AddSlots("TurnWaitView", "slots", 8); }
+				if (scene == "Result") CompleteViewEntries("ResultSceneGUIController"); };
 			// The result scene asks the tutorial's manager whether the main tutorial is on, as the battle scene does.
 			if (Array.FindIndex(Scenes.Roots["Result"], r => r[0] == "TutorialManager") < 0)
 				Scenes.Roots["Result"] = new List<string[]>(Scenes.Roots["Result"]) { new[] { "TutorialManager" } }.ToArray();
 			if (Array.FindIndex(Scenes.Roots["Battle"], r => r[0] == "TutorialManager") < 0)
 				Scenes.Roots["Battle"] = new List<string[]>(Scenes.Roots["Battle"]) { new[] { "TutorialManager" } }.ToArray();
 			Scenes.Views["smashPrefab"] = "SkillBehaviour";
+			Scenes.Views["QuestResultView.iconSlotPrefab"] = "CharacterIconSlot";
 			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
-			Scenes.Lists["NewCutinView.contents"] = new[] { "Player", "Enemy", "Friend" };
 			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
 			Scenes.Extras["BattleSceneGUIController"] = new[] { "UIRoot" };
 			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
@@ -253,26 +254,62 @@ namespace GamePlayer
 			if (battleCamera != null) battleCamera.gameObject.tag = "MainCamera";
 		}
 
-		// Each kind of cut-in (player, enemy, friend) shows its own root, picture and name on the cut-in views the GUI instantiates.
-		static void CompleteCutins()
+		// (An animation's event caller stays empty: no animation plays here to call it.)
+		// Inspector arrays of the views a scene's GUI instantiates ("View.field" -> entries): each entry's objects are children of the view.
+		static readonly Dictionary<string, int> ViewEntries = new Dictionary<string, int>
 		{
-			var gui = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleSceneGUIController"));
-			var cutin = Placeholders.GameType("NewCutinView");
-			foreach (var f in gui.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+			["NewCutinView.contents"] = 3,				// player, enemy, friend
+			["CharacterEventRewardView.items"] = 3,		// one to three event characters
+			["QuestResultView.threeMemberIconContainers"] = 3,
+			["QuestResultView.fourMemberIconContainers"] = 4,
+		};
+
+		static void CompleteViewEntries(string gui)
+		{
+			var controller = UnityEngine.Object.FindObjectOfType(Placeholders.GameType(gui));
+			if (controller == null) return;
+			foreach (var f in controller.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
 			{
-				var prefab = f.GetValue(gui);
-				var go = prefab?.GetType().GetProperty("gameObject")?.GetValue(prefab) as GameObject;
-				var view = go != null ? go.GetComponent(cutin) : null;
-				if (view == null) continue;
-				var contents = (Array)cutin.GetField("contents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-				foreach (var entry in contents)
-					foreach (var ef in entry.GetType().GetFields())
+				var prefab = f.GetValue(controller);
+				var go = prefab as GameObject ?? prefab?.GetType().GetProperty("gameObject")?.GetValue(prefab) as GameObject;
+				if (go == null) continue;
+				foreach (var pair in ViewEntries)
+				{
+					var dot = pair.Key.IndexOf('.');
+					var view = go.GetComponent(Placeholders.GameType(pair.Key.Substring(0, dot)));
+					if (view == null) continue;
+					var field = view.GetType().GetField(pair.Key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+					var array = (Array)field.GetValue(view);
+					if (array == null || array.Length < pair.Value) array = Array.CreateInstance(field.FieldType.GetElementType(), pair.Value);
+					for (int i = 0; i < array.Length; i++)
 					{
-						if (ef.FieldType == typeof(GameObject) && (GameObject)ef.GetValue(entry) != null && ((GameObject)ef.GetValue(entry)).transform.parent == null)
-							ef.SetValue(entry, Child(go, ef.Name, 0, 0));
-						else if (typeof(Component).IsAssignableFrom(ef.FieldType) && ef.Name.StartsWith("unit") && (Component)ef.GetValue(entry) == null)
-							ef.SetValue(entry, Child(go, ef.Name, 0, 0).AddComponent(ef.FieldType));
+						var element = field.FieldType.GetElementType();
+						if (element == typeof(GameObject))
+						{
+							var entry = array.GetValue(i) as GameObject;
+							if (entry == null || entry.transform.parent == null) array.SetValue(Child(go, field.Name + i, 0, 0), i);
+							continue;
+						}
+						var item = array.GetValue(i) ?? Activator.CreateInstance(element, true);
+						for (var t = element; t != null && t != typeof(object); t = t.BaseType)
+							foreach (var ef in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							{
+								if (ef.FieldType == typeof(GameObject))
+								{
+									var entry = ef.GetValue(item) as GameObject;
+									if (entry == null || entry.transform.parent == null) ef.SetValue(item, Child(go, ef.Name + i, 0, 0));
+								}
+								else if (typeof(Component).IsAssignableFrom(ef.FieldType) && !ef.FieldType.IsAbstract && ef.FieldType.Name != "AnimationEventCaller" && (Component)ef.GetValue(item) == null)
+								{
+									var c = Child(go, ef.Name + i, 0, 0).AddComponent(ef.FieldType);
+									Placeholders.Fill(c, 1);
+									ef.SetValue(item, c);
+								}
+							}
+						array.SetValue(item, i);
 					}
+					field.SetValue(view, array);
+				}
 			}
 		}
 

@@ -128,6 +128,7 @@ public class BattleTests : IDisposable
 			Assert.True(Player.RunUntilIdle(), Player.Busy());
 			if (UnityEngine.Object.FindObjectOfType<FirstClearRewardView>() != null) Player.Tap("FirstClearRewardView.OnTapView");
 			else if (UnityEngine.Object.FindObjectOfType<CharacterEventRewardView>() != null) Player.Tap("CharacterEventRewardView.OnClickNextButton");
+			else if (UnityEngine.Object.FindObjectOfType<HelperFriendRequestView>() != null) Player.Tap("HelperFriendRequestView.OnTapView");
 			else if (UnityEngine.Object.FindObjectOfType<QuestResultView>() != null) Player.Tap("QuestResultView.OnTapView");
 		}
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
@@ -150,9 +151,8 @@ public class BattleTests : IDisposable
 		var shot = bc.focusedUnit;
 		var from = shot.transform.position;
 		Assert.True(Frames(() => State == Battle.State.Shooting, 600));
-		Assert.True(Frames(() => { Console.WriteLine("DBG2 " + Time.frameCount + " " + shot.transform.position + " v " + shot.rigidbody2D.velocity + " st " + shot.unit.status.state); return State == Battle.State.TurnChanging; }, 1800));
+		Assert.True(Frames(() => State == Battle.State.TurnChanging, 1800));
 		Assert.NotEqual(from, shot.transform.position);
-		foreach (var u in units) Console.WriteLine("DBG " + u.name + " " + u.side + " " + u.transform.position + " hp " + hp[u] + " -> " + u.unit.status.hp + (u == shot ? " SHOT from " + from : ""));
 		Assert.Contains(units, u => u.side != shot.side && u.unit.status.hp < hp[u]);
 		Assert.True(bc.remainTurn < turns);
 
