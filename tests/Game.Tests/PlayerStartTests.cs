@@ -54,7 +54,8 @@ sealed class PlayerSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
 		server.StopAsync().GetAwaiter().GetResult();
-		try { Directory.Delete(dataDir, true); } catch (IOException) { }
+		// Emptied, not removed: the game keeps the path of its progress file for the whole process.
+		try { Directory.Delete(dataDir, true); Directory.CreateDirectory(Path.Combine(dataDir, "files")); } catch (IOException) { }
 	}
 }
 
