@@ -26,8 +26,8 @@ static void Settle()
 	Console.WriteLine("[player] " + (idle ? "idle" : "still busy (" + Player.Busy() + ")") + " at frame " + UnityEngine.Time.frameCount + " - " + Player.Screen());
 }
 
-// "-": further taps come from standard input, one a line, while frames keep running in real time, so
-// another player's moves reach this one meanwhile; an empty line prints the screen, the end of input stops.
+// "-": further taps come from standard input, one a line, while frames keep running (one each 4 ms at
+// most), so another player's moves reach this one meanwhile; an empty line prints the screen, the end of input stops.
 static int FromInput()
 {
 	var lines = new BlockingCollection<string>();
@@ -37,7 +37,7 @@ static int FromInput()
 	{
 		UnityEngine.EngineHost.Frame();
 		if (Player.Screen() != screen) Console.WriteLine("[player] frame " + UnityEngine.Time.frameCount + " - " + (screen = Player.Screen()));
-		if (!lines.TryTake(out var tap, 33)) continue;
+		if (!lines.TryTake(out var tap, 4)) continue;
 		if (tap.Length > 0 && !Tap(tap)) continue;
 		Settle();
 		screen = Player.Screen();

@@ -16,10 +16,19 @@ public class MultiplayJobTests : IDisposable
 	readonly PlayerSession session = new PlayerSession();
 	readonly SecondPlayer b;
 
-	public MultiplayJobTests() { b = new SecondPlayer(session.server.Urls.First(), "npc-1002"); }
+	readonly StringWriter log = new StringWriter();
+	readonly TextWriter console = Console.Out;
+
+	// Player A's log is kept too (the game logs to standard output).
+	public MultiplayJobTests()
+	{
+		b = new SecondPlayer(session.server.Urls.First(), "npc-1002");
+		Console.SetOut(TextWriter.Synchronized(log));
+	}
 
 	public void Dispose()
 	{
+		Console.SetOut(console);
 		b.Dispose();
 		session.Dispose();
 	}
@@ -29,9 +38,10 @@ public class MultiplayJobTests : IDisposable
 		"CampaignLoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" };
 
 	[Fact]
-	public void CoopRoomCreatedByOneIsJoinedByTheOtherAndBothEnterTheBattle()
+	public void CoopBattleInARoomOneCreatesAndTheOtherJoinsIsPlayedByBothToTheResult()
 	{
 		session.StartAtHome("npc-1001");
+		PlayerPrefs.SetInt("BattleAutoEnable", 1);
 		b.Tap(new[] { "TitleMainView.OnClickOnlineStartButton" }.Concat(Closes).ToArray());
 		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickMultiButton", "QuestModeSelectView.OnClickPlayerRecruitButton",
 			"QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton", "StageButton.OnClickStageButton", "QuestPartySelectView.OnClickBattleStartButton");
@@ -45,6 +55,33 @@ public class MultiplayJobTests : IDisposable
 		Player.Tap("EntryReceptionView.OnClickOKButton");
 		Assert.True(SecondPlayer.Run(() => Application.loadedLevelName == "Battle", 20), Player.Screen());
 		Assert.True(b.Until("- Battle", 20), b.Log);
+
+		// Both play their turns by themselves. A sees B's shots (they reach A only as B's syncs); the battle
+		// ends, both reach the result, and both report the same steps (turns, enemies down).
+		var shooters = new List<int>();
+		Assert.True(SecondPlayer.Run(() => {
+			var battle = BattleController.Instance?.battle;
+			if (battle != null && battle.state == Battle.State.Shooting && (shooters.Count == 0 || shooters[shooters.Count - 1] != battle.currentPlayer.id))
+				shooters.Add(battle.currentPlayer.id);
+			return Application.loadedLevelName == "Result";
+		}, 180), "A: " + Player.Screen() + " " + BattleController.Instance?.battle?.state);
+		Assert.Contains(1001, shooters);
+		Assert.Contains(1002, shooters);
+		Assert.True(b.Until("- Result", 60), b.Log);
+		Assert.Equal(Report(log.ToString()), Report(b.Log));
+		var run = ((GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store))).StageBattles.Values.Single().runs;
+		Assert.Equal(new[] { 2, 2 }, new[] { run[1001].status_id, run[1002].status_id });
+	}
+
+	// The steps of the battle report the game logs at its end: each step's clear turn and who and what is down
+	// (the damage figures are each player's own characters').
+	static string Report(string log)
+	{
+		var line = log.Split('\n').Single(l => l.StartsWith("BattleEnd json "));
+		var steps = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.Linq.JObject.Parse(line.Substring("BattleEnd json ".Length))["steps"];
+		foreach (var step in steps.Properties().Select(p => p.Value).OfType<Newtonsoft.Json.Linq.JObject>())
+			foreach (var chara in step.Properties().Where(p => p.Name.StartsWith("chara")).ToList()) chara.Remove();
+		return steps.ToString();
 	}
 }
 
@@ -59,6 +96,8 @@ sealed class SecondPlayer : IDisposable
 	{
 		Directory.CreateDirectory(dataDir);
 		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
+		// The auto battle setting is on: the computer plays this player's turns.
+		File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"ints\":{\"BattleAutoEnable\":1}}");
 		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll") + " -")
 		{
 			RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false,
@@ -116,7 +155,7 @@ sealed class SecondPlayer : IDisposable
 		while (!done() && clock.Elapsed.TotalSeconds < seconds)
 		{
 			EngineHost.Frame();
-			System.Threading.Thread.Sleep(10);
+			System.Threading.Thread.Sleep(4);
 		}
 		return done();
 	}

@@ -43,6 +43,8 @@ namespace UnityEngine
 		public string ToString(string f) { return "(" + x.ToString(f) + ", " + y.ToString(f) + ")"; }
 	}
 
+	// Written as its fields x, y, z, as the game's battle syncs carry it (its derived properties are no data).
+	[Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
 	public struct Vector3
 	{
 		public float x, y, z;
