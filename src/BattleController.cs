@@ -269,20 +269,26 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		reporter.UserLeftSyncAsObservable.Subscribe(sync => OnUserLeft(sync.leftUserId)).AddTo(disposables);
 	}
 
+	// How often each waiting point has been passed.
+	private readonly Dictionary<CommonTimingSync.Kind, int> timingRounds = new Dictionary<CommonTimingSync.Kind, int>();
+
 	/// <summary>
 	/// マルチ: every player reports reaching the point, and play goes on once all connected players
-	/// have (or after the wait's limit).
+	/// have (or after the wait's limit). The gateway hands on every sync received so far, so a point
+	/// passed again (the next step's start) waits for as many reports from each player as its round.
 	/// </summary>
 	private IEnumerator WaitOtherPlayersRoutine(CommonTimingSync.Kind kind)
 	{
 		state = Battle.State.WaitOtherPlayer;
-		var arrived = new HashSet<int>();
-		arrived.Add(SingletonMonoBehaviour<GameController>.Instance.user.id);
-		var subscription = liveBattleReporter.CommonTimingSyncAsObservable.Where(sync => sync.kind == kind).Subscribe(sync => arrived.Add(sync.userId));
+		int round = timingRounds[kind] = (timingRounds.TryGetValue(kind, out int passed) ? passed : 0) + 1;
+		int me = SingletonMonoBehaviour<GameController>.Instance.user.id;
+		var arrived = new Dictionary<int, int>();
+		var subscription = liveBattleReporter.CommonTimingSyncAsObservable.Where(sync => sync.kind == kind)
+			.Subscribe(sync => arrived[sync.userId] = (arrived.TryGetValue(sync.userId, out int n) ? n : 0) + 1);
 		var view = guiController.ShowWaitOtherPlayerView();
 		liveBattleReporter.BroadcastCommonTimingSync(kind);
 		float end = Time.time + WAIT_OTHER_PLAYER_SECONDS;
-		while (Time.time < end && battle.GetAllRealUsers().Any(user => !user.disconnected && !arrived.Contains(user.id)))
+		while (Time.time < end && battle.GetAllRealUsers().Any(user => user.id != me && !user.disconnected && (!arrived.TryGetValue(user.id, out int n) || n < round)))
 		{
 			yield return null;
 		}
@@ -291,7 +297,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	}
 
 	/// <summary>
-	/// A player left: the units pass to the side's other players. A side with nobody left loses.
+	/// A player left: the units pass to the side's other players, who are told who left and who took over.
+	/// A side with nobody left loses.
 	/// </summary>
 	private void OnUserLeft(int userId)
 	{
@@ -301,7 +308,9 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			if (user == null) continue;
 			if (party.GetConnectingUsers().Count() > 1)
 			{
-				party.DisconnectUserAndReallocateUnits(userId);
+				bool host = user == party.FindHost();
+				int takeover = party.DisconnectUserAndReallocateUnits(userId);
+				SingletonMonoBehaviour<UserDisconnectMessageViewController>.Instance.Enqueue(host ? UserDisconnectMessageData.CreateDataofDisconnectHost(userId) : UserDisconnectMessageData.CreateDataofDisconnectGuest(userId, takeover));
 				continue;
 			}
 			user.Disconnect();
@@ -611,6 +620,10 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		GetBattleDataWritable().SaveNextStep(this);
 		battle.SwitchNextStep();
 		yield return StartCoroutine(StepRoutine(0));
+		if (battle.setting.IsMultiPlay())
+		{
+			yield return StartCoroutine(WaitOtherPlayersRoutine(CommonTimingSync.Kind.StartingGate));
+		}
 		StartTurn();
 	}
 

@@ -73,6 +73,7 @@ namespace GamePlayer
 				new[] { "BattleLogController" },
 				new[] { "BattleDataStore" },
 				new[] { "ViewportConverter" },
+				new[] { "UserDisconnectMessageViewController" },
 			},
 			["Result"] = new[]
 			{

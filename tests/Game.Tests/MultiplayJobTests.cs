@@ -33,55 +33,112 @@ public class MultiplayJobTests : IDisposable
 		session.Dispose();
 	}
 
-	// Player B's taps, each answered by the screen B shows after it settles (player A keeps running meanwhile).
-	static string[] Closes = { "LoginBonusRewardDialog.OnClickOkButton", "LoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton",
+	static readonly string[] Closes = { "LoginBonusRewardDialog.OnClickOkButton", "LoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton",
 		"CampaignLoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" };
 
-	[Fact]
-	public void CoopBattleInARoomOneCreatesAndTheOtherJoinsIsPlayedByBothToTheResult()
+	GameServerStub.Store Store { get { return (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store)); } }
+
+	// Both players signed in at the home view, with the auto battle setting on (the computer plays their turns).
+	void BothAtHome()
 	{
 		session.StartAtHome("npc-1001");
 		PlayerPrefs.SetInt("BattleAutoEnable", 1);
 		b.Tap(new[] { "TitleMainView.OnClickOnlineStartButton" }.Concat(Closes).ToArray());
+	}
+
+	// A creates a co-op room for the first stage, B joins it from the list and is ready, A begins: both load the battle.
+	void CoopBattleBegins()
+	{
+		BothAtHome();
 		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickMultiButton", "QuestModeSelectView.OnClickPlayerRecruitButton",
 			"QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton", "StageButton.OnClickStageButton", "QuestPartySelectView.OnClickBattleStartButton");
 		Assert.NotNull(Object.FindObjectOfType<EntryReceptionView>());
 		Assert.EndsWith("EntryReceptionView(Clone)", b.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickMultiButton", "QuestModeSelectView.OnClickPartyJoinButton",
 			"QuestPartySelectView.OnClickBattleStartButton", "FriendButton.OnClickItem"));
-		// B is ready; A's start button opens, A begins, both load the battle.
 		b.Tap("EntryReceptionView.OnClickOKButton");
 		var okButton = (UIButton)typeof(EntryReceptionView).GetField("okButton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<EntryReceptionView>());
-		Assert.True(SecondPlayer.Run(() => okButton.isEnabled, 10), string.Join(",", (List<int>)typeof(EntryReceptionView).GetField("prepareFinishedMembers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<EntryReceptionView>())) + b.Log.Substring(b.Log.Length - 1500));
+		Assert.True(SecondPlayer.Run(() => okButton.isEnabled, 10), "A's start button stays off");
 		Player.Tap("EntryReceptionView.OnClickOKButton");
-		Assert.True(SecondPlayer.Run(() => Application.loadedLevelName == "Battle", 20), Player.Screen());
-		Assert.True(b.Until("- Battle", 20), b.Log);
+		BothInBattle();
+	}
 
-		// Both play their turns by themselves. A sees B's shots (they reach A only as B's syncs); the battle
-		// ends, both reach the result, and both report the same steps (turns, enemies down).
+	void BothInBattle()
+	{
+		Assert.True(SecondPlayer.Run(() => Application.loadedLevelName == "Battle", 30), Player.Screen());
+		Assert.True(b.Until("- Battle", 30), b.Log);
+	}
+
+	// A's frames until the result scene, noting who shoots on A's screen; B's shots reach A only as B's syncs.
+	List<int> ShootersUntilResult(double seconds)
+	{
 		var shooters = new List<int>();
 		Assert.True(SecondPlayer.Run(() => {
 			var battle = BattleController.Instance?.battle;
 			if (battle != null && battle.state == Battle.State.Shooting && (shooters.Count == 0 || shooters[shooters.Count - 1] != battle.currentPlayer.id))
 				shooters.Add(battle.currentPlayer.id);
 			return Application.loadedLevelName == "Result";
-		}, 180), "A: " + Player.Screen() + " " + BattleController.Instance?.battle?.state);
+		}, seconds), "A: " + Player.Screen() + " " + BattleController.Instance?.battle?.state);
+		return shooters;
+	}
+
+	[Fact]
+	public void CoopBattleInARoomOneCreatesAndTheOtherJoinsIsPlayedByBothToTheResult()
+	{
+		CoopBattleBegins();
+		// Both see both players' shots; the battle ends, both reach the result and report the same steps (turns, enemies down).
+		var shooters = ShootersUntilResult(180);
 		Assert.Contains(1001, shooters);
 		Assert.Contains(1002, shooters);
 		Assert.True(b.Until("- Result", 60), b.Log);
-		Assert.Equal(Report(log.ToString()), Report(b.Log));
-		var run = ((GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store))).StageBattles.Values.Single().runs;
-		Assert.Equal(new[] { 2, 2 }, new[] { run[1001].status_id, run[1002].status_id });
+		Assert.Equal(Report(log.ToString())["steps"].ToString(), Report(b.Log)["steps"].ToString());
+		var runs = Store.StageBattles.Values.Single().runs;
+		Assert.Equal(new[] { 2, 2 }, new[] { runs[1001].status_id, runs[1002].status_id });
 	}
 
-	// The steps of the battle report the game logs at its end: each step's clear turn and who and what is down
-	// (the damage figures are each player's own characters').
-	static string Report(string log)
+	[Fact]
+	public void VersusBattleMatchesTheTwoPlayersRoomsAndEachReachesItsResult()
+	{
+		BothAtHome();
+		var recruit = new[] { "FooterView.onClickOtherButton", "OtherMenuDialog.OnClickColosseumButton", "MatchingMainView.OnClickMultiBattleButton",
+			"MatchModeSelectView.OnClickMemberRecruitingButton", "FriendButton.OnClickItem", "QuestPartySelectView.OnClickBattleStartButton" };
+		PlayerSession.Tap(recruit);
+		Assert.EndsWith("EntryReceptionView(Clone)", b.Tap(recruit));
+		// A's room waits to be matched; B's start meets it.
+		Player.Tap("EntryReceptionView.OnClickOKButton");
+		Assert.True(SecondPlayer.Run(() => { lock (Store.Rooms) return Store.Rooms.Any(r => r.user_id == 1001 && r.status_id == 2); }, 10));
+		b.Tap("EntryReceptionView.OnClickOKButton");
+		BothInBattle();
+		var shooters = ShootersUntilResult(240);
+		Assert.Contains(1001, shooters);
+		Assert.Contains(1002, shooters);
+		Assert.True(b.Until("- Result", 60), b.Log);
+		Assert.True(SecondPlayer.Run(() => Object.FindObjectOfType<MatchBattleResultView>() != null, 10));
+		// One wins what the other loses, after the same number of turns.
+		var results = Store.RingBattles.Values.Single().results;
+		Assert.Equal(new[] { 1, 2 }, new[] { results[1001], results[1002] }.OrderBy(r => r));
+		Assert.Equal((int)Report(log.ToString())["clear_turn"], (int)Report(b.Log)["clear_turn"]);
+	}
+
+	[Fact]
+	public void CoopPartnerDroppingMidBattleIsToldAndTheOtherPlaysOnToTheResult()
+	{
+		CoopBattleBegins();
+		Assert.True(SecondPlayer.Run(() => BattleController.Instance?.battle?.state == Battle.State.Selecting, 30));
+		b.Kill();
+		Assert.True(SecondPlayer.Run(() => Object.FindObjectOfType<UserDisconnectMessageView>() != null, 30), "no notice");
+		Player.Tap("UserDisconnectMessageView.OnClickOKButton");
+		Assert.True(SecondPlayer.Run(() => Application.loadedLevelName == "Result", 180), "A: " + BattleController.Instance?.battle?.state);
+		var runs = Store.StageBattles.Values.Single().runs;
+		Assert.Equal(new[] { 2, 1 }, new[] { runs[1001].status_id, runs[1002].status_id });
+	}
+
+	// The battle report the game logs at its end, less the damage figures (each player's own characters').
+	static Newtonsoft.Json.Linq.JObject Report(string log)
 	{
 		var line = log.Split('\n').Single(l => l.StartsWith("BattleEnd json "));
-		var steps = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.Linq.JObject.Parse(line.Substring("BattleEnd json ".Length))["steps"];
-		foreach (var step in steps.Properties().Select(p => p.Value).OfType<Newtonsoft.Json.Linq.JObject>())
-			foreach (var chara in step.Properties().Where(p => p.Name.StartsWith("chara")).ToList()) chara.Remove();
-		return steps.ToString();
+		var report = Newtonsoft.Json.Linq.JObject.Parse(line.Substring("BattleEnd json ".Length));
+		foreach (var chara in report.Descendants().OfType<Newtonsoft.Json.Linq.JProperty>().Where(p => p.Name.StartsWith("chara")).ToList()) chara.Remove();
+		return report;
 	}
 }
 
@@ -141,6 +198,9 @@ sealed class SecondPlayer : IDisposable
 		lock (lines) return lines.Skip(from).Any(l => l.StartsWith(text));
 	}
 
+	// The device drops off: the process ends at once.
+	internal void Kill() { process.Kill(); process.WaitForExit(); }
+
 	internal bool Until(string text, double seconds)
 	{
 		return Run(() => { lock (lines) return lines.Any(l => l.Contains(text)); }, seconds);
@@ -162,7 +222,8 @@ sealed class SecondPlayer : IDisposable
 
 	public void Dispose()
 	{
-		try { process.StandardInput.Close(); if (!process.WaitForExit(5000)) process.Kill(); } catch (InvalidOperationException) { }
+		try { process.StandardInput.Close(); } catch (IOException) { }
+		if (!process.WaitForExit(5000)) process.Kill();
 		try { Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
 }

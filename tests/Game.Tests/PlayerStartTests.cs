@@ -22,6 +22,8 @@ sealed class PlayerSession : IDisposable
 		Net.HTTP.BaseUrl = server.Urls.First();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineHost.Reset();
+		// A new install has no battle to resume; the game keeps its progress file's path for the process, so an earlier test's may be there.
+		try { SerializeManager.Clear(); } catch (DirectoryNotFoundException) { }
 	}
 
 	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
