@@ -58,7 +58,15 @@ public class BattleTests : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		Net.HTTP.BaseUrl = server.Urls.First();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		NewProcess();
+	}
+
+	// What a new process of the game starts without: objects, and the game's process-wide master data and scene hooks.
+	static void NewProcess()
+	{
 		EngineHost.Reset();
+		SceneLoader.RemoveBeforeChange("AssetBundleManager");
+		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
 	static void ChangeRows(string dir, string table, Action<JsonObject> change)
