@@ -54,6 +54,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "GachaController" },
 				new[] { "GachaSceneGUIController" },
+				new[] { "TutorialManager" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 			},
@@ -61,6 +62,7 @@ namespace GamePlayer
 			{
 				new[] { "BattleController" },
 				new[] { "BattleSceneGUIController" },
+				new[] { "TutorialManager" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "SharedPrefabBattle" },
@@ -76,6 +78,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "BattleResultController" },
 				new[] { "ResultSceneGUIController" },
+				new[] { "TutorialManager" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 			},
@@ -100,6 +103,7 @@ namespace GamePlayer
 		public static readonly Dictionary<string, string> Views = new Dictionary<string, string>
 		{
 			["titleViewPrefab"] = "TitleMainView",
+			["otherMenuViewPrefab"] = "OtherMenuDialog",
 			["connectionWaitViewPrefab"] = "OperationLockView",
 			["mailLinkViewPrefab"] = "MailLinkMainView",
 			["userDataInheritDialogPrefab"] = "DataTakeoverDialog",
@@ -144,6 +148,13 @@ namespace GamePlayer
 			["hittableFilter"] = "LeaderSkillHittableFilter",
 			["leaderSkillDetailPrefab"] = "MenuLeaderSkillDialog",
 			["BattleSceneGUIController.leaderSkillDetailPrefab"] = "LeaderSkillDetailView",
+			["turnCutinViewPrefab"] = "NewCutinView",
+			["TutorialPrefectureSelectView.prefectureButtonPrefab"] = "TutorialPrefectureButton",
+			["guideLinePrefab"] = "LineRenderer",
+			["faintViewPrefab"] = "FollowView",
+			["CharacterListController.iconSlotPrefab"] = "CharacterIconSlot",
+			["QuestResultView.iconSlotPrefab"] = "CharacterIconSlot",
+			["TutorialGachaView.gachaItemViewPrefab"] = "TutorialGachaItemView",
 			["gameOverViewPrefab"] = "BattleEndView",
 			["stepClearViewPrefab"] = "BattleEndView",
 			["interruptViewPrefab"] = "BattleEndView",
@@ -171,13 +182,16 @@ namespace GamePlayer
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
 			["TipsContainer.tips"] = new[] { "" },
+			["PrefectureRankCutInView.rankBackgroundTextures"] = Numbered("RankBackground", 4),
+			["SharedPrefabBattle.auras"] = Numbered("Aura", 12),
+			["SharedPrefabBattle.perticles"] = Numbered("Particle", 12),
 			["UIDB.uis"] = new[]
 			{
 				"Tutorial_01=TutorialSlideShowView", "Tutorial_02=TutorialAreaSelectView", "Tutorial_03=TutorialPrefectureSelectView",
 				"Tutorial_04=TutorialLeaderSelectView", "Tutorial_05=TutorialSlideShowView", "Tutorial_06=TutorialSlideShowView",
 				"Tutorial_07=TutorialSlideShowView",
 			},
-			["MenuHomeView.characterNameBgColor"] = new[] { "", "", "", "", "", "", "", "" },
+			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
@@ -201,6 +215,14 @@ namespace GamePlayer
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
 		};
+
+		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
+		static string[] Numbered(string name, int count)
+		{
+			var names = new string[count];
+			for (int i = 0; i < count; i++) names[i] = name + (i + 1);
+			return names;
+		}
 
 		// Builds the named scene's roots: inactive while their fields are filled, then woken in order.
 		public static void Build(string scene)
