@@ -28,18 +28,23 @@ namespace GamePlayer
 		public static void Register()
 		{
 			var build = EngineHost.SceneLoader;
-			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteViewEntries("BattleSceneGUIController"); AddSlots("TurnWaitView", "slots", 8); }
+			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteViewEntries("BattleSceneGUIController"); AddSlots("TurnWaitView", "slots", 8); AddColumnEventCallers(); }
 				if (scene == "Result") CompleteViewEntries("ResultSceneGUIController"); };
 			// The result scene asks the tutorial's manager whether the main tutorial is on, as the battle scene does.
 			if (Array.FindIndex(Scenes.Roots["Result"], r => r[0] == "TutorialManager") < 0)
 				Scenes.Roots["Result"] = new List<string[]>(Scenes.Roots["Result"]) { new[] { "TutorialManager" } }.ToArray();
-			if (Array.FindIndex(Scenes.Roots["Battle"], r => r[0] == "TutorialManager") < 0)
-				Scenes.Roots["Battle"] = new List<string[]>(Scenes.Roots["Battle"]) { new[] { "TutorialManager" } }.ToArray();
+			// The battle scene's singletons besides the player's table: the tutorial's manager, the action display (heals, buffs).
+			foreach (var root in new[] { "TutorialManager", "BattleActionDispController" })
+				if (Array.FindIndex(Scenes.Roots["Battle"], r => r[0] == root) < 0)
+					Scenes.Roots["Battle"] = new List<string[]>(Scenes.Roots["Battle"]) { new[] { root } }.ToArray();
 			Scenes.Views["smashPrefab"] = "SkillBehaviour";
 			Scenes.Views["QuestResultView.iconSlotPrefab"] = "CharacterIconSlot";
 			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
 			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
 			Scenes.Extras["BattleSceneGUIController"] = new[] { "UIRoot" };
+			Scenes.Extras["NumberView"] = new[] { "Animator" };
+			Scenes.Views["ownColumnPrefab"] = "BattleActionColumn";
+			Scenes.Views["enemyColumnPrefab"] = "BattleActionColumn";
 			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
 			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
 			Scenes.Lists["SharedPrefabBattle.auras"] = Blank("aura", 12);
@@ -262,6 +267,7 @@ namespace GamePlayer
 			["CharacterEventRewardView.items"] = 3,		// one to three event characters
 			["QuestResultView.threeMemberIconContainers"] = 3,
 			["QuestResultView.fourMemberIconContainers"] = 4,
+			["NumberView.numberLabel"] = 6,				// a digit each
 		};
 
 		static void CompleteViewEntries(string gui)
@@ -290,6 +296,11 @@ namespace GamePlayer
 							if (entry == null || entry.transform.parent == null) array.SetValue(Child(go, field.Name + i, 0, 0), i);
 							continue;
 						}
+						if (typeof(Component).IsAssignableFrom(element))
+						{
+							if ((Component)array.GetValue(i) == null) array.SetValue(Child(go, field.Name + i, 0, 0).AddComponent(element), i);
+							continue;
+						}
 						var item = array.GetValue(i) ?? Activator.CreateInstance(element, true);
 						for (var t = element; t != null && t != typeof(object); t = t.BaseType)
 							foreach (var ef in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -311,6 +322,22 @@ namespace GamePlayer
 					field.SetValue(view, array);
 				}
 			}
+		}
+
+		// An action column's animation events come through a caller on its animator's object.
+		static void AddColumnEventCallers()
+		{
+			var view = Placeholders.GameType("BattleActionDispView");
+			var column = Placeholders.GameType("BattleActionColumn");
+			foreach (var v in UnityEngine.Object.FindObjectsOfType(view))
+				foreach (var name in new[] { "ownColumnPrefab", "enemyColumnPrefab" })
+				{
+					var prefab = view.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(v) as GameObject;
+					var c = prefab != null ? prefab.GetComponent(column) : null;
+					var animator = c != null ? column.GetField("animator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c) as Animator : null;
+					var caller = Placeholders.GameType("BattleActionColumnAnimEventCaller");
+					if (animator != null && animator.GetComponent(caller) == null) animator.gameObject.AddComponent(caller);
+				}
 		}
 
 		// Inspector-filled arrays of transforms: one blank child each.

@@ -177,4 +177,74 @@ public class BattleTests : IDisposable
 		LeaveResult();
 		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
 	}
+
+	[Fact]
+	public void LostBattleContinuesForDiamondsThenRetiresToTheMenu()
+	{
+		// The first step is lost when its one turn is over; its enemies outlast that turn.
+		Serve(dir =>
+		{
+			ChangeRows(dir, "MstStageStep", r => { if ((int)r["id"] == 1) { r["limit_turn_count"] = 1; r["limit_turn_end_type_id"] = 2; } });
+			ChangeRows(dir, "MstCharacterEnemy", r => r["hp"] = 50000);
+		});
+		var me = AccountAt(40);
+		StartGame();
+		StartStage(1);
+
+		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConfirmDialog>());
+		int diamonds = me.free_diamond + me.diamond;
+		Player.Tap("ConfirmDialog.OnClickYesButton");
+		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		Assert.Equal(diamonds - store.Data.Rows("MstConstant").First().I("continue_need_diamond"), me.free_diamond + me.diamond);
+		Assert.Equal(1, BattleController.Instance.remainTurn);
+
+		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
+		Player.Tap("ConfirmDialog.OnClickNoButton");
+		Assert.True(Frames(() => Application.loadedLevelName == "Menu", 6000));
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Equal(3, store.SoloBattles.Values.Single().status_id);
+		Assert.DoesNotContain(1, me.clearedStages);
+	}
+
+	[Fact]
+	public void TutorialBattleIsPlayedToItsResultAndTheMenu()
+	{
+		Serve();
+		var me = AccountAt(10);
+		Assert.Equal(3, new[] { me.parties[0].user_character1_id, me.parties[0].user_character2_id, me.parties[0].user_character3_id }.Count(id => id != null));
+		StartGame();
+		Assert.True(TutorialManager.Instance.inMainTutorial);
+		Player.Tap("TutorialManager.OnTutorialBattleStart");
+		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		Assert.Equal(3, BattleController.Instance.battle.setting.stageSetting.mapSettings.Length);
+		Assert.True(Frames(() => Application.loadedLevelName == "Result", 40000), "battle: " + State);
+		Assert.NotNull(GameController.Instance.battleResult);
+		LeaveResult();
+	}
+
+	[Fact]
+	public void BattleResumesAfterTheProgramRestartsMidBattle()
+	{
+		Serve();
+		AccountAt(40);
+		StartGame();
+		StartStage(1);
+		Assert.True(Frames(() => State == Battle.State.Selecting && BattleController.Instance.remainTurn <= 18, 6000), "battle: " + State);
+		int turns = BattleController.Instance.remainTurn;
+		int step = BattleController.Instance.battle.currentStepIndex;
+
+		// The program dies mid-battle and starts again: the menu offers to resume the saved battle.
+		NewProcess();
+		StartGame();
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConfirmDialog>());
+		Player.Tap("ConfirmDialog.OnClickYesButton");
+		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		Assert.True(BattleController.Instance.battle.setting.restart);
+		Assert.Equal(step, BattleController.Instance.battle.currentStepIndex);
+		Assert.Equal(turns, BattleController.Instance.remainTurn);
+		Assert.True(Frames(() => Application.loadedLevelName == "Result", 40000), "battle: " + State);
+		Assert.Equal(2, store.SoloBattles.Values.Single().status_id);
+		LeaveResult();
+	}
 }
