@@ -33,6 +33,9 @@ namespace GamePlayer
 			// The result scene asks the tutorial's manager whether the main tutorial is on, as the battle scene does.
 			if (Array.FindIndex(Scenes.Roots["Result"], r => r[0] == "TutorialManager") < 0)
 				Scenes.Roots["Result"] = new List<string[]>(Scenes.Roots["Result"]) { new[] { "TutorialManager" } }.ToArray();
+			// The tutorial scene holds the tutorial battle's data.
+			if (Array.FindIndex(Scenes.Roots["Tutorial"], r => r[0] == "TutorialParameter") < 0)
+				Scenes.Roots["Tutorial"] = new List<string[]>(Scenes.Roots["Tutorial"]) { new[] { "TutorialParameter" } }.ToArray();
 			// The battle scene's singletons besides the player's table: the tutorial's manager, the action display (heals, buffs).
 			foreach (var root in new[] { "TutorialManager", "BattleActionDispController" })
 				if (Array.FindIndex(Scenes.Roots["Battle"], r => r[0] == root) < 0)

@@ -214,7 +214,9 @@ public class BattleTests : IDisposable
 		var me = AccountAt(10);
 		Assert.Equal(3, new[] { me.parties[0].user_character1_id, me.parties[0].user_character2_id, me.parties[0].user_character3_id }.Count(id => id != null));
 		StartGame();
+		Assert.Equal("Tutorial", Application.loadedLevelName);
 		Assert.True(TutorialManager.Instance.inMainTutorial);
+		// What the end of the selection-complete slide show calls.
 		Player.Tap("TutorialManager.OnTutorialBattleStart");
 		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
 		Assert.Equal(3, BattleController.Instance.battle.setting.stageSetting.mapSettings.Length);
