@@ -113,7 +113,7 @@ public class BattleTests : IDisposable
 
 	static Battle.State? State
 	{
-		get { var bc = BattleController.Instance; return bc != null && bc.battle != null ? bc.battle.state : (Battle.State?)null; }
+		get { var bc = UnityEngine.Object.FindObjectOfType<BattleController>(); return bc != null && bc.battle != null ? bc.battle.state : (Battle.State?)null; }
 	}
 
 	// Runs frames until done; work on other threads (HTTP) runs in real time.
