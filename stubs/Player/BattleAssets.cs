@@ -46,6 +46,7 @@ namespace GamePlayer
 			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
 			Scenes.Extras["BattleSceneGUIController"] = new[] { "UIRoot" };
 			Scenes.Extras["NumberView"] = new[] { "Animator" };
+			Scenes.Extras["FooterIconSlotController"] = new[] { "Animator" };
 			Scenes.Views["ownColumnPrefab"] = "BattleActionColumn";
 			Scenes.Views["enemyColumnPrefab"] = "BattleActionColumn";
 			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
