@@ -175,6 +175,7 @@ namespace GamePlayer
 			["leaderConfirmViewPrefab"] = "TutorialLeaderConfirmView",
 			["messageViewPrefab"] = "UserDisconnectMessageView",
 			["debugWindowPrefab"] = "UIDebugWindowController",
+			["CharacterListStatusView.scrollView"] = "CharacterListController", ["UnitSaleView.scrollView"] = "CharacterListController",
 		};
 
 		// Arrays the inspector fills that the code looks entries up in ("Class.field" -> entries, "name=View" or "View").
@@ -192,6 +193,8 @@ namespace GamePlayer
 				"Tutorial_07=TutorialSlideShowView",
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
+			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
@@ -199,6 +202,12 @@ namespace GamePlayer
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+		};
+
+		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
+		public static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
+		{
+			["CharacterDetailView.characterLockOnOffToggle"] = "OnClickCharacterLockButton",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
@@ -214,13 +223,16 @@ namespace GamePlayer
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
+			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
+			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
-		static string[] Numbered(string name, int count)
+		static string[] Numbered(string name, int count, bool numbered = true)
 		{
 			var names = new string[count];
-			for (int i = 0; i < count; i++) names[i] = name + (i + 1);
+			for (int i = 0; i < count; i++) names[i] = numbered ? name + (i + 1) : name;
 			return names;
 		}
 

@@ -66,10 +66,12 @@ public class UIToggle : UIWidgetContainer
 		}
 	}
 
+	// As it starts, the toggle tells its listeners the state it starts with.
 	void Start()
 	{
-		mIsActive = startsActive;
+		mIsActive = !startsActive;
 		mStarted = true;
+		value = startsActive;
 	}
 
 	// A tap flips the toggle.
