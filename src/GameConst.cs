@@ -18,14 +18,14 @@ public class GameConst
 		get
 		{
 			// Chooses by ServerConfig.ReviewMode each time the property is read.
-			return ServerConfig.ReviewMode ? "http://game.example/top/help" : "http://game.example/top/help";
+			return ServerConfig.ReviewMode ? ServerConfig.ServerBaseUrl + "/top/help" : ServerConfig.ServerBaseUrl + "/top/help";
 		}
 	}
 	public static string CREDIT_URL
 	{
 		get
 		{
-			return ServerConfig.ReviewMode ? "http://game.example/top/credit" : "http://game.example/top/credit";
+			return ServerConfig.ReviewMode ? ServerConfig.ServerBaseUrl + "/top/credit" : ServerConfig.ServerBaseUrl + "/top/credit";
 		}
 	}
 }

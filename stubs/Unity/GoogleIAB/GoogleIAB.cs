@@ -1,6 +1,8 @@
-// Stand-in for the Google in-app billing plug-in: no store here, so it answers unpaid (a purchase fails as "not paid" unless a test sets GoogleIAB.TestPurchaseSucceeds); answers come on a later frame.
+// Stand-in for the Google in-app billing plug-in: no store here, so it answers unpaid (a purchase fails as "not paid" unless a test sets GoogleIAB.TestPurchaseSucceeds); a paid purchase is signed for the server; answers come on a later frame.
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 
 public class GooglePurchase
@@ -47,6 +49,13 @@ public class GoogleIAB
     /// <summary>Only a test's own call sets this; while false every purchase fails as not paid.</summary>
     public static bool TestPurchaseSucceeds;
 
+    // The products set up in the store (its console): product id -> title and yen price. Other ids are unknown to it.
+    static readonly Dictionary<string, string[]> catalogue = new Dictionary<string, string[]>
+    {
+        ["com.example.game.diamond_10"] = new[] { "10 Diamonds", "¥120" },
+        ["com.example.game.diamond_60"] = new[] { "60 Diamonds", "¥600" },
+    };
+
     // Purchases made and not yet consumed, by product id.
     static readonly Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
     static int orderCount;
@@ -61,28 +70,34 @@ public class GoogleIAB
         var infos = new List<GoogleSkuInfo>();
         foreach (var sku in skus)
         {
-            infos.Add(new GoogleSkuInfo { productId = sku, title = sku, description = "", price = "" });
+            string[] product;
+            if (catalogue.TryGetValue(sku, out product)) infos.Add(new GoogleSkuInfo { productId = sku, title = product[0], description = "", price = product[1] });
         }
         GoogleIABManager.QueryInventorySucceeded(new List<GooglePurchase>(owned.Values), infos);
     }
 
     public static void purchaseProduct(string sku)
     {
-        if (!TestPurchaseSucceeds)
+        if (!TestPurchaseSucceeds || !catalogue.ContainsKey(sku))
         {
             GoogleIABManager.PurchaseFailed("not paid");
             return;
         }
         var orderId = "test-order-" + (++orderCount);
-        var purchase = new GooglePurchase
-        {
-            productId = sku,
-            orderId = orderId,
-            originalJson = "{\"orderId\":\"" + orderId + "\",\"productId\":\"" + sku + "\",\"purchaseState\":0,\"purchaseToken\":\"" + orderId + "\"}",
-            signature = "",
-        };
+        var json = "{\"orderId\":\"" + orderId + "\",\"productId\":\"" + sku + "\",\"purchaseState\":0,\"purchaseToken\":\"" + orderId + "\"}";
+        var purchase = new GooglePurchase { productId = sku, orderId = orderId, originalJson = json, signature = Sign(json) };
         owned[sku] = purchase;
         GoogleIABManager.PurchaseSucceeded(purchase);
+    }
+
+    // The store's signature of a purchase: base64 HMAC-SHA256 of its JSON with the key only the store and the game's server hold (GAME_STORE_KEY).
+    static string Sign(string json)
+    {
+        var key = Environment.GetEnvironmentVariable("GAME_STORE_KEY");
+        using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(key) ? "local-store-key" : key)))
+        {
+            return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(json)));
+        }
     }
 
     public static void consumeProduct(string sku)
