@@ -21,6 +21,8 @@ namespace GamePlayer
 				new[] { "SharedPrefabCommon" },
 				new[] { "BgmManager" },
 				new[] { "SeManager" },
+				new[] { "CyPushManager" },
+				new[] { "OmotenashiManager" },
 			},
 			["Load"] = new[]
 			{
@@ -218,6 +220,7 @@ namespace GamePlayer
 			["ViewController"] = new[] { "UIWidget" },
 			["BaseView"] = new[] { "UIPanel" },
 			["GachaItemListView.listViewContentArea"] = new[] { "UIGrid" }, ["UnitGetView.animator"] = new[] { "AnimationEventCaller" },
+			["DiamondPurchaseButton"] = new[] { "UIDragScrollView" },
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
