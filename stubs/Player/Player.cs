@@ -11,8 +11,8 @@ namespace GamePlayer
 	public static class Player
 	{
 		public const string FirstScene = "Title";
-		// Frames the scene must stay quiet before it counts as idle, so polling loops and timers settle.
-		public static int SettleFrames = 60;
+		// Frames the scene must stay quiet before it counts as idle, so polling loops and timers settle (the rank cut-in takes taps after 4 s).
+		public static int SettleFrames = 150;
 
 		// Asset bundles whose main asset is one of the game's data objects, served as JSON (bundle name -> type).
 		public static readonly Dictionary<string, string> DataBundles = new Dictionary<string, string>
@@ -71,9 +71,12 @@ namespace GamePlayer
 			return null;
 		}
 
-		// A tap on a button: calls Type.Method on the first active object of that type, with default arguments.
+		// A tap on a button: calls Type.Method on the first active object of that type (Type.Method#N: the Nth), with default arguments.
 		public static void Tap(string typeDotMethod)
 		{
+			var hash = typeDotMethod.LastIndexOf('#');
+			int nth = hash > 0 ? int.Parse(typeDotMethod.Substring(hash + 1)) : 1;
+			if (hash > 0) typeDotMethod = typeDotMethod.Substring(0, hash);
 			var dot = typeDotMethod.LastIndexOf('.');
 			if (dot <= 0) throw new ArgumentException("a tap is Type.Method: " + typeDotMethod);
 			var type = Placeholders.GameType(typeDotMethod.Substring(0, dot));
@@ -84,7 +87,8 @@ namespace GamePlayer
 				foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (m.Name == name && !m.IsGenericMethodDefinition) { method = m; break; }
 			if (method == null) throw new ArgumentException("no method " + typeDotMethod);
-			var target = Object.FindObjectOfType(type);
+			var all = Object.FindObjectsOfType(type);
+			var target = nth >= 1 && nth <= all.Length ? all[nth - 1] : null;
 			if (target == null) throw new InvalidOperationException("no active " + type.Name + " to tap");
 			var ps = method.GetParameters();
 			var args = new object[ps.Length];
