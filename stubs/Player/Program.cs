@@ -6,7 +6,7 @@ Player.Start();
 Settle();
 foreach (var tap in args)
 {
-	try { Player.Tap(tap); }
+	try { if (tap.Contains('=')) Keyboard.Type(tap); else Player.Tap(tap); }
 	catch (Exception e) { Console.WriteLine("[player] " + e.Message); return 1; }
 	Settle();
 }

@@ -34,6 +34,7 @@ namespace GamePlayer
 				new[] { "TutorialManager" },
 				new[] { "MenuController" },
 				new[] { "MenuSceneGUIController" },
+				new[] { "Camera", "UICamera" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "UIAssetBundleTextureLoader" },
@@ -104,6 +105,7 @@ namespace GamePlayer
 		{
 			["titleViewPrefab"] = "TitleMainView",
 			["otherMenuViewPrefab"] = "OtherMenuDialog",
+			["InfiniteScrollBase._prefab"] = "FriendButton",
 			["connectionWaitViewPrefab"] = "OperationLockView",
 			["mailLinkViewPrefab"] = "MailLinkMainView",
 			["userDataInheritDialogPrefab"] = "DataTakeoverDialog",
@@ -210,6 +212,7 @@ namespace GamePlayer
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
+			["SortFriendListDialog.statusSortView"] = new[] { "/SortItemButton", "/SortItemButton", "/SortItemButton", "/SortItemButton" },
 			["CharacterIconSlot"] = new[] { "BoxCollider" },
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },

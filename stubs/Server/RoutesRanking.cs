@@ -10,12 +10,12 @@ namespace GameServerStub
 {
     public static class RoutesRanking
     {
-        private const int PageSize = 20;
+        private const int PageSize = 10;
 
-        /// <summary>One page of rows and, last, the trailer row holding max_rank that GetRankingData drops.</summary>
+        /// <summary>One page of rows and, last, the trailer row holding max_rank that GetRankingData drops; with no page asked, the page holding the player.</summary>
         private static IResult Page<T>(HttpContext c, List<T> rows, Func<T, int, Dictionary<string, object>> shape)
         {
-            int page = Math.Max(1, IntField(Form(c), "page") ?? 1);
+            int page = Math.Max(1, IntField(Form(c), "page") ?? rows.FindIndex(r => ReferenceEquals(r, Me(c))) / PageSize + 1);
             var answer = rows.Select((r, i) => shape(r, i + 1)).Skip((page - 1) * PageSize).Take(PageSize).Cast<object>().ToList();
             answer.Add(new Dictionary<string, object> { ["max_rank"] = rows.Count });
             return Json(answer);
@@ -68,14 +68,16 @@ namespace GameServerStub
                         var d = RewardJson(r); d["point"] = r.I("point"); return d; }),
                 });
             });
-            // The client asks for "/api/users/own/forum_topics//": the best trained character and the most used ones.
-            app.MapGet("/api/users/own/forum_topics", () => {
-                var top = s.Data.Rows("MstCharacter").Select(m => s.TrainingRanking(m.I("id")).FirstOrDefault()).Where(t => t.account != null)
+            // The client asks for "/api/users/own/forum_topics//": the best trained character of the player's prefecture, then its most used ones.
+            app.MapGet("/api/users/own/forum_topics", (HttpContext c) => {
+                int? pref = Me(c).mst_prefecture_id;
+                var top = s.Data.Rows("MstCharacter").Select(m => s.TrainingRanking(m.I("id")).FirstOrDefault(t => t.account.mst_prefecture_id == pref)).Where(t => t.account != null)
                     .OrderByDescending(t => t.score).FirstOrDefault();
-                var used = s.Players().Select(s.Leader).Where(l => l != null).GroupBy(l => l.mst_character_id).OrderByDescending(g => g.Count())
+                var used = s.Players().Where(a => a.mst_prefecture_id == pref).Select(s.Leader).Where(l => l != null).GroupBy(l => l.mst_character_id).OrderByDescending(g => g.Count())
                     .Select((g, i) => new Dictionary<string, object> { ["rank"] = i + 1, ["mst_character_id"] = g.Key });
                 var topic = top.account == null ? null : s.TrainingJson(top, 1, 1);
-                return Json(new[] { new Dictionary<string, object> { ["id"] = 1, ["character_ranking_topic"] = topic, ["character_active_rate_topic"] = used } });
+                return Json(new[] { new Dictionary<string, object> { ["id"] = 1, ["character_ranking_topic"] = topic },
+                    new Dictionary<string, object> { ["id"] = 2, ["character_active_rate_topic"] = used } });
             });
         }
     }
