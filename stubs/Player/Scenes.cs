@@ -199,6 +199,8 @@ namespace GamePlayer
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+			["TutorialSlideShowView.nextViewState"] = "AreaSelect",
+			["TutorialLeaderConfirmView.viewColliderMode"] = "CollisionCover",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
@@ -214,6 +216,12 @@ namespace GamePlayer
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["AreaBannerController"] = new[] { "UITexture" },
+			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
+			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialGachaView"] = new[] { "TutorialEventReceiver" }, ["TutorialNameInputView"] = new[] { "TutorialEventReceiver" },
+			["MenuController"] = new[] { "TutorialEventReceiver" }, ["GachaController"] = new[] { "TutorialEventReceiver" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
