@@ -45,6 +45,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "TutorialManager" },
 				new[] { "TutorialSceneGUIController" },
+				new[] { "TutorialParameter" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "TutorialPreloadAssetsSelecter" },
