@@ -8,12 +8,12 @@ using UnityEngine;
 public static class BannerUtil
 {
 	/// <summary>
-	/// Gacha banners are named "Banner/Gacha/{id}", event banners "Banner/Event/{id}".
+	/// Gacha banners are the bundles "BannerGacha{id:D6}", event banners "BannerEvent{id:D6}".
 	/// </summary>
 	public static IEnumerator LoadBannerTexture(BannerType type, int id, Action<Texture> onLoaded)
 	{
 		bool loaded = false;
-		SingletonMonoBehaviour<AssetBundleManager>.Instance.Load<Texture>("Banner/" + type + "/" + id, tex => {
+		SingletonMonoBehaviour<AssetBundleManager>.Instance.Load<Texture>("Banner/" + type + "/Banner" + type + id.ToString("D6"), tex => {
 			loaded = true;
 			if (onLoaded != null) onLoaded(tex);
 		});

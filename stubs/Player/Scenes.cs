@@ -221,6 +221,7 @@ namespace GamePlayer
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
 			["AreaBannerController"] = new[] { "UITexture" },
+			["Animator"] = new[] { "AnimationEventCaller" },
 			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
 			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
 			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
