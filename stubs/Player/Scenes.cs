@@ -48,6 +48,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "TutorialManager" },
 				new[] { "TutorialSceneGUIController" },
+				new[] { "TutorialParameter" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "TutorialPreloadAssetsSelecter" },
@@ -211,6 +212,8 @@ namespace GamePlayer
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+			["TutorialSlideShowView.nextViewState"] = "AreaSelect",
+			["TutorialLeaderConfirmView.viewColliderMode"] = "CollisionCover",
 		};
 
 		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
@@ -225,7 +228,7 @@ namespace GamePlayer
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
 			["ViewController"] = new[] { "UIWidget" },
 			["BaseView"] = new[] { "UIPanel" },
-			["GachaItemListView.listViewContentArea"] = new[] { "UIGrid" }, ["UnitGetView.animator"] = new[] { "AnimationEventCaller" },
+			["GachaItemListView.listViewContentArea"] = new[] { "UIGrid" },
 			["DiamondPurchaseButton"] = new[] { "UIDragScrollView" },
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
@@ -236,6 +239,13 @@ namespace GamePlayer
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
 			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
+			["AreaBannerController"] = new[] { "UITexture" },
+			["Animator"] = new[] { "AnimationEventCaller" },
+			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
+			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialGachaView"] = new[] { "TutorialEventReceiver" }, ["TutorialNameInputView"] = new[] { "TutorialEventReceiver" },
+			["MenuController"] = new[] { "TutorialEventReceiver" }, ["GachaController"] = new[] { "TutorialEventReceiver" },
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
 			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
