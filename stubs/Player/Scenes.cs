@@ -198,6 +198,8 @@ namespace GamePlayer
 				"Tutorial_07=TutorialSlideShowView",
 			},
 			["GachaMainView.gachaViewList"] = new[] { "Diamond", "Limited", "Friend", "Ticket" },
+			["SoulResonanceAnimationView.beforeCharacterSprites"] = Numbered("Before", 3), ["SoulResonanceAnimationView.beforeFullCharacterSprites"] = Numbered("BeforeFull", 2),
+			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
 			["StageButton.iconSprites"] = Numbered("Icon", 3),

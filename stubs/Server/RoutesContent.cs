@@ -203,7 +203,7 @@ namespace GameServerStub
             };
         }
 
-        /// <summary>Draws seq_count lots, each weighted by the gacha's reward table, and adds the characters.</summary>
+        /// <summary>Draws seq_count lots, each weighted by the gacha's reward table, and adds the characters (or resonates them, see below).</summary>
         public object[] Draw(Account a, JsonObject gacha)
         {
             var table = Data.Rows("MstGachaReward").Where(r => r.I("mst_gacha_id") == gacha.I("id")).ToList();
@@ -212,6 +212,17 @@ namespace GameServerStub
             for (int n = 0; n < gacha.I("seq_count", 1) && total > 0; n++) {
                 int pick = Random.Next(total);
                 var lot = table.First(r => (pick -= r.I("weight", 1)) < 0);
+                // A soul resonance gacha's character that the account holds already resonates into it: its level cap rises by one.
+                var held = gacha.B("soul_resonance") ? a.characters.Where(x => x.mst_character_id == lot.I("mst_character_id")).OrderByDescending(x => x.level).FirstOrDefault() : null;
+                if (held != null) {
+                    var before = CharacterJson(held);
+                    held.level_max_plus++;
+                    results.Add(new[] { new Dictionary<string, object> {
+                        ["id"] = lot.I("id"), ["direction_id"] = lot.I("direction_id", 3), ["user_character_id"] = null, ["mst_character_id"] = held.mst_character_id,
+                        ["new_character"] = false, ["soul_resonance"] = new Dictionary<string, object> { ["user_character_id"] = held.id,
+                            ["mst_character_id"] = held.mst_character_id, ["before_status"] = before, ["after_status"] = CharacterJson(held), ["bonus_rewards"] = null } } });
+                    continue;
+                }
                 var c = AddCharacter(a, lot.I("mst_character_id"), out bool isNew);
                 results.Add(new[] { new Dictionary<string, object> {
                     ["id"] = lot.I("id"), ["direction_id"] = lot.I("direction_id", 3), ["user_character_id"] = c.id,
