@@ -28,14 +28,20 @@ sealed class PlayerSession : IDisposable
 	// and signs in to the menu's home view, closing the dialogs of the day's first login.
 	internal void StartAtHome(string vendorId)
 	{
-		Directory.CreateDirectory(dataDir);
-		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
-		Player.Start();
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		StartAtTitle(vendorId);
 		Tap("TitleMainView.OnClickOnlineStartButton");
 		foreach (var close in new[] { "LoginSheetDialog.Remove", "CampaignLoginSheetDialog.Remove", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" })
 			if (UnityEngine.Object.FindObjectOfType(Placeholders.GameType(close.Split('.')[0])) != null) Tap(close);
 		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
+	}
+
+	// Starts the player on that account's device, up to its title screen.
+	internal void StartAtTitle(string vendorId)
+	{
+		Directory.CreateDirectory(dataDir);
+		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
 	}
 
 	// Taps each handler in turn, waiting for the scene to settle after each.
