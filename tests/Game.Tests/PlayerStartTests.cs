@@ -22,6 +22,8 @@ sealed class PlayerSession : IDisposable
 		Net.HTTP.BaseUrl = server.Urls.First();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineHost.Reset();
+		// A fresh start has no master data yet (a test before may have put its own).
+		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
 	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
