@@ -196,6 +196,7 @@ namespace GamePlayer
 				"Tutorial_07=TutorialSlideShowView",
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
@@ -231,6 +232,7 @@ namespace GamePlayer
 			["ComboGauge.contents"] = new[] { "UISprite" },
 			["AreaBannerController"] = new[] { "UITexture" },
 			["Animator"] = new[] { "AnimationEventCaller" },
+			["UnitPositionEditView.spawnerBase"] = new[] { "UIWidget" },
 			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
 			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
 			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
