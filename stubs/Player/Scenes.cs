@@ -199,6 +199,10 @@ namespace GamePlayer
 			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
+			["StageButton.iconSprites"] = Numbered("Icon", 3),
+			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
+			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
 		};
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
@@ -241,6 +245,7 @@ namespace GamePlayer
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
 			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
+			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
