@@ -205,6 +205,9 @@ namespace GamePlayer
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
 		};
 
+		// Outside components whose inspector references are filled as the game's are (an input field's label).
+		public static readonly HashSet<string> OutsideFilled = new HashSet<string> { "UIInput" };
+
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
