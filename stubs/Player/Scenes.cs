@@ -21,6 +21,8 @@ namespace GamePlayer
 				new[] { "SharedPrefabCommon" },
 				new[] { "BgmManager" },
 				new[] { "SeManager" },
+				new[] { "CyPushManager" },
+				new[] { "OmotenashiManager" },
 			},
 			["Load"] = new[]
 			{
@@ -195,14 +197,17 @@ namespace GamePlayer
 				"Tutorial_04=TutorialLeaderSelectView", "Tutorial_05=TutorialSlideShowView", "Tutorial_06=TutorialSlideShowView",
 				"Tutorial_07=TutorialSlideShowView",
 			},
+			["GachaMainView.gachaViewList"] = new[] { "Diamond", "Limited", "Friend", "Ticket" },
+			["SoulResonanceAnimationView.beforeCharacterSprites"] = Numbered("Before", 3), ["SoulResonanceAnimationView.beforeFullCharacterSprites"] = Numbered("BeforeFull", 2),
+			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
-			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
-			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
+			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
+			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
 
 		// Outside components whose inspector references are filled as the game's are (an input field's label).
@@ -229,6 +234,8 @@ namespace GamePlayer
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
 			["ViewController"] = new[] { "UIWidget" },
 			["BaseView"] = new[] { "UIPanel" },
+			["GachaItemListView.listViewContentArea"] = new[] { "UIGrid" },
+			["DiamondPurchaseButton"] = new[] { "UIDragScrollView" },
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
@@ -237,6 +244,7 @@ namespace GamePlayer
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 			["AreaBannerController"] = new[] { "UITexture" },
 			["Animator"] = new[] { "AnimationEventCaller" },
 			["UnitPositionEditView.spawnerBase"] = new[] { "UIWidget" },
@@ -248,7 +256,6 @@ namespace GamePlayer
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
 			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
-			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
