@@ -8,7 +8,7 @@ namespace GamePlayer
 {
 	public static class Keyboard
 	{
-		// "Type.field=text": the field (a UIInput or UILabel) of the first active object of that type now holds text.
+		// "Type.field=text": the field (a UIInput or UILabel; a slider dragged to a value) of the first active object of that type now holds text.
 		public static void Type(string typeDotFieldIsText)
 		{
 			var eq = typeDotFieldIsText.IndexOf('=');
@@ -27,6 +27,7 @@ namespace GamePlayer
 			var box = field.GetValue(target);
 			if (box is UIInput) ((UIInput)box).value = text;
 			else if (box is UILabel) ((UILabel)box).text = text;
+			else if (box is UIProgressBar) ((UIProgressBar)box).value = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
 			else throw new ArgumentException(field.Name + " is no input field");
 		}
 	}

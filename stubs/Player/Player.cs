@@ -86,10 +86,20 @@ namespace GamePlayer
 			for (var t = type; t != null && method == null; t = t.BaseType)
 				foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (m.Name == name && !m.IsGenericMethodDefinition) { method = m; break; }
-			if (method == null) throw new ArgumentException("no method " + typeDotMethod);
+			// Type.field: a tap on that button or toggle of the view (its OnClick).
+			FieldInfo field = null;
+			for (var t = type; t != null && method == null && field == null; t = t.BaseType)
+				field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (method == null && field == null) throw new ArgumentException("no method " + typeDotMethod);
 			var all = Object.FindObjectsOfType(type);
-			var target = nth >= 1 && nth <= all.Length ? all[nth - 1] : null;
+			object target = nth >= 1 && nth <= all.Length ? all[nth - 1] : null;
 			if (target == null) throw new InvalidOperationException("no active " + type.Name + " to tap");
+			if (method == null)
+			{
+				target = field.GetValue(target);
+				method = target?.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (method == null) throw new ArgumentException(typeDotMethod + " is no button");
+			}
 			var ps = method.GetParameters();
 			var args = new object[ps.Length];
 			for (int i = 0; i < ps.Length; i++)

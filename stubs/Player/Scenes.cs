@@ -195,6 +195,7 @@ namespace GamePlayer
 				"Tutorial_07=TutorialSlideShowView",
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["MenuHomeCharaMove.unitList"] = Numbered("Unit", 3),
 			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
@@ -208,12 +209,19 @@ namespace GamePlayer
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+			["MenuHomeCharaMove.degreeValue"] = "4",
 		};
 
 		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
 		public static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
 		{
 			["CharacterDetailView.characterLockOnOffToggle"] = "OnClickCharacterLockButton",
+			["SystemSettingContents.bgmSlider"] = "OnValueChangeBGMSlider", ["SystemSettingContents.seSlider"] = "OnValueChangeSESlider",
+			["SystemSettingContents.turnCutinOwnToggle"] = "OnValueChange_TurnCutinOwn", ["SystemSettingContents.skillCutinOwnToggle"] = "OnValueChange_SkillCutinOwn",
+			["SystemSettingContents.deadCutinOwnToggle"] = "OnValueChange_DeadCutinOwn", ["SystemSettingContents.reviveCutinOwnToggle"] = "OnValueChange_ReviveCutinOwn",
+			["SystemSettingContents.turnCutinAntiToggle"] = "OnValueChange_TurnCutinAnti", ["SystemSettingContents.skillCutinAntiToggle"] = "OnValueChange_SkillCutinAnti",
+			["SystemSettingContents.deadCutinAntiToggle"] = "OnValueChange_DeadCutinAnti", ["SystemSettingContents.reviveCutinAntiToggle"] = "OnValueChange_ReviveCutinAnti",
+			["SystemSettingContents.autoBattleToggle"] = "OnValueChange_AutoBattle",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.

@@ -83,9 +83,21 @@ public class UIToggle : UIWidgetContainer
 
 public class UIProgressBar : UIWidgetContainer
 {
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] float mValue = 1f;
 
-	public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+	// A changed value tells the bar's listeners.
+	public float value
+	{
+		get { return mValue; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (mValue == v) return;
+			mValue = v;
+			EventDelegate.Execute(onChange);
+		}
+	}
 }
 
 public class UISlider : UIProgressBar { }
