@@ -116,6 +116,8 @@ namespace GameServerStub
             a.tutorial_status_id = 40;
             a.tutorial_position_status = a.tutorial_party_status = a.tutorial_composition_status = a.tutorial_evolution_status = true;
             a.logged_in_at = DateTime.UtcNow.AddHours(-a.id % 30);
+            // A player who has logged in stands on a day of the login sheet (the first).
+            a.mst_login_id = Data.Rows("MstLogin").OrderBy(l => l.I("mst_login_sheet_id")).ThenBy(l => l.I("day")).Select(l => (int?)l.I("id")).FirstOrDefault();
             foreach (var kv in s["fame_points"].AsObject()) a.famePoints[int.Parse(kv.Key)] = (int)kv.Value.GetValue<double>();
             foreach (var c in s["characters"].AsArray()) {
                 AddCharacter(a, (int)c[0].GetValue<double>(), out _, (int)c[1].GetValue<double>());
