@@ -5,13 +5,13 @@ using GamePlayer;
 using UnityEngine;
 using Xunit;
 
-// The in-process server on a free loopback port and a fresh data folder, for the tests that run the player.
+// The in-process server on a free loopback port and an emptied data folder, for the tests that run the player.
+// The folder is the run's own (DataDir): the game keeps some paths in statics, as a device's never change.
 sealed class PlayerSession : IDisposable
 {
 	internal readonly Microsoft.AspNetCore.Builder.WebApplication server;
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
+	readonly string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
 	internal PlayerSession()
 	{
@@ -20,23 +20,33 @@ sealed class PlayerSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		// The HTTP layer reads the setting once per process; another test may have read it first.
 		Net.HTTP.BaseUrl = server.Urls.First();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineHost.Reset();
+		// A new install on the same device: the caches (the stored master data) stay.
+		foreach (var file in Directory.GetFiles(dataDir, "*", SearchOption.AllDirectories))
+			if (!file.StartsWith(Path.Combine(dataDir, "cache"))) File.Delete(file);
 	}
 
 	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
 	// and signs in to the menu's home view, closing the dialogs of the day's first login.
 	internal void StartAtHome(string vendorId)
 	{
+		StartAs(vendorId);
+		foreach (var close in new[] { "LoginBonusRewardDialog.OnClickOkButton", "LoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton", "CampaignLoginSheetDialog.Remove", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" })
+			if (UnityEngine.Object.FindObjectOfType(Placeholders.GameType(close.Split('.')[0])) != null) Tap(close);
+		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
+	}
+
+	// Starts the player on that device and taps the title's start button.
+	internal void StartAs(string vendorId)
+	{
 		Directory.CreateDirectory(dataDir);
 		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		Tap("TitleMainView.OnClickOnlineStartButton");
-		foreach (var close in new[] { "LoginSheetDialog.Remove", "CampaignLoginSheetDialog.Remove", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" })
-			if (UnityEngine.Object.FindObjectOfType(Placeholders.GameType(close.Split('.')[0])) != null) Tap(close);
-		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
 	}
+
+	internal GameServerStub.Store Store { get { return (GameServerStub.Store)server.Services.GetService(typeof(GameServerStub.Store)); } }
 
 	// Taps each handler in turn, waiting for the scene to settle after each.
 	internal static void Tap(params string[] taps)
@@ -52,9 +62,7 @@ sealed class PlayerSession : IDisposable
 	{
 		EngineHost.Reset();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
 		server.StopAsync().GetAwaiter().GetResult();
-		try { Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
 }
 
