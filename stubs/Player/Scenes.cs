@@ -201,6 +201,8 @@ namespace GamePlayer
 			["SoulResonanceAnimationView.beforeCharacterSprites"] = Numbered("Before", 3), ["SoulResonanceAnimationView.beforeFullCharacterSprites"] = Numbered("BeforeFull", 2),
 			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
+			["MenuHomeCharaMove.unitList"] = Numbered("Unit", 3),
 			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
@@ -209,6 +211,9 @@ namespace GamePlayer
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
 
+		// Outside components whose inspector references are filled as the game's are (an input field's label).
+		public static readonly HashSet<string> OutsideFilled = new HashSet<string> { "UIInput" };
+
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
@@ -216,12 +221,19 @@ namespace GamePlayer
 			["*Dialog.viewColliderMode"] = "CollisionCover",
 			["TutorialSlideShowView.nextViewState"] = "AreaSelect",
 			["TutorialLeaderConfirmView.viewColliderMode"] = "CollisionCover",
+			["MenuHomeCharaMove.degreeValue"] = "4",
 		};
 
 		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
 		public static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
 		{
 			["CharacterDetailView.characterLockOnOffToggle"] = "OnClickCharacterLockButton",
+			["SystemSettingContents.bgmSlider"] = "OnValueChangeBGMSlider", ["SystemSettingContents.seSlider"] = "OnValueChangeSESlider",
+			["SystemSettingContents.turnCutinOwnToggle"] = "OnValueChange_TurnCutinOwn", ["SystemSettingContents.skillCutinOwnToggle"] = "OnValueChange_SkillCutinOwn",
+			["SystemSettingContents.deadCutinOwnToggle"] = "OnValueChange_DeadCutinOwn", ["SystemSettingContents.reviveCutinOwnToggle"] = "OnValueChange_ReviveCutinOwn",
+			["SystemSettingContents.turnCutinAntiToggle"] = "OnValueChange_TurnCutinAnti", ["SystemSettingContents.skillCutinAntiToggle"] = "OnValueChange_SkillCutinAnti",
+			["SystemSettingContents.deadCutinAntiToggle"] = "OnValueChange_DeadCutinAnti", ["SystemSettingContents.reviveCutinAntiToggle"] = "OnValueChange_ReviveCutinAnti",
+			["SystemSettingContents.autoBattleToggle"] = "OnValueChange_AutoBattle",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
@@ -243,6 +255,7 @@ namespace GamePlayer
 			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 			["AreaBannerController"] = new[] { "UITexture" },
 			["Animator"] = new[] { "AnimationEventCaller" },
+			["UnitPositionEditView.spawnerBase"] = new[] { "UIWidget" },
 			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
 			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
 			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
