@@ -197,6 +197,7 @@ namespace GamePlayer
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
+			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
 		};
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
