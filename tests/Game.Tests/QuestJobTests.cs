@@ -36,8 +36,7 @@ public class QuestJobTests : IDisposable
 	public void StageStartWithTooLittleActionPointOffersTheRecovery()
 	{
 		// The account has spent its action points just now.
-		var store = (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store));
-		var me = store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
+		var me = Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
 		me.action_point = 1;
 		me.action_point_updated_at = DateTime.Now;
 		session.StartAtHome("npc-1001");
@@ -48,4 +47,20 @@ public class QuestJobTests : IDisposable
 			Mst.Instance.mstConstants[0].recover_action_point_need_diamond), dialog.content);
 		Assert.Null(Object.FindObjectOfType<HelperSelectView>());
 	}
+
+	[Fact]
+	public void EventQuestsListTheActiveEventsAndOpenAnEventsStages()
+	{
+		Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001").items[3] = 1;   // the key the first event asks
+		session.StartAtHome("npc-1001");
+		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickEventButton");
+		// One button for each event the server has active, the first playable with its key.
+		var buttons = Object.FindObjectsOfType<EventQuestButton>();
+		Assert.Equal(new[] { 1, 2 }, buttons.Select(b => b.eventID).OrderBy(id => id));
+		buttons.Single(b => b.eventID == 1).OnClickEventButton();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Equal(new[] { 4 }, Object.FindObjectOfType<StageSelectView>().stages.Select(st => st.id));
+	}
+
+	GameServerStub.Store Store { get { return (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store)); } }
 }
