@@ -204,6 +204,7 @@ namespace GamePlayer
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
 			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
+			["PartyMembersWidget.partyMembers"] = Numbered("Member", 3),
 		};
 
 		// Outside components whose inspector references are filled as the game's are (an input field's label).

@@ -62,5 +62,33 @@ public class QuestJobTests : IDisposable
 		Assert.Equal(new[] { 4 }, Object.FindObjectOfType<StageSelectView>().stages.Select(st => st.id));
 	}
 
+	[Fact]
+	public void PartyEditSavesTheLeaderMembersAndPositions()
+	{
+		var me = Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
+		bool isNew;
+		var added = Store.AddCharacter(me, 200301, out isNew, 4);
+		var party = me.parties[0];
+		session.StartAtHome("npc-1001");
+		PlayerSession.Tap("FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterPartyEditButtonClick",
+			"PartyMembersWidget.OnClickLeaderSkillDetailButton");
+		Assert.Contains(Object.FindObjectOfType<MenuLeaderSkillDialog>().GetComponentsInChildren<UILabel>(), label => label.text == "Party attack +10%");
+		PlayerSession.Tap("MenuLeaderSkillDialog.Remove", "PartyEditView.OnClickLeaderChangeButton");
+		Assert.Equal(2, party.leader_number);
+
+		// The first member's slot, then the new character in the list below.
+		Object.FindObjectOfType<PartyMembersWidget>().GetComponentsInChildren<PartyMemberController>()[0].characterIconSlot.OnTap();
+		Object.FindObjectOfType<CharacterListController>().iconSlotList.Single(slot => slot.character.userCharacterModel.id == added.id).OnTap();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Equal(added.id, party.user_character1_id);
+
+		// The new member dragged to a quarter from the left, three quarters up the field.
+		PlayerSession.Tap("PartyEditView.OnClickPositionEditButton");
+		var item = Object.FindObjectsOfType<UnitPositionEditItem>().Single(it => it.userCharacter != null && it.userCharacter.id == added.id);
+		item.transform.localPosition = UnitPositionEditUtil.ConvertToRealPosition(new Vector3(0.25f, 0.75f), 100, 100);   // a blank widget's size
+		PlayerSession.Tap("UnitPositionEditView.OnClickSaveButton");
+		Assert.Equal(new[] { 0.25f, 0.75f }, new[] { party.character1_position_x, party.character1_position_y });
+	}
+
 	GameServerStub.Store Store { get { return (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store)); } }
 }
