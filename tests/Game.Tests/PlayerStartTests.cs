@@ -77,6 +77,8 @@ sealed class PlayerSession : IDisposable
 		EngineHost.Reset();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
 		server.StopAsync().GetAwaiter().GetResult();
+		// The device id goes with the session: the tests after it sign in as a new device.
+		File.Delete(Path.Combine(dataDir, "udid.txt"));
 	}
 }
 
