@@ -184,6 +184,8 @@ namespace GamePlayer
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
 			["TipsContainer.tips"] = new[] { "" },
+			["PrefecturePlazaView.prefectureRankingCharacterView"] = Numbered("RankingCharacter", 3),
+			["PrefectureRankingCharacterView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["PrefectureRankCutInView.rankBackgroundTextures"] = Numbered("RankBackground", 4),
 			["SharedPrefabBattle.auras"] = Numbered("Aura", 12),
 			["SharedPrefabBattle.perticles"] = Numbered("Particle", 12),

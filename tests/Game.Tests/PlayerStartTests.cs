@@ -5,24 +5,29 @@ using GamePlayer;
 using UnityEngine;
 using Xunit;
 
-// The start job through the player's scene table: a new install shows the title, its start button
-// signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
-[Collection("Engine")]
-public class PlayerStartTests : IDisposable
+// A run of the player against the in-process server, from a fresh install (its own data folder); the job tests share it.
+public abstract class PlayerTest : IDisposable
 {
-	readonly Microsoft.AspNetCore.Builder.WebApplication server;
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
+	protected readonly Microsoft.AspNetCore.Builder.WebApplication server;
+	protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
-	public PlayerStartTests()
+	protected PlayerTest()
 	{
 		server = GameServerStub.GameServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
 		server.StartAsync().GetAwaiter().GetResult();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		// The HTTP layer reads the setting once per process; another test may have read it first.
 		Net.HTTP.BaseUrl = server.Urls.First();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		Device(dataDir);
+	}
+
+	// A device of its own: the game's files, the id it keeps for the process included, come from this folder from now on.
+	protected static void Device(string dir)
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		typeof(BundleInfo).GetField("udid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		EngineHost.Reset();
 	}
 
@@ -34,7 +39,13 @@ public class PlayerStartTests : IDisposable
 		server.StopAsync().GetAwaiter().GetResult();
 		try { Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
+}
 
+// The start job through the player's scene table: a new install shows the title, its start button
+// signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
+[Collection("Engine")]
+public class PlayerStartTests : PlayerTest
+{
 	[Fact]
 	public void NewInstallSignsInFromTheTitleAndMeetsTheAgreementDialog()
 	{
