@@ -63,11 +63,20 @@ public class SocialJobTests : PlayerTest
 	}
 
 	[Fact]
-	public void FriendsAreListedSortedSearchedRequestedAnsweredAndRemoved()
+	public void FriendsAreListedSortedSearchedRequestedAnsweredRemovedAndInvitationsCounted()
 	{
 		Account hanako = Seeded("npc-1001"), taro = Seeded("npc-1002"), kenji = Seeded("npc-1003");
 		SignIn("npc-1001");
-		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickFriendButton", "FriendMainView.OnClickFriendListButton", "FriendListView.OnClickSortButton");
+		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickFriendButton");
+
+		// Taro once entered Hanako's code (the server's record): her invitation dialog counts him.
+		taro.invitedBy = hanako.id;
+		Localization.dictionary[LocalizationKey.FriendInvitationNumber] = "{0}";
+		try { Tap("FriendMainView.OnClickFriendInvitationButton"); }
+		finally { Localization.dictionary.Remove(LocalizationKey.FriendInvitationNumber); }
+		Assert.Equal("1", Text(Shown<FriendInvitationView>(), "invitationNumberLabel"));
+
+		Tap("FriendInvitationView.OnClickCloseButton", "FriendMainView.OnClickFriendListButton", "FriendListView.OnClickSortButton");
 		Shown<SortFriendListDialog>().GetComponentsInChildren<SortItemButton>()[2].OnClickButton();
 		Tap("SortFriendListDialog.OnClickSortApplyButton");
 		Assert.Equal(Localization.Format(LocalizationKey.SortStatusLevel), Text(Shown<FriendListView>(), "sortTypeLabel"));
