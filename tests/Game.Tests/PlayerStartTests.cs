@@ -5,13 +5,11 @@ using GamePlayer;
 using UnityEngine;
 using Xunit;
 
-// A run of the player against the in-process server, from a fresh install (its own data folder); the job tests share it.
+// A run of the player against the in-process server, from a fresh install; the job tests share it.
 public abstract class PlayerTest : IDisposable
 {
 	protected readonly Microsoft.AspNetCore.Builder.WebApplication server;
-	protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
 	protected PlayerTest()
 	{
@@ -20,24 +18,25 @@ public abstract class PlayerTest : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		// The HTTP layer reads the setting once per process; another test may have read it first.
 		Net.HTTP.BaseUrl = server.Urls.First();
-		Device(dataDir);
+		Device(null);
 	}
 
-	// A device of its own: the game's files, the id it keeps for the process included, come from this folder from now on.
-	protected static void Device(string dir)
+	// The device the game now runs on: the id it keeps in the data folder (a new one when null), read again.
+	// The folder stays the run's own, as the paths the game keeps for the process point into it.
+	protected static void Device(string udid)
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		var file = Path.Combine(EngineHost.DataPath, "udid.txt");
+		if (udid == null) File.Delete(file);
+		else { Directory.CreateDirectory(EngineHost.DataPath); File.WriteAllText(file, udid); }
 		typeof(BundleInfo).GetField("udid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		EngineHost.Reset();
 	}
 
 	public void Dispose()
 	{
-		EngineHost.Reset();
+		Device(null);
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
 		server.StopAsync().GetAwaiter().GetResult();
-		try { Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
 }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using GamePlayer;
@@ -8,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The menu's social jobs as a player taps them, each seeded account on a device of its own:
+// The menu's social jobs as a player taps them, each seeded account on a device of its own (its id):
 // friends, the profile, and the rankings with the prefecture plaza.
 [Collection("Engine")]
 public class SocialJobTests : PlayerTest
@@ -20,11 +19,8 @@ public class SocialJobTests : PlayerTest
 	// Starts the game on the seeded account's device (signed in today already: no login sheet) and closes the news if they show.
 	void SignIn(string vendorId)
 	{
-		var dir = Path.Combine(dataDir, vendorId);
-		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, "udid.txt"), vendorId);
 		Seeded(vendorId).logged_in_at = DateTime.UtcNow;
-		Device(dir);
+		Device(vendorId);
 		Player.Start();
 		Tap("TitleMainView.OnClickOnlineStartButton");
 		if (Shown<AnnouncementsDialog>() != null) Tap("AnnouncementsDialog.OnClickCloseButton");
