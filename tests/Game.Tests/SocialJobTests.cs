@@ -101,7 +101,11 @@ public class SocialJobTests : PlayerTest
 
 		// Taro accepts on his device and later removes Hanako from his list; Kenji rejects.
 		SignIn("npc-1002");
-		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickFriendButton", "FriendMainView.OnClickFriendRequestButton", "FriendButton.OnClickRequestAcceptButton");
+		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickFriendButton");
+		var badge = (Component)typeof(FriendMainView).GetField("receiveRequestNotiy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Shown<FriendMainView>());
+		Assert.True(badge.gameObject.activeSelf);
+		Assert.Equal("1", Text(badge, "numLabel"));
+		Tap("FriendMainView.OnClickFriendRequestButton", "FriendButton.OnClickRequestAcceptButton");
 		Assert.True(taro.friends.ContainsKey(hanako.id) && hanako.friends.ContainsKey(taro.id));
 		Tap("FriendRequestListView.OnClickBackButton", "FriendMainView.OnClickFriendListButton");
 		Assert.Equal("1/" + taro.friend_max, Text(Shown<FriendListView>(), "friendCountingLabel"));
