@@ -46,6 +46,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "TutorialManager" },
 				new[] { "TutorialSceneGUIController" },
+				new[] { "TutorialParameter" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "TutorialPreloadAssetsSelecter" },
@@ -177,6 +178,7 @@ namespace GamePlayer
 			["leaderConfirmViewPrefab"] = "TutorialLeaderConfirmView",
 			["messageViewPrefab"] = "UserDisconnectMessageView",
 			["debugWindowPrefab"] = "UIDebugWindowController",
+			["CharacterListStatusView.scrollView"] = "CharacterListController", ["UnitSaleView.scrollView"] = "CharacterListController",
 		};
 
 		// Arrays the inspector fills that the code looks entries up in ("Class.field" -> entries, "name=View" or "View").
@@ -196,13 +198,32 @@ namespace GamePlayer
 				"Tutorial_07=TutorialSlideShowView",
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
+			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
+			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
+			["StageButton.iconSprites"] = Numbered("Icon", 3),
+			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
+			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
+			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
 		};
+
+		// Outside components whose inspector references are filled as the game's are (an input field's label).
+		public static readonly HashSet<string> OutsideFilled = new HashSet<string> { "UIInput" };
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+			["TutorialSlideShowView.nextViewState"] = "AreaSelect",
+			["TutorialLeaderConfirmView.viewColliderMode"] = "CollisionCover",
+		};
+
+		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
+		public static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
+		{
+			["CharacterDetailView.characterLockOnOffToggle"] = "OnClickCharacterLockButton",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
@@ -219,13 +240,25 @@ namespace GamePlayer
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["AreaBannerController"] = new[] { "UITexture" },
+			["Animator"] = new[] { "AnimationEventCaller" },
+			["UnitPositionEditView.spawnerBase"] = new[] { "UIWidget" },
+			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
+			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialGachaView"] = new[] { "TutorialEventReceiver" }, ["TutorialNameInputView"] = new[] { "TutorialEventReceiver" },
+			["MenuController"] = new[] { "TutorialEventReceiver" }, ["GachaController"] = new[] { "TutorialEventReceiver" },
+			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
+			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
+			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
+			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
-		static string[] Numbered(string name, int count)
+		static string[] Numbered(string name, int count, bool numbered = true)
 		{
 			var names = new string[count];
-			for (int i = 0; i < count; i++) names[i] = name + (i + 1);
+			for (int i = 0; i < count; i++) names[i] = numbered ? name + (i + 1) : name;
 			return names;
 		}
 

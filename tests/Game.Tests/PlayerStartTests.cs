@@ -5,13 +5,13 @@ using GamePlayer;
 using UnityEngine;
 using Xunit;
 
-// A run of the player against the in-process server, from a fresh install; the job tests share it.
-public abstract class PlayerTest : IDisposable
+// The in-process server on a free loopback port and a fresh device, for the tests that run the player.
+sealed class PlayerSession : IDisposable
 {
-	protected readonly Microsoft.AspNetCore.Builder.WebApplication server;
+	internal readonly Microsoft.AspNetCore.Builder.WebApplication server;
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 
-	protected PlayerTest()
+	internal PlayerSession()
 	{
 		server = GameServerStub.GameServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
 		server.StartAsync().GetAwaiter().GetResult();
@@ -21,15 +21,38 @@ public abstract class PlayerTest : IDisposable
 		Device(null);
 	}
 
-	// The device the game now runs on: the id it keeps in the data folder (a new one when null), read again.
-	// The folder stays the run's own, as the paths the game keeps for the process point into it.
-	protected static void Device(string udid)
+	// A fresh device: none of the last one's files (a resumable battle, settings), and the id it keeps (a new one when null) read again.
+	// The folders stay the test run's own, as the paths the game keeps for the process point into them.
+	internal static void Device(string udid)
 	{
-		var file = Path.Combine(EngineHost.DataPath, "udid.txt");
-		if (udid == null) File.Delete(file);
-		else { Directory.CreateDirectory(EngineHost.DataPath); File.WriteAllText(file, udid); }
-		typeof(BundleInfo).GetField("udid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		EngineHost.Reset();
+		Directory.CreateDirectory(EngineHost.DataPath);
+		foreach (var file in Directory.GetFiles(EngineHost.DataPath, "*", SearchOption.AllDirectories)) File.Delete(file);
+		if (udid != null) File.WriteAllText(Path.Combine(EngineHost.DataPath, "udid.txt"), udid);
+		typeof(BundleInfo).GetField("udid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+
+	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
+	// and signs in to the menu's home view, closing the dialogs of the day's first login.
+	internal void StartAtHome(string vendorId)
+	{
+		Device(vendorId);
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Tap("TitleMainView.OnClickOnlineStartButton");
+		foreach (var close in new[] { "LoginSheetDialog.Remove", "CampaignLoginSheetDialog.Remove", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" })
+			if (UnityEngine.Object.FindObjectOfType(Placeholders.GameType(close.Split('.')[0])) != null) Tap(close);
+		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
+	}
+
+	// Taps each handler in turn (or types "Type.field=text"), waiting for the scene to settle after each.
+	internal static void Tap(params string[] taps)
+	{
+		foreach (var tap in taps)
+		{
+			if (tap.Contains('=')) Keyboard.Type(tap); else Player.Tap(tap);
+			Assert.True(Player.RunUntilIdle(), tap + ": " + Player.Busy());
+		}
 	}
 
 	public void Dispose()
@@ -43,8 +66,12 @@ public abstract class PlayerTest : IDisposable
 // The start job through the player's scene table: a new install shows the title, its start button
 // signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
 [Collection("Engine")]
-public class PlayerStartTests : PlayerTest
+public class PlayerStartTests : IDisposable
 {
+	readonly PlayerSession session = new PlayerSession();
+
+	public void Dispose() { session.Dispose(); }
+
 	[Fact]
 	public void NewInstallSignsInFromTheTitleAndMeetsTheAgreementDialog()
 	{

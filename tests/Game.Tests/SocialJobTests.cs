@@ -10,32 +10,19 @@ using Object = UnityEngine.Object;
 // The menu's social jobs as a player taps them, each seeded account on a device of its own (its id):
 // friends, the profile, and the rankings with the prefecture plaza.
 [Collection("Engine")]
-public class SocialJobTests : PlayerTest
+public class SocialJobTests : IDisposable
 {
-	Store Store { get { return (Store)server.Services.GetService(typeof(Store)); } }
+	readonly PlayerSession session = new PlayerSession();
+
+	public void Dispose() { session.Dispose(); }
+
+	Store Store { get { return (Store)session.server.Services.GetService(typeof(Store)); } }
 
 	Account Seeded(string vendorId) { return Store.Accounts.Values.First(a => a.vendor_id == vendorId); }
 
-	// Starts the game on the seeded account's device (signed in today already: no login sheet) and closes the news if they show.
-	void SignIn(string vendorId)
-	{
-		Seeded(vendorId).logged_in_at = DateTime.UtcNow;
-		Device(vendorId);
-		Player.Start();
-		Tap("TitleMainView.OnClickOnlineStartButton");
-		if (Shown<AnnouncementsDialog>() != null) Tap("AnnouncementsDialog.OnClickCloseButton");
-		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
-	}
+	void SignIn(string vendorId) { session.StartAtHome(vendorId); }
 
-	static void Tap(params string[] taps)
-	{
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		foreach (var tap in taps)
-		{
-			if (tap.Contains('=')) Keyboard.Type(tap); else Player.Tap(tap);
-			Assert.True(Player.RunUntilIdle(), tap + ": " + Player.Busy());
-		}
-	}
+	static void Tap(params string[] taps) { PlayerSession.Tap(taps); }
 
 	static T Shown<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
@@ -176,7 +163,7 @@ public class SocialJobTests : PlayerTest
 		// The chat board opens the server's forum page for this session.
 		Tap("RankingRewardContainer.OnClickCloseButton", "PrefectureRankingView.OnClickBackButton", "PrefecturePlazaView.OnClickChatButton");
 		var url = Shown<WebViewObject>().url;
-		Assert.StartsWith(server.Urls.First() + "/webview/forum_threads?category_id=2&t=", url);
+		Assert.StartsWith(session.server.Urls.First() + "/webview/forum_threads?category_id=2&t=", url);
 		Assert.True(new System.Net.Http.HttpClient().GetAsync(url).Result.IsSuccessStatusCode);
 	}
 }

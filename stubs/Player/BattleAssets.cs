@@ -1,0 +1,279 @@
+// Stand-in for the battle's asset bundles and scene prefabs: blank placeholders carrying only the components, children and plain sizes the battle code needs.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace GamePlayer
+{
+	public static class BattleAssets
+	{
+		// The field: castles at the bottom and top, side walls left and right (world units).
+		const float FieldHalfWidth = 3f, FieldHalfHeight = 5f, Thickness = 1f, UnitRadius = 0.5f;
+
+		// What the objects that scene fields hold carry besides ("Type.field" -> components).
+		static readonly Dictionary<string, string[]> FieldExtras = new Dictionary<string, string[]>
+		{
+			["TurnWaitView.rootView"] = new[] { "Animator" },
+			["SharedPrefabBattle.defenseAreaPrefab"] = new[] { "SpriteRenderer" },
+			["SharedPrefabBattle.skillAreaSquarePrefab"] = new[] { "SpriteRenderer" },
+			["SharedPrefabBattle.skillAreaCirclePrefab"] = new[] { "SpriteRenderer" },
+			["SharedPrefabBattle.skillAreaSectorPrefab"] = new[] { "SpriteRenderer" },
+		};
+
+		// Objects the battle makes as it runs: a scene field of their type starts empty, as in the inspector.
+		static readonly string[] RuntimeTypes = { "UnitController", "CastleController", "MapInfo", "GimmickController" };
+
+		// The battle scene's inspector entries, added to the tables beside the scenes.
+		public static void Register()
+		{
+			var build = EngineHost.SceneLoader;
+			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteCutins(); AddSlots("TurnWaitView", "slots", 8); } };
+			Scenes.Views["smashPrefab"] = "SkillBehaviour";
+			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
+			Scenes.Lists["NewCutinView.contents"] = new[] { "Player", "Enemy", "Friend" };
+			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
+			Scenes.Extras["BattleSceneGUIController"] = new[] { "UIRoot" };
+			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
+			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
+			Scenes.Lists["SharedPrefabBattle.auras"] = Blank("aura", 12);
+			Scenes.Lists["SharedPrefabBattle.perticles"] = Blank("particle", 12);
+			Scenes.Lists["SharedPrefabBattle.effects"] = new[]
+			{
+				"autocure", "blessing", "castleDamage", "castleExplosion", "death", "invincibleShield", "normalHit", "penetrateHit",
+				"piyo", "revive", "shot", "skillmove", "skillstandby", "tap", "vitality", "wallHit",
+			};
+		}
+
+		static string[] Blank(string name, int n)
+		{
+			var entries = new string[n];
+			for (int i = 0; i < n; i++) entries[i] = name + (i + 1);
+			return entries;
+		}
+
+		// The main asset of a served battle bundle, by its name: a map, a unit, a special skill, a skill part or a combo skill.
+		public static UnityEngine.Object Build(AssetBundle bundle)
+		{
+			var name = bundle.name;
+			if (name.StartsWith("Map")) return Map(name);
+			if (name.StartsWith("Unit")) return Unit(name);
+			if (name.StartsWith("SpecialSkillSet")) return SpecialSkillSet(name);
+			if (name.StartsWith("SpecialSkill") || name.StartsWith("ComboSkill")) return Skill(name);
+			if (name.StartsWith("LeaderSkillSet")) return Fill(Prefab(name, "LeaderSkillSetting"));
+			if (name == "LeaderSkillBehaviour") return Fill(Prefab(name, "LeaderSkillBehaviour"));
+			if (name == "SharedAssetBundle") return Prefab(name, "SharedAssetBundle");
+			return null;
+		}
+
+		static GameObject Prefab(string name, params string[] components)
+		{
+			var go = EngineHost.CreatePrefab(name);
+			foreach (var c in components) go.AddComponent(Placeholders.GameType(c));
+			return go;
+		}
+
+		static GameObject Child(GameObject parent, string name, float x, float y, int layer = 0)
+		{
+			var go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			go.transform.localPosition = new Vector3(x, y, 0);
+			go.layer = layer;
+			return go;
+		}
+
+		static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false)
+		{
+			var box = go.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(w, h);
+			box.isTrigger = trigger;
+			box.sharedMaterial = new PhysicsMaterial2D("Wall") { bounciness = 1f, friction = 0f };
+			return box;
+		}
+
+		static void Set(Component c, string field, object value)
+		{
+			for (var t = c.GetType(); t != null; t = t.BaseType)
+			{
+				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(c, value); return; }
+			}
+			throw new MissingFieldException(c.GetType().Name, field);
+		}
+
+		// A rectangular field: each castle a wall across its end, each side wall a wall along its side, a defense area before each castle.
+		static GameObject Map(string name)
+		{
+			var map = Prefab(name);
+			var info = map.AddComponent(Placeholders.GameType("MapInfo"));
+			var castle = Placeholders.GameType("CastleController");
+			var former = Child(map, "FormerCastle", 0, -FieldHalfHeight - Thickness / 2);
+			Box(Child(former, "Wall", 0, 0, (int)Def.Layer.Unit1), 2 * FieldHalfWidth + 2 * Thickness, Thickness);
+			var latter = Child(map, "LatterCastle", 0, FieldHalfHeight + Thickness / 2);
+			Box(Child(latter, "Wall", 0, 0, (int)Def.Layer.Unit2), 2 * FieldHalfWidth + 2 * Thickness, Thickness);
+			var left = Child(map, "LeftSideWall", -FieldHalfWidth - Thickness / 2, 0);
+			Box(Child(left, "Wall", 0, 0, (int)Def.Layer.Unit0), Thickness, 2 * FieldHalfHeight);
+			var right = Child(map, "RightSideWall", FieldHalfWidth + Thickness / 2, 0);
+			Box(Child(right, "Wall", 0, 0, (int)Def.Layer.Unit0), Thickness, 2 * FieldHalfHeight);
+			Set(info, "formerCastle", former.AddComponent(castle));
+			Set(info, "latterCastle", latter.AddComponent(castle));
+			Set(info, "leftSideWall", left.transform);
+			Set(info, "rightSideWall", right.transform);
+			Set(info, "formerRespawnPoint", Child(map, "FormerRespawnPoint", 0, -FieldHalfHeight / 2).transform);
+			Set(info, "latterRespawnPoint", Child(map, "LatterRespawnPoint", 0, FieldHalfHeight / 2).transform);
+			var area = Placeholders.GameType("DefenseArea");
+			var formerArea = Child(map, "FormerDefenseArea", 0, -FieldHalfHeight + 1f);
+			Box(formerArea, 2 * FieldHalfWidth, 2f, true);
+			Set(info, "formerDefenseArea", formerArea.AddComponent(area));
+			var latterArea = Child(map, "LatterDefenseArea", 0, FieldHalfHeight - 1f);
+			Box(latterArea, 2 * FieldHalfWidth, 2f, true);
+			Set(info, "latterDefenseArea", latterArea.AddComponent(area));
+			return map;
+		}
+
+		// A unit: its trigger circle and body on the root, the circle that meets walls and units on a child, its view and sprite.
+		static GameObject Unit(string name)
+		{
+			var unit = Prefab(name);
+			var controller = unit.AddComponent(Placeholders.GameType("UnitController"));
+			unit.AddComponent(Placeholders.GameType("UnitHealthController"));
+			unit.AddComponent(Placeholders.GameType("UnitIntelligence"));
+			var trigger = unit.AddComponent<CircleCollider2D>();
+			trigger.radius = UnitRadius;
+			trigger.isTrigger = true;
+			var body = unit.AddComponent<Rigidbody2D>();
+			body.gravityScale = 0f;
+			body.isKinematic = true;
+			var wall = Child(unit, "ForWallCollision", 0, 0);
+			var circle = wall.AddComponent<CircleCollider2D>();
+			circle.radius = UnitRadius;
+			circle.sharedMaterial = new PhysicsMaterial2D("Unit") { bounciness = 1f, friction = 0f };
+			Set(controller, "forWallCollision", wall);
+			var view = Child(unit, "UnitView", 0, 0);
+			Set(controller, "unitView", view);
+			var sprite = Child(view, "UnitSprite", 0, 0);
+			sprite.AddComponent<SpriteRenderer>();
+			Set(controller, "unitSprite", sprite);
+			Fill(unit);
+			return unit;
+		}
+
+		// A special skill of one part (the skill's own id), charged in three turns at every level.
+		static GameObject SpecialSkillSet(string name)
+		{
+			var set = Prefab(name);
+			var setting = set.AddComponent(Placeholders.GameType("SpecialSkillSetting"));
+			Set(setting, "skillPartsNum", new[] { int.Parse(name.Substring("SpecialSkillSet".Length)) });
+			Set(setting, "skillChargeTurn", new[] { 3, 3, 3, 3, 3 });
+			Fill(set);
+			return set;
+		}
+
+		static GameObject Skill(string name)
+		{
+			var skill = Prefab(name, "SkillBehaviour");
+			Fill(skill);
+			return skill;
+		}
+
+		static void EmptyRuntimeFields()
+		{
+			var types = Array.ConvertAll(RuntimeTypes, Placeholders.GameType);
+			foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+				foreach (var c in go.GetComponents<Component>())
+					for (var t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+						foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						{
+							if (Array.IndexOf(types, f.FieldType) < 0) continue;
+							var placeholder = f.GetValue(c) as Component;
+							if (placeholder == null || placeholder.transform.parent != c.transform) continue;
+							f.SetValue(c, null);
+							UnityEngine.Object.Destroy(placeholder.gameObject);
+						}
+		}
+
+		static void AddFieldExtras()
+		{
+			foreach (var pair in FieldExtras)
+			{
+				var dot = pair.Key.IndexOf('.');
+				var type = Placeholders.GameType(pair.Key.Substring(0, dot));
+				foreach (var c in UnityEngine.Object.FindObjectsOfType(type))
+				{
+					object value = null;
+					for (var t = type; t != null && value == null; t = t.BaseType)
+						value = t.GetField(pair.Key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.GetValue(c);
+					var go = value as GameObject ?? (value as Component)?.gameObject ?? value?.GetType().GetProperty("gameObject")?.GetValue(value) as GameObject;
+					if (go == null) continue;
+					foreach (var name in pair.Value)
+					{
+						var extra = Placeholders.GameType(name);
+						var added = go.GetComponent(extra) ?? go.AddComponent(extra);
+						// What the owner's Awake took from that object before the extra was there.
+						foreach (var own in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+							if (own.FieldType == extra && (Component)own.GetValue(c) == null) own.SetValue(c, added);
+					}
+				}
+			}
+		}
+
+		// The GUI's camera draws the interface layer (5); the battle camera is the main one.
+		static void AddCameras()
+		{
+			var gui = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleSceneGUIController")) as Component;
+			var ui = new GameObject("UICamera");
+			ui.layer = 5;
+			ui.transform.parent = gui.transform;
+			ui.AddComponent<Camera>();
+			ui.AddComponent<UICamera>();
+			// The turn order sits in the bottom menu.
+			var turns = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("TurnWaitView")) as Component;
+			var menu = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleBottomMenuView")) as Component;
+			if (turns != null && menu != null) turns.transform.parent = menu.transform;
+			var battleCamera = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleCamera")) as Component;
+			if (battleCamera != null) battleCamera.gameObject.tag = "MainCamera";
+		}
+
+		// Each kind of cut-in (player, enemy, friend) shows its own root, picture and name on the cut-in views the GUI instantiates.
+		static void CompleteCutins()
+		{
+			var gui = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleSceneGUIController"));
+			var cutin = Placeholders.GameType("NewCutinView");
+			foreach (var f in gui.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+			{
+				var prefab = f.GetValue(gui);
+				var go = prefab?.GetType().GetProperty("gameObject")?.GetValue(prefab) as GameObject;
+				var view = go != null ? go.GetComponent(cutin) : null;
+				if (view == null) continue;
+				var contents = (Array)cutin.GetField("contents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+				foreach (var entry in contents)
+					foreach (var ef in entry.GetType().GetFields())
+					{
+						if (ef.FieldType == typeof(GameObject) && (GameObject)ef.GetValue(entry) != null && ((GameObject)ef.GetValue(entry)).transform.parent == null)
+							ef.SetValue(entry, Child(go, ef.Name, 0, 0));
+						else if (typeof(Component).IsAssignableFrom(ef.FieldType) && ef.Name.StartsWith("unit") && (Component)ef.GetValue(entry) == null)
+							ef.SetValue(entry, Child(go, ef.Name, 0, 0).AddComponent(ef.FieldType));
+					}
+			}
+		}
+
+		// Inspector-filled arrays of transforms: one blank child each.
+		static void AddSlots(string typeName, string field, int count)
+		{
+			var type = Placeholders.GameType(typeName);
+			var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			foreach (var c in UnityEngine.Object.FindObjectsOfType(type))
+			{
+				var slots = new Transform[count];
+				for (int i = 0; i < count; i++) slots[i] = Child(((Component)c).gameObject, field + i, 0, 0).transform;
+				f.SetValue(c, slots);
+			}
+		}
+
+		static GameObject Fill(GameObject prefab)
+		{
+			foreach (var c in prefab.GetComponents<Component>()) if (c.GetType().Assembly != typeof(GameObject).Assembly) Placeholders.Fill(c, 0);
+			return prefab;
+		}
+	}
+}
