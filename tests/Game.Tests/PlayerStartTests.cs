@@ -62,12 +62,12 @@ sealed class PlayerSession : IDisposable
 
 	internal GameServerStub.Store Store { get { return (GameServerStub.Store)server.Services.GetService(typeof(GameServerStub.Store)); } }
 
-	// Taps each handler in turn, waiting for the scene to settle after each.
+	// Taps each handler in turn (or types "Type.field=text"), waiting for the scene to settle after each.
 	internal static void Tap(params string[] taps)
 	{
 		foreach (var tap in taps)
 		{
-			Player.Tap(tap);
+			if (tap.Contains('=')) Keyboard.Type(tap); else Player.Tap(tap);
 			Assert.True(Player.RunUntilIdle(), tap + ": " + Player.Busy());
 		}
 	}
