@@ -21,6 +21,8 @@ namespace GamePlayer
 				new[] { "SharedPrefabCommon" },
 				new[] { "BgmManager" },
 				new[] { "SeManager" },
+				new[] { "CyPushManager" },
+				new[] { "OmotenashiManager" },
 			},
 			["Load"] = new[]
 			{
@@ -34,6 +36,7 @@ namespace GamePlayer
 				new[] { "TutorialManager" },
 				new[] { "MenuController" },
 				new[] { "MenuSceneGUIController" },
+				new[] { "Camera", "UICamera" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "UIAssetBundleTextureLoader" },
@@ -45,6 +48,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "TutorialManager" },
 				new[] { "TutorialSceneGUIController" },
+				new[] { "TutorialParameter" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "TutorialPreloadAssetsSelecter" },
@@ -104,6 +108,7 @@ namespace GamePlayer
 		{
 			["titleViewPrefab"] = "TitleMainView",
 			["otherMenuViewPrefab"] = "OtherMenuDialog",
+			["InfiniteScrollBase._prefab"] = "FriendButton",
 			["connectionWaitViewPrefab"] = "OperationLockView",
 			["mailLinkViewPrefab"] = "MailLinkMainView",
 			["userDataInheritDialogPrefab"] = "DataTakeoverDialog",
@@ -175,6 +180,7 @@ namespace GamePlayer
 			["leaderConfirmViewPrefab"] = "TutorialLeaderConfirmView",
 			["messageViewPrefab"] = "UserDisconnectMessageView",
 			["debugWindowPrefab"] = "UIDebugWindowController",
+			["CharacterListStatusView.scrollView"] = "CharacterListController", ["UnitSaleView.scrollView"] = "CharacterListController",
 		};
 
 		// Arrays the inspector fills that the code looks entries up in ("Class.field" -> entries, "name=View" or "View").
@@ -182,6 +188,8 @@ namespace GamePlayer
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
 			["TipsContainer.tips"] = new[] { "" },
+			["PrefecturePlazaView.prefectureRankingCharacterView"] = Numbered("RankingCharacter", 3),
+			["PrefectureRankingCharacterView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["PrefectureRankCutInView.rankBackgroundTextures"] = Numbered("RankBackground", 4),
 			["SharedPrefabBattle.auras"] = Numbered("Aura", 12),
 			["SharedPrefabBattle.perticles"] = Numbered("Particle", 12),
@@ -191,14 +199,45 @@ namespace GamePlayer
 				"Tutorial_04=TutorialLeaderSelectView", "Tutorial_05=TutorialSlideShowView", "Tutorial_06=TutorialSlideShowView",
 				"Tutorial_07=TutorialSlideShowView",
 			},
+			["GachaMainView.gachaViewList"] = new[] { "Diamond", "Limited", "Friend", "Ticket" },
+			["SoulResonanceAnimationView.beforeCharacterSprites"] = Numbered("Before", 3), ["SoulResonanceAnimationView.beforeFullCharacterSprites"] = Numbered("BeforeFull", 2),
+			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
+			["MenuHomeCharaMove.unitList"] = Numbered("Unit", 3),
+			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
+			["StageButton.iconSprites"] = Numbered("Icon", 3),
+			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
+			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
+			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
+			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
+			["PartyMembersWidget.partyMembers"] = Numbered("Member", 3),
 		};
+
+		// Outside components whose inspector references are filled as the game's are (an input field's label).
+		public static readonly HashSet<string> OutsideFilled = new HashSet<string> { "UIInput" };
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+			["TutorialSlideShowView.nextViewState"] = "AreaSelect",
+			["TutorialLeaderConfirmView.viewColliderMode"] = "CollisionCover",
+			["MenuHomeCharaMove.degreeValue"] = "4",
+		};
+
+		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
+		public static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
+		{
+			["CharacterDetailView.characterLockOnOffToggle"] = "OnClickCharacterLockButton",
+			["SystemSettingContents.bgmSlider"] = "OnValueChangeBGMSlider", ["SystemSettingContents.seSlider"] = "OnValueChangeSESlider",
+			["SystemSettingContents.turnCutinOwnToggle"] = "OnValueChange_TurnCutinOwn", ["SystemSettingContents.skillCutinOwnToggle"] = "OnValueChange_SkillCutinOwn",
+			["SystemSettingContents.deadCutinOwnToggle"] = "OnValueChange_DeadCutinOwn", ["SystemSettingContents.reviveCutinOwnToggle"] = "OnValueChange_ReviveCutinOwn",
+			["SystemSettingContents.turnCutinAntiToggle"] = "OnValueChange_TurnCutinAnti", ["SystemSettingContents.skillCutinAntiToggle"] = "OnValueChange_SkillCutinAnti",
+			["SystemSettingContents.deadCutinAntiToggle"] = "OnValueChange_DeadCutinAnti", ["SystemSettingContents.reviveCutinAntiToggle"] = "OnValueChange_ReviveCutinAnti",
+			["SystemSettingContents.autoBattleToggle"] = "OnValueChange_AutoBattle",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
@@ -207,20 +246,35 @@ namespace GamePlayer
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
 			["ViewController"] = new[] { "UIWidget" },
 			["BaseView"] = new[] { "UIPanel" },
+			["GachaItemListView.listViewContentArea"] = new[] { "UIGrid" },
+			["DiamondPurchaseButton"] = new[] { "UIDragScrollView" },
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
+			["SortFriendListDialog.statusSortView"] = new[] { "/SortItemButton", "/SortItemButton", "/SortItemButton", "/SortItemButton" },
 			["CharacterIconSlot"] = new[] { "BoxCollider" },
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
+			["AreaBannerController"] = new[] { "UITexture" },
+			["Animator"] = new[] { "AnimationEventCaller" },
+			["UnitPositionEditView.spawnerBase"] = new[] { "UIWidget" },
+			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
+			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialGachaView"] = new[] { "TutorialEventReceiver" }, ["TutorialNameInputView"] = new[] { "TutorialEventReceiver" },
+			["MenuController"] = new[] { "TutorialEventReceiver" }, ["GachaController"] = new[] { "TutorialEventReceiver" },
+			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
+			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
+			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
-		static string[] Numbered(string name, int count)
+		static string[] Numbered(string name, int count, bool numbered = true)
 		{
 			var names = new string[count];
-			for (int i = 0; i < count; i++) names[i] = name + (i + 1);
+			for (int i = 0; i < count; i++) names[i] = numbered ? name + (i + 1) : name;
 			return names;
 		}
 

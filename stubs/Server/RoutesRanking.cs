@@ -10,12 +10,12 @@ namespace GameServerStub
 {
     public static class RoutesRanking
     {
-        private const int PageSize = 20;
+        private const int PageSize = 10;
 
-        /// <summary>One page of rows and, last, the trailer row holding max_rank that GetRankingData drops.</summary>
+        /// <summary>One page of rows and, last, the trailer row holding max_rank that GetRankingData drops; with no page asked, the page holding the player.</summary>
         private static IResult Page<T>(HttpContext c, List<T> rows, Func<T, int, Dictionary<string, object>> shape)
         {
-            int page = Math.Max(1, IntField(Form(c), "page") ?? 1);
+            int page = Math.Max(1, IntField(Form(c), "page") ?? rows.FindIndex(r => ReferenceEquals(r, Me(c))) / PageSize + 1);
             var answer = rows.Select((r, i) => shape(r, i + 1)).Skip((page - 1) * PageSize).Take(PageSize).Cast<object>().ToList();
             answer.Add(new Dictionary<string, object> { ["max_rank"] = rows.Count });
             return Json(answer);
@@ -52,11 +52,19 @@ namespace GameServerStub
                     ["id"] = a.id, ["rank"] = rank, ["user_id"] = a.id, ["score"] = a.famePoints.Values.Sum(), ["name"] = a.name, ["code"] = a.code,
                     ["mst_prefecture_id"] = a.mst_prefecture_id ?? 1, ["mst_character_id"] = s.Leader(a)?.mst_character_id ?? 0, ["max_rank"] = null });
             });
+            // A page of ten rows (or, without a page, the top three and the player's own row), then the player's own row
+            // with max_rank last; the own row has rank 0 when the player is not ranked.
             app.MapGet("/api/ranking_characters", (HttpContext c) => {
+                var me = Me(c);
                 int mst = IntField(Form(c), "mst_character_id") ?? 0;
-                int page = Math.Max(1, IntField(Form(c), "page") ?? 1);
+                int? page = IntField(Form(c), "page");
                 var rows = s.TrainingRanking(mst);
-                return Json(rows.Select((r, i) => s.TrainingJson(r, i + 1, rows.Count)).Skip((page - 1) * PageSize).Take(PageSize));
+                var all = rows.Select((r, i) => s.TrainingJson(r, i + 1, rows.Count)).ToList();
+                var own = all.FirstOrDefault(r => (int)r["user_id"] == me.id) ?? new Dictionary<string, object> {
+                    ["rank"] = 0, ["score"] = 0, ["user_id"] = me.id, ["name"] = me.name, ["code"] = me.code, ["mst_character_id"] = mst, ["max_rank"] = rows.Count };
+                var answer = page.HasValue ? all.Skip((Math.Max(1, page.Value) - 1) * 10).Take(10).ToList() : all.Take(3).Append(own).ToList();
+                answer.Add(own);
+                return Json(answer);
             });
             app.MapGet("/api/users/own/fame_point_rewards", (HttpContext c) => {
                 var me = Me(c);
@@ -68,14 +76,16 @@ namespace GameServerStub
                         var d = RewardJson(r); d["point"] = r.I("point"); return d; }),
                 });
             });
-            // The client asks for "/api/users/own/forum_topics//": the best trained character and the most used ones.
-            app.MapGet("/api/users/own/forum_topics", () => {
-                var top = s.Data.Rows("MstCharacter").Select(m => s.TrainingRanking(m.I("id")).FirstOrDefault()).Where(t => t.account != null)
+            // The client asks for "/api/users/own/forum_topics//": the best trained character of the player's prefecture, then its most used ones.
+            app.MapGet("/api/users/own/forum_topics", (HttpContext c) => {
+                int? pref = Me(c).mst_prefecture_id;
+                var top = s.Data.Rows("MstCharacter").Select(m => s.TrainingRanking(m.I("id")).FirstOrDefault(t => t.account.mst_prefecture_id == pref)).Where(t => t.account != null)
                     .OrderByDescending(t => t.score).FirstOrDefault();
-                var used = s.Players().Select(s.Leader).Where(l => l != null).GroupBy(l => l.mst_character_id).OrderByDescending(g => g.Count())
+                var used = s.Players().Where(a => a.mst_prefecture_id == pref).Select(s.Leader).Where(l => l != null).GroupBy(l => l.mst_character_id).OrderByDescending(g => g.Count())
                     .Select((g, i) => new Dictionary<string, object> { ["rank"] = i + 1, ["mst_character_id"] = g.Key });
                 var topic = top.account == null ? null : s.TrainingJson(top, 1, 1);
-                return Json(new[] { new Dictionary<string, object> { ["id"] = 1, ["character_ranking_topic"] = topic, ["character_active_rate_topic"] = used } });
+                return Json(new[] { new Dictionary<string, object> { ["id"] = 1, ["character_ranking_topic"] = topic },
+                    new Dictionary<string, object> { ["id"] = 2, ["character_active_rate_topic"] = used } });
             });
         }
     }
