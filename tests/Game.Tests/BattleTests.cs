@@ -33,6 +33,7 @@ public class BattleTests : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
 		Environment.SetEnvironmentVariable("GAME_SERVER_DATA_DIR", oldServerData);
 		if (server != null) server.StopAsync().GetAwaiter().GetResult();
+		foreach (var file in SavedBattleFiles) File.Delete(file);
 		foreach (var dir in new[] { dataDir, serverData })
 			try { if (Directory.Exists(dir)) Directory.Delete(dir, true); } catch (IOException) { }
 	}
@@ -59,6 +60,18 @@ public class BattleTests : IDisposable
 		Net.HTTP.BaseUrl = server.Urls.First();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		NewProcess();
+		// A new device has no saved battle.
+		foreach (var file in SavedBattleFiles) File.Delete(file);
+	}
+
+	// The saved battle's files: their folder was fixed by the first test of this process that touched them.
+	static IEnumerable<string> SavedBattleFiles
+	{
+		get
+		{
+			foreach (var name in new[] { "SERIALIZE_PATH_PROGRESS", "SERIALIZE_PATH_RESPONSE" })
+				yield return (string)typeof(SerializeManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		}
 	}
 
 	// What a new process of the game starts without: objects, and the game's process-wide master data and scene hooks.
@@ -67,6 +80,7 @@ public class BattleTests : IDisposable
 		EngineHost.Reset();
 		SceneLoader.RemoveBeforeChange("AssetBundleManager");
 		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		foreach (var file in SavedBattleFiles) Directory.CreateDirectory(Path.GetDirectoryName(file));
 	}
 
 	static void ChangeRows(string dir, string table, Action<JsonObject> change)
@@ -100,15 +114,22 @@ public class BattleTests : IDisposable
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 	}
 
-	// The party select view's start button: the stage, the first party and the first helper offered.
-	void StartStage(int mstStageId)
+	// From the menu's quest tab: the story, the first area, its first stage, the first helper offered, the first party's start button.
+	void StartFirstStage()
 	{
 		Assert.Equal("Menu", Application.loadedLevelName);
-		HelperModel[] helpers = null;
-		new HelperModelHandler(h => helpers = h, null).GetHelpers();
-		Assert.True(Frames(() => helpers != null, 600));
-		UnityEngine.Object.FindObjectOfType<MenuSceneGUIController>().OnWillBattleStart(mstStageId, UserPartyModel.FindByIndex(0), helpers[0]);
+		foreach (var tap in new[] { "FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton", "StageButton.OnClickStageButton", "FriendButton.OnClickItem" })
+		{
+			Player.Tap(tap);
+			Assert.True(Player.RunUntilIdle(), Player.Busy());
+		}
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<QuestPartySelectView>());
+		Player.Tap("QuestPartySelectView.OnClickBattleStartButton");
 		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		var battle = store.SoloBattles.Values.Single();
+		Assert.Equal(1, battle.mst_stage_id);
+		Assert.NotNull(battle.helper_user_id);
+		Assert.Equal(Me.parties[0].id, battle.party.id);
 	}
 
 	static Battle.State? State
@@ -150,7 +171,7 @@ public class BattleTests : IDisposable
 		var me = AccountAt(40);
 		int zeni = me.zeni, exp = me.exp;
 		StartGame();
-		StartStage(1);
+		StartFirstStage();
 
 		var bc = BattleController.Instance;
 		var units = bc.battle.allUnits.ToList();
@@ -189,7 +210,7 @@ public class BattleTests : IDisposable
 		});
 		var me = AccountAt(40);
 		StartGame();
-		StartStage(1);
+		StartFirstStage();
 
 		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConfirmDialog>());
@@ -231,7 +252,7 @@ public class BattleTests : IDisposable
 		Serve();
 		AccountAt(40);
 		StartGame();
-		StartStage(1);
+		StartFirstStage();
 		Assert.True(Frames(() => State == Battle.State.Selecting && BattleController.Instance.remainTurn <= 18, 6000), "battle: " + State);
 		int turns = BattleController.Instance.remainTurn;
 		int step = BattleController.Instance.battle.currentStepIndex;
