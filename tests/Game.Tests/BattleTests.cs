@@ -150,11 +150,13 @@ public class BattleTests : IDisposable
 	}
 
 	// Taps the result views until the menu is back.
-	static void LeaveResult()
+	static void LeaveResult(Action<QuestResultView> onQuestResult = null)
 	{
 		for (int i = 0; i < 20 && Application.loadedLevelName == "Result"; i++)
 		{
 			Assert.True(Player.RunUntilIdle(), Player.Busy());
+			var questResult = UnityEngine.Object.FindObjectOfType<QuestResultView>();
+			if (questResult != null && onQuestResult != null) { onQuestResult(questResult); onQuestResult = null; }
 			if (UnityEngine.Object.FindObjectOfType<FirstClearRewardView>() != null) Player.Tap("FirstClearRewardView.OnTapView");
 			else if (UnityEngine.Object.FindObjectOfType<CharacterEventRewardView>() != null) Player.Tap("CharacterEventRewardView.OnClickNextButton");
 			else if (UnityEngine.Object.FindObjectOfType<HelperFriendRequestView>() != null) Player.Tap("HelperFriendRequestView.OnTapView");
@@ -162,6 +164,11 @@ public class BattleTests : IDisposable
 		}
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		Assert.Equal("Menu", Application.loadedLevelName);
+	}
+
+	static string Label(Component view, string field)
+	{
+		return ((UILabel)view.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view)).text;
 	}
 
 	[Fact]
@@ -195,7 +202,13 @@ public class BattleTests : IDisposable
 		Assert.NotNull(result);
 		Assert.Contains(1, me.clearedStages);
 		Assert.True(me.zeni > zeni && me.exp > exp);
-		LeaveResult();
+		// The quest result shows the server's answer: the stage, the experience and the friend points gained.
+		LeaveResult(view =>
+		{
+			Assert.Equal("Village Outskirts", Label(view, "stageNameLabel"));
+			Assert.Equal((me.exp - exp).ToString(), Label(view, "getExpLabel"));
+			Assert.Equal(battle.friend_point.ToString(), Label(view, "getFriendPointLabel"));
+		});
 		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
 	}
 
