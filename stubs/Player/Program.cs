@@ -16,7 +16,7 @@ return 0;
 
 static bool Tap(string tap)
 {
-	try { Player.Tap(tap); return true; }
+	try { if (tap.Contains('=')) Keyboard.Type(tap); else Player.Tap(tap); return true; }
 	catch (Exception e) { Console.WriteLine("[player] " + e.Message); return false; }
 }
 

@@ -33,6 +33,7 @@ public class BattleTests : IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
 		Environment.SetEnvironmentVariable("GAME_SERVER_DATA_DIR", oldServerData);
 		if (server != null) server.StopAsync().GetAwaiter().GetResult();
+		foreach (var file in SavedBattleFiles) File.Delete(file);
 		foreach (var dir in new[] { dataDir, serverData })
 			try { if (Directory.Exists(dir)) Directory.Delete(dir, true); } catch (IOException) { }
 	}
@@ -58,7 +59,28 @@ public class BattleTests : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		Net.HTTP.BaseUrl = server.Urls.First();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		NewProcess();
+		// A new device has no saved battle.
+		foreach (var file in SavedBattleFiles) File.Delete(file);
+	}
+
+	// The saved battle's files: their folder was fixed by the first test of this process that touched them.
+	static IEnumerable<string> SavedBattleFiles
+	{
+		get
+		{
+			foreach (var name in new[] { "SERIALIZE_PATH_PROGRESS", "SERIALIZE_PATH_RESPONSE" })
+				yield return (string)typeof(SerializeManager).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		}
+	}
+
+	// What a new process of the game starts without: objects, and the game's process-wide master data and scene hooks.
+	static void NewProcess()
+	{
 		EngineHost.Reset();
+		SceneLoader.RemoveBeforeChange("AssetBundleManager");
+		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		foreach (var file in SavedBattleFiles) Directory.CreateDirectory(Path.GetDirectoryName(file));
 	}
 
 	static void ChangeRows(string dir, string table, Action<JsonObject> change)
@@ -92,20 +114,27 @@ public class BattleTests : IDisposable
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 	}
 
-	// The party select view's start button: the stage, the first party and the first helper offered.
-	void StartStage(int mstStageId)
+	// From the menu's quest tab: the story, the first area, its first stage, the first helper offered, the first party's start button.
+	void StartFirstStage()
 	{
 		Assert.Equal("Menu", Application.loadedLevelName);
-		HelperModel[] helpers = null;
-		new HelperModelHandler(h => helpers = h, null).GetHelpers();
-		Assert.True(Frames(() => helpers != null, 600));
-		UnityEngine.Object.FindObjectOfType<MenuSceneGUIController>().OnWillBattleStart(mstStageId, UserPartyModel.FindByIndex(0), helpers[0]);
+		foreach (var tap in new[] { "FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton", "StageButton.OnClickStageButton", "FriendButton.OnClickItem" })
+		{
+			Player.Tap(tap);
+			Assert.True(Player.RunUntilIdle(), Player.Busy());
+		}
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<QuestPartySelectView>());
+		Player.Tap("QuestPartySelectView.OnClickBattleStartButton");
 		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		var battle = store.SoloBattles.Values.Single();
+		Assert.Equal(1, battle.mst_stage_id);
+		Assert.NotNull(battle.helper_user_id);
+		Assert.Equal(Me.parties[0].id, battle.party.id);
 	}
 
 	static Battle.State? State
 	{
-		get { var bc = BattleController.Instance; return bc != null && bc.battle != null ? bc.battle.state : (Battle.State?)null; }
+		get { var bc = UnityEngine.Object.FindObjectOfType<BattleController>(); return bc != null && bc.battle != null ? bc.battle.state : (Battle.State?)null; }
 	}
 
 	// Runs frames until done; work on other threads (HTTP) runs in real time.
@@ -121,11 +150,13 @@ public class BattleTests : IDisposable
 	}
 
 	// Taps the result views until the menu is back.
-	static void LeaveResult()
+	static void LeaveResult(Action<QuestResultView> onQuestResult = null)
 	{
 		for (int i = 0; i < 20 && Application.loadedLevelName == "Result"; i++)
 		{
 			Assert.True(Player.RunUntilIdle(), Player.Busy());
+			var questResult = UnityEngine.Object.FindObjectOfType<QuestResultView>();
+			if (questResult != null && onQuestResult != null) { onQuestResult(questResult); onQuestResult = null; }
 			if (UnityEngine.Object.FindObjectOfType<FirstClearRewardView>() != null) Player.Tap("FirstClearRewardView.OnTapView");
 			else if (UnityEngine.Object.FindObjectOfType<CharacterEventRewardView>() != null) Player.Tap("CharacterEventRewardView.OnClickNextButton");
 			else if (UnityEngine.Object.FindObjectOfType<HelperFriendRequestView>() != null) Player.Tap("HelperFriendRequestView.OnTapView");
@@ -135,6 +166,11 @@ public class BattleTests : IDisposable
 		Assert.Equal("Menu", Application.loadedLevelName);
 	}
 
+	static string Label(Component view, string field)
+	{
+		return ((UILabel)view.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view)).text;
+	}
+
 	[Fact]
 	public void SoloStageFromTheMenuIsPlayedToItsResultAndBackToTheMenu()
 	{
@@ -142,7 +178,7 @@ public class BattleTests : IDisposable
 		var me = AccountAt(40);
 		int zeni = me.zeni, exp = me.exp;
 		StartGame();
-		StartStage(1);
+		StartFirstStage();
 
 		var bc = BattleController.Instance;
 		var units = bc.battle.allUnits.ToList();
@@ -166,7 +202,85 @@ public class BattleTests : IDisposable
 		Assert.NotNull(result);
 		Assert.Contains(1, me.clearedStages);
 		Assert.True(me.zeni > zeni && me.exp > exp);
-		LeaveResult();
+		// The quest result shows the server's answer: the stage, the experience and the friend points gained.
+		LeaveResult(view =>
+		{
+			Assert.Equal("Village Outskirts", Label(view, "stageNameLabel"));
+			Assert.Equal((me.exp - exp).ToString(), Label(view, "getExpLabel"));
+			Assert.Equal(battle.friend_point.ToString(), Label(view, "getFriendPointLabel"));
+		});
 		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
+	}
+
+	[Fact]
+	public void LostBattleContinuesForDiamondsThenRetiresToTheMenu()
+	{
+		// The first step is lost when its one turn is over; its enemies outlast that turn.
+		Serve(dir =>
+		{
+			ChangeRows(dir, "MstStageStep", r => { if ((int)r["id"] == 1) { r["limit_turn_count"] = 1; r["limit_turn_end_type_id"] = 2; } });
+			ChangeRows(dir, "MstCharacterEnemy", r => r["hp"] = 50000);
+		});
+		var me = AccountAt(40);
+		StartGame();
+		StartFirstStage();
+
+		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConfirmDialog>());
+		int diamonds = me.free_diamond + me.diamond;
+		Player.Tap("ConfirmDialog.OnClickYesButton");
+		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		Assert.Equal(diamonds - store.Data.Rows("MstConstant").First().I("continue_need_diamond"), me.free_diamond + me.diamond);
+		Assert.Equal(1, BattleController.Instance.remainTurn);
+
+		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
+		Player.Tap("ConfirmDialog.OnClickNoButton");
+		Assert.True(Frames(() => Application.loadedLevelName == "Menu", 6000));
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Equal(3, store.SoloBattles.Values.Single().status_id);
+		Assert.DoesNotContain(1, me.clearedStages);
+	}
+
+	[Fact]
+	public void TutorialBattleIsPlayedToItsResultAndTheMenu()
+	{
+		Serve();
+		var me = AccountAt(10);
+		Assert.Equal(3, new[] { me.parties[0].user_character1_id, me.parties[0].user_character2_id, me.parties[0].user_character3_id }.Count(id => id != null));
+		StartGame();
+		Assert.Equal("Tutorial", Application.loadedLevelName);
+		Assert.True(TutorialManager.Instance.inMainTutorial);
+		// What the end of the selection-complete slide show calls.
+		Player.Tap("TutorialManager.OnTutorialBattleStart");
+		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		Assert.Equal(3, BattleController.Instance.battle.setting.stageSetting.mapSettings.Length);
+		Assert.True(Frames(() => Application.loadedLevelName == "Result", 40000), "battle: " + State);
+		Assert.NotNull(GameController.Instance.battleResult);
+		LeaveResult();
+	}
+
+	[Fact]
+	public void BattleResumesAfterTheProgramRestartsMidBattle()
+	{
+		Serve();
+		AccountAt(40);
+		StartGame();
+		StartFirstStage();
+		Assert.True(Frames(() => State == Battle.State.Selecting && BattleController.Instance.remainTurn <= 18, 6000), "battle: " + State);
+		int turns = BattleController.Instance.remainTurn;
+		int step = BattleController.Instance.battle.currentStepIndex;
+
+		// The program dies mid-battle and starts again: the menu offers to resume the saved battle.
+		NewProcess();
+		StartGame();
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConfirmDialog>());
+		Player.Tap("ConfirmDialog.OnClickYesButton");
+		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
+		Assert.True(BattleController.Instance.battle.setting.restart);
+		Assert.Equal(step, BattleController.Instance.battle.currentStepIndex);
+		Assert.Equal(turns, BattleController.Instance.remainTurn);
+		Assert.True(Frames(() => Application.loadedLevelName == "Result", 40000), "battle: " + State);
+		Assert.Equal(2, store.SoloBattles.Values.Single().status_id);
+		LeaveResult();
 	}
 }
