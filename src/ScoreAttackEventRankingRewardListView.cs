@@ -6,6 +6,7 @@ public class ScoreAttackEventRankingRewardListView : NavigationView
 	[SerializeField] private UILabel rankingLabel;
 	[SerializeField] private UISprite rankingSprite;
 	[SerializeField] private UILabel outOfRankingLabel;
+	[SerializeField] private ScoreAttackEventRewardListView rewardListView;
 	
 	/// <summary>
 	/// The rank label is shown only when the stored ranking exists and holds a rank; otherwise only
@@ -37,6 +38,9 @@ public class ScoreAttackEventRankingRewardListView : NavigationView
 			
 			outOfRankingLabel.gameObject.SetActive (true);
 		}
+		// The reward bands below the rank load themselves.
+		rewardListView.guiController = guiController;
+		rewardListView.Initialize();
 	}
 
 	public void OnClickBackButton()

@@ -90,5 +90,33 @@ public class QuestJobTests : IDisposable
 		Assert.Equal(new[] { 0.25f, 0.75f }, new[] { party.character1_position_x, party.character1_position_y });
 	}
 
+	[Fact]
+	public void ScoreAttackEventShowsItsRewardsRankingAndStages()
+	{
+		// Hanako leads the fame ranking with 250 + 120 points.
+		session.StartAtHome("npc-1001");
+		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickEventButton");
+		Object.FindObjectsOfType<EventQuestButton>().Single(b => b.eventID == 2).OnClickEventButton();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Contains("370", Texts<ScoreAttackEventMainView>());
+
+		// The beginner rewards at 100 and 300 points, with her best of 250.
+		PlayerSession.Tap("ScoreAttackEventMainView.OnClickEvaluationPointRewardButton");
+		Assert.Subset(Texts<ScoreAttackEventEvaluationPointRewardListView>().ToHashSet(), new[] { "100", "300", "250" }.ToHashSet());
+		PlayerSession.Tap("ScoreAttackEventEvaluationPointRewardListView.OnClickBackButton", "ScoreAttackEventMainView.OnClickRankingButton");
+		Assert.Subset(Texts<ScoreAttackEventRankingView>().ToHashSet(), new[] { "Hanako", "Taro" }.ToHashSet());
+		// The reward bands 1, 2-4 and the row for the rest.
+		PlayerSession.Tap("ScoreAttackEventRankingView.OnClickBackButton", "ScoreAttackEventMainView.OnClickRankingRewardButton");
+		Assert.Equal(3, Object.FindObjectsOfType<ScoreAttackEventRankingRewardListButton>().Length);
+
+		PlayerSession.Tap("ScoreAttackEventRankingRewardListView.OnClickBackButton", "ScoreAttackEventMainView.OnClickChallengeButton");
+		Assert.Equal(new[] { 5 }, Object.FindObjectOfType<StageSelectView>().stages.Select(st => st.id));
+	}
+
+	static string[] Texts<T>() where T : Component
+	{
+		return Object.FindObjectOfType<T>().GetComponentsInChildren<UILabel>().Select(label => label.text).ToArray();
+	}
+
 	GameServerStub.Store Store { get { return (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store)); } }
 }
