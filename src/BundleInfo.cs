@@ -9,8 +9,6 @@ using UnityEngine;
 public static class BundleInfo
 {
 	private const string UdidFile = "udid.txt";
-	private static string udid;
-	private static string udidPath;
 
 	public static string Identifier {
 		get { return "com.example.game"; }
@@ -20,21 +18,15 @@ public static class BundleInfo
 		get { return "1.0.0"; }
 	}
 
+	// Read from the data folder each time: a new data folder is a new device.
 	public static string Udid {
 		get {
-			// Read again when the data folder changes (another device's data, as in tests).
 			string path = Path.Combine(EngineHost.DataPath, UdidFile);
-			if (udid == null || path != udidPath) {
-				udidPath = path;
-				udid = null;
-				if (File.Exists(path)) {
-					udid = File.ReadAllText(path).Trim();
-				}
-				if (string.IsNullOrEmpty(udid)) {
-					udid = Guid.NewGuid().ToString();
-					Directory.CreateDirectory(EngineHost.DataPath);
-					File.WriteAllText(path, udid);
-				}
+			string udid = File.Exists(path) ? File.ReadAllText(path).Trim() : null;
+			if (string.IsNullOrEmpty(udid)) {
+				udid = Guid.NewGuid().ToString();
+				Directory.CreateDirectory(EngineHost.DataPath);
+				File.WriteAllText(path, udid);
 			}
 			return udid;
 		}

@@ -9,9 +9,9 @@ using Xunit;
 sealed class PlayerSession : IDisposable
 {
 	internal readonly Microsoft.AspNetCore.Builder.WebApplication server;
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
+	// The run's data folder, its files removed for a new device (the game keeps the paths it has read, so the folders stay).
+	readonly string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
 	internal PlayerSession()
 	{
@@ -20,15 +20,14 @@ sealed class PlayerSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		// The HTTP layer reads the setting once per process; another test may have read it first.
 		Net.HTTP.BaseUrl = server.Urls.First();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineHost.Reset();
+		foreach (var file in Directory.GetFiles(dataDir, "*", SearchOption.AllDirectories)) File.Delete(file);
 	}
 
 	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
 	// and signs in to the menu's home view, closing the dialogs of the day's first login.
 	internal void StartAtHome(string vendorId)
 	{
-		Directory.CreateDirectory(dataDir);
 		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
@@ -52,9 +51,7 @@ sealed class PlayerSession : IDisposable
 	{
 		EngineHost.Reset();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
 		server.StopAsync().GetAwaiter().GetResult();
-		try { Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
 }
 
