@@ -18,9 +18,9 @@ public static class BundleInfo
 		get { return "1.0.0"; }
 	}
 
-	// Read from the data folder each time: a new data folder is a new device.
 	public static string Udid {
 		get {
+			// Read each time: the id is the one the data folder holds (another device's data, as in tests).
 			string path = Path.Combine(EngineHost.DataPath, UdidFile);
 			string udid = File.Exists(path) ? File.ReadAllText(path).Trim() : null;
 			if (string.IsNullOrEmpty(udid)) {

@@ -21,6 +21,8 @@ namespace GamePlayer
 				new[] { "SharedPrefabCommon" },
 				new[] { "BgmManager" },
 				new[] { "SeManager" },
+				new[] { "CyPushManager" },
+				new[] { "OmotenashiManager" },
 			},
 			["Load"] = new[]
 			{
@@ -195,14 +197,18 @@ namespace GamePlayer
 				"Tutorial_04=TutorialLeaderSelectView", "Tutorial_05=TutorialSlideShowView", "Tutorial_06=TutorialSlideShowView",
 				"Tutorial_07=TutorialSlideShowView",
 			},
+			["GachaMainView.gachaViewList"] = new[] { "Diamond", "Limited", "Friend", "Ticket" },
+			["SoulResonanceAnimationView.beforeCharacterSprites"] = Numbered("Before", 3), ["SoulResonanceAnimationView.beforeFullCharacterSprites"] = Numbered("BeforeFull", 2),
+			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
-			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
-			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["MenuHomeCharaMove.unitList"] = Numbered("Unit", 3),
 			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
+			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
+			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
 			["PartyMembersWidget.partyMembers"] = Numbered("Member", 3),
 		};
@@ -217,12 +223,19 @@ namespace GamePlayer
 			["*Dialog.viewColliderMode"] = "CollisionCover",
 			["TutorialSlideShowView.nextViewState"] = "AreaSelect",
 			["TutorialLeaderConfirmView.viewColliderMode"] = "CollisionCover",
+			["MenuHomeCharaMove.degreeValue"] = "4",
 		};
 
 		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
 		public static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
 		{
 			["CharacterDetailView.characterLockOnOffToggle"] = "OnClickCharacterLockButton",
+			["SystemSettingContents.bgmSlider"] = "OnValueChangeBGMSlider", ["SystemSettingContents.seSlider"] = "OnValueChangeSESlider",
+			["SystemSettingContents.turnCutinOwnToggle"] = "OnValueChange_TurnCutinOwn", ["SystemSettingContents.skillCutinOwnToggle"] = "OnValueChange_SkillCutinOwn",
+			["SystemSettingContents.deadCutinOwnToggle"] = "OnValueChange_DeadCutinOwn", ["SystemSettingContents.reviveCutinOwnToggle"] = "OnValueChange_ReviveCutinOwn",
+			["SystemSettingContents.turnCutinAntiToggle"] = "OnValueChange_TurnCutinAnti", ["SystemSettingContents.skillCutinAntiToggle"] = "OnValueChange_SkillCutinAnti",
+			["SystemSettingContents.deadCutinAntiToggle"] = "OnValueChange_DeadCutinAnti", ["SystemSettingContents.reviveCutinAntiToggle"] = "OnValueChange_ReviveCutinAnti",
+			["SystemSettingContents.autoBattleToggle"] = "OnValueChange_AutoBattle",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
@@ -231,6 +244,8 @@ namespace GamePlayer
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
 			["ViewController"] = new[] { "UIWidget" },
 			["BaseView"] = new[] { "UIPanel" },
+			["GachaItemListView.listViewContentArea"] = new[] { "UIGrid" },
+			["DiamondPurchaseButton"] = new[] { "UIDragScrollView" },
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
@@ -239,6 +254,7 @@ namespace GamePlayer
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 			["AreaBannerController"] = new[] { "UITexture" },
 			["Animator"] = new[] { "AnimationEventCaller" },
 			["UnitPositionEditView.spawnerBase"] = new[] { "UIWidget" },
@@ -250,7 +266,6 @@ namespace GamePlayer
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
 			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
-			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
