@@ -30,6 +30,8 @@ public class QuestJobTests : IDisposable
 		Assert.Equal(1, setting.userStageBattle.mst_stage_id);
 		Assert.Equal(GameController.Instance.user.parties[0].id, setting.formerPartyModel.id);
 		Assert.Equal(GameController.Instance.helpers[0].id, setting.formerHelper.id);
+		// The menu started the run on the server with that helper.
+		Assert.Equal(setting.formerHelper.id, Store.SoloBattles[setting.userStageBattle.id].helper_user_id);
 	}
 
 	[Fact]
