@@ -40,7 +40,7 @@ public class QuestJobTests : IDisposable
 		// The account has spent its action points just now.
 		var me = Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
 		me.action_point = 1;
-		me.action_point_updated_at = DateTime.Now;
+		me.action_point_updated_at = DateTime.UtcNow;
 		session.StartAtHome("npc-1001");
 		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton",
 			"StageButton.OnClickStageButton");
