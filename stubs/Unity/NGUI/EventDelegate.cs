@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
 
+// The target and method named in the inspector are serialized: a clone's delegate calls the clone.
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -11,8 +13,8 @@ public class EventDelegate
 	public bool oneShot;
 
 	readonly Callback mCallback;
-	readonly MonoBehaviour mTarget;
-	readonly string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 
 	public EventDelegate(Callback call) { mCallback = call; }
 

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GamePlayer;
+using GameServerStub;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// The character menu's jobs from the title through the footer's character tab, for this device's
+// account past the main tutorial, with a leader in its party and a few characters besides.
+[Collection("Engine")]
+public class CharacterJobTests : PlayerRun
+{
+	Account me;
+	UserCharacter leader, swordsman, guardian, archer, lancer, mystic;
+
+	void StartAtCharacterMenu(bool subTutorialsDone = true)
+	{
+		store.SignIn(BundleInfo.Udid);
+		me = store.Accounts.Values.First(a => a.vendor_id == BundleInfo.Udid);
+		me.name = "Tester"; me.mst_prefecture_id = 1; me.tutorial_status_id = 40; me.zeni = 50000; me.logged_in_at = DateTime.UtcNow;
+		me.tutorial_position_status = me.tutorial_party_status = true;
+		me.tutorial_composition_status = me.tutorial_evolution_status = subTutorialsDone;
+		bool isNew;
+		leader = store.AddCharacter(me, 100102, out isNew, 5);
+		swordsman = store.AddCharacter(me, 100101, out isNew, 10);
+		guardian = store.AddCharacter(me, 100103, out isNew);
+		archer = store.AddCharacter(me, 100201, out isNew);
+		lancer = store.AddCharacter(me, 200101, out isNew, 3);
+		mystic = store.AddCharacter(me, 200201, out isNew, 2);
+		me.parties[0].user_character1_id = leader.id;
+
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Tap("TitleMainView.OnClickOnlineStartButton", "AnnouncementsDialog.OnClickCloseButton", "FooterView.onClickCharacterButton");
+		Assert.Equal("Menu: 0_CharacterMainView(Clone)", Player.Screen());
+	}
+
+	// The icon slots the list shows, in their order on screen.
+	static List<CharacterIconSlot> Slots()
+	{
+		return Object.FindObjectOfType<CharacterListController>().iconSlotList.Where(s => s.gameObject.activeSelf).ToList();
+	}
+
+	static CharacterIconSlot Slot(UserCharacter c)
+	{
+		return Slots().First(s => s.character.userCharacterModel.id == c.id);
+	}
+
+	static void Touch(Action touch)
+	{
+		touch();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+	}
+
+	static T Field<T>(object o, string name)
+	{
+		return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+	}
+
+	[Fact]
+	public void ListSortsOpensADetailThatLocksOnTheServerAndShowsTheTrainingRanking()
+	{
+		StartAtCharacterMenu();
+		Tap("CharacterMainView.OnCharacterListButtonClick");
+		Assert.Equal(me.characters.Count, Slots().Count);
+
+		Tap("CharacterListStatusView.OnClickSortButton");
+		var sort = Object.FindObjectOfType<SortListDialog>();
+		Touch(() => Field<List<SortItemButton>>(sort, "statusSortItemButtonList")[(int)StatusSortMode.Level].OnClickButton());
+		Tap("SortListDialog.OnClickSortButton");
+		Assert.Equal(me.characters.OrderByDescending(c => c.level).Select(c => c.level), Slots().Select(s => s.character.userCharacterModel.level));
+
+		Touch(() => Slot(mystic).OnLongPress());
+		var detail = Object.FindObjectOfType<CharacterDetailView>();
+		Assert.Equal(mystic.id, detail.characterModel.id);
+		var toggle = Field<UIToggle>(detail, "characterLockOnOffToggle");
+		Touch(() => toggle.value = !toggle.value);
+		Assert.True(mystic.locked);
+		Touch(() => toggle.value = !toggle.value);
+		Assert.False(mystic.locked);
+
+		Tap("CharacterDetailView.OnClickMoreButton");
+		var rows = Object.FindObjectsOfType<TrainingRankingButton>().Select(r => Field<CharacterRankingModel>(r, "characterRankingModel")).ToList();
+		Assert.Equal(store.Players().Count(a => a.characters.Any(c => c.mst_character_id == mystic.mst_character_id)), rows.Count);
+		Assert.Contains(rows, r => r.user_id == me.id && r.mst_character_id == mystic.mst_character_id);
+	}
+}
