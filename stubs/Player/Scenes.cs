@@ -193,6 +193,7 @@ namespace GamePlayer
 				"Tutorial_07=TutorialSlideShowView",
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["CompositionAnimationView.iconSlots"] = Numbered("Material", 10),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};

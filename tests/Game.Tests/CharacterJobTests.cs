@@ -86,4 +86,27 @@ public class CharacterJobTests : PlayerRun
 		Assert.Equal(store.Players().Count(a => a.characters.Any(c => c.mst_character_id == mystic.mst_character_id)), rows.Count);
 		Assert.Contains(rows, r => r.user_id == me.id && r.mst_character_id == mystic.mst_character_id);
 	}
+
+	[Fact]
+	public void CompositionShowsItsTutorialOnceAndStrengthensTheBaseWithTheChosenMaterials()
+	{
+		StartAtCharacterMenu(subTutorialsDone: false);
+		Tap("CharacterMainView.OnCharacterCompositionButtonClick", "TutorialDescriptionDialog.OnClickOKButton");
+		Assert.True(me.tutorial_composition_status);
+
+		foreach (var c in new[] { archer, lancer, mystic }) Touch(() => Slot(c).OnTap());
+		int zeni = me.zeni, exp = archer.exp;
+		Tap("UnitCompositionView.OnClickCompositStartButton", "CompositionAnimationView.OnClickSkipButton");
+		Assert.True(archer.exp > exp && archer.level > 1 && me.zeni < zeni);
+		var result = Object.FindObjectOfType<CharacterChangingResultView>();
+		Assert.Equal(archer.level.ToString(), Field<UILabel>(result, "afterLevelLabel").text);
+		Assert.Equal(archer.exp, Field<UserCharacterStrengthenModel>(result, "afterBase").exp);
+		Tap("CharacterChangingResultView.OnTapBackgroundView");
+		Assert.Equal("Menu: 0_CharacterMainView(Clone) > 1_UnitCompositionView(Clone)", Player.Screen());
+		Assert.DoesNotContain(lancer, me.characters);
+		Assert.DoesNotContain(mystic, me.characters);
+		var shown = GameController.Instance.user.characters.Single(c => c.id == archer.id);
+		Assert.Equal((archer.level, archer.exp), (shown.level, shown.exp));
+		Assert.Equal(me.characters.Count, GameController.Instance.user.characters.Length);
+	}
 }
