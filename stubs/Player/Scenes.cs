@@ -194,6 +194,8 @@ namespace GamePlayer
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["CompositionAnimationView.iconSlots"] = Numbered("Material", 10),
+			["UnitEvolutionView.materialCharacterSlots"] = Numbered("/Material", 5), ["UnitEvolutionView.materialCharacterNumberSlots"] = Numbered("/Number", 5),
+			["UnitEvolutionView.materialCharacterNumberLabels"] = Numbered("Number", 5), ["EvolutionAnimationView.iconSlots"] = Numbered("Material", 5),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
@@ -226,6 +228,7 @@ namespace GamePlayer
 			["ComboGauge.contents"] = new[] { "UISprite" },
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
+			["EvolutionAnimationView.animator"] = new[] { "AnimationEventCaller" }, ["UnitGetView.animator"] = new[] { "AnimationEventCaller" },
 			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
 		};
 

@@ -109,4 +109,26 @@ public class CharacterJobTests : PlayerRun
 		Assert.Equal((archer.level, archer.exp), (shown.level, shown.exp));
 		Assert.Equal(me.characters.Count, GameController.Instance.user.characters.Length);
 	}
+
+	[Fact]
+	public void EvolutionShowsItsTutorialOnceAndEvolvesTheBaseWithItsMaterials()
+	{
+		StartAtCharacterMenu(subTutorialsDone: false);
+		Tap("CharacterMainView.OnCharacterEvolutionButtonClick", "TutorialDescriptionDialog.OnClickOKButton");
+		Assert.True(me.tutorial_evolution_status);
+
+		Touch(() => Slot(swordsman).OnTap());
+		int zeni = me.zeni;
+		Tap("UnitEvolutionView.OnClickEvolutionButton");
+		Assert.NotNull(Object.FindObjectOfType<EvolutionAnimationView>());
+		Assert.Equal(100102, swordsman.mst_character_id);
+		Assert.DoesNotContain(guardian, me.characters);
+		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
+		Assert.True(me.zeni < zeni);
+		Assert.Equal(100102, GameController.Instance.user.characters.Single(c => c.id == swordsman.id).mst_character_id);
+		Tap("EvolutionAnimationView.OnTapView", "UnitGetView.OnUnitTap");
+		Assert.Equal(100102, Object.FindObjectOfType<CharacterDetailView>().characterModel.mst_character_id);
+		Tap("CharacterDetailView.OnClickBackButton");
+		Assert.Equal("Menu: 0_CharacterMainView(Clone) > 1_UnitEvolutionView(Clone)", Player.Screen());
+	}
 }
