@@ -33,7 +33,10 @@ public class CharacterJobTests : PlayerRun
 
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		Tap("TitleMainView.OnClickOnlineStartButton", "AnnouncementsDialog.OnClickCloseButton", "FooterView.onClickCharacterButton");
+		Tap("TitleMainView.OnClickOnlineStartButton");
+		// The day's announcements open on the first start of the day.
+		if (Object.FindObjectOfType<AnnouncementsDialog>() != null) Tap("AnnouncementsDialog.OnClickCloseButton");
+		Tap("FooterView.onClickCharacterButton");
 		Assert.Equal("Menu: 0_CharacterMainView(Clone)", Player.Screen());
 	}
 
