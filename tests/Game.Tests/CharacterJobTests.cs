@@ -34,9 +34,7 @@ public class CharacterJobTests : PlayerRun
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		Tap("TitleMainView.OnClickOnlineStartButton");
-		// The day's announcements open on the first start of the day.
-		if (Object.FindObjectOfType<AnnouncementsDialog>() != null) Tap("AnnouncementsDialog.OnClickCloseButton");
-		Tap("FooterView.onClickCharacterButton");
+		Tap("AnnouncementsDialog.OnClickCloseButton", "FooterView.onClickCharacterButton");
 		Assert.Equal("Menu: 0_CharacterMainView(Clone)", Player.Screen());
 	}
 

@@ -5,14 +5,13 @@ using GamePlayer;
 using UnityEngine;
 using Xunit;
 
-// The in-process server on a free loopback port, a fresh data folder and the player: what every job test starts from.
+// The in-process server on a free loopback port, an emptied data folder and the player: what every job test starts from.
+// The folder stays the process's one: the game keeps paths it has read once (the saved battle progress).
 public abstract class PlayerRun : IDisposable
 {
 	protected readonly Microsoft.AspNetCore.Builder.WebApplication server;
 	protected readonly GameServerStub.Store store;
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
 	protected PlayerRun()
 	{
@@ -22,17 +21,23 @@ public abstract class PlayerRun : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		// The HTTP layer reads the setting once per process; another test may have read it first.
 		Net.HTTP.BaseUrl = server.Urls.First();
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineHost.Reset();
+		Empty();
+		// A fresh process has no master data yet (another test may have put its own).
+		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+
+	static void Empty()
+	{
+		foreach (var file in Directory.GetFiles(EngineHost.DataPath, "*", SearchOption.AllDirectories)) File.Delete(file);
 	}
 
 	public void Dispose()
 	{
 		EngineHost.Reset();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
 		server.StopAsync().GetAwaiter().GetResult();
-		try { Directory.Delete(dataDir, true); } catch (IOException) { }
+		Empty();
 	}
 
 	// Each tap as the player makes it, then frames until the scene is idle again.
