@@ -15,7 +15,7 @@ public class CharacterJobTests : PlayerRun
 	Account me;
 	UserCharacter leader, swordsman, guardian, archer, lancer, mystic;
 
-	void StartAtCharacterMenu(bool subTutorialsDone = true)
+	void StartAtCharacterMenu(bool subTutorialsDone = true, Action<Account> more = null)
 	{
 		store.SignIn(BundleInfo.Udid);
 		me = store.Accounts.Values.First(a => a.vendor_id == BundleInfo.Udid);
@@ -30,6 +30,7 @@ public class CharacterJobTests : PlayerRun
 		lancer = store.AddCharacter(me, 200101, out isNew, 3);
 		mystic = store.AddCharacter(me, 200201, out isNew, 2);
 		me.parties[0].user_character1_id = leader.id;
+		if (more != null) more(me);
 
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
@@ -131,5 +132,21 @@ public class CharacterJobTests : PlayerRun
 		Assert.Equal(100102, Object.FindObjectOfType<CharacterDetailView>().characterModel.mst_character_id);
 		Tap("CharacterDetailView.OnClickBackButton");
 		Assert.Equal("Menu: 0_CharacterMainView(Clone) > 1_UnitEvolutionView(Clone)", Player.Screen());
+	}
+
+	[Fact]
+	public void SaleSellsTheChosenCharactersForZeniButNoLockedOne()
+	{
+		StartAtCharacterMenu(more: a => mystic.locked = true);
+		Tap("CharacterMainView.OnCharacterSaleButtonClick");
+		foreach (var c in new[] { archer, lancer, mystic }) Touch(() => Slot(c).OnTap());
+		int zeni = me.zeni;
+		Tap("UnitSaleView.OnClickUnitSaleButton");
+		Assert.DoesNotContain(archer, me.characters);
+		Assert.DoesNotContain(lancer, me.characters);
+		Assert.Contains(mystic, me.characters);
+		Assert.Equal(zeni + 100 + 100 + 2 * 10, me.zeni);
+		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
+		Assert.Equal(me.characters.Count, Slots().Count);
 	}
 }
