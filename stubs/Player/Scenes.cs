@@ -194,6 +194,8 @@ namespace GamePlayer
 			},
 			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["CompositionAnimationView.iconSlots"] = Numbered("Material", 10),
+			["SoulResonanceAnimationView.beforeCharacterSprites"] = Numbered("Before", 3), ["SoulResonanceAnimationView.beforeFullCharacterSprites"] = Numbered("BeforeFull", 2),
+			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
 			["UnitEvolutionView.materialCharacterSlots"] = Numbered("/Material", 5), ["UnitEvolutionView.materialCharacterNumberSlots"] = Numbered("/Number", 5),
 			["UnitEvolutionView.materialCharacterNumberLabels"] = Numbered("Number", 5), ["EvolutionAnimationView.iconSlots"] = Numbered("Material", 5),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),

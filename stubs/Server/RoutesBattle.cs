@@ -335,7 +335,7 @@ namespace GameServerStub
             return new Dictionary<string, object> {
                 ["image_id"] = box.I("image_id"), ["mst_item_id"] = box.I("mst_item_id"), ["item_count"] = (int?)got["item_count"] ?? 0,
                 ["zeni"] = (int?)got["zeni"] ?? 0, ["user_character_id"] = character?["user_character_id"], ["mst_character_id"] = box.I("mst_character_id"),
-                ["new_character"] = character != null && (bool)character["new_character"], ["soul_resonance"] = null,
+                ["new_character"] = character != null && (bool)character["new_character"], ["soul_resonance"] = character?["soul_resonance"],
             };
         }
     }

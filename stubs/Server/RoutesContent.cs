@@ -198,10 +198,12 @@ namespace GameServerStub
             for (int n = 0; n < gacha.I("seq_count", 1) && total > 0; n++) {
                 int pick = Random.Next(total);
                 var lot = table.First(r => (pick -= r.I("weight", 1)) < 0);
-                var c = AddCharacter(a, lot.I("mst_character_id"), out bool isNew);
+                bool isNew = false;
+                var resonance = Resonate(a, lot.I("mst_character_id"));
+                var c = resonance == null ? AddCharacter(a, lot.I("mst_character_id"), out isNew) : a.Character((int)resonance["user_character_id"]);
                 results.Add(new[] { new Dictionary<string, object> {
                     ["id"] = lot.I("id"), ["direction_id"] = lot.I("direction_id", 3), ["user_character_id"] = c.id,
-                    ["mst_character_id"] = c.mst_character_id, ["new_character"] = isNew, ["soul_resonance"] = null } });
+                    ["mst_character_id"] = lot.I("mst_character_id"), ["new_character"] = isNew, ["soul_resonance"] = resonance } });
             }
             return results.ToArray();
         }

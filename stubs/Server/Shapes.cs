@@ -222,9 +222,11 @@ namespace GameServerStub
             if (reward == null) return result;
             int? mstCharacterId = reward.NI("mst_character_id");
             if (mstCharacterId.HasValue) {
-                var c = AddCharacter(a, mstCharacterId.Value, out bool isNew, reward.I("character_level", 1));
+                bool isNew = false;
+                var resonance = Resonate(a, mstCharacterId.Value);
+                var c = resonance == null ? AddCharacter(a, mstCharacterId.Value, out isNew, reward.I("character_level", 1)) : a.Character((int)resonance["user_character_id"]);
                 result["user_characters"] = new[] { new Dictionary<string, object> {
-                    ["user_character_id"] = c.id, ["mst_character_id"] = c.mst_character_id, ["new_character"] = isNew, ["soul_resonance"] = null } };
+                    ["user_character_id"] = c.id, ["mst_character_id"] = mstCharacterId.Value, ["new_character"] = isNew, ["soul_resonance"] = resonance } };
             }
             int? mstItemId = reward.NI("mst_item_id");
             if (mstItemId.HasValue) {

@@ -17,6 +17,13 @@ public class CharacterJobTests : PlayerRun
 
 	void StartAtCharacterMenu(bool subTutorialsDone = true, Action<Account> more = null)
 	{
+		StartAtHome(subTutorialsDone, more);
+		Tap("FooterView.onClickCharacterButton");
+		Assert.Equal("Menu: 0_CharacterMainView(Clone)", Player.Screen());
+	}
+
+	void StartAtHome(bool subTutorialsDone = true, Action<Account> more = null)
+	{
 		store.SignIn(BundleInfo.Udid);
 		me = store.Accounts.Values.First(a => a.vendor_id == BundleInfo.Udid);
 		me.name = "Tester"; me.mst_prefecture_id = 1; me.tutorial_status_id = 40; me.zeni = 50000; me.logged_in_at = DateTime.UtcNow;
@@ -35,8 +42,7 @@ public class CharacterJobTests : PlayerRun
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		Tap("TitleMainView.OnClickOnlineStartButton");
-		Tap("AnnouncementsDialog.OnClickCloseButton", "FooterView.onClickCharacterButton");
-		Assert.Equal("Menu: 0_CharacterMainView(Clone)", Player.Screen());
+		Tap("AnnouncementsDialog.OnClickCloseButton");
 	}
 
 	// The icon slots the list shows, in their order on screen.
@@ -148,5 +154,24 @@ public class CharacterJobTests : PlayerRun
 		Assert.Equal(zeni + 100 + 100 + 2 * 10, me.zeni);
 		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
 		Assert.Equal(me.characters.Count, Slots().Count);
+	}
+
+	[Fact]
+	public void AReceivedCopyOfATrainedCharacterResonatesAndRaisesItsLevelLimit()
+	{
+		StartAtHome(more: a => { a.level = 5; mystic.level = 10; });
+		Tap("MenuHomeView.OnClickMissionButton", "MissionListView.OnClickStationaryButton");
+		var button = Object.FindObjectsOfType<MissionListButton>().First(b => Field<UserMissionModel>(b, "missionModel").id == 5);
+		Touch(() => button.OnClickReceiveButton());
+		Tap("ItemConfirmDialog.OnClickOkButton");
+		Assert.NotNull(Object.FindObjectOfType<SoulResonanceAnimationView>());
+		Assert.Equal(1, mystic.level_max_plus);
+		Assert.Equal(1, me.characters.Count(c => c.mst_character_id == mystic.mst_character_id));
+
+		Tap("SoulResonanceAnimationView.OnTapView");
+		var result = Object.FindObjectOfType<CharacterChangingResultView>();
+		Assert.Equal("10", Field<UILabel>(result, "beforeMaxLevelLabel").text);
+		Assert.Equal("11", Field<UILabel>(result, "afterMaxLevelLabel").text);
+		Assert.Equal(1, GameController.Instance.user.characters.Single(c => c.id == mystic.id).level_max_plus);
 	}
 }
