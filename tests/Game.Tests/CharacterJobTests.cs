@@ -174,4 +174,16 @@ public class CharacterJobTests : PlayerRun
 		Assert.Equal("11", Field<UILabel>(result, "afterMaxLevelLabel").text);
 		Assert.Equal(1, GameController.Instance.user.characters.Single(c => c.id == mystic.id).level_max_plus);
 	}
+
+	[Fact]
+	public void PictureBookShowsTheBooksTheServerKeeps()
+	{
+		StartAtHome(more: a => a.books[200301] = 1);
+		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPictureBookButton");
+		var book = Object.FindObjectOfType<PictureBookMainView>();
+		var shown = Object.FindObjectOfType<CharacterListController>().iconSlotList.Where(i => i.gameObject.activeSelf && i.character != null).ToList();
+		Assert.Equal(me.books.Keys, shown.Select(i => i.character.userCharacterModel.mst_character_id).OrderBy(id => id));
+		Assert.Equal(new[] { 200301 }, shown.Where(i => i.isShaded).Select(i => i.character.userCharacterModel.mst_character_id));
+		Assert.Equal(me.books.Count(b => b.Value == 2).ToString(), Field<UILabel>(book, "characterHaveLabel").text);
+	}
 }
