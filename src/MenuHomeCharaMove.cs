@@ -67,13 +67,13 @@ public class MenuHomeCharaMove : MonoBehaviour {
 		// ユニットスプライトのセット
 		for(int index=0; index<unitList.Count; index++) {
 			var unitTexture = unitList[index];
-			// An empty or short party only hides the sprite here; the lookup below still reads
-			// partyMembers, so Initialize expects three members.
-			if(party.partyMembers.Length <= index || party.partyMembers[index] == null) {
+			var i = ChangeIndex(index);
+			// The sprite of an empty slot of a short party stays hidden.
+			if(party.partyMembers.Length <= i || party.partyMembers[i] == null) {
 				unitTexture.gameObject.SetActive(false);
+				continue;
 			}
 
-			var i = ChangeIndex(index);
 			var mstCharacter = party.partyMembers[i].mstCharacter;
 
 			// Load画像処理
