@@ -9,7 +9,6 @@ using UnityEngine;
 public static class BundleInfo
 {
 	private const string UdidFile = "udid.txt";
-	private static string udid;
 
 	public static string Identifier {
 		get { return "com.example.game"; }
@@ -21,16 +20,13 @@ public static class BundleInfo
 
 	public static string Udid {
 		get {
-			if (udid == null) {
-				string path = Path.Combine(EngineHost.DataPath, UdidFile);
-				if (File.Exists(path)) {
-					udid = File.ReadAllText(path).Trim();
-				}
-				if (string.IsNullOrEmpty(udid)) {
-					udid = Guid.NewGuid().ToString();
-					Directory.CreateDirectory(EngineHost.DataPath);
-					File.WriteAllText(path, udid);
-				}
+			// Read each time: the id is the one the data folder holds (another device's data, as in tests).
+			string path = Path.Combine(EngineHost.DataPath, UdidFile);
+			string udid = File.Exists(path) ? File.ReadAllText(path).Trim() : null;
+			if (string.IsNullOrEmpty(udid)) {
+				udid = Guid.NewGuid().ToString();
+				Directory.CreateDirectory(EngineHost.DataPath);
+				File.WriteAllText(path, udid);
 			}
 			return udid;
 		}

@@ -34,6 +34,7 @@ namespace GamePlayer
 				new[] { "TutorialManager" },
 				new[] { "MenuController" },
 				new[] { "MenuSceneGUIController" },
+				new[] { "Camera", "UICamera" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "UIAssetBundleTextureLoader" },
@@ -104,6 +105,7 @@ namespace GamePlayer
 		{
 			["titleViewPrefab"] = "TitleMainView",
 			["otherMenuViewPrefab"] = "OtherMenuDialog",
+			["InfiniteScrollBase._prefab"] = "FriendButton",
 			["connectionWaitViewPrefab"] = "OperationLockView",
 			["mailLinkViewPrefab"] = "MailLinkMainView",
 			["userDataInheritDialogPrefab"] = "DataTakeoverDialog",
@@ -198,6 +200,11 @@ namespace GamePlayer
 			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
 			["UnitEvolutionView.materialCharacterSlots"] = Numbered("/Material", 5), ["UnitEvolutionView.materialCharacterNumberSlots"] = Numbered("/Number", 5),
 			["UnitEvolutionView.materialCharacterNumberLabels"] = Numbered("Number", 5), ["EvolutionAnimationView.iconSlots"] = Numbered("Material", 5),
+			["MenuHomeCharaMove.unitList"] = Numbered("Unit", 3),
+			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
+			["StageButton.iconSprites"] = Numbered("Icon", 3),
+			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
+			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 		};
@@ -207,12 +214,19 @@ namespace GamePlayer
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+			["MenuHomeCharaMove.degreeValue"] = "4",
 		};
 
 		// The handler a toggle's or button's own list calls, as the inspector wires it ("Class.field" -> the owner's method).
 		public static readonly Dictionary<string, string> Handlers = new Dictionary<string, string>
 		{
 			["CharacterDetailView.characterLockOnOffToggle"] = "OnClickCharacterLockButton",
+			["SystemSettingContents.bgmSlider"] = "OnValueChangeBGMSlider", ["SystemSettingContents.seSlider"] = "OnValueChangeSESlider",
+			["SystemSettingContents.turnCutinOwnToggle"] = "OnValueChange_TurnCutinOwn", ["SystemSettingContents.skillCutinOwnToggle"] = "OnValueChange_SkillCutinOwn",
+			["SystemSettingContents.deadCutinOwnToggle"] = "OnValueChange_DeadCutinOwn", ["SystemSettingContents.reviveCutinOwnToggle"] = "OnValueChange_ReviveCutinOwn",
+			["SystemSettingContents.turnCutinAntiToggle"] = "OnValueChange_TurnCutinAnti", ["SystemSettingContents.skillCutinAntiToggle"] = "OnValueChange_SkillCutinAnti",
+			["SystemSettingContents.deadCutinAntiToggle"] = "OnValueChange_DeadCutinAnti", ["SystemSettingContents.reviveCutinAntiToggle"] = "OnValueChange_ReviveCutinAnti",
+			["SystemSettingContents.autoBattleToggle"] = "OnValueChange_AutoBattle",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.
@@ -224,10 +238,12 @@ namespace GamePlayer
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
+			["SortFriendListDialog.statusSortView"] = new[] { "/SortItemButton", "/SortItemButton", "/SortItemButton", "/SortItemButton" },
 			["CharacterIconSlot"] = new[] { "BoxCollider" },
 			["ShooterArrow"] = new[] { "Animator" },
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
+			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
 			["EvolutionAnimationView.animator"] = new[] { "AnimationEventCaller" }, ["UnitGetView.animator"] = new[] { "AnimationEventCaller" },

@@ -10,10 +10,13 @@ using Object = UnityEngine.Object;
 // The character menu's jobs from the title through the footer's character tab, for this device's
 // account past the main tutorial, with a leader in its party and a few characters besides.
 [Collection("Engine")]
-public class CharacterJobTests : PlayerRun
+public class CharacterJobTests : IDisposable
 {
+	readonly PlayerSession session = new PlayerSession();
 	Account me;
 	UserCharacter leader, swordsman, guardian, archer, lancer, mystic;
+
+	public void Dispose() { session.Dispose(); }
 
 	void StartAtCharacterMenu(bool subTutorialsDone = true, Action<Account> more = null)
 	{
@@ -24,9 +27,10 @@ public class CharacterJobTests : PlayerRun
 
 	void StartAtHome(bool subTutorialsDone = true, Action<Account> more = null)
 	{
-		store.SignIn(BundleInfo.Udid);
-		me = store.Accounts.Values.First(a => a.vendor_id == BundleInfo.Udid);
-		me.name = "Tester"; me.mst_prefecture_id = 1; me.tutorial_status_id = 40; me.zeni = 50000; me.logged_in_at = DateTime.UtcNow;
+		var store = session.Store;
+		store.SignIn("chara-tester");
+		me = store.Accounts.Values.First(a => a.vendor_id == "chara-tester");
+		me.name = "Tester"; me.mst_prefecture_id = 1; me.tutorial_status_id = 40; me.zeni = 50000; me.logged_in_at = me.campaign_logged_in_at = DateTime.UtcNow;
 		me.tutorial_position_status = me.tutorial_party_status = true;
 		me.tutorial_composition_status = me.tutorial_evolution_status = subTutorialsDone;
 		bool isNew;
@@ -38,12 +42,10 @@ public class CharacterJobTests : PlayerRun
 		mystic = store.AddCharacter(me, 200201, out isNew, 2);
 		me.parties[0].user_character1_id = leader.id;
 		if (more != null) more(me);
-
-		Player.Start();
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		Tap("TitleMainView.OnClickOnlineStartButton");
-		Tap("AnnouncementsDialog.OnClickCloseButton");
+		session.StartAtHome("chara-tester");
 	}
+
+	static void Tap(params string[] taps) { PlayerSession.Tap(taps); }
 
 	// The icon slots the list shows, in their order on screen.
 	static List<CharacterIconSlot> Slots()
@@ -91,7 +93,7 @@ public class CharacterJobTests : PlayerRun
 
 		Tap("CharacterDetailView.OnClickMoreButton");
 		var rows = Object.FindObjectsOfType<TrainingRankingButton>().Select(r => Field<CharacterRankingModel>(r, "characterRankingModel")).ToList();
-		Assert.Equal(store.Players().Count(a => a.characters.Any(c => c.mst_character_id == mystic.mst_character_id)), rows.Count);
+		Assert.Equal(session.Store.Players().Count(a => a.characters.Any(c => c.mst_character_id == mystic.mst_character_id)), rows.Count);
 		Assert.Contains(rows, r => r.user_id == me.id && r.mst_character_id == mystic.mst_character_id);
 	}
 

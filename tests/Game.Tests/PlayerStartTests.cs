@@ -5,43 +5,51 @@ using GamePlayer;
 using UnityEngine;
 using Xunit;
 
-// The in-process server on a free loopback port, an emptied data folder and the player: what every job test starts from.
-// The folder stays the process's one: the game keeps paths it has read once (the saved battle progress).
-public abstract class PlayerRun : IDisposable
+// The in-process server on a free loopback port and an emptied data folder, for the tests that run the player.
+// The folder is the run's own (DataDir): the game keeps some paths in statics, as a device's never change.
+sealed class PlayerSession : IDisposable
 {
-	protected readonly Microsoft.AspNetCore.Builder.WebApplication server;
-	protected readonly GameServerStub.Store store;
+	internal readonly Microsoft.AspNetCore.Builder.WebApplication server;
+	readonly string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 
-	protected PlayerRun()
+	internal PlayerSession()
 	{
 		server = GameServerStub.GameServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
 		server.StartAsync().GetAwaiter().GetResult();
-		store = (GameServerStub.Store)server.Services.GetService(typeof(GameServerStub.Store));
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Urls.First());
 		// The HTTP layer reads the setting once per process; another test may have read it first.
 		Net.HTTP.BaseUrl = server.Urls.First();
 		EngineHost.Reset();
-		Empty();
-		// A fresh process has no master data yet (another test may have put its own).
-		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		// A new install on the same device: the caches (the stored master data) stay.
+		foreach (var file in Directory.GetFiles(dataDir, "*", SearchOption.AllDirectories))
+			if (!file.StartsWith(Path.Combine(dataDir, "cache"))) File.Delete(file);
 	}
 
-	static void Empty()
+	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
+	// and signs in to the menu's home view, closing the dialogs of the day's first login.
+	internal void StartAtHome(string vendorId)
 	{
-		foreach (var file in Directory.GetFiles(EngineHost.DataPath, "*", SearchOption.AllDirectories)) File.Delete(file);
+		StartAs(vendorId);
+		foreach (var close in new[] { "LoginBonusRewardDialog.OnClickOkButton", "LoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton", "CampaignLoginSheetDialog.Remove", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" })
+			if (UnityEngine.Object.FindObjectOfType(Placeholders.GameType(close.Split('.')[0])) != null) Tap(close);
+		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
 	}
 
-	public void Dispose()
+	// Starts the player on that device and taps the title's start button.
+	internal void StartAs(string vendorId)
 	{
-		EngineHost.Reset();
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
-		server.StopAsync().GetAwaiter().GetResult();
-		Empty();
+		Directory.CreateDirectory(dataDir);
+		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Tap("TitleMainView.OnClickOnlineStartButton");
 	}
 
-	// Each tap as the player makes it, then frames until the scene is idle again.
-	protected static void Tap(params string[] taps)
+	internal GameServerStub.Store Store { get { return (GameServerStub.Store)server.Services.GetService(typeof(GameServerStub.Store)); } }
+
+	// Taps each handler in turn, waiting for the scene to settle after each.
+	internal static void Tap(params string[] taps)
 	{
 		foreach (var tap in taps)
 		{
@@ -49,13 +57,24 @@ public abstract class PlayerRun : IDisposable
 			Assert.True(Player.RunUntilIdle(), tap + ": " + Player.Busy());
 		}
 	}
+
+	public void Dispose()
+	{
+		EngineHost.Reset();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
+		server.StopAsync().GetAwaiter().GetResult();
+	}
 }
 
 // The start job through the player's scene table: a new install shows the title, its start button
 // signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
 [Collection("Engine")]
-public class PlayerStartTests : PlayerRun
+public class PlayerStartTests : IDisposable
 {
+	readonly PlayerSession session = new PlayerSession();
+
+	public void Dispose() { session.Dispose(); }
+
 	[Fact]
 	public void NewInstallSignsInFromTheTitleAndMeetsTheAgreementDialog()
 	{
