@@ -24,6 +24,8 @@ sealed class PlayerSession : IDisposable
 		// A new install on the same device: the caches (the stored master data) stay.
 		foreach (var file in Directory.GetFiles(dataDir, "*", SearchOption.AllDirectories))
 			if (!file.StartsWith(Path.Combine(dataDir, "cache"))) File.Delete(file);
+		// A new start has no master data loaded (another test may have put its own set).
+		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
 	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
