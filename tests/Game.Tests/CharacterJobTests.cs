@@ -85,10 +85,9 @@ public class CharacterJobTests : IDisposable
 		Touch(() => Slot(mystic).OnLongPress());
 		var detail = Object.FindObjectOfType<CharacterDetailView>();
 		Assert.Equal(mystic.id, detail.characterModel.id);
-		var toggle = Field<UIToggle>(detail, "characterLockOnOffToggle");
-		Touch(() => toggle.value = !toggle.value);
+		Tap("CharacterDetailView.characterLockOnOffToggle");
 		Assert.True(mystic.locked);
-		Touch(() => toggle.value = !toggle.value);
+		Tap("CharacterDetailView.characterLockOnOffToggle");
 		Assert.False(mystic.locked);
 
 		Tap("CharacterDetailView.OnClickMoreButton");
