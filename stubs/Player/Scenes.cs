@@ -21,6 +21,8 @@ namespace GamePlayer
 				new[] { "SharedPrefabCommon" },
 				new[] { "BgmManager" },
 				new[] { "SeManager" },
+				new[] { "CyPushManager" },
+				new[] { "OmotenashiManager" },
 			},
 			["Load"] = new[]
 			{
@@ -46,6 +48,7 @@ namespace GamePlayer
 				new[] { "InitializeManager", "Buildinfo" },
 				new[] { "TutorialManager" },
 				new[] { "TutorialSceneGUIController" },
+				new[] { "TutorialParameter" },
 				new[] { "OperationLockManager" },
 				new[] { "NowLoadingGUIController" },
 				new[] { "TutorialPreloadAssetsSelecter" },
@@ -194,12 +197,14 @@ namespace GamePlayer
 				"Tutorial_04=TutorialLeaderSelectView", "Tutorial_05=TutorialSlideShowView", "Tutorial_06=TutorialSlideShowView",
 				"Tutorial_07=TutorialSlideShowView",
 			},
-			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
-			["CompositionAnimationView.iconSlots"] = Numbered("Material", 10),
+			["GachaMainView.gachaViewList"] = new[] { "Diamond", "Limited", "Friend", "Ticket" },
 			["SoulResonanceAnimationView.beforeCharacterSprites"] = Numbered("Before", 3), ["SoulResonanceAnimationView.beforeFullCharacterSprites"] = Numbered("BeforeFull", 2),
 			["SoulResonanceAnimationView.afterCharacterSprites"] = Numbered("After", 2), ["SoulResonanceAnimationView.afterFullCharacterSprites"] = Numbered("AfterFull", 2),
+			["MenuHomeView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["CompositionAnimationView.iconSlots"] = Numbered("Material", 10),
 			["UnitEvolutionView.materialCharacterSlots"] = Numbered("/Material", 5), ["UnitEvolutionView.materialCharacterNumberSlots"] = Numbered("/Number", 5),
 			["UnitEvolutionView.materialCharacterNumberLabels"] = Numbered("Number", 5), ["EvolutionAnimationView.iconSlots"] = Numbered("Material", 5),
+			["UnitPositionEditView.characterIconWidgets"] = Numbered("IconWidget", 3), ["UnitPositionEditView.partyCharacters"] = Numbered("Member", 3),
 			["MenuHomeCharaMove.unitList"] = Numbered("Unit", 3),
 			["AreaSelectView.areaSpritesWidgetList"] = Numbered("AreaMap", 1),
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
@@ -207,13 +212,20 @@ namespace GamePlayer
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
+			["PartyMembersWidget.partyMembers"] = Numbered("Member", 3),
 		};
+
+		// Outside components whose inspector references are filled as the game's are (an input field's label).
+		public static readonly HashSet<string> OutsideFilled = new HashSet<string> { "UIInput" };
 
 		// Values the inspector sets on the views' prefabs: overlays keep the view below them shown (and running).
 		public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
 		{
 			["OperationLockView.viewColliderMode"] = "CollisionCover",
 			["*Dialog.viewColliderMode"] = "CollisionCover",
+			["TutorialSlideShowView.nextViewState"] = "AreaSelect",
+			["TutorialLeaderConfirmView.viewColliderMode"] = "CollisionCover",
 			["MenuHomeCharaMove.degreeValue"] = "4",
 		};
 
@@ -235,6 +247,8 @@ namespace GamePlayer
 			["EMTransitionHelper"] = new[] { "MeshRenderer", "/Camera" },
 			["ViewController"] = new[] { "UIWidget" },
 			["BaseView"] = new[] { "UIPanel" },
+			["GachaItemListView.listViewContentArea"] = new[] { "UIGrid" },
+			["DiamondPurchaseButton"] = new[] { "UIDragScrollView" },
 			["BgmManager"] = new[] { "AudioSource" },
 			["SeManager"] = new[] { "AudioSource" },
 			["HomeBannerController"] = new[] { "BoxCollider" },
@@ -244,9 +258,16 @@ namespace GamePlayer
 			["ShooterStartPoint"] = new[] { "Animator" },
 			["ComboGauge.contents"] = new[] { "UISprite" },
 			["AreaSelectView"] = new[] { "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView", "/AreaNameView" },
+			["AreaBannerController"] = new[] { "UITexture" },
+			["Animator"] = new[] { "AnimationEventCaller" },
+			["UnitPositionEditView.spawnerBase"] = new[] { "UIWidget" },
+			// The objects whose tutorial handlers TutorialManager reaches through SendMessage.
+			["TutorialSlideShowView"] = new[] { "TutorialEventReceiver" }, ["TutorialAreaSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialPrefectureSelectView"] = new[] { "TutorialEventReceiver", "/AreaBannerController" }, ["TutorialLeaderSelectView"] = new[] { "TutorialEventReceiver" },
+			["TutorialGachaView"] = new[] { "TutorialEventReceiver" }, ["TutorialNameInputView"] = new[] { "TutorialEventReceiver" },
+			["MenuController"] = new[] { "TutorialEventReceiver" }, ["GachaController"] = new[] { "TutorialEventReceiver" },
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
-			["EvolutionAnimationView.animator"] = new[] { "AnimationEventCaller" }, ["UnitGetView.animator"] = new[] { "AnimationEventCaller" },
 			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
 		};
 

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: soul resonance, a received character raising the level limit of its trained copy.
+// Stand-in for the game's server: soul resonance of a received reward character with its trained copy (a gacha's is in Draw).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ namespace GameServerStub
     public sealed partial class Store
     {
         /// <summary>
-        /// A character received while a copy of it stands at its level limit resonates with that copy instead of
+        /// A character received as a reward (a gift, a mission, a box) while a copy of it stands at its level limit resonates with that copy instead of
         /// joining the box: the copy's limit rises by one. Answers the SoulResonanceModel, or null when no copy is at its limit.
         /// </summary>
         public Dictionary<string, object> Resonate(Account a, int mstCharacterId)

@@ -21,6 +21,8 @@ sealed class PlayerSession : IDisposable
 		// The HTTP layer reads the setting once per process; another test may have read it first.
 		Net.HTTP.BaseUrl = server.Urls.First();
 		EngineHost.Reset();
+		// A fresh start has no master data yet (a test before may have put its own).
+		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		// A new install on the same device: the caches (the stored master data) stay.
 		foreach (var file in Directory.GetFiles(dataDir, "*", SearchOption.AllDirectories))
 			if (!file.StartsWith(Path.Combine(dataDir, "cache"))) File.Delete(file);
@@ -33,6 +35,12 @@ sealed class PlayerSession : IDisposable
 	internal void StartAtHome(string vendorId)
 	{
 		StartAs(vendorId);
+		CloseDayDialogs();
+	}
+
+	// Closes the dialogs the menu opens on the day's first login, back to the home view.
+	internal static void CloseDayDialogs()
+	{
 		foreach (var close in new[] { "LoginBonusRewardDialog.OnClickOkButton", "LoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton", "CampaignLoginSheetDialog.Remove", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" })
 			if (UnityEngine.Object.FindObjectOfType(Placeholders.GameType(close.Split('.')[0])) != null) Tap(close);
 		Assert.Equal("Menu: 0_MenuHomeView(Clone)", Player.Screen());
@@ -41,11 +49,17 @@ sealed class PlayerSession : IDisposable
 	// Starts the player on that device and taps the title's start button.
 	internal void StartAs(string vendorId)
 	{
+		StartAtTitle(vendorId);
+		Tap("TitleMainView.OnClickOnlineStartButton");
+	}
+
+	// Starts the player on that account's device, up to its title screen.
+	internal void StartAtTitle(string vendorId)
+	{
 		Directory.CreateDirectory(dataDir);
 		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		Tap("TitleMainView.OnClickOnlineStartButton");
 	}
 
 	internal GameServerStub.Store Store { get { return (GameServerStub.Store)server.Services.GetService(typeof(GameServerStub.Store)); } }
@@ -65,6 +79,8 @@ sealed class PlayerSession : IDisposable
 		EngineHost.Reset();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
 		server.StopAsync().GetAwaiter().GetResult();
+		// The device id goes with the session: the tests after it sign in as a new device.
+		File.Delete(Path.Combine(dataDir, "udid.txt"));
 	}
 }
 
