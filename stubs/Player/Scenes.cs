@@ -210,7 +210,7 @@ namespace GamePlayer
 			["StageButton.iconSprites"] = Numbered("Icon", 3),
 			["QuestPartyItemView.iconSlotControllerList"] = Numbered("Slot", 4),
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
-			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
+			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5), ["CharacterDetailView.skillEmitGuideIcons"] = Numbered("SkillGuide", 2),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
 			["PartyMembersWidget.partyMembers"] = Numbered("Member", 3),

@@ -26,8 +26,9 @@ sealed class PlayerSession : IDisposable
 		// A new install on the same device: the caches (the stored master data) stay.
 		foreach (var file in Directory.GetFiles(dataDir, "*", SearchOption.AllDirectories))
 			if (!file.StartsWith(Path.Combine(dataDir, "cache"))) File.Delete(file);
-		// A new start has no master data loaded (another test may have put its own set).
+		// A new start has no master data loaded (another test may have put its own set) and no scene-change hooks.
 		typeof(Mst).GetField("mst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		((System.Collections.IDictionary)typeof(SceneLoader).GetField("beforeChange", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 	}
 
 	// Starts the player on the device of a seeded account past the tutorial (stubs/Server/data/Accounts.json)
