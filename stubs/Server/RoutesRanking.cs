@@ -52,7 +52,7 @@ namespace GameServerStub
                     ["id"] = a.id, ["rank"] = rank, ["user_id"] = a.id, ["score"] = a.famePoints.Values.Sum(), ["name"] = a.name, ["code"] = a.code,
                     ["mst_prefecture_id"] = a.mst_prefecture_id ?? 1, ["mst_character_id"] = s.Leader(a)?.mst_character_id ?? 0, ["max_rank"] = null });
             });
-            // A page of ten rows (or, without a page, the top three and the player's own row), then the player's own row
+            // A page of rows (or, without a page, the top three and the player's own row), then the player's own row
             // with max_rank last; the own row has rank 0 when the player is not ranked.
             app.MapGet("/api/ranking_characters", (HttpContext c) => {
                 var me = Me(c);
@@ -62,7 +62,7 @@ namespace GameServerStub
                 var all = rows.Select((r, i) => s.TrainingJson(r, i + 1, rows.Count)).ToList();
                 var own = all.FirstOrDefault(r => (int)r["user_id"] == me.id) ?? new Dictionary<string, object> {
                     ["rank"] = 0, ["score"] = 0, ["user_id"] = me.id, ["name"] = me.name, ["code"] = me.code, ["mst_character_id"] = mst, ["max_rank"] = rows.Count };
-                var answer = page.HasValue ? all.Skip((Math.Max(1, page.Value) - 1) * 10).Take(10).ToList() : all.Take(3).Append(own).ToList();
+                var answer = page.HasValue ? all.Skip((Math.Max(1, page.Value) - 1) * PageSize).Take(PageSize).ToList() : all.Take(3).Append(own).ToList();
                 answer.Add(own);
                 return Json(answer);
             });
