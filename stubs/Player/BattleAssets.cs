@@ -9,7 +9,7 @@ namespace GamePlayer
 	public static class BattleAssets
 	{
 		// The field: castles at the bottom and top, side walls left and right (world units).
-		const float FieldHalfWidth = 3f, FieldHalfHeight = 5f, Thickness = 1f, UnitRadius = 0.5f;
+		const float FieldHalfWidth = 3f, FieldHalfHeight = 5f, Thickness = 1f, UnitRadius = 0.5f, DefenseDepth = 3f;
 
 		// What the objects that scene fields hold carry besides ("Type.field" -> components).
 		static readonly Dictionary<string, string[]> FieldExtras = new Dictionary<string, string[]>
@@ -28,12 +28,26 @@ namespace GamePlayer
 		public static void Register()
 		{
 			var build = EngineHost.SceneLoader;
-			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteCutins(); AddSlots("TurnWaitView", "slots", 8); } };
+			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteViewEntries("BattleSceneGUIController"); AddSlots("TurnWaitView", "slots", 8); AddColumnEventCallers(); }
+				if (scene == "Result") CompleteViewEntries("ResultSceneGUIController"); };
+			// The result scene asks the tutorial's manager whether the main tutorial is on, as the battle scene does.
+			if (Array.FindIndex(Scenes.Roots["Result"], r => r[0] == "TutorialManager") < 0)
+				Scenes.Roots["Result"] = new List<string[]>(Scenes.Roots["Result"]) { new[] { "TutorialManager" } }.ToArray();
+			// The tutorial scene holds the tutorial battle's data.
+			if (Array.FindIndex(Scenes.Roots["Tutorial"], r => r[0] == "TutorialParameter") < 0)
+				Scenes.Roots["Tutorial"] = new List<string[]>(Scenes.Roots["Tutorial"]) { new[] { "TutorialParameter" } }.ToArray();
+			// The battle scene's singletons besides the player's table: the tutorial's manager, the action display (heals, buffs).
+			foreach (var root in new[] { "TutorialManager", "BattleActionDispController" })
+				if (Array.FindIndex(Scenes.Roots["Battle"], r => r[0] == root) < 0)
+					Scenes.Roots["Battle"] = new List<string[]>(Scenes.Roots["Battle"]) { new[] { root } }.ToArray();
 			Scenes.Views["smashPrefab"] = "SkillBehaviour";
+			Scenes.Views["QuestResultView.iconSlotPrefab"] = "CharacterIconSlot";
 			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
-			Scenes.Lists["NewCutinView.contents"] = new[] { "Player", "Enemy", "Friend" };
 			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
 			Scenes.Extras["BattleSceneGUIController"] = new[] { "UIRoot" };
+			Scenes.Extras["NumberView"] = new[] { "Animator" };
+			Scenes.Views["ownColumnPrefab"] = "BattleActionColumn";
+			Scenes.Views["enemyColumnPrefab"] = "BattleActionColumn";
 			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
 			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
 			Scenes.Lists["SharedPrefabBattle.auras"] = Blank("aura", 12);
@@ -60,6 +74,7 @@ namespace GamePlayer
 			if (name.StartsWith("Unit")) return Unit(name);
 			if (name.StartsWith("SpecialSkillSet")) return SpecialSkillSet(name);
 			if (name.StartsWith("SpecialSkill") || name.StartsWith("ComboSkill")) return Skill(name);
+			if (name.StartsWith("Gimmick")) return Gimmick(name);
 			if (name.StartsWith("LeaderSkillSet")) return Fill(Prefab(name, "LeaderSkillSetting"));
 			if (name == "LeaderSkillBehaviour") return Fill(Prefab(name, "LeaderSkillBehaviour"));
 			if (name == "SharedAssetBundle") return Prefab(name, "SharedAssetBundle");
@@ -122,11 +137,14 @@ namespace GamePlayer
 			Set(info, "formerRespawnPoint", Child(map, "FormerRespawnPoint", 0, -FieldHalfHeight / 2).transform);
 			Set(info, "latterRespawnPoint", Child(map, "LatterRespawnPoint", 0, FieldHalfHeight / 2).transform);
 			var area = Placeholders.GameType("DefenseArea");
-			var formerArea = Child(map, "FormerDefenseArea", 0, -FieldHalfHeight + 1f);
-			Box(formerArea, 2 * FieldHalfWidth, 2f, true);
+			// A defense area's scale is its size: the units of its side start within it.
+			var formerArea = Child(map, "FormerDefenseArea", 0, -FieldHalfHeight + DefenseDepth / 2);
+			formerArea.transform.localScale = new Vector3(2 * FieldHalfWidth, DefenseDepth, 1);
+			Box(formerArea, 1, 1, true);
 			Set(info, "formerDefenseArea", formerArea.AddComponent(area));
-			var latterArea = Child(map, "LatterDefenseArea", 0, FieldHalfHeight - 1f);
-			Box(latterArea, 2 * FieldHalfWidth, 2f, true);
+			var latterArea = Child(map, "LatterDefenseArea", 0, FieldHalfHeight - DefenseDepth / 2);
+			latterArea.transform.localScale = new Vector3(2 * FieldHalfWidth, DefenseDepth, 1);
+			Box(latterArea, 1, 1, true);
 			Set(info, "latterDefenseArea", latterArea.AddComponent(area));
 			return map;
 		}
@@ -156,6 +174,16 @@ namespace GamePlayer
 			Set(controller, "unitSprite", sprite);
 			Fill(unit);
 			return unit;
+		}
+
+		// A field gimmick: a small block units bounce off.
+		static GameObject Gimmick(string name)
+		{
+			var gimmick = Prefab(name, "GimmickController");
+			// The serializer makes the controller's gimmick data without calling its constructor.
+			Set(gimmick.GetComponent(Placeholders.GameType("GimmickController")), "gimmick", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(Placeholders.GameType("Gimmick")));
+			Box(Child(gimmick, "Wall", 0, 0, (int)Def.Layer.Unit0), 1f, 0.5f);
+			return Fill(gimmick);
 		}
 
 		// A special skill of one part (the skill's own id), charged in three turns at every level.
@@ -234,27 +262,85 @@ namespace GamePlayer
 			if (battleCamera != null) battleCamera.gameObject.tag = "MainCamera";
 		}
 
-		// Each kind of cut-in (player, enemy, friend) shows its own root, picture and name on the cut-in views the GUI instantiates.
-		static void CompleteCutins()
+		// (An animation's event caller stays empty: no animation plays here to call it.)
+		// Inspector arrays of the views a scene's GUI instantiates ("View.field" -> entries): each entry's objects are children of the view.
+		static readonly Dictionary<string, int> ViewEntries = new Dictionary<string, int>
 		{
-			var gui = UnityEngine.Object.FindObjectOfType(Placeholders.GameType("BattleSceneGUIController"));
-			var cutin = Placeholders.GameType("NewCutinView");
-			foreach (var f in gui.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+			["NewCutinView.contents"] = 3,				// player, enemy, friend
+			["CharacterEventRewardView.items"] = 3,		// one to three event characters
+			["QuestResultView.threeMemberIconContainers"] = 3,
+			["QuestResultView.fourMemberIconContainers"] = 4,
+			["NumberView.numberLabel"] = 6,				// a digit each
+		};
+
+		static void CompleteViewEntries(string gui)
+		{
+			var controller = UnityEngine.Object.FindObjectOfType(Placeholders.GameType(gui));
+			if (controller == null) return;
+			foreach (var f in controller.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
 			{
-				var prefab = f.GetValue(gui);
-				var go = prefab?.GetType().GetProperty("gameObject")?.GetValue(prefab) as GameObject;
-				var view = go != null ? go.GetComponent(cutin) : null;
-				if (view == null) continue;
-				var contents = (Array)cutin.GetField("contents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-				foreach (var entry in contents)
-					foreach (var ef in entry.GetType().GetFields())
+				var prefab = f.GetValue(controller);
+				var go = prefab as GameObject ?? prefab?.GetType().GetProperty("gameObject")?.GetValue(prefab) as GameObject;
+				if (go == null) continue;
+				foreach (var pair in ViewEntries)
+				{
+					var dot = pair.Key.IndexOf('.');
+					var view = go.GetComponent(Placeholders.GameType(pair.Key.Substring(0, dot)));
+					if (view == null) continue;
+					var field = view.GetType().GetField(pair.Key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+					var array = (Array)field.GetValue(view);
+					if (array == null || array.Length < pair.Value) array = Array.CreateInstance(field.FieldType.GetElementType(), pair.Value);
+					for (int i = 0; i < array.Length; i++)
 					{
-						if (ef.FieldType == typeof(GameObject) && (GameObject)ef.GetValue(entry) != null && ((GameObject)ef.GetValue(entry)).transform.parent == null)
-							ef.SetValue(entry, Child(go, ef.Name, 0, 0));
-						else if (typeof(Component).IsAssignableFrom(ef.FieldType) && ef.Name.StartsWith("unit") && (Component)ef.GetValue(entry) == null)
-							ef.SetValue(entry, Child(go, ef.Name, 0, 0).AddComponent(ef.FieldType));
+						var element = field.FieldType.GetElementType();
+						if (element == typeof(GameObject))
+						{
+							var entry = array.GetValue(i) as GameObject;
+							if (entry == null || entry.transform.parent == null) array.SetValue(Child(go, field.Name + i, 0, 0), i);
+							continue;
+						}
+						if (typeof(Component).IsAssignableFrom(element))
+						{
+							if ((Component)array.GetValue(i) == null) array.SetValue(Child(go, field.Name + i, 0, 0).AddComponent(element), i);
+							continue;
+						}
+						var item = array.GetValue(i) ?? Activator.CreateInstance(element, true);
+						for (var t = element; t != null && t != typeof(object); t = t.BaseType)
+							foreach (var ef in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+							{
+								if (ef.FieldType == typeof(GameObject))
+								{
+									var entry = ef.GetValue(item) as GameObject;
+									if (entry == null || entry.transform.parent == null) ef.SetValue(item, Child(go, ef.Name + i, 0, 0));
+								}
+								else if (typeof(Component).IsAssignableFrom(ef.FieldType) && !ef.FieldType.IsAbstract && ef.FieldType.Name != "AnimationEventCaller" && (Component)ef.GetValue(item) == null)
+								{
+									var c = Child(go, ef.Name + i, 0, 0).AddComponent(ef.FieldType);
+									Placeholders.Fill(c, 1);
+									ef.SetValue(item, c);
+								}
+							}
+						array.SetValue(item, i);
 					}
+					field.SetValue(view, array);
+				}
 			}
+		}
+
+		// An action column's animation events come through a caller on its animator's object.
+		static void AddColumnEventCallers()
+		{
+			var view = Placeholders.GameType("BattleActionDispView");
+			var column = Placeholders.GameType("BattleActionColumn");
+			foreach (var v in UnityEngine.Object.FindObjectsOfType(view))
+				foreach (var name in new[] { "ownColumnPrefab", "enemyColumnPrefab" })
+				{
+					var prefab = view.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(v) as GameObject;
+					var c = prefab != null ? prefab.GetComponent(column) : null;
+					var animator = c != null ? column.GetField("animator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c) as Animator : null;
+					var caller = Placeholders.GameType("BattleActionColumnAnimEventCaller");
+					if (animator != null && animator.GetComponent(caller) == null) animator.gameObject.AddComponent(caller);
+				}
 		}
 
 		// Inspector-filled arrays of transforms: one blank child each.
