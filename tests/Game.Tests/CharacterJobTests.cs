@@ -14,7 +14,7 @@ public class CharacterJobTests : IDisposable
 {
 	readonly PlayerSession session = new PlayerSession();
 	Account me;
-	UserCharacter leader, swordsman, guardian, archer, lancer, mystic;
+	UserCharacter leader, swordsman, guardian, archer, lancer, mystic, sage;
 
 	public void Dispose() { session.Dispose(); }
 
@@ -40,6 +40,7 @@ public class CharacterJobTests : IDisposable
 		archer = store.AddCharacter(me, 100201, out isNew);
 		lancer = store.AddCharacter(me, 200101, out isNew, 3);
 		mystic = store.AddCharacter(me, 200201, out isNew, 2);
+		sage = store.AddCharacter(me, 200301, out isNew);
 		me.parties[0].user_character1_id = leader.id;
 		if (more != null) more(me);
 		session.StartAtHome("chara-tester");
@@ -103,9 +104,10 @@ public class CharacterJobTests : IDisposable
 		Tap("CharacterMainView.OnCharacterCompositionButtonClick", "TutorialDescriptionDialog.OnClickOKButton");
 		Assert.True(me.tutorial_composition_status);
 
-		foreach (var c in new[] { archer, lancer, mystic }) Touch(() => Slot(c).OnTap());
+		foreach (var c in new[] { archer, lancer, mystic, sage }) Touch(() => Slot(c).OnTap());
 		int zeni = me.zeni, exp = archer.exp;
-		Tap("UnitCompositionView.OnClickCompositStartButton", "CompositionAnimationView.OnClickSkipButton");
+		// A rare material asks for confirmation first.
+		Tap("UnitCompositionView.OnClickCompositStartButton", "CharacterListConfirmDialog.OnClickYesButton", "CompositionAnimationView.OnClickSkipButton");
 		Assert.True(archer.exp > exp && archer.level > 1 && me.zeni < zeni);
 		var result = Object.FindObjectOfType<CharacterChangingResultView>();
 		Assert.Equal(archer.level.ToString(), Field<UILabel>(result, "afterLevelLabel").text);
@@ -114,6 +116,7 @@ public class CharacterJobTests : IDisposable
 		Assert.Equal("Menu: 0_CharacterMainView(Clone) > 1_UnitCompositionView(Clone)", Player.Screen());
 		Assert.DoesNotContain(lancer, me.characters);
 		Assert.DoesNotContain(mystic, me.characters);
+		Assert.DoesNotContain(sage, me.characters);
 		var shown = GameController.Instance.user.characters.Single(c => c.id == archer.id);
 		Assert.Equal((archer.level, archer.exp), (shown.level, shown.exp));
 		Assert.Equal(me.characters.Count, GameController.Instance.user.characters.Length);
@@ -179,12 +182,12 @@ public class CharacterJobTests : IDisposable
 	[Fact]
 	public void PictureBookShowsTheBooksTheServerKeeps()
 	{
-		StartAtHome(more: a => a.books[200301] = 1);
+		StartAtHome(more: a => a.books[200102] = 1);
 		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPictureBookButton");
 		var book = Object.FindObjectOfType<PictureBookMainView>();
 		var shown = Object.FindObjectOfType<CharacterListController>().iconSlotList.Where(i => i.gameObject.activeSelf && i.character != null).ToList();
 		Assert.Equal(me.books.Keys, shown.Select(i => i.character.userCharacterModel.mst_character_id).OrderBy(id => id));
-		Assert.Equal(new[] { 200301 }, shown.Where(i => i.isShaded).Select(i => i.character.userCharacterModel.mst_character_id));
+		Assert.Equal(new[] { 200102 }, shown.Where(i => i.isShaded).Select(i => i.character.userCharacterModel.mst_character_id));
 		Assert.Equal(me.books.Count(b => b.Value == 2).ToString(), Field<UILabel>(book, "characterHaveLabel").text);
 	}
 }
