@@ -23,6 +23,7 @@ namespace GamePlayer
 				new[] { "SeManager" },
 				new[] { "CyPushManager" },
 				new[] { "OmotenashiManager" },
+				new[] { "Camera", "UICamera" },
 			},
 			["Load"] = new[]
 			{

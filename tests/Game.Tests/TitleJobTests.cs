@@ -76,4 +76,119 @@ public class TitleJobTests : IDisposable
 		PlayerSession.Tap("FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterPartyEditButtonClick");
 		Assert.Null(Shown<TutorialDescriptionDialog>());
 	}
+
+	// Every URL the game hands to the device's browser or mailer while the action runs.
+	static string[] Opened(Action action)
+	{
+		var urls = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) urls.Add(text.Substring(21)); };
+		Application.logMessageReceived += log;
+		try { action(); }
+		finally { Application.logMessageReceived -= log; }
+		return urls.ToArray();
+	}
+
+	[Fact]
+	public void TakeoverKeywordMadeInTheMenuSignsANewInstallInToTheFirstAccount()
+	{
+		session.StartAtHome("npc-1001");
+		var first = Me;
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton");
+		Type("DataTakeoverDialog.passwordInput=secret1");
+		PlayerSession.Tap("DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton", "ConfirmDialog.OnClickOkButton");
+		Assert.Equal("secret1", first.takeoverWord);
+		Type("DataTakeoverDialog.passwordInput=secret2");
+		PlayerSession.Tap("DataTakeoverDialog.OnClickSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.TakeoverKeyChangeComplete), Shown<ConfirmDialog>().content);
+		Assert.Equal("secret2", first.takeoverWord);
+
+		// A new install: its title's takeover with the code and a wrong, then the right keyword.
+		EngineHost.Reset();
+		File.Delete(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "udid.txt"));
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		PlayerSession.Tap("TitleMainView.OnClickDataTakeoverButton");
+		Type("DataTakeoverDialog.passcodeInput=" + first.code);
+		Type("DataTakeoverDialog.passwordInput=secret1");
+		PlayerSession.Tap("DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.TakeoverConflict), Shown<ConfirmDialog>().content);
+		Assert.Equal("npc-1001", first.vendor_id);
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton");
+		Type("DataTakeoverDialog.passwordInput=secret2");
+		PlayerSession.Tap("DataTakeoverDialog.OnClickSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.TakeoverComplete), Shown<ConfirmDialog>().content);
+		Assert.Equal(BundleInfo.Udid, first.vendor_id);
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton", "TitleMainView.OnClickOnlineStartButton");
+		Assert.Equal(first.id, GameController.Instance.user.id);
+		Assert.Equal("Menu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ContactMailCarriesTheUsersCodeFromTheTitleAndTheMenu()
+	{
+		File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "udid.txt"), "npc-1001");
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		PlayerSession.Tap("TitleMainView.OnClickContactButton");
+		var mail = Opened(() => PlayerSession.Tap("MailLinkDialog.OnClickOtherButton")).Single();
+		Assert.StartsWith("mailto:support@mail.example?subject=", mail);
+		Assert.Contains(Localization.Format(LocalizationKey.UserInfo_ID) + Me.code + "\n", mail);
+
+		PlayerSession.Tap("TitleMainView.OnClickOnlineStartButton");
+		PlayerSession.CloseDayDialogs();
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickInquiryButton");
+		mail = Opened(() => PlayerSession.Tap("MailLinkMainView.OnClickDiamondInformButton")).Single();
+		Assert.StartsWith("mailto:support@inquiry.example?subject=", mail);
+		Assert.Contains(Me.code, mail);
+	}
+
+	[Fact]
+	public void CouponCodeCreditsItsRewardAndAnUnknownOneGetsTheServersMessage()
+	{
+		session.StartAtHome("npc-1001");
+		int diamonds = Me.diamond + Me.free_diamond;
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickCodeInputButton");
+		Type("CodeInputView.codeInput=NOPE");
+		PlayerSession.Tap("CodeInputView.OnClickCodeSendButton");
+		Assert.Equal("This coupon code is not valid.", Shown<ConfirmDialog>().content);
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton");
+		Type("CodeInputView.codeInput=WELCOME2026");
+		PlayerSession.Tap("CodeInputView.OnClickCodeSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.SuccessInputCodeSend), Shown<ConfirmDialog>().content);
+		Assert.Equal(diamonds + 10, Me.diamond + Me.free_diamond);
+
+		// In closed-beta mode the other menu offers no code input.
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton", "FooterView.onClickOtherButton");
+		Assert.True(Shown<OtherMenuDialog>().transform.Find("codeInputButton").gameObject.activeSelf);
+		ServerConfig.ClosedBetaMode = true;
+		try
+		{
+			PlayerSession.Tap("OtherMenuDialog.OnClickCloseButton", "FooterView.onClickOtherButton");
+			Assert.False(Shown<OtherMenuDialog>().transform.Find("codeInputButton").gameObject.activeSelf);
+		}
+		finally { ServerConfig.ClosedBetaMode = false; }
+	}
+
+	[Fact]
+	public void AreaIntroductionHelpAndCreditsOpen()
+	{
+		session.StartAtHome("npc-1001");
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickAreaIntroduceButton", "AreaIntroduceDialog.DetailButtonTapped");
+		Assert.NotNull(Shown<AreaIntroduceDetailDialog>());
+		PlayerSession.Tap("AreaIntroduceDetailDialog.CloseButtonTapped", "AreaIntroduceDialog.CloseButtonTapped");
+		Assert.Null(Shown<AreaIntroduceDialog>());
+
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickCreditButton");
+		AssertPage(ServerConfig.ServerBaseUrl + "/top/credit", "This page is served by the local stand-in server.");
+		PlayerSession.Tap("WebViewDialog.OnClickCloseButton", "FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton", "DataTakeoverDialog.OnClickHelpButton");
+		AssertPage(ServerConfig.ServerBaseUrl + "/top/help#data_transfer", "Set a keyword");
+	}
+
+	// The web view shows that page, and the server serves it.
+	static void AssertPage(string url, string text)
+	{
+		Assert.Equal(url, Shown<WebViewObject>().url);
+		using (var http = new System.Net.Http.HttpClient())
+			Assert.Contains(text, http.GetStringAsync(url).GetAwaiter().GetResult());
+	}
 }
