@@ -749,7 +749,9 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		{
 			if (TutorialManager.Instance != null && TutorialManager.Instance.inMainTutorial)
 			{
-				ToResult(BattleResult.CreateDataForTutorial(setting.userStageBattle));
+				// The tutorial battle's end is the tutorial's check point 20; the user is reloaded at it.
+				UserTutorialStatusModel.Update(TutorialManager.TutorialState.CHECK_POINT_2, onSuccess: _ =>
+					SingletonMonoBehaviour<GameController>.Instance.user.Reload(() => ToResult(BattleResult.CreateDataForTutorial(setting.userStageBattle))));
 				return;
 			}
 			var stepPoints = battlePointList.ToArray();
