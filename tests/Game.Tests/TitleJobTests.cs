@@ -12,13 +12,8 @@ using Object = UnityEngine.Object;
 public class TitleJobTests : IDisposable
 {
 	readonly PlayerSession session = new PlayerSession();
-	readonly string otherDevice = Path.Combine(Path.GetTempPath(), "other-device-" + Guid.NewGuid().ToString("N"));
 
-	public void Dispose()
-	{
-		session.Dispose();
-		try { Directory.Delete(otherDevice, true); } catch (IOException) { }
-	}
+	public void Dispose() { session.Dispose(); }
 
 	Store Store { get { return (Store)session.server.Services.GetService(typeof(Store)); } }
 
