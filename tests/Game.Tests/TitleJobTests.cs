@@ -37,19 +37,21 @@ public class TitleJobTests : IDisposable
 			"TutorialLeaderConfirmView.OnClickYesButton");
 		Assert.Equal(10, Me.tutorial_status_id);
 
-		// The selection's end hands the tutorial battle its party and the tutorial's helper.
+		// The selection's end hands the tutorial battle its party and the tutorial's helper; the computer plays it (auto battle).
+		PlayerPrefs.SetInt("BattleAutoEnable", 1);
 		Player.Tap("TutorialSlideShowView.OnClickNextButton");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Load", 3000), Player.Screen());
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Battle", 3000), Player.Screen());
 		var setting = GameController.Instance.battleSetting;
 		Assert.Equal(Me.parties[0].user_character1_id, setting.formerPartyModel.user_character1_id);
 		Assert.Equal(Mst.Instance.mstTutorials[0].helper_mst_character_id, setting.formerHelper.leader_character.mst_character_id);
 
-		// From the battle's end (check point 20): the tutorial gacha, then the name.
-		Store.TutorialStep(Me, new System.Collections.Generic.Dictionary<string, Microsoft.Extensions.Primitives.StringValues> { ["check_point"] = "20" });
-		EngineHost.Reset();
-		Player.Start();
+		// The battle's end is check point 20; from its result the menu offers the tutorial gacha, then the name.
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Result", 40000), Player.Screen());
+		Assert.Equal(20, Me.tutorial_status_id);
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		PlayerSession.Tap("TitleMainView.OnClickOnlineStartButton", "TutorialSlideShowView.OnClickNextButton", "TutorialGachaItemView.OnClickDrawButton");
+		for (int i = 0; i < 10 && Application.loadedLevelName == "Result"; i++) PlayerSession.Tap("QuestResultView.OnTapView");
+		Assert.Equal("Menu: 0_MenuHomeView(Clone) > 1_TutorialSlideShowView(Clone)", Player.Screen());
+		PlayerSession.Tap("TutorialSlideShowView.OnClickNextButton", "TutorialGachaItemView.OnClickDrawButton");
 		Assert.Equal(30, Me.tutorial_status_id);
 		Assert.Equal("Gacha: 0_UnitGetView(Clone)", Player.Screen());
 		PlayerSession.Tap("UnitGetView.OnUnitTap", "CharacterDetailView.OnClickBackButton", "TutorialNameInputView.OnClickOKButton");
