@@ -189,6 +189,8 @@ namespace GamePlayer
 		{
 			["SharedPrefabCommon.windows"] = new[] { "ConfirmDialog", "ErrorMessageDialog", "TempInputDialog" },
 			["TipsContainer.tips"] = new[] { "" },
+			["PrefecturePlazaView.prefectureRankingCharacterView"] = Numbered("RankingCharacter", 3),
+			["PrefectureRankingCharacterView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["PrefectureRankCutInView.rankBackgroundTextures"] = Numbered("RankBackground", 4),
 			["SharedPrefabBattle.auras"] = Numbered("Aura", 12),
 			["SharedPrefabBattle.perticles"] = Numbered("Particle", 12),
@@ -210,6 +212,8 @@ namespace GamePlayer
 			["EventCharactersWidget.iconSlotParents"] = Numbered("Slot", 3),
 			["CharacterDetailView.detailStatusWidgetList"] = Numbered("DetailPage", 5),
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
+			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
+			["PartyMembersWidget.partyMembers"] = Numbered("Member", 3),
 		};
 
 		// Outside components whose inspector references are filled as the game's are (an input field's label).
