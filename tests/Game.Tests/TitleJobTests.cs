@@ -15,17 +15,9 @@ public class TitleJobTests : IDisposable
 
 	public void Dispose() { session.Dispose(); }
 
-	Store Store { get { return (Store)session.server.Services.GetService(typeof(Store)); } }
-
-	Account Me { get { return Store.Accounts.Values.Single(a => a.vendor_id == BundleInfo.Udid); } }
+	Account Me { get { return session.Store.Accounts.Values.Single(a => a.vendor_id == BundleInfo.Udid); } }
 
 	static T Shown<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-
-	static void Type(string typeDotFieldIsText)
-	{
-		Keyboard.Type(typeDotFieldIsText);
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
-	}
 
 	[Fact]
 	public void MainTutorialRunsFromTheAgreementToTheMenuAndItsLaterStepsShowOnce()
@@ -57,8 +49,7 @@ public class TitleJobTests : IDisposable
 		PlayerSession.Tap("UnitGetView.OnUnitTap", "CharacterDetailView.OnClickBackButton", "TutorialNameInputView.OnClickOKButton");
 		Assert.Contains(Shown<TutorialNameInputView>().GetComponentsInChildren<UILabel>(), l => l.text == Localization.Format(LocalizationKey.TutorialPlayerNameEmpty));
 		Assert.Equal(30, Me.tutorial_status_id);
-		Type("TutorialNameInputView.playerNameInput=Taro");
-		PlayerSession.Tap("TutorialNameInputView.OnClickOKButton");
+		PlayerSession.Tap("TutorialNameInputView.playerNameInput=Taro", "TutorialNameInputView.OnClickOKButton");
 		Assert.Equal(40, Me.tutorial_status_id);
 		Assert.Equal("Taro", Me.name);
 		Assert.StartsWith("Menu: 0_MenuHomeView(Clone)", Player.Screen());
@@ -91,11 +82,9 @@ public class TitleJobTests : IDisposable
 		session.StartAtHome("npc-1001");
 		var first = Me;
 		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton");
-		Type("DataTakeoverDialog.passwordInput=secret1");
-		PlayerSession.Tap("DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton", "ConfirmDialog.OnClickOkButton");
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret1", "DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton", "ConfirmDialog.OnClickOkButton");
 		Assert.Equal("secret1", first.takeoverWord);
-		Type("DataTakeoverDialog.passwordInput=secret2");
-		PlayerSession.Tap("DataTakeoverDialog.OnClickSendButton");
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret2", "DataTakeoverDialog.OnClickSendButton");
 		Assert.Equal(Localization.Format(LocalizationKey.TakeoverKeyChangeComplete), Shown<ConfirmDialog>().content);
 		Assert.Equal("secret2", first.takeoverWord);
 
@@ -105,14 +94,12 @@ public class TitleJobTests : IDisposable
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		PlayerSession.Tap("TitleMainView.OnClickDataTakeoverButton");
-		Type("DataTakeoverDialog.passcodeInput=" + first.code);
-		Type("DataTakeoverDialog.passwordInput=secret1");
-		PlayerSession.Tap("DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton");
+		PlayerSession.Tap("DataTakeoverDialog.passcodeInput=" + first.code);
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret1", "DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton");
 		Assert.Equal(Localization.Format(LocalizationKey.TakeoverConflict), Shown<ConfirmDialog>().content);
 		Assert.Equal("npc-1001", first.vendor_id);
 		PlayerSession.Tap("ConfirmDialog.OnClickOkButton");
-		Type("DataTakeoverDialog.passwordInput=secret2");
-		PlayerSession.Tap("DataTakeoverDialog.OnClickSendButton");
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret2", "DataTakeoverDialog.OnClickSendButton");
 		Assert.Equal(Localization.Format(LocalizationKey.TakeoverComplete), Shown<ConfirmDialog>().content);
 		Assert.Equal(BundleInfo.Udid, first.vendor_id);
 		PlayerSession.Tap("ConfirmDialog.OnClickOkButton", "TitleMainView.OnClickOnlineStartButton");
@@ -123,9 +110,7 @@ public class TitleJobTests : IDisposable
 	[Fact]
 	public void ContactMailCarriesTheUsersCodeFromTheTitleAndTheMenu()
 	{
-		File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "udid.txt"), "npc-1001");
-		Player.Start();
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		session.StartAtTitle("npc-1001");
 		PlayerSession.Tap("TitleMainView.OnClickContactButton");
 		var mail = Opened(() => PlayerSession.Tap("MailLinkDialog.OnClickOtherButton")).Single();
 		Assert.StartsWith("mailto:support@mail.example?subject=", mail);
@@ -145,12 +130,10 @@ public class TitleJobTests : IDisposable
 		session.StartAtHome("npc-1001");
 		int diamonds = Me.diamond + Me.free_diamond;
 		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickCodeInputButton");
-		Type("CodeInputView.codeInput=NOPE");
-		PlayerSession.Tap("CodeInputView.OnClickCodeSendButton");
+		PlayerSession.Tap("CodeInputView.codeInput=NOPE", "CodeInputView.OnClickCodeSendButton");
 		Assert.Equal("This coupon code is not valid.", Shown<ConfirmDialog>().content);
 		PlayerSession.Tap("ConfirmDialog.OnClickOkButton");
-		Type("CodeInputView.codeInput=WELCOME2026");
-		PlayerSession.Tap("CodeInputView.OnClickCodeSendButton");
+		PlayerSession.Tap("CodeInputView.codeInput=WELCOME2026", "CodeInputView.OnClickCodeSendButton");
 		Assert.Equal(Localization.Format(LocalizationKey.SuccessInputCodeSend), Shown<ConfirmDialog>().content);
 		Assert.Equal(diamonds + 10, Me.diamond + Me.free_diamond);
 
