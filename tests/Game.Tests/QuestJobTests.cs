@@ -30,6 +30,8 @@ public class QuestJobTests : IDisposable
 		Assert.Equal(1, setting.userStageBattle.mst_stage_id);
 		Assert.Equal(GameController.Instance.user.parties[0].id, setting.formerPartyModel.id);
 		Assert.Equal(GameController.Instance.helpers[0].id, setting.formerHelper.id);
+		// The menu started the run on the server with that helper.
+		Assert.Equal(setting.formerHelper.id, Store.SoloBattles[setting.userStageBattle.id].helper_user_id);
 	}
 
 	[Fact]
@@ -38,7 +40,7 @@ public class QuestJobTests : IDisposable
 		// The account has spent its action points just now.
 		var me = Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
 		me.action_point = 1;
-		me.action_point_updated_at = DateTime.Now;
+		me.action_point_updated_at = DateTime.UtcNow;
 		session.StartAtHome("npc-1001");
 		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton",
 			"StageButton.OnClickStageButton");
@@ -88,6 +90,34 @@ public class QuestJobTests : IDisposable
 		item.transform.localPosition = UnitPositionEditUtil.ConvertToRealPosition(new Vector3(0.25f, 0.75f), 100, 100);   // a blank widget's size
 		PlayerSession.Tap("UnitPositionEditView.OnClickSaveButton");
 		Assert.Equal(new[] { 0.25f, 0.75f }, new[] { party.character1_position_x, party.character1_position_y });
+	}
+
+	[Fact]
+	public void ScoreAttackEventShowsItsRewardsRankingAndStages()
+	{
+		// Hanako leads the fame ranking with 250 + 120 points.
+		session.StartAtHome("npc-1001");
+		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickEventButton");
+		Object.FindObjectsOfType<EventQuestButton>().Single(b => b.eventID == 2).OnClickEventButton();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.Contains("370", Texts<ScoreAttackEventMainView>());
+
+		// The beginner rewards at 100 and 300 points, with her best of 250.
+		PlayerSession.Tap("ScoreAttackEventMainView.OnClickEvaluationPointRewardButton");
+		Assert.Subset(Texts<ScoreAttackEventEvaluationPointRewardListView>().ToHashSet(), new[] { "100", "300", "250" }.ToHashSet());
+		PlayerSession.Tap("ScoreAttackEventEvaluationPointRewardListView.OnClickBackButton", "ScoreAttackEventMainView.OnClickRankingButton");
+		Assert.Subset(Texts<ScoreAttackEventRankingView>().ToHashSet(), new[] { "Hanako", "Taro" }.ToHashSet());
+		// The reward bands 1, 2-4 and the row for the rest.
+		PlayerSession.Tap("ScoreAttackEventRankingView.OnClickBackButton", "ScoreAttackEventMainView.OnClickRankingRewardButton");
+		Assert.Equal(3, Object.FindObjectsOfType<ScoreAttackEventRankingRewardListButton>().Length);
+
+		PlayerSession.Tap("ScoreAttackEventRankingRewardListView.OnClickBackButton", "ScoreAttackEventMainView.OnClickChallengeButton");
+		Assert.Equal(new[] { 5 }, Object.FindObjectOfType<StageSelectView>().stages.Select(st => st.id));
+	}
+
+	static string[] Texts<T>() where T : Component
+	{
+		return Object.FindObjectOfType<T>().GetComponentsInChildren<UILabel>().Select(label => label.text).ToArray();
 	}
 
 	GameServerStub.Store Store { get { return (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store)); } }
