@@ -29,6 +29,8 @@ public class MultiplayJobTests : IDisposable
 	public void Dispose()
 	{
 		Console.SetOut(console);
+		// A versus result has the next menu open at the matching view (a static); the next test is a new start.
+		MenuSceneGUIController.menuInitView = MenuInitView.Default;
 		b.Dispose();
 		session.Dispose();
 	}
