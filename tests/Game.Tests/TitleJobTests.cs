@@ -12,25 +12,12 @@ using Object = UnityEngine.Object;
 public class TitleJobTests : IDisposable
 {
 	readonly PlayerSession session = new PlayerSession();
-	readonly string otherDevice = Path.Combine(Path.GetTempPath(), "other-device-" + Guid.NewGuid().ToString("N"));
 
-	public void Dispose()
-	{
-		session.Dispose();
-		try { Directory.Delete(otherDevice, true); } catch (IOException) { }
-	}
+	public void Dispose() { session.Dispose(); }
 
-	Store Store { get { return (Store)session.server.Services.GetService(typeof(Store)); } }
-
-	Account Me { get { return Store.Accounts.Values.Single(a => a.vendor_id == BundleInfo.Udid); } }
+	Account Me { get { return session.Store.Accounts.Values.Single(a => a.vendor_id == BundleInfo.Udid); } }
 
 	static T Shown<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-
-	static void Type(string typeDotFieldIsText)
-	{
-		Keyboard.Type(typeDotFieldIsText);
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
-	}
 
 	[Fact]
 	public void MainTutorialRunsFromTheAgreementToTheMenuAndItsLaterStepsShowOnce()
@@ -42,26 +29,27 @@ public class TitleJobTests : IDisposable
 			"TutorialLeaderConfirmView.OnClickYesButton");
 		Assert.Equal(10, Me.tutorial_status_id);
 
-		// The selection's end hands the tutorial battle its party and the tutorial's helper.
+		// The selection's end hands the tutorial battle its party and the tutorial's helper; the computer plays it (auto battle).
+		PlayerPrefs.SetInt("BattleAutoEnable", 1);
 		Player.Tap("TutorialSlideShowView.OnClickNextButton");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Load", 3000), Player.Screen());
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Battle", 3000), Player.Screen());
 		var setting = GameController.Instance.battleSetting;
 		Assert.Equal(Me.parties[0].user_character1_id, setting.formerPartyModel.user_character1_id);
 		Assert.Equal(Mst.Instance.mstTutorials[0].helper_mst_character_id, setting.formerHelper.leader_character.mst_character_id);
 
-		// From the battle's end (check point 20): the tutorial gacha, then the name.
-		Store.TutorialStep(Me, new System.Collections.Generic.Dictionary<string, Microsoft.Extensions.Primitives.StringValues> { ["check_point"] = "20" });
-		EngineHost.Reset();
-		Player.Start();
+		// The battle's end is check point 20; from its result the menu offers the tutorial gacha, then the name.
+		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Result", 40000), Player.Screen());
+		Assert.Equal(20, Me.tutorial_status_id);
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		PlayerSession.Tap("TitleMainView.OnClickOnlineStartButton", "TutorialSlideShowView.OnClickNextButton", "TutorialGachaItemView.OnClickDrawButton");
+		for (int i = 0; i < 10 && Application.loadedLevelName == "Result"; i++) PlayerSession.Tap("QuestResultView.OnTapView");
+		Assert.Equal("Menu: 0_MenuHomeView(Clone) > 1_TutorialSlideShowView(Clone)", Player.Screen());
+		PlayerSession.Tap("TutorialSlideShowView.OnClickNextButton", "TutorialGachaItemView.OnClickDrawButton");
 		Assert.Equal(30, Me.tutorial_status_id);
 		Assert.Equal("Gacha: 0_UnitGetView(Clone)", Player.Screen());
 		PlayerSession.Tap("UnitGetView.OnUnitTap", "CharacterDetailView.OnClickBackButton", "TutorialNameInputView.OnClickOKButton");
 		Assert.Contains(Shown<TutorialNameInputView>().GetComponentsInChildren<UILabel>(), l => l.text == Localization.Format(LocalizationKey.TutorialPlayerNameEmpty));
 		Assert.Equal(30, Me.tutorial_status_id);
-		Type("TutorialNameInputView.playerNameInput=Taro");
-		PlayerSession.Tap("TutorialNameInputView.OnClickOKButton");
+		PlayerSession.Tap("TutorialNameInputView.playerNameInput=Taro", "TutorialNameInputView.OnClickOKButton");
 		Assert.Equal(40, Me.tutorial_status_id);
 		Assert.Equal("Taro", Me.name);
 		Assert.StartsWith("Menu: 0_MenuHomeView(Clone)", Player.Screen());
@@ -75,5 +63,112 @@ public class TitleJobTests : IDisposable
 		Assert.True(Me.tutorial_party_status && Me.tutorial_position_status && Me.tutorial_composition_status && Me.tutorial_evolution_status);
 		PlayerSession.Tap("FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterPartyEditButtonClick");
 		Assert.Null(Shown<TutorialDescriptionDialog>());
+	}
+
+	// Every URL the game hands to the device's browser or mailer while the action runs.
+	static string[] Opened(Action action)
+	{
+		var urls = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("Application.OpenURL: ")) urls.Add(text.Substring(21)); };
+		Application.logMessageReceived += log;
+		try { action(); }
+		finally { Application.logMessageReceived -= log; }
+		return urls.ToArray();
+	}
+
+	[Fact]
+	public void TakeoverKeywordMadeInTheMenuSignsANewInstallInToTheFirstAccount()
+	{
+		session.StartAtHome("npc-1001");
+		var first = Me;
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton");
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret1", "DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton", "ConfirmDialog.OnClickOkButton");
+		Assert.Equal("secret1", first.takeoverWord);
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret2", "DataTakeoverDialog.OnClickSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.TakeoverKeyChangeComplete), Shown<ConfirmDialog>().content);
+		Assert.Equal("secret2", first.takeoverWord);
+
+		// A new install: its title's takeover with the code and a wrong, then the right keyword.
+		EngineHost.Reset();
+		File.Delete(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "udid.txt"));
+		Player.Start();
+		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		PlayerSession.Tap("TitleMainView.OnClickDataTakeoverButton");
+		PlayerSession.Tap("DataTakeoverDialog.passcodeInput=" + first.code);
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret1", "DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.TakeoverConflict), Shown<ConfirmDialog>().content);
+		Assert.Equal("npc-1001", first.vendor_id);
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton");
+		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret2", "DataTakeoverDialog.OnClickSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.TakeoverComplete), Shown<ConfirmDialog>().content);
+		Assert.Equal(BundleInfo.Udid, first.vendor_id);
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton", "TitleMainView.OnClickOnlineStartButton");
+		Assert.Equal(first.id, GameController.Instance.user.id);
+		Assert.Equal("Menu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ContactMailCarriesTheUsersCodeFromTheTitleAndTheMenu()
+	{
+		session.StartAtTitle("npc-1001");
+		PlayerSession.Tap("TitleMainView.OnClickContactButton");
+		var mail = Opened(() => PlayerSession.Tap("MailLinkDialog.OnClickOtherButton")).Single();
+		Assert.StartsWith("mailto:support@mail.example?subject=", mail);
+		Assert.Contains(Localization.Format(LocalizationKey.UserInfo_ID) + Me.code + "\n", mail);
+
+		PlayerSession.Tap("TitleMainView.OnClickOnlineStartButton");
+		PlayerSession.CloseDayDialogs();
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickInquiryButton");
+		mail = Opened(() => PlayerSession.Tap("MailLinkMainView.OnClickDiamondInformButton")).Single();
+		Assert.StartsWith("mailto:support@inquiry.example?subject=", mail);
+		Assert.Contains(Me.code, mail);
+	}
+
+	[Fact]
+	public void CouponCodeCreditsItsRewardAndAnUnknownOneGetsTheServersMessage()
+	{
+		session.StartAtHome("npc-1001");
+		int diamonds = Me.diamond + Me.free_diamond;
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickCodeInputButton");
+		PlayerSession.Tap("CodeInputView.codeInput=NOPE", "CodeInputView.OnClickCodeSendButton");
+		Assert.Equal("This coupon code is not valid.", Shown<ConfirmDialog>().content);
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton");
+		PlayerSession.Tap("CodeInputView.codeInput=WELCOME2026", "CodeInputView.OnClickCodeSendButton");
+		Assert.Equal(Localization.Format(LocalizationKey.SuccessInputCodeSend), Shown<ConfirmDialog>().content);
+		Assert.Equal(diamonds + 10, Me.diamond + Me.free_diamond);
+
+		// In closed-beta mode the other menu offers no code input.
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton", "FooterView.onClickOtherButton");
+		Assert.True(Shown<OtherMenuDialog>().transform.Find("codeInputButton").gameObject.activeSelf);
+		ServerConfig.ClosedBetaMode = true;
+		try
+		{
+			PlayerSession.Tap("OtherMenuDialog.OnClickCloseButton", "FooterView.onClickOtherButton");
+			Assert.False(Shown<OtherMenuDialog>().transform.Find("codeInputButton").gameObject.activeSelf);
+		}
+		finally { ServerConfig.ClosedBetaMode = false; }
+	}
+
+	[Fact]
+	public void AreaIntroductionHelpAndCreditsOpen()
+	{
+		session.StartAtHome("npc-1001");
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickAreaIntroduceButton", "AreaIntroduceDialog.DetailButtonTapped");
+		Assert.NotNull(Shown<AreaIntroduceDetailDialog>());
+		PlayerSession.Tap("AreaIntroduceDetailDialog.CloseButtonTapped", "AreaIntroduceDialog.CloseButtonTapped");
+		Assert.Null(Shown<AreaIntroduceDialog>());
+
+		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickCreditButton");
+		AssertPage(ServerConfig.ServerBaseUrl + "/top/credit", "This page is served by the local stand-in server.");
+		PlayerSession.Tap("WebViewDialog.OnClickCloseButton", "FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton", "DataTakeoverDialog.OnClickHelpButton");
+		AssertPage(ServerConfig.ServerBaseUrl + "/top/help#data_transfer", "Set a keyword");
+	}
+
+	// The web view shows that page, and the server serves it.
+	static void AssertPage(string url, string text)
+	{
+		Assert.Equal(url, Shown<WebViewObject>().url);
+		using (var http = new System.Net.Http.HttpClient())
+			Assert.Contains(text, http.GetStringAsync(url).GetAwaiter().GetResult());
 	}
 }
