@@ -729,7 +729,7 @@ public class QuestPartySelectView : NavigationView
                 receptionView.Initialize(
 					this.guiController,
 					multiModeCategory,
-					RoomMode.New,					
+					multiModeCategory == MultiPlayController.Mode.VsFriend ? RoomMode.Host : RoomMode.New,
 					mstStageId,
 					roomMembers,
 					selectParty,

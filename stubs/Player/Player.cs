@@ -25,7 +25,7 @@ namespace GamePlayer
 		{
 			Placeholders.Clear();
 			EngineHost.SceneLoader = Scenes.Build;
-			AssetBundle.MainAssetLoader = b => DataAsset(b) ?? BattleAssets.Build(b); BattleAssets.Register();
+			AssetBundle.MainAssetLoader = b => DataAsset(b) ?? BattleAssets.Build(b); BattleAssets.Register(); RoomAssets.Register();
 			Application.LoadLevel(FirstScene);
 		}
 
