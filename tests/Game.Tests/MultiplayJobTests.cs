@@ -122,6 +122,28 @@ public class MultiplayJobTests : IDisposable
 	}
 
 	[Fact]
+	public void FriendBattleBetweenTheTwoPlayersRoomsIsStartedByTheHostAndPlayedToBothResults()
+	{
+		BothAtHome();
+		var friend = new[] { "FooterView.onClickOtherButton", "OtherMenuDialog.OnClickColosseumButton", "MatchingMainView.OnClickFriendBattleButton" };
+		PlayerSession.Tap(friend.Concat(new[] { "MatchModeSelectView.OnClickMemberRecruitingButton", "FriendButton.OnClickItem", "QuestPartySelectView.OnClickBattleStartButton" }).ToArray());
+		// B's own room picks A's from the list: both lobbies hold the two rooms; A starts.
+		Assert.EndsWith("EntryReceptionView(Clone)", b.Tap(friend.Concat(new[] { "MatchModeSelectView.OnClickPartyJoiningButton", "FriendButton.OnClickItem",
+			"QuestPartySelectView.OnClickBattleStartButton", "FriendButton.OnClickItem", "ConfirmDialog.OnClickYesButton" }).ToArray()));
+		Assert.True(SecondPlayer.Run(() => Store.RingBattles.Values.Any(r => r.friend), 10));
+		Assert.Equal("Menu", Application.loadedLevelName);
+		Player.Tap("EntryReceptionView.OnClickOKButton");
+		BothInBattle();
+		var shooters = ShootersUntilResult(240);
+		Assert.Contains(1001, shooters);
+		Assert.Contains(1002, shooters);
+		Assert.True(b.Until("- Result", 60), b.Log);
+		// Both ends reach the server, after the same number of turns.
+		Assert.Equal(new[] { 1001, 1002 }, Store.RingBattles.Values.Single().results.Keys.OrderBy(u => u));
+		Assert.Equal((int)Report(log.ToString())["clear_turn"], (int)Report(b.Log)["clear_turn"]);
+	}
+
+	[Fact]
 	public void CoopPartnerDroppingMidBattleIsToldAndTheOtherPlaysOnToTheResult()
 	{
 		CoopBattleBegins();
