@@ -3,7 +3,21 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class UIWidgetContainer : MonoBehaviour { }
+public class UIWidgetContainer : MonoBehaviour
+{
+	// The active children, in hierarchy order (the grid's and the table's layouts place these).
+	internal List<Transform> ActiveChildren()
+	{
+		List<Transform> children = new List<Transform>();
+		Transform t = transform;
+		for (int i = 0; i < t.childCount; i++)
+		{
+			Transform child = t.GetChild(i);
+			if (child.gameObject.activeSelf) children.Add(child);
+		}
+		return children;
+	}
+}
 
 public class UIButtonColor : UIWidgetContainer
 {
@@ -133,13 +147,7 @@ public class UIGrid : UIWidgetContainer
 	// The active children, in sorting order.
 	public List<Transform> GetChildList()
 	{
-		List<Transform> children = new List<Transform>();
-		Transform t = transform;
-		for (int i = 0; i < t.childCount; i++)
-		{
-			Transform child = t.GetChild(i);
-			if (child.gameObject.activeSelf) children.Add(child);
-		}
+		List<Transform> children = ActiveChildren();
 		if (sorting == Sorting.Alphabetic) children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
 		else if (sorting == Sorting.Horizontal) children.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
 		else if (sorting == Sorting.Vertical) children.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
@@ -183,17 +191,7 @@ public class UITable : UIWidgetContainer
 	}
 
 	// The active children, in hierarchy order.
-	public List<Transform> GetChildList()
-	{
-		List<Transform> children = new List<Transform>();
-		Transform t = transform;
-		for (int i = 0; i < t.childCount; i++)
-		{
-			Transform child = t.GetChild(i);
-			if (child.gameObject.activeSelf) children.Add(child);
-		}
-		return children;
-	}
+	public List<Transform> GetChildList() { return ActiveChildren(); }
 
 	// Lays the active children out in rows of `columns` (0: one row) going down, each cell as
 	// large as its widget plus the padding on both sides.
