@@ -15,7 +15,7 @@ public class GachaJobTests : IDisposable
 	[Fact]
 	public void DrawsShowTheCharactersAndResonanceAndSpendTheCost()
 	{
-		var store = (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store));
+		var store = session.Store;
 		var me = store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
 		int diamonds = me.diamond + me.free_diamond, characters = me.characters.Count;
 		session.StartAtHome("npc-1001");

@@ -38,7 +38,7 @@ public class MultiplayJobTests : IDisposable
 	static readonly string[] Closes = { "LoginBonusRewardDialog.OnClickOkButton", "LoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton",
 		"CampaignLoginSheetDialog.Remove", "LoginBonusRewardDialog.OnClickOkButton", "PrefectureRankCutInView.Remove", "AnnouncementsDialog.OnClickCloseButton" };
 
-	GameServerStub.Store Store { get { return (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store)); } }
+	GameServerStub.Store Store { get { return session.Store; } }
 
 	// Both players signed in at the home view, with the auto battle setting on (the computer plays their turns).
 	void BothAtHome()

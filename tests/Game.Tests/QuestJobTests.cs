@@ -120,5 +120,5 @@ public class QuestJobTests : IDisposable
 		return Object.FindObjectOfType<T>().GetComponentsInChildren<UILabel>().Select(label => label.text).ToArray();
 	}
 
-	GameServerStub.Store Store { get { return (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store)); } }
+	GameServerStub.Store Store { get { return session.Store; } }
 }

@@ -14,7 +14,7 @@ public class ShopJobTests : IDisposable
 
 	public ShopJobTests()
 	{
-		var store = (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store));
+		var store = session.Store;
 		me = store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
 	}
 

@@ -16,7 +16,7 @@ public class SocialJobTests : IDisposable
 
 	public void Dispose() { session.Dispose(); }
 
-	Store Store { get { return (Store)session.server.Services.GetService(typeof(Store)); } }
+	Store Store { get { return session.Store; } }
 
 	Account Seeded(string vendorId) { return Store.Accounts.Values.First(a => a.vendor_id == vendorId); }
 

@@ -21,7 +21,7 @@ public class WebJobTests : IDisposable
 		Assert.Equal("BANNER BOTTOM 1 1", OmotenashiUnity.ShownAd);
 
 		session.StartAtHome("npc-1001");
-		var store = (GameServerStub.Store)session.server.Services.GetService(typeof(GameServerStub.Store));
+		var store = session.Store;
 		var me = store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
 		string server = session.server.Urls.First();
 		PlayerSession.Tap("MenuHomeView.OnClickMessageButton", "AnnouncementsItemView.OnClickItem");
