@@ -418,7 +418,9 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		guiController.HideUnitIndicator();
 		unit.randomNumber = sync.randomNumber;
 		SingletonMonoBehaviour<RandomForDamage>.Instance.SetRange(sync.range);
-		unit.ExecuteShoot(sync.ToVector3());
+		// Versus opponents see the field turned half round, so their shot is turned as their drag is (ShooterDriver).
+		var vector = sync.ToVector3();
+		unit.ExecuteShoot(battle.setting.IsMultiPlay() && battle.setting.multiPlayMode != MultiPlayController.Mode.VsCpu && battle.side != battle.setting.ownSide ? -vector : vector);
 		StartCoroutine(ShootingRoutine());
 	}
 

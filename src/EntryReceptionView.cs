@@ -1639,7 +1639,8 @@ public class EntryReceptionView : NavigationView
 
 	/// <summary>
 	/// Takes the battle id from the server reply but keeps the rosters and parties gathered in the
-	/// room, then starts locally before telling the guest.
+	/// room, and tells the guest before starting locally, since the start raises the characters' HP
+	/// in place.
 	/// </summary>
 	private IEnumerator HostStartBattleFriend()
 	{
@@ -1668,8 +1669,8 @@ public class EntryReceptionView : NavigationView
 			friendBattleInformation.ranking = roomFriendBattle.ranking;
 			friendBattleInformation.mstRing = roomFriendBattle.mstRing;
 			friendBattleInformation.mstRingGimmickIds = roomFriendBattle.mstRingGimmickIds;
-			StartFriendBattle(friendBattleInformation, friendBattlePlayers);
 			SingletonMonoBehaviour<MultiPlayController>.Instance.FriendBattleHostStart(friendBattleInformation, friendBattlePlayers, SingletonMonoBehaviour<GameController>.Instance.user.id);
+			StartFriendBattle(friendBattleInformation, friendBattlePlayers);
 		}
 		else
 		{

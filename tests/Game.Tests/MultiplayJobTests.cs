@@ -138,8 +138,9 @@ public class MultiplayJobTests : IDisposable
 		Assert.Contains(1001, shooters);
 		Assert.Contains(1002, shooters);
 		Assert.True(b.Until("- Result", 60), b.Log);
-		// Both ends reach the server, after the same number of turns.
-		Assert.Equal(new[] { 1001, 1002 }, Store.RingBattles.Values.Single().results.Keys.OrderBy(u => u));
+		// One wins what the other loses, after the same number of turns.
+		var results = Store.RingBattles.Values.Single().results;
+		Assert.Equal(new[] { 1, 2 }, new[] { results[1001], results[1002] }.OrderBy(r => r));
 		Assert.Equal((int)Report(log.ToString())["clear_turn"], (int)Report(b.Log)["clear_turn"]);
 	}
 
