@@ -418,9 +418,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		guiController.HideUnitIndicator();
 		unit.randomNumber = sync.randomNumber;
 		SingletonMonoBehaviour<RandomForDamage>.Instance.SetRange(sync.range);
-		// Versus opponents see the field turned half round, so their shot is turned as their drag is (ShooterDriver).
-		var vector = sync.ToVector3();
-		unit.ExecuteShoot(battle.setting.IsMultiPlay() && battle.setting.multiPlayMode != MultiPlayController.Mode.VsCpu && battle.side != battle.setting.ownSide ? -vector : vector);
+		// Versus opponents see the field turned half round, so their shot is turned as their drag is.
+		unit.ExecuteShoot(shooter.driver.RotateDragDirection(sync.ToVector3()));
 		StartCoroutine(ShootingRoutine());
 	}
 

@@ -104,7 +104,7 @@ public class ShooterDriver
             case AimingSync.Type.Dragging:
                 // Only replays carry a drag vector; local drags were already applied by
                 // ShooterDragging.
-                shooter.ApplyUpdateToDragging(RotateDragDirection(sync));
+                shooter.ApplyUpdateToDragging(RotateDragDirection(sync.dragVector));
                 shooter.UpdateSpecialSkillArea();
                 break;
             default:
@@ -113,7 +113,8 @@ public class ShooterDriver
         shooter.CheckCancelArea();
     }
 
-    Vector3 RotateDragDirection(AimingSync sync)
+    /// <summary>Also turns the acting player's shot (BattleController.OnShootSync).</summary>
+    public Vector3 RotateDragDirection(Vector3 dragVector)
     {
         var b = battleController.battle;
         // Versus opponents see the field mirrored, so their drag is turned 180 degrees; co-op, CPU
@@ -121,11 +122,11 @@ public class ShooterDriver
         if (!b.setting.IsMultiPlay()
             || b.setting.multiPlayMode == MultiPlayController.Mode.VsCpu
             || battleController.side == b.setting.ownSide) {
-            return sync.dragVector;
+            return dragVector;
         }
         else
         {
-            return new Vector3(-sync.dragVector.x, -sync.dragVector.y, 0);
+            return new Vector3(-dragVector.x, -dragVector.y, 0);
         }
     }
 

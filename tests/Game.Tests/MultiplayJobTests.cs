@@ -70,8 +70,9 @@ public class MultiplayJobTests : IDisposable
 		Assert.True(b.Until("- Battle", 30), b.Log);
 	}
 
-	// A's frames until the result scene, noting who shoots on A's screen; B's shots reach A only as B's syncs.
-	List<int> ShootersUntilResult(double seconds)
+	// A's frames until the result scene, noting who shoots on A's screen (B's shots reach A only as B's
+	// syncs): both players shoot, then B reaches its result too.
+	void BothShootUntilResult(double seconds)
 	{
 		var shooters = new List<int>();
 		Assert.True(SecondPlayer.Run(() => {
@@ -80,7 +81,17 @@ public class MultiplayJobTests : IDisposable
 				shooters.Add(battle.currentPlayer.id);
 			return Application.loadedLevelName == "Result";
 		}, seconds), "A: " + Player.Screen() + " " + BattleController.Instance?.battle?.state);
-		return shooters;
+		Assert.Contains(1001, shooters);
+		Assert.Contains(1002, shooters);
+		Assert.True(b.Until("- Result", 60), b.Log);
+	}
+
+	// One wins what the other loses, after the same number of turns.
+	void OneWinsWhatTheOtherLoses()
+	{
+		var results = Store.RingBattles.Values.Single().results;
+		Assert.Equal(new[] { 1, 2 }, new[] { results[1001], results[1002] }.OrderBy(r => r));
+		Assert.Equal((int)Report(log.ToString())["clear_turn"], (int)Report(b.Log)["clear_turn"]);
 	}
 
 	[Fact]
@@ -88,10 +99,7 @@ public class MultiplayJobTests : IDisposable
 	{
 		CoopBattleBegins();
 		// Both see both players' shots; the battle ends, both reach the result and report the same steps (turns, enemies down).
-		var shooters = ShootersUntilResult(180);
-		Assert.Contains(1001, shooters);
-		Assert.Contains(1002, shooters);
-		Assert.True(b.Until("- Result", 60), b.Log);
+		BothShootUntilResult(180);
 		Assert.Equal(Report(log.ToString())["steps"].ToString(), Report(b.Log)["steps"].ToString());
 		var runs = Store.StageBattles.Values.Single().runs;
 		Assert.Equal(new[] { 2, 2 }, new[] { runs[1001].status_id, runs[1002].status_id });
@@ -110,15 +118,9 @@ public class MultiplayJobTests : IDisposable
 		Assert.True(SecondPlayer.Run(() => { lock (Store.Rooms) return Store.Rooms.Any(r => r.user_id == 1001 && r.status_id == 2); }, 10));
 		b.Tap("EntryReceptionView.OnClickOKButton");
 		BothInBattle();
-		var shooters = ShootersUntilResult(240);
-		Assert.Contains(1001, shooters);
-		Assert.Contains(1002, shooters);
-		Assert.True(b.Until("- Result", 60), b.Log);
+		BothShootUntilResult(240);
 		Assert.True(SecondPlayer.Run(() => Object.FindObjectOfType<MatchBattleResultView>() != null, 10));
-		// One wins what the other loses, after the same number of turns.
-		var results = Store.RingBattles.Values.Single().results;
-		Assert.Equal(new[] { 1, 2 }, new[] { results[1001], results[1002] }.OrderBy(r => r));
-		Assert.Equal((int)Report(log.ToString())["clear_turn"], (int)Report(b.Log)["clear_turn"]);
+		OneWinsWhatTheOtherLoses();
 	}
 
 	[Fact]
@@ -134,14 +136,8 @@ public class MultiplayJobTests : IDisposable
 		Assert.Equal("Menu", Application.loadedLevelName);
 		Player.Tap("EntryReceptionView.OnClickOKButton");
 		BothInBattle();
-		var shooters = ShootersUntilResult(240);
-		Assert.Contains(1001, shooters);
-		Assert.Contains(1002, shooters);
-		Assert.True(b.Until("- Result", 60), b.Log);
-		// One wins what the other loses, after the same number of turns.
-		var results = Store.RingBattles.Values.Single().results;
-		Assert.Equal(new[] { 1, 2 }, new[] { results[1001], results[1002] }.OrderBy(r => r));
-		Assert.Equal((int)Report(log.ToString())["clear_turn"], (int)Report(b.Log)["clear_turn"]);
+		BothShootUntilResult(240);
+		OneWinsWhatTheOtherLoses();
 	}
 
 	[Fact]
