@@ -398,11 +398,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 
 	private ApproachCase ApproachWithoutTables(UnitController unit)
 	{
-		UnitController nearest = null;
-		foreach (var enemy in battle.match.GetPartyAtOppositeSideOf(unit.side).GetAliveUnits())
-		{
-			if (nearest == null || (enemy.transform.position - unit.transform.position).sqrMagnitude < (nearest.transform.position - unit.transform.position).sqrMagnitude) nearest = enemy;
-		}
+		var nearest = GetNearyUnit(battle.match.GetPartyAtOppositeSideOf(unit.side), unit);
 		if (nearest != null) return new ApproachCase(0, nearest, unit, TacticsPlan.AttackToUnitByDamage, ApproachCase.Behaviour.Shoot);
 		return new ApproachCase(0, unit.side == Battle.Side.Former ? battle.latterCastle : battle.formerCastle, unit, TacticsPlan.AttackToCastle, ApproachCase.Behaviour.Shoot);
 	}
@@ -494,7 +490,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		{
 			// When both sides have won at once, the side that acted takes it.
 			var winner = formerWins && latterWins ? battle.side : (formerWins ? Battle.Side.Former : Battle.Side.Latter);
-			EndStep(winner == battle.setting.ownSide, winner == Battle.Side.Former ? ReasonOf(Battle.Side.Former) : ReasonOf(Battle.Side.Latter));
+			EndStep(winner == battle.setting.ownSide, ReasonOf(winner));
 			return;
 		}
 		StartCoroutine(TurnChangeRoutine());
@@ -1050,10 +1046,6 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 
 	public void OnFieldObjectBreak(GimmickController gimmick)
 	{
-		if (gimmick.gimmick.mstGimmick != null)
-		{
-			SingletonMonoBehaviour<BattleLogController>.Instance.OnDestroyGimmick(gimmick.gimmick.mstGimmick.id);
-		}
 		if (gimmick.statusView != null)
 		{
 			gimmick.statusView.Remove();

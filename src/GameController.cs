@@ -214,9 +214,9 @@ public class GameController : SingletonMonoBehaviour<GameController>, IInitializ
 	public void Authenticate(Action<bool> onComplete, GameObject lockObject = null, bool showErrorDialog = false)
 	{
 		SetupNetwork();
-		if (lockObject != null) OperationLockManager.Instance.RequestOperationLock(lockObject);
+		Lock(lockObject);
 		Action<bool> complete = isSuccess => {
-			if (lockObject != null) OperationLockManager.Instance.UnrequestOperationLock(lockObject);
+			Unlock(lockObject);
 			if (onComplete != null) onComplete(isSuccess);
 		};
 		Net.HTTP.Authenticate(() => complete(true), null, null, null, http => {
