@@ -73,11 +73,6 @@ public abstract class UITweener : MonoBehaviour
 		return tween;
 	}
 
-	protected static float Lerp(float from, float to, float f) { return from + (to - from) * f; }
-	protected static Vector3 Lerp(Vector3 from, Vector3 to, float f)
-	{
-		return new Vector3(Lerp(from.x, to.x, f), Lerp(from.y, to.y, f), Lerp(from.z, to.z, f));
-	}
 }
 
 public class TweenPosition : UITweener
@@ -85,7 +80,7 @@ public class TweenPosition : UITweener
 	public Vector3 from;
 	public Vector3 to;
 
-	protected override void OnUpdate(float f) { transform.localPosition = Lerp(from, to, f); }
+	protected override void OnUpdate(float f) { transform.localPosition = Vector3.LerpUnclamped(from, to, f); }
 
 	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
 	{
@@ -101,7 +96,7 @@ public class TweenScale : UITweener
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
 
-	protected override void OnUpdate(float f) { transform.localScale = Lerp(from, to, f); }
+	protected override void OnUpdate(float f) { transform.localScale = Vector3.LerpUnclamped(from, to, f); }
 
 	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
 	{
@@ -120,7 +115,7 @@ public class TweenAlpha : UITweener
 	protected override void OnUpdate(float f)
 	{
 		UIRect rect = GetComponent<UIRect>();
-		if (rect != null) rect.alpha = Lerp(from, to, f);
+		if (rect != null) rect.alpha = Mathf.LerpUnclamped(from, to, f);
 	}
 
 	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
@@ -142,7 +137,7 @@ public class TweenColor : UITweener
 	{
 		UIWidget widget = GetComponent<UIWidget>();
 		if (widget != null)
-			widget.color = new Color(Lerp(from.r, to.r, f), Lerp(from.g, to.g, f), Lerp(from.b, to.b, f), Lerp(from.a, to.a, f));
+			widget.color = new Color(Mathf.LerpUnclamped(from.r, to.r, f), Mathf.LerpUnclamped(from.g, to.g, f), Mathf.LerpUnclamped(from.b, to.b, f), Mathf.LerpUnclamped(from.a, to.a, f));
 	}
 }
 
@@ -154,7 +149,7 @@ public class TweenWidth : UITweener
 	protected override void OnUpdate(float f)
 	{
 		UIWidget widget = GetComponent<UIWidget>();
-		if (widget != null) widget.width = Mathf.RoundToInt(Lerp(from, to, f));
+		if (widget != null) widget.width = Mathf.RoundToInt(Mathf.LerpUnclamped(from, to, f));
 	}
 
 	public static TweenWidth Begin(UIWidget widget, float duration, int width)

@@ -13,8 +13,7 @@ namespace UnityEngine
 
 		internal static AssetBundle FromDownload(string url, byte[] bytes)
 		{
-			int q = url.IndexOf('?');
-			return new AssetBundle { name = System.IO.Path.GetFileNameWithoutExtension(q < 0 ? url : url.Substring(0, q)), bytes = bytes };
+			return new AssetBundle { name = System.IO.Path.GetFileNameWithoutExtension(WWW.CacheKey(url)), bytes = bytes };
 		}
 
 		public static AssetBundleCreateRequest CreateFromMemory(byte[] binary)

@@ -18,9 +18,8 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(string className)
 		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (var t in asm.GetTypes()) if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-			return null;
+			Type t = GameObject.FindType(className, typeof(ScriptableObject));
+			return t == null ? null : CreateInstance(t);
 		}
 	}
 

@@ -18,8 +18,8 @@ namespace UnityEngine
 		internal static int fixedSteps;
 		internal static string pendingScene;
 		internal static AsyncOperation pendingOp;
-		// Hooks for other stand-ins in this assembly (2D physics after each FixedUpdate step, input before Update).
-		internal static Action FixedStepHook, BeforeUpdateHook;
+		// The hook for 2D physics, another stand-in in this assembly, after each FixedUpdate step.
+		internal static Action FixedStepHook;
 
 		public static void Frame()
 		{
@@ -41,7 +41,6 @@ namespace UnityEngine
 				}
 				finally { Time.EndFixedStep(); }
 			}
-			Guard(BeforeUpdateHook);
 			Broadcast("Update");
 			Scheduler.Resume(Wait.NextFrame);
 			Scheduler.RunTimers();

@@ -93,7 +93,7 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(FindType(className)); }
+		public Component AddComponent(string className) { return AddComponent(FindType(className, typeof(Component))); }
 
 		[ThreadStatic] internal static GameObject constructing;
 		internal Component CreateComponent(Type type)
@@ -109,13 +109,13 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb) EngineHost.Register(mb);
 			return c;
 		}
-		internal static Type FindType(string name)
+		internal static Type FindType(string name, Type baseType)
 		{
 			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type[] types;
 				try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
-				foreach (var t in types) if (t != null && (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) return t;
+				foreach (var t in types) if (t != null && (t.Name == name || t.FullName == name) && baseType.IsAssignableFrom(t)) return t;
 			}
 			return null;
 		}

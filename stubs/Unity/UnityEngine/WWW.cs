@@ -64,7 +64,7 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
 
-		static string CacheKey(string url) { int q = url.IndexOf('?'); return q < 0 ? url : url.Substring(0, q); }
+		internal static string CacheKey(string url) { int q = url.IndexOf('?'); return q < 0 ? url : url.Substring(0, q); }
 
 		class Answer { public byte[] bytes; public string error; }
 
