@@ -221,9 +221,9 @@ namespace GameServerStub
 
         public static IResult Json(object value) { return Results.Json(value, GameServer.JsonOptions); }
 
-        public static IResult Conflict(string message)
+        public static IResult Conflict(string message, int status = 409)
         {
-            return Results.Json(new { error = new { message } }, GameServer.JsonOptions, null, 409);
+            return Results.Json(new { error = new { message } }, GameServer.JsonOptions, null, status);
         }
 
         public static string Time(DateTime? t)

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -41,10 +39,8 @@ namespace GameServerStub
                 var me = Me(c);
                 var b = s.OpenSolo(me, RoutesAccount.Id(c));
                 if (b == null) return Conflict("This battle is over.");
-                if (!string.Equals(c.Request.Headers["X-Battle-Key"].ToString().Trim(), s.BattleKey("solo", b.id), StringComparison.OrdinalIgnoreCase))
-                    return Conflict("The battle key is wrong.");
-                JsonObject report;
-                try { report = JsonNode.Parse((byte[])c.Items["body"])?.AsObject(); } catch (Exception) { report = null; }
+                if (!s.KeyMatches(c, "solo", b.id)) return Conflict("The battle key is wrong.");
+                var report = Body(c);
                 if (report == null) return Conflict("The battle report is missing.");
                 return Json(s.EndSolo(me, b, report));
             });
@@ -73,8 +69,7 @@ namespace GameServerStub
         /// <summary>The X-Battle-Key: lowercase hex SHA-256 of the shared secret, the battle kind and the battle id.</summary>
         public string BattleKey(string kind, int id)
         {
-            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(Secret + kind + id.ToString(CultureInfo.InvariantCulture)));
-            return Convert.ToHexString(hash).ToLowerInvariant();
+            return Node.Sha256(Secret + kind + id.ToString(CultureInfo.InvariantCulture));
         }
 
         public SoloBattle OpenSolo(Account a, int id)

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -151,8 +149,7 @@ namespace GameServerStub
         /// <summary>MasterVersions.VersionToSha256: lowercase hex SHA-256 of the decimal version followed by the shared secret.</summary>
         public string VersionHash(int version)
         {
-            byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(version.ToString(CultureInfo.InvariantCulture) + Secret));
-            return Convert.ToHexString(hash).ToLowerInvariant();
+            return Node.Sha256(version.ToString(CultureInfo.InvariantCulture) + Secret);
         }
 
         public IEnumerable<Dictionary<string, object>> AssetPairs()

@@ -73,10 +73,9 @@ namespace GameServerStub
                     && r.password == password && !r.members.Any(m => m.userId == me.id)).Select(r => s.RoomItemJson(me, r)));
             }));
             app.MapPost("/api/rooms", (HttpContext c) => locked(() => {
-                JsonObject body;
-                try { body = JsonNode.Parse((byte[])c.Items["body"])?.AsObject(); } catch (Exception) { body = null; }
+                var body = Body(c);
                 int category = body.I("category_id");
-                if (category < 1 || category > 3) return Results.Json(new { error = new { message = "No such room category." } }, GameServer.JsonOptions, null, 400);
+                if (category < 1 || category > 3) return Conflict("No such room category.", 400);
                 var r = new RoomState { id = s.Rooms.Count + 1, user_id = Me(c).id, category_id = category, mst_stage_id = body.NI("mst_stage_id"),
                     password = string.IsNullOrEmpty(body.S("password")) ? null : body.S("password"), helper = body["helper_character"] as JsonObject };
                 if (category == 1 && s.Data.Row("MstStage", r.mst_stage_id ?? 0) == null) return Conflict("No such stage.");
@@ -90,7 +89,7 @@ namespace GameServerStub
                 var party = me.parties.FirstOrDefault(p => p.id == (IntField(Form(c), "user_party_id") ?? 0)) ?? me.parties.FirstOrDefault();
                 int at = r == null ? -1 : r.members.FindIndex(m => m.userId == me.id);
                 if (r == null || r.closed || at < 0 && (r.status_id != 1 || r.members.Count >= 4))
-                    return Results.Json(new { error = new { message = "The room is gone or full." } }, GameServer.JsonOptions, null, 400);
+                    return Conflict("The room is gone or full.", 400);
                 if (at >= 0) r.members[at] = (me.id, party.id); else r.members.Add((me.id, party.id));
                 s.Touch(r);
                 return Json(s.MembersJson(r));
@@ -185,7 +184,7 @@ namespace GameServerStub
             app.MapPost("/api/room_ring_battles", (HttpContext c) => locked(() => {
                 var me = Me(c);
                 var r = s.Room(IntField(Form(c), "room_id") ?? 0);
-                if (r == null || r.closed || r.user_id != me.id || r.category_id != 2 || r.status_id == 3) return Results.Json(new { error = new { message = "You are not the host of this room." } }, GameServer.JsonOptions, null, 400);
+                if (r == null || r.closed || r.user_id != me.id || r.category_id != 2 || r.status_id == 3) return Conflict("You are not the host of this room.", 400);
                 var other = s.Rooms.FirstOrDefault(x => x != r && !x.closed && x.category_id == 2 && x.status_id == 2);
                 if (other == null) {
                     r.status_id = 2;
@@ -236,11 +235,6 @@ namespace GameServerStub
                 return Json("ok");
             }));
         }
-
-        private static JsonObject Body(HttpContext c)
-        {
-            try { return JsonNode.Parse((byte[])c.Items["body"])?.AsObject(); } catch (Exception) { return null; }
-        }
     }
 
     public sealed partial class Store
@@ -256,6 +250,12 @@ namespace GameServerStub
         public RoomState Room(int id) { return id > 0 && id <= Rooms.Count ? Rooms[id - 1] : null; }
 
         public RingState Ring(string id) { return RingBattles.Values.Select(b => b.ring).FirstOrDefault(r => r.id == id); }
+
+        /// <summary>The request's JSON body, or null.</summary>
+        public static JsonObject Body(HttpContext c)
+        {
+            try { return JsonNode.Parse((byte[])c.Items["body"])?.AsObject(); } catch (Exception) { return null; }
+        }
 
         public bool KeyMatches(HttpContext c, string kind, int id)
         {

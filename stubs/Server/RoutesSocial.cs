@@ -102,8 +102,8 @@ namespace GameServerStub
                 if (inviter == null || inviter == me) return Conflict("This code is not valid.");
                 if (me.invitedBy.HasValue) return Conflict("An invitation code has already been entered.");
                 me.invitedBy = inviter.id;
+                int invited = s.Accounts.Values.Count(a => a.invitedBy == inviter.id);
                 foreach (var inv in s.Data.Rows("MstInvitation")) {
-                    int invited = s.Accounts.Values.Count(a => a.invitedBy == inviter.id);
                     bool forMe = inv.B("receive_invitation");
                     if (!forMe && inv.I("invitation_count") != invited) continue;
                     foreach (var r in s.Data.Rows("MstInvitationReward").Where(r => r.I("mst_invitation_id") == inv.I("id"))) s.Grant(forMe ? me : inviter, r);
