@@ -24,47 +24,12 @@ namespace GamePlayer
 		// Objects the battle makes as it runs: a scene field of their type starts empty, as in the inspector.
 		static readonly string[] RuntimeTypes = { "UnitController", "CastleController", "MapInfo", "GimmickController" };
 
-		// The battle scene's inspector entries, added to the tables beside the scenes.
+		// The battle and result scenes' runtime fields and extras, filled once their scene is built.
 		public static void Register()
 		{
 			var build = EngineHost.SceneLoader;
 			EngineHost.SceneLoader = scene => { build(scene); if (scene == "Battle") { EmptyRuntimeFields(); AddFieldExtras(); AddCameras(); CompleteViewEntries("BattleSceneGUIController"); AddSlots("TurnWaitView", "slots", 8); AddColumnEventCallers(); }
 				if (scene == "Result") CompleteViewEntries("ResultSceneGUIController"); };
-			// The result scene asks the tutorial's manager whether the main tutorial is on, as the battle scene does.
-			if (Array.FindIndex(Scenes.Roots["Result"], r => r[0] == "TutorialManager") < 0)
-				Scenes.Roots["Result"] = new List<string[]>(Scenes.Roots["Result"]) { new[] { "TutorialManager" } }.ToArray();
-			// The tutorial scene holds the tutorial battle's data.
-			if (Array.FindIndex(Scenes.Roots["Tutorial"], r => r[0] == "TutorialParameter") < 0)
-				Scenes.Roots["Tutorial"] = new List<string[]>(Scenes.Roots["Tutorial"]) { new[] { "TutorialParameter" } }.ToArray();
-			// The battle scene's singletons besides the player's table: the tutorial's manager, the action display (heals, buffs).
-			foreach (var root in new[] { "TutorialManager", "BattleActionDispController" })
-				if (Array.FindIndex(Scenes.Roots["Battle"], r => r[0] == root) < 0)
-					Scenes.Roots["Battle"] = new List<string[]>(Scenes.Roots["Battle"]) { new[] { root } }.ToArray();
-			Scenes.Views["smashPrefab"] = "SkillBehaviour";
-			Scenes.Views["QuestResultView.iconSlotPrefab"] = "CharacterIconSlot";
-			Scenes.Views["turnCutinViewPrefab"] = "NewCutinView";
-			Scenes.Extras["BattleCamera"] = new[] { "Camera" };
-			Scenes.Extras["BattleSceneGUIController"] = new[] { "UIRoot" };
-			Scenes.Extras["NumberView"] = new[] { "Animator" };
-			Scenes.Extras["FooterIconSlotController"] = new[] { "Animator" };
-			Scenes.Views["ownColumnPrefab"] = "BattleActionColumn";
-			Scenes.Views["enemyColumnPrefab"] = "BattleActionColumn";
-			Scenes.Extras["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" };
-			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
-			Scenes.Lists["SharedPrefabBattle.auras"] = Blank("aura", 12);
-			Scenes.Lists["SharedPrefabBattle.perticles"] = Blank("particle", 12);
-			Scenes.Lists["SharedPrefabBattle.effects"] = new[]
-			{
-				"autocure", "blessing", "castleDamage", "castleExplosion", "death", "invincibleShield", "normalHit", "penetrateHit",
-				"piyo", "revive", "shot", "skillmove", "skillstandby", "tap", "vitality", "wallHit",
-			};
-		}
-
-		static string[] Blank(string name, int n)
-		{
-			var entries = new string[n];
-			for (int i = 0; i < n; i++) entries[i] = name + (i + 1);
-			return entries;
 		}
 
 		// The main asset of a served battle bundle, by its name: a map, a unit, a special skill, a skill part or a combo skill.

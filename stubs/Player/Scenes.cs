@@ -79,6 +79,8 @@ namespace GamePlayer
 				new[] { "BattleDataStore" },
 				new[] { "ViewportConverter" },
 				new[] { "UserDisconnectMessageViewController" },
+				// The action display (heals, buffs).
+				new[] { "BattleActionDispController" },
 			},
 			["Result"] = new[]
 			{
@@ -158,6 +160,7 @@ namespace GamePlayer
 			["leaderSkillDetailPrefab"] = "MenuLeaderSkillDialog",
 			["BattleSceneGUIController.leaderSkillDetailPrefab"] = "LeaderSkillDetailView",
 			["turnCutinViewPrefab"] = "NewCutinView",
+			["smashPrefab"] = "SkillBehaviour",
 			["TutorialPrefectureSelectView.prefectureButtonPrefab"] = "TutorialPrefectureButton",
 			["guideLinePrefab"] = "LineRenderer",
 			["faintViewPrefab"] = "FollowView",
@@ -195,8 +198,14 @@ namespace GamePlayer
 			["PrefecturePlazaView.prefectureRankingCharacterView"] = Numbered("RankingCharacter", 3),
 			["PrefectureRankingCharacterView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["PrefectureRankCutInView.rankBackgroundTextures"] = Numbered("RankBackground", 4),
-			["SharedPrefabBattle.auras"] = Numbered("Aura", 12),
-			["SharedPrefabBattle.perticles"] = Numbered("Particle", 12),
+			// Auras and particles per rarity, the former side's six then the latter's; the effects the code emits by name.
+			["SharedPrefabBattle.auras"] = Numbered("aura", 12),
+			["SharedPrefabBattle.perticles"] = Numbered("particle", 12),
+			["SharedPrefabBattle.effects"] = new[]
+			{
+				"autocure", "blessing", "castleDamage", "castleExplosion", "death", "invincibleShield", "normalHit", "penetrateHit",
+				"piyo", "revive", "shot", "skillmove", "skillstandby", "tap", "vitality", "wallHit",
+			},
 			["UIDB.uis"] = new[]
 			{
 				"Tutorial_01=TutorialSlideShowView", "Tutorial_02=TutorialAreaSelectView", "Tutorial_03=TutorialPrefectureSelectView",
@@ -277,6 +286,8 @@ namespace GamePlayer
 			["SortListDialog.statusSortUITable"] = Numbered("/SortItemButton", 10, false), ["SortListDialog.orderSortUITable"] = Numbered("/SortItemButton", 3, false),
 			["SortItemButton"] = new[] { "UIButton", "UIToggle" }, ["CharacterDetailView"] = new[] { "RarityGauge" }, ["TrainingRankingButton"] = new[] { "PrefectureNameWidget" },
 			["CharacterListController"] = new[] { "UIScrollView" }, ["CharacterListController.listViewContentArea"] = new[] { "UIGrid" },
+			["BattleCamera"] = new[] { "Camera" }, ["BattleSceneGUIController"] = new[] { "UIRoot" }, ["NumberView"] = new[] { "Animator" },
+			["FooterIconSlotController"] = new[] { "Animator" }, ["BattleBottomMenuView"] = new[] { "Animator", "AnimationEventCaller" },
 		};
 
 		// Blank entries Name1..NameN, for arrays the code indexes (by rarity, by side).
