@@ -74,12 +74,9 @@ namespace GamePlayer
 
 		static void Set(Component c, string field, object value)
 		{
-			for (var t = c.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(c, value); return; }
-			}
-			throw new MissingFieldException(c.GetType().Name, field);
+			var f = Placeholders.Field(c.GetType(), field);
+			if (f == null) throw new MissingFieldException(c.GetType().Name, field);
+			f.SetValue(c, value);
 		}
 
 		// A rectangular field: each castle a wall across its end, each side wall a wall along its side, a defense area before each castle.
@@ -192,11 +189,11 @@ namespace GamePlayer
 			{
 				var dot = pair.Key.IndexOf('.');
 				var type = Placeholders.GameType(pair.Key.Substring(0, dot));
+				// (No field the table names is declared twice up its type's bases.)
+				var field = Placeholders.Field(type, pair.Key.Substring(dot + 1));
 				foreach (var c in UnityEngine.Object.FindObjectsOfType(type))
 				{
-					object value = null;
-					for (var t = type; t != null && value == null; t = t.BaseType)
-						value = t.GetField(pair.Key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.GetValue(c);
+					var value = field?.GetValue(c);
 					var go = value as GameObject ?? (value as Component)?.gameObject ?? value?.GetType().GetProperty("gameObject")?.GetValue(value) as GameObject;
 					if (go == null) continue;
 					foreach (var name in pair.Value)
@@ -243,22 +240,27 @@ namespace GamePlayer
 		{
 			var controller = UnityEngine.Object.FindObjectOfType(Placeholders.GameType(gui));
 			if (controller == null) return;
+			var entries = new List<(Type viewType, string fieldName, int count)>();
+			foreach (var pair in ViewEntries)
+			{
+				var dot = pair.Key.IndexOf('.');
+				entries.Add((Placeholders.GameType(pair.Key.Substring(0, dot)), pair.Key.Substring(dot + 1), pair.Value));
+			}
 			foreach (var f in controller.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
 			{
 				var prefab = f.GetValue(controller);
 				var go = prefab as GameObject ?? prefab?.GetType().GetProperty("gameObject")?.GetValue(prefab) as GameObject;
 				if (go == null) continue;
-				foreach (var pair in ViewEntries)
+				foreach (var (viewType, fieldName, count) in entries)
 				{
-					var dot = pair.Key.IndexOf('.');
-					var view = go.GetComponent(Placeholders.GameType(pair.Key.Substring(0, dot)));
+					var view = go.GetComponent(viewType);
 					if (view == null) continue;
-					var field = view.GetType().GetField(pair.Key.Substring(dot + 1), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+					var field = view.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 					var array = (Array)field.GetValue(view);
-					if (array == null || array.Length < pair.Value) array = Array.CreateInstance(field.FieldType.GetElementType(), pair.Value);
+					var element = field.FieldType.GetElementType();
+					if (array == null || array.Length < count) array = Array.CreateInstance(element, count);
 					for (int i = 0; i < array.Length; i++)
 					{
-						var element = field.FieldType.GetElementType();
 						if (element == typeof(GameObject))
 						{
 							var entry = array.GetValue(i) as GameObject;
@@ -298,13 +300,13 @@ namespace GamePlayer
 		{
 			var view = Placeholders.GameType("BattleActionDispView");
 			var column = Placeholders.GameType("BattleActionColumn");
+			var caller = Placeholders.GameType("BattleActionColumnAnimEventCaller");
 			foreach (var v in UnityEngine.Object.FindObjectsOfType(view))
 				foreach (var name in new[] { "ownColumnPrefab", "enemyColumnPrefab" })
 				{
 					var prefab = view.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(v) as GameObject;
 					var c = prefab != null ? prefab.GetComponent(column) : null;
 					var animator = c != null ? column.GetField("animator", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(c) as Animator : null;
-					var caller = Placeholders.GameType("BattleActionColumnAnimEventCaller");
 					if (animator != null && animator.GetComponent(caller) == null) animator.gameObject.AddComponent(caller);
 				}
 		}

@@ -17,9 +17,7 @@ namespace GamePlayer
 			if (type == null) throw new ArgumentException("no type " + typeDotFieldIsText.Substring(0, dot));
 			var name = typeDotFieldIsText.Substring(dot + 1, eq - dot - 1);
 			var text = typeDotFieldIsText.Substring(eq + 1);
-			FieldInfo field = null;
-			for (var t = type; t != null && field == null; t = t.BaseType)
-				field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			var field = Placeholders.Field(type, name);
 			if (field == null) throw new ArgumentException("no field " + typeDotFieldIsText.Substring(0, eq));
 			var target = Object.FindObjectOfType(type);
 			if (target == null) throw new InvalidOperationException("no active " + type.Name + " to type into");

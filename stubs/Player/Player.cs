@@ -87,9 +87,7 @@ namespace GamePlayer
 				foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (m.Name == name && !m.IsGenericMethodDefinition) { method = m; break; }
 			// Type.field: a tap on that button or toggle of the view (its OnClick).
-			FieldInfo field = null;
-			for (var t = type; t != null && method == null && field == null; t = t.BaseType)
-				field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			var field = method == null ? Placeholders.Field(type, name) : null;
 			if (method == null && field == null) throw new ArgumentException("no method " + typeDotMethod);
 			var all = Object.FindObjectsOfType(type);
 			object target = nth >= 1 && nth <= all.Length ? all[nth - 1] : null;
