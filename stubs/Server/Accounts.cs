@@ -28,6 +28,9 @@ namespace GameServerStub
         public float character1_position_x = 0.2f, character1_position_y = 0.7f, character2_position_x = 0.5f, character2_position_y = 0.7f,
             character3_position_x = 0.8f, character3_position_y = 0.7f, helper_character_position_x = 0.5f, helper_character_position_y = 0.3f;
         public DateTime created_at = DateTime.UtcNow, updated_at = DateTime.UtcNow;
+
+        /// <summary>The three member slots' user character ids, in slot order (null for an empty slot).</summary>
+        public int?[] MemberIds { get { return new[] { user_character1_id, user_character2_id, user_character3_id }; } }
     }
 
     public sealed class FriendRequest

@@ -283,14 +283,20 @@ namespace GameServerStub
 
         public void PushRoom(int roomId, string verb, object data, NodeConnection except = null, int exceptUser = 0)
         {
-            string frame = Event("room", JsonSerializer.Serialize(new Dictionary<string, object> { ["model"] = "room", ["verb"] = verb, ["data"] = data }, GameServer.JsonOptions));
+            string frame = ModelFrame("room", verb, data);
             foreach (var c in connections) if (c != except && c.UserId != exceptUser && c.RoomId == roomId) c.Send(frame);
         }
 
         public void PushRing(RingState ring, string verb, object data, NodeConnection except = null)
         {
-            string frame = Event("ring", JsonSerializer.Serialize(new Dictionary<string, object> { ["model"] = "ring", ["verb"] = verb, ["data"] = data }, GameServer.JsonOptions));
+            string frame = ModelFrame("ring", verb, data);
             foreach (var c in connections) if (c != except && c.RingId == ring.id) c.Send(frame);
+        }
+
+        /// <summary>The model's event carrying {model, verb, data}.</summary>
+        private static string ModelFrame(string model, string verb, object data)
+        {
+            return Event(model, JsonSerializer.Serialize(new Dictionary<string, object> { ["model"] = model, ["verb"] = verb, ["data"] = data }, GameServer.JsonOptions));
         }
     }
 }

@@ -46,7 +46,7 @@ namespace GameServerStub
             });
             app.MapPut("/api/users/own/extend_character_max", (HttpContext c) => {
                 var me = Me(c);
-                var k = s.Data.Rows("MstConstant").First();
+                var k = s.Constants;
                 if (me.character_max + k.I("extend_character_count") > k.I("extend_character_max_limit")) return Conflict("The character box cannot grow any more.");
                 if (!s.SpendDiamonds(me, k.I("extend_character_max_need_diamond"))) return Conflict("Not enough diamonds.");
                 me.character_max += k.I("extend_character_count");
@@ -55,7 +55,7 @@ namespace GameServerStub
             app.MapPut("/api/users/own/recover_action_point", (HttpContext c) => {
                 var me = Me(c);
                 if (s.NowActionPoint(me) >= me.action_point_max) return Conflict("Action points are full.");
-                if (!s.SpendDiamonds(me, s.Data.Rows("MstConstant").First().I("recover_action_point_need_diamond"))) return Conflict("Not enough diamonds.");
+                if (!s.SpendDiamonds(me, s.Constants.I("recover_action_point_need_diamond"))) return Conflict("Not enough diamonds.");
                 me.action_point = me.action_point_max;
                 me.action_point_updated_at = null;
                 return Json(s.UserJson(me));
@@ -63,7 +63,7 @@ namespace GameServerStub
             app.MapPut("/api/users/own/recover_battle_point", (HttpContext c) => {
                 var me = Me(c);
                 if (s.NowBattlePoint(me) >= me.battle_point_max) return Conflict("Battle points are full.");
-                if (!s.SpendDiamonds(me, s.Data.Rows("MstConstant").First().I("recover_battle_point_need_diamond"))) return Conflict("Not enough diamonds.");
+                if (!s.SpendDiamonds(me, s.Constants.I("recover_battle_point_need_diamond"))) return Conflict("Not enough diamonds.");
                 me.battle_point = me.battle_point_max;
                 me.battle_point_updated_at = null;
                 return Json(s.UserJson(me));
@@ -243,7 +243,7 @@ namespace GameServerStub
             if (c == null || ids.Length == 0) return Conflict("No such character.");
             var error = CheckMaterials(a, id, ids, out var materials);
             if (error != null) return error;
-            var k = Data.Rows("MstConstant").First();
+            var k = Constants;
             int cost = k.I("strengthing_zeni_constant") * c.level * materials.Count;
             if (a.zeni < cost) return Conflict("Not enough zeni.");
             int pref = MstCharacter(c.mst_character_id).I("mst_prefecture_id");

@@ -31,7 +31,7 @@ namespace GameServerStub
             app.MapPut("/api/user_stage_battles/own/{id:int}/continue", (HttpContext c) => {
                 var b = s.OpenSolo(Me(c), RoutesAccount.Id(c));
                 if (b == null) return Conflict("This battle is over.");
-                if (!s.SpendDiamonds(Me(c), s.Data.Rows("MstConstant").First().I("continue_need_diamond"))) return Conflict("Not enough diamonds.");
+                if (!s.SpendDiamonds(Me(c), s.Constants.I("continue_need_diamond"))) return Conflict("Not enough diamonds.");
                 b.updated_at = DateTime.UtcNow;
                 return Json(s.SoloJson(Me(c), b));
             });
@@ -113,9 +113,8 @@ namespace GameServerStub
             if (ap < cost) return Conflict("Not enough action points.");
 
             if (keyItem > 0) a.items[keyItem] -= keys;
-            int minutes = Math.Max(1, Data.Rows("MstConstant").First().I("action_point_recover_minute", 5));
-            a.action_point_updated_at = ap >= a.action_point_max || !a.action_point_updated_at.HasValue
-                ? DateTime.UtcNow : a.action_point_updated_at.Value.AddMinutes((ap - a.action_point) * minutes);
+            int minutes = Math.Max(1, Constants.I("action_point_recover_minute", 5));
+            a.action_point_updated_at = SpentPointUpdatedAt(ap, a.action_point, a.action_point_updated_at, a.action_point_max, minutes);
             a.action_point = ap - cost;
             if (a.action_point >= a.action_point_max) a.action_point_updated_at = null;
             foreach (var old in SoloBattles.Values.Where(x => x.user_id == a.id && x.status_id == 1)) old.status_id = 3;
@@ -126,7 +125,7 @@ namespace GameServerStub
                 string key = (helper.mst_prefecture_id == a.mst_prefecture_id ? "same" : "diff") + "_prefecture_" + (a.friends.ContainsKey(helper.id) ? "" : "not_") + "friend_point";
                 b.friend_point = fp.I(key);
             }
-            var members = new[] { party.user_character1_id, party.user_character2_id, party.user_character3_id }.Select(id => a.Character(id ?? 0))
+            var members = party.MemberIds.Select(id => a.Character(id ?? 0))
                 .Where(m => m != null).Select(m => m.mst_character_id).ToList();
             if (helper != null) members.Add(Leader(helper).mst_character_id);
             var groups = new HashSet<int>(members.Select(m => MstCharacter(m).I("mst_character_group_id")));
@@ -174,6 +173,15 @@ namespace GameServerStub
             return boxes.FirstOrDefault(x => (pick -= x.I("weight", 1)) < 0);
         }
 
+        /// <summary>The 19 columns of an MstCharacterEnemy row as the client unpacks it (PositionModelForEnemy, CreateMstCharacterEnemyFromFloatArray).</summary>
+        public static object[] EnemyRow(JsonObject e)
+        {
+            return new object[] { e.I("id"), e.I("mst_prefecture_id"), e.I("mst_character_type_id"), e.I("mst_character_subtype_id"),
+                e.I("part_id"), e.I("person_id"), e.S("name"), e.S("furigana"), e.I("image_id"), e.I("respawn_turn"), e.I("hp"), e.I("attack"),
+                e.I("castle_attack"), e.I("defense"), e.I("move"), e.I("mst_character_leader_skill_id"), e.I("mst_character_special_skill_id"),
+                e.I("mst_character_combo_skill_id"), e.F("move_coefficient") };
+        }
+
         /// <summary>PositionModelForEnemy: the position group and the enemy as the number rows the client unpacks, and the drop for the player (user1).</summary>
         private Dictionary<string, object> PositionJson(JsonObject g, JsonObject drop)
         {
@@ -181,10 +189,7 @@ namespace GameServerStub
             return new Dictionary<string, object> {
                 ["mst_stage_position_group"] = new double[] { g.I("position_group_id"), g.F("position_x"), g.F("position_y"), g.B("boss") ? 1 : 0,
                     g.B("leader") ? 1 : 0, g.B("ace") ? 1 : 0, g.I("part_id"), g.I("person_id"), g.I("buff_id"), g.I("debuff_id"), g.F("enemy_stun_castle_damage_hp_rate") },
-                ["mst_character_enemy"] = new object[] { e.I("id"), e.I("mst_prefecture_id"), e.I("mst_character_type_id"), e.I("mst_character_subtype_id"),
-                    e.I("part_id"), e.I("person_id"), e.S("name"), e.S("furigana"), e.I("image_id"), e.I("respawn_turn"), e.I("hp"), e.I("attack"),
-                    e.I("castle_attack"), e.I("defense"), e.I("move"), e.I("mst_character_leader_skill_id"), e.I("mst_character_special_skill_id"),
-                    e.I("mst_character_combo_skill_id"), e.F("move_coefficient") },
+                ["mst_character_enemy"] = EnemyRow(e),
                 ["user1"] = drop == null ? null : new Dictionary<string, object> {
                     ["mst_treasure_box"] = new Dictionary<string, object> { ["id"] = drop.I("id"), ["image_id"] = drop.I("image_id") }, ["zeni"] = null },
                 ["user2"] = null, ["user3"] = null, ["user4"] = null,
@@ -258,7 +263,7 @@ namespace GameServerStub
 
             GainUserExp(a, stage.I("exp"));
             var levelUps = new List<Dictionary<string, object>>();
-            foreach (var c in new[] { b.party.user_character1_id, b.party.user_character2_id, b.party.user_character3_id }.Select(id => a.Character(id ?? 0)).Where(c => c != null)) {
+            foreach (var c in b.party.MemberIds.Select(id => a.Character(id ?? 0)).Where(c => c != null)) {
                 GainExp(c, stage.I("exp"));
                 int skill = MstCharacter(c.mst_character_id).I("mst_character_special_skill_id");
                 int max = Data.Rows("MstCharacterSpecialSkillLevel").Where(r => r.I("mst_character_special_skill_id") == skill).Select(r => r.I("level")).DefaultIfEmpty(1).Max();

@@ -42,10 +42,7 @@ namespace GameServerStub
                 var groups = new HashSet<int>(s.Data.Rows("MstStagePosition").Where(p => p.I("mst_stage_id") == first.I("id")).Select(p => p.I("position_group_id")));
                 var enemyIds = s.Data.Rows("MstStagePositionGroup").Where(g => groups.Contains(g.I("position_group_id")) && g.NI("mst_character_enemy_id").HasValue)
                     .Select(g => g.I("mst_character_enemy_id")).Distinct();
-                var rows = enemyIds.Select(id => s.Data.Row("MstCharacterEnemy", id)).Select(e => new object[] {
-                    e.I("id"), e.I("mst_prefecture_id"), e.I("mst_character_type_id"), e.I("mst_character_subtype_id"), e.I("part_id"), e.I("person_id"),
-                    e.S("name"), e.S("furigana"), e.I("image_id"), e.I("respawn_turn"), e.I("hp"), e.I("attack"), e.I("castle_attack"), e.I("defense"),
-                    e.I("move"), e.I("mst_character_leader_skill_id"), e.I("mst_character_special_skill_id"), e.I("mst_character_combo_skill_id"), e.F("move_coefficient") });
+                var rows = enemyIds.Select(id => s.Data.Row("MstCharacterEnemy", id)).Select(EnemyRow);
                 return Json(new Dictionary<string, object> { ["id"] = 0, ["mst_character_enemies"] = rows });
             });
             app.MapGet("/api/in_app_purchase", (HttpContext c) => Json(s.Data.Active("Product").Select(p => new Dictionary<string, object> {
@@ -167,14 +164,19 @@ namespace GameServerStub
             return pairs;
         }
 
-        /// <summary>The battle's bundles (maps, units, skills) that are served, as blank bundles the player fills with placeholders: format -> ids ("Table.column").</summary>
+        private List<KeyValuePair<string, IEnumerable<int>>> servedBundles;
+
+        /// <summary>
+        /// The battle's bundles (maps, units, skills) that are served, as blank bundles the player fills with placeholders: format -> ids ("Table.column").
+        /// Built on first use: the data does not change.
+        /// </summary>
         public IEnumerable<KeyValuePair<string, IEnumerable<int>>> ServedBundles()
         {
-            foreach (var f in Data.Obj("AssetVersion")["served"].AsArray())
-                yield return new KeyValuePair<string, IEnumerable<int>>(f["format"].ToString(), f["ids"].AsArray().SelectMany(c => {
+            return servedBundles ??= Data.Obj("AssetVersion")["served"].AsArray().Select(f =>
+                new KeyValuePair<string, IEnumerable<int>>(f["format"].ToString(), f["ids"].AsArray().SelectMany(c => {
                     var parts = c.ToString().Split('.');
                     return Data.Rows(parts[0]).Select(r => r.I(parts[1])).Where(id => id != 0);
-                }).Distinct().ToList());
+                }).Distinct().ToList())).ToList();
         }
 
         public IEnumerable<JsonObject> CampaignDays(int? campaignLoginId)

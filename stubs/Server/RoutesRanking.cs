@@ -32,7 +32,9 @@ namespace GameServerStub
             app.MapGet("/api/ranking_prefectures", (HttpContext c) => {
                 int? pref = IntField(Form(c), "mst_prefecture_id");
                 if (pref.HasValue) return Json(s.PrefectureJson(pref.Value));
-                return Json(s.Data.Rows("MstPrefecture").Select(p => s.PrefectureJson(p.I("id"))).OrderBy(p => p["rank"]));
+                var ids = s.Data.Rows("MstPrefecture").Select(p => p.I("id")).ToList();
+                var scores = ids.Select(s.PrefectureScore).ToList();
+                return Json(ids.Select((id, i) => s.PrefectureJson(id, scores[i], scores)).OrderBy(p => p["rank"]));
             });
             app.MapGet("/api/ranking_contributions", (HttpContext c) => {
                 var me = Me(c);
@@ -108,15 +110,20 @@ namespace GameServerStub
         /// <summary>A prefecture's score is the contribution of its players.</summary>
         public int PrefectureScore(int pref) { return Players().Where(a => a.mst_prefecture_id == pref).Sum(a => a.contribution); }
 
-        public int PrefectureRank(int pref)
-        {
-            int score = PrefectureScore(pref);
-            return 1 + Data.Rows("MstPrefecture").Count(p => PrefectureScore(p.I("id")) > score);
-        }
+        public int PrefectureRank(int pref) { return PrefectureRank(PrefectureScore(pref), PrefectureScores()); }
 
-        public Dictionary<string, object> PrefectureJson(int pref)
+        /// <summary>Every MstPrefecture row's score, in table order.</summary>
+        private List<int> PrefectureScores() { return Data.Rows("MstPrefecture").Select(p => PrefectureScore(p.I("id"))).ToList(); }
+
+        /// <summary>1 + the number of prefectures scoring more.</summary>
+        private static int PrefectureRank(int score, List<int> scores) { return 1 + scores.Count(x => x > score); }
+
+        public Dictionary<string, object> PrefectureJson(int pref) { return PrefectureJson(pref, PrefectureScore(pref), PrefectureScores()); }
+
+        /// <summary>A prefecture's ranking row from its score and every prefecture's (PrefectureScores).</summary>
+        public Dictionary<string, object> PrefectureJson(int pref, int score, List<int> scores)
         {
-            return new Dictionary<string, object> { ["id"] = pref, ["rank"] = PrefectureRank(pref), ["mst_prefecture_id"] = pref, ["score"] = PrefectureScore(pref), ["change"] = 0 };
+            return new Dictionary<string, object> { ["id"] = pref, ["rank"] = PrefectureRank(score, scores), ["mst_prefecture_id"] = pref, ["score"] = score, ["change"] = 0 };
         }
 
         public int? ContributionRank(Account a)
@@ -128,7 +135,7 @@ namespace GameServerStub
         /// <summary>Character training: each player's best copy of the character, scored by its stats.</summary>
         public List<(Account account, UserCharacter character, int score)> TrainingRanking(int mstCharacterId)
         {
-            var k = Data.Rows("MstConstant").First();
+            var k = Constants;
             return Players().Select(a => a.characters.Where(c => c.mst_character_id == mstCharacterId).Select(c => {
                     var j = CharacterJson(c);
                     double score = (int)j["hp"] * k.F("ranking_character_hp_rate") + (int)j["attack"] * k.F("ranking_character_attack_rate")

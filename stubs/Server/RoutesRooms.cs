@@ -157,7 +157,7 @@ namespace GameServerStub
             app.MapPut("/api/room_stage_battles/{id:int}/continue", (HttpContext c) => locked(() => {
                 var run = s.StageRun(c, out var b);
                 if (run == null) return Conflict("This battle is over.");
-                if (!s.SpendDiamonds(Me(c), s.Data.Rows("MstConstant").First().I("continue_need_diamond"))) return Conflict("Not enough diamonds.");
+                if (!s.SpendDiamonds(Me(c), s.Constants.I("continue_need_diamond"))) return Conflict("Not enough diamonds.");
                 b.continue_count++;
                 b.updated_at = DateTime.UtcNow;
                 return Json(s.StageBattleJson(b));
@@ -290,7 +290,7 @@ namespace GameServerStub
 
         private IEnumerable<UserCharacter> PartyCharacters(Account a, Party p)
         {
-            var ids = new[] { p.user_character1_id, p.user_character2_id, p.user_character3_id };
+            var ids = p.MemberIds;
             int lead = Math.Clamp(p.leader_number, 1, 3) - 1;
             return new[] { ids[lead] }.Concat(ids.Where((x, i) => i != lead)).Select(id => a.Character(id ?? 0)).Where(x => x != null);
         }
@@ -410,11 +410,10 @@ namespace GameServerStub
             b.characters = RoomCharacters(room1).Concat(RoomCharacters(room2)).ToArray();
             foreach (var r in new[] { room1, room2 }) { r.status_id = 3; Touch(r); }
             if (!friend) {
-                int minutes = Math.Max(1, Data.Rows("MstConstant").First().I("battle_point_recover_minute", 20));
+                int minutes = Math.Max(1, Constants.I("battle_point_recover_minute", 20));
                 foreach (var a in b.ring.origin.Select(User)) {
                     int bp = NowBattlePoint(a);
-                    a.battle_point_updated_at = bp >= a.battle_point_max || !a.battle_point_updated_at.HasValue
-                        ? DateTime.UtcNow : a.battle_point_updated_at.Value.AddMinutes((bp - a.battle_point) * minutes);
+                    a.battle_point_updated_at = SpentPointUpdatedAt(bp, a.battle_point, a.battle_point_updated_at, a.battle_point_max, minutes);
                     a.battle_point = Math.Max(0, bp - 1);
                 }
             }

@@ -10,20 +10,29 @@ namespace GameServerStub
     {
         // ---- user ----
 
-        public int NowActionPoint(Account a)
+        /// <summary>The MstConstant row.</summary>
+        public JsonObject Constants { get { return Data.Rows("MstConstant").First(); } }
+
+        public int NowActionPoint(Account a) { return NowPoint(a.action_point, a.action_point_updated_at, a.action_point_max, "action_point_recover_minute", 5); }
+
+        public int NowBattlePoint(Account a) { return NowPoint(a.battle_point, a.battle_point_updated_at, a.battle_point_max, "battle_point_recover_minute", 20); }
+
+        /// <summary>A recovering point now: the stored point plus one per recovery interval since it was last spent, up to its maximum.</summary>
+        private int NowPoint(int point, DateTime? updatedAt, int max, string minuteKey, int defaultMinutes)
         {
-            if (!a.action_point_updated_at.HasValue) return a.action_point;
-            int minutes = Math.Max(1, Data.Rows("MstConstant").First().I("action_point_recover_minute", 5));
-            int recovered = (int)((DateTime.UtcNow - a.action_point_updated_at.Value).TotalMinutes / minutes);
-            return Math.Min(a.action_point + recovered, a.action_point_max);
+            if (!updatedAt.HasValue) return point;
+            int minutes = Math.Max(1, Constants.I(minuteKey, defaultMinutes));
+            int recovered = (int)((DateTime.UtcNow - updatedAt.Value).TotalMinutes / minutes);
+            return Math.Min(point + recovered, max);
         }
 
-        public int NowBattlePoint(Account a)
+        /// <summary>
+        /// The updated_at of a recovering point about to be spent (current: its value now, stored: the stored one): recovery starts
+        /// now when it was full or not recovering, otherwise it moves on by the points recovered so far (the interval under way is kept).
+        /// </summary>
+        private static DateTime SpentPointUpdatedAt(int current, int stored, DateTime? updatedAt, int max, int minutes)
         {
-            if (!a.battle_point_updated_at.HasValue) return a.battle_point;
-            int minutes = Math.Max(1, Data.Rows("MstConstant").First().I("battle_point_recover_minute", 20));
-            int recovered = (int)((DateTime.UtcNow - a.battle_point_updated_at.Value).TotalMinutes / minutes);
-            return Math.Min(a.battle_point + recovered, a.battle_point_max);
+            return current >= max || !updatedAt.HasValue ? DateTime.UtcNow : updatedAt.Value.AddMinutes((current - stored) * minutes);
         }
 
         public string RankName(int rank) { return "Rank " + rank; }
@@ -107,7 +116,7 @@ namespace GameServerStub
 
         public bool InParty(Account a, int userCharacterId)
         {
-            return a.parties.Any(p => p.user_character1_id == userCharacterId || p.user_character2_id == userCharacterId || p.user_character3_id == userCharacterId);
+            return a.parties.Any(p => p.MemberIds.Contains(userCharacterId));
         }
 
         // ---- parties, items, stages ----
@@ -171,21 +180,16 @@ namespace GameServerStub
         }
 
         /// <summary>ParseMyPageFriendModel: user id, code, prefecture, level, name, ring rank, leader row, login, created, bond level.</summary>
-        public object[] FriendRow(Account me, Account other)
-        {
-            var leader = Leader(other);
-            return new object[] { other.id, other.code, other.mst_prefecture_id ?? 1, other.level, other.name, other.ring_rank,
-                leader == null ? null : CharacterRow(leader), Time(other.logged_in_at ?? other.created_at),
-                Time(me.friends.TryGetValue(other.id, out var since) ? since : other.created_at), BondLevel(me.id, other.id) };
-        }
+        public object[] FriendRow(Account me, Account other) { return FriendValues(FriendJson(me, other)); }
 
         /// <summary>ParseMyPageFriendRequestModel: the request id, then the other user's friend row without the bond level.</summary>
-        public object[] RequestRow(Account me, FriendRequest r)
+        public object[] RequestRow(Account me, FriendRequest r) { return FriendValues(RequestJson(me, r)); }
+
+        /// <summary>A FriendJson/RequestJson answer's values in order, the leader's as its CharacterRow.</summary>
+        private static object[] FriendValues(Dictionary<string, object> d)
         {
-            var other = User(r.from_user_id == me.id ? r.to_user_id : r.from_user_id);
-            var leader = Leader(other);
-            return new object[] { r.id, other.id, other.code, other.mst_prefecture_id ?? 1, other.level, other.name, other.ring_rank,
-                leader == null ? null : CharacterRow(leader), Time(other.logged_in_at ?? other.created_at), Time(r.created_at) };
+            if (d["leader_character"] is Dictionary<string, object> leader) d["leader_character"] = leader.Values.ToArray();
+            return d.Values.ToArray();
         }
 
         public Dictionary<string, object> RequestJson(Account me, FriendRequest r)
@@ -207,8 +211,8 @@ namespace GameServerStub
             return true;
         }
 
-        public int ZeniMax() { return Data.Rows("MstConstant").First().I("zeni_max", int.MaxValue); }
-        public int FriendPointMax() { return Data.Rows("MstConstant").First().I("friend_point_max", int.MaxValue); }
+        public int ZeniMax() { return Constants.I("zeni_max", int.MaxValue); }
+        public int FriendPointMax() { return Constants.I("friend_point_max", int.MaxValue); }
 
         /// <summary>
         /// Gives a reward row (mst_character_id + character_level, mst_item_id + count, zeni, diamond,
