@@ -106,13 +106,7 @@ namespace BestHTTP
 					}
 				}
 				message.Dispose();
-				EngineHost.Post(() => {
-					try {
-						Finish(response, state, error);
-					} finally {
-						EngineHost.EndWork();
-					}
-				});
+				EngineHost.PostAndEndWork(() => Finish(response, state, error));
 			});
 			return this;
 		}

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using MessagePack;
 using MessagePack.Formatters;
 using MessagePack.Resolvers;
@@ -67,9 +66,7 @@ namespace MsgPack
             public T Deserialize(ref MessagePackReader reader, MessagePackSerializerOptions options)
             {
                 if (reader.TryReadNil()) return default(T);
-                object result = typeof(T).GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(typeof(T), true)
-                    : RuntimeHelpers.GetUninitializedObject(typeof(T));
+                object result = UnityEngine.FieldCopier.NewInstance(typeof(T));
                 var count = reader.ReadMapHeader();
                 for (int i = 0; i < count; i++)
                 {

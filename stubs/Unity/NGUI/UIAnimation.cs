@@ -63,8 +63,7 @@ public class SpringPanel : MonoBehaviour
 		t.localPosition = target;
 		// The clip area stays where it was on the screen, as when a scroll view moves.
 		UIPanel panel = GetComponent<UIPanel>();
-		if (panel != null)
-			panel.clipOffset = new Vector2(panel.clipOffset.x - (target.x - before.x), panel.clipOffset.y - (target.y - before.y));
+		if (panel != null) panel.ShiftClip(target - before);
 		enabled = false;
 		if (onFinished != null) onFinished();
 	}

@@ -43,7 +43,7 @@ public class UIScrollView : MonoBehaviour
 	{
 		transform.localPosition += relative;
 		UIPanel p = panel;
-		if (p != null) p.clipOffset = new Vector2(p.clipOffset.x - relative.x, p.clipOffset.y - relative.y);
+		if (p != null) p.ShiftClip(relative);
 	}
 }
 

@@ -196,6 +196,8 @@ public class UIPanel : UIRect
 	// Centre x, y and size z, w of the clipped area; a zero size means the panel does not clip.
 	public Vector4 baseClipRegion { get { return mClipRange; } set { mClipRange = value; } }
 	public Vector2 clipOffset { get { return mClipOffset; } set { mClipOffset = value; } }
+	// The content moved by relative: the clip area shifts back so it stays where it is on the screen.
+	internal void ShiftClip(Vector3 relative) { clipOffset = new Vector2(clipOffset.x - relative.x, clipOffset.y - relative.y); }
 
 	// One above the deepest panel that is enabled.
 	public static int nextUnusedDepth

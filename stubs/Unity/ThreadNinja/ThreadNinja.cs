@@ -35,7 +35,7 @@ namespace CielaSpike
                 {
                     try { ended = !RunUntilJumpToUnity(routine); }
                     catch (Exception e) { error = e; }
-                    EngineHost.Post(() => { done = true; EngineHost.EndWork(); });
+                    EngineHost.PostAndEndWork(() => done = true);
                 });
                 while (!done) yield return null;
                 if (error != null) ExceptionDispatchInfo.Capture(error).Throw();

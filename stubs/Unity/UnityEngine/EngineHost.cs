@@ -13,6 +13,9 @@ namespace UnityEngine
 		static List<Action> posted = new List<Action>();
 		static int work;
 		static List<GameObject> gameObjects = new List<GameObject>();
+		// The objects that got a Rigidbody2D or Collider2D, kept in the order of gameObjects (by seq, the order of Register).
+		static readonly List<GameObject> physicsObjects = new List<GameObject>();
+		static int lastSeq, resetSeq;
 		static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		internal static int fixedSteps;
@@ -65,6 +68,8 @@ namespace UnityEngine
 		}
 
 		public static void Post(Action action) { lock (gate) { posted.Add(action); Monitor.PulseAll(gate); } }
+		// Posts the end of work begun with BeginWork: the action, then EndWork even if it throws.
+		internal static void PostAndEndWork(Action action) { Post(() => { try { action(); } finally { EndWork(); } }); }
 		public static void BeginWork() { Interlocked.Increment(ref work); }
 		public static void EndWork() { if (Interlocked.Decrement(ref work) < 0) Interlocked.Exchange(ref work, 0); }
 		public static bool Idle
@@ -76,6 +81,8 @@ namespace UnityEngine
 		{
 			foreach (var g in gameObjects.ToArray()) if (!g.destroyed && g.transform.parent is null) Guard(g.DestroyNow);
 			gameObjects.Clear();
+			physicsObjects.Clear();
+			resetSeq = lastSeq;
 			behaviours.Clear();
 			destroys.Clear();
 			Scheduler.Clear();
@@ -103,7 +110,7 @@ namespace UnityEngine
 		// survive scene loads, and Instantiate makes live scene copies of it.
 		public static GameObject CreatePrefab(string name) { return new GameObject(name) { isAsset = true }; }
 
-		internal static void Register(GameObject g) { gameObjects.Add(g); }
+		internal static void Register(GameObject g) { g.seq = ++lastSeq; gameObjects.Add(g); }
 		internal static void Register(MonoBehaviour b) { behaviours.Add(b); }
 		internal static IEnumerable<GameObject> LiveGameObjects()
 		{
@@ -117,6 +124,24 @@ namespace UnityEngine
 				foreach (var c in g.components.ToArray()) if (!c.destroyed) yield return c;
 			}
 		}
+		// A Rigidbody2D or Collider2D was added to g. An object from before the last Reset is no longer in gameObjects.
+		internal static void JoinPhysics(GameObject g)
+		{
+			if (g.inPhysics || g.seq <= resetSeq) return;
+			g.inPhysics = true;
+			int i = physicsObjects.Count;
+			while (i > 0 && physicsObjects[i - 1].seq > g.seq) i--;
+			physicsObjects.Insert(i, g);
+		}
+		// The Rigidbody2D and Collider2D components among LiveObjects, in its order.
+		internal static List<Component> LivePhysicsComponents()
+		{
+			physicsObjects.RemoveAll(g => g.destroyed);
+			var list = new List<Component>();
+			foreach (var g in physicsObjects)
+				foreach (var c in g.components) if (!c.destroyed && (c is Rigidbody2D || c is Collider2D)) list.Add(c);
+			return list;
+		}
 		internal static int RootIndex(Transform t)
 		{
 			int i = 0;
@@ -127,10 +152,13 @@ namespace UnityEngine
 		internal static void ScheduleDestroy(Object obj, float t) { destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
 		static void RunDestroys()
 		{
-			for (int pass = 0; pass < 10 && destroys.Exists(d => d.Value <= Time.time); pass++)
+			for (int pass = 0; pass < 10; pass++)
 			{
-				var due = destroys.FindAll(d => d.Value <= Time.time);
-				destroys.RemoveAll(d => d.Value <= Time.time);
+				var due = new List<KeyValuePair<Object, float>>();
+				var rest = new List<KeyValuePair<Object, float>>();
+				foreach (var d in destroys) (d.Value <= Time.time ? due : rest).Add(d);
+				if (due.Count == 0) return;
+				destroys = rest;
 				foreach (var d in due) if (!d.Key.destroyed) Guard(d.Key.DestroyNow);
 			}
 		}

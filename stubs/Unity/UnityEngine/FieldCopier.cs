@@ -67,11 +67,16 @@ namespace UnityEngine
 				foreach (var x in list) r.Add(Value(x, et, map, depth + 1));
 				return r;
 			}
-			var ct = v.GetType();
-			var copy = ct.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-				? Activator.CreateInstance(ct, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ct);
+			var copy = NewInstance(v.GetType());
 			CopyFields(v, copy, map, depth + 1);
 			return copy;
+		}
+
+		// A new object of type t, as a serializer makes one: by its parameterless constructor, public or not, or uninitialized without one.
+		internal static object NewInstance(Type t)
+		{
+			return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 		}
 	}
 }

@@ -11,7 +11,8 @@ namespace UnityEngine
 	public sealed partial class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool dontDestroyOnLoad, isAsset;
+		internal bool dontDestroyOnLoad, isAsset, inPhysics;
+		internal int seq;
 		bool self = true;
 		public int layer;
 		public string tag = "Untagged";
@@ -107,6 +108,7 @@ namespace UnityEngine
 			c.go = this;
 			components.Add(c);
 			if (c is MonoBehaviour mb) EngineHost.Register(mb);
+			if (c is Rigidbody2D || c is Collider2D) EngineHost.JoinPhysics(this);
 			return c;
 		}
 		internal static Type FindType(string name, Type baseType)

@@ -14,7 +14,6 @@ namespace UnityEngine
 
 	public sealed class Rigidbody2D : Component
 	{
-		public Rigidbody2D() { Physics2D.anyBody = true; }
 		public Vector2 velocity { get; set; }
 		public bool isKinematic { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
@@ -150,7 +149,7 @@ namespace UnityEngine
 		static List<Shape> Shapes(int layerMask, bool triggers)
 		{
 			var list = new List<Shape>();
-			foreach (var o in EngineHost.LiveObjects())
+			foreach (var o in EngineHost.LivePhysicsComponents())
 				if (o is Collider2D c && c.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0 && (triggers || !c.isTrigger))
 					list.Add(new Shape(c));
 			return list;
@@ -287,13 +286,11 @@ namespace UnityEngine
 		static readonly Dictionary<long, Pair> pairs = new Dictionary<long, Pair>();
 
 		// One fixed step: move the bodies, then raise Enter/Stay/Exit for the pairs that touch.
-		internal static bool anyBody;
 		internal static void Step(float dt)
 		{
-			if (!anyBody) return;
 			var bodies = new List<Rigidbody2D>();
 			var colliders = new List<Collider2D>();
-			foreach (var o in EngineHost.LiveObjects())
+			foreach (var o in EngineHost.LivePhysicsComponents())
 			{
 				if (o is Rigidbody2D rb && rb.gameObject.activeInHierarchy) bodies.Add(rb);
 				else if (o is Collider2D c && c.enabled && c.gameObject.activeInHierarchy) colliders.Add(c);

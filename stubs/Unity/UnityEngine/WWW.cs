@@ -77,11 +77,7 @@ namespace UnityEngine
 				try { a = await request(); }
 				catch (Exception e) { a = new Answer { error = (e.InnerException ?? e).Message }; }
 				if (a.error == null && onSuccess != null) onSuccess(a);
-				EngineHost.Post(() =>
-				{
-					try { body = a.bytes ?? new byte[0]; failure = a.error; done = true; }
-					finally { EngineHost.EndWork(); }
-				});
+				EngineHost.PostAndEndWork(() => { body = a.bytes ?? new byte[0]; failure = a.error; done = true; });
 			});
 		}
 
