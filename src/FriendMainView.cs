@@ -100,14 +100,6 @@ public class FriendMainView : NavigationView
 		});
 	}
 	
-	public void OnClickFriendInvitationButton ()
-	{
-		guiController.onTransitionView = guiController.ShowFriendInvitationView;
-		guiController.ChangeView(null, (vc) => {
-			Destroy(vc.gameObject);
-		});
-	}
-	
 	public void OnClickHelpButton ()
 	{
 		Action<ViewController> onWebViewDismissed = (vc) => {

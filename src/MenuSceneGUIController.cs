@@ -1610,19 +1610,6 @@ public class MenuSceneGUIController : SceneGUIController
         viewController.Show();
     }
 
-    /// <summary>
-    /// 友人招待ダイアログ
-    /// </summary>
-    public void ShowFriendInvitationView(Action<ViewController> onAppeared = null, Action<ViewController> onDisappeared = null)
-    {
-        var viewController = navigationController.InstantiateView(friendInvitationViewPrefab) as FriendInvitationView;
-        viewController.DidAppearDelegate = onAppeared;
-        viewController.DidDisappearDelegate = onDisappeared;
-        viewController.SetAnchorsTransform(contentView);
-        viewController.Initialize();
-        viewController.Show();
-    }
-
 	/// <summary>
     /// 図鑑画面表示
     /// </summary>

@@ -90,12 +90,6 @@ namespace GameServerStub
             });
 
             // ---- invitations: the invited player enters the inviter's code once ----
-            app.MapGet("/api/user_invitations/own", (HttpContext c) => {
-                var me = Me(c);
-                return Json(s.Accounts.Values.Where(a => a.invitedBy == me.id || a == me && a.invitedBy.HasValue).Select(a => new Dictionary<string, object> {
-                    ["id"] = a.id, ["cluster_id"] = 1, ["from_user_id"] = a.invitedBy, ["to_user_id"] = a.id, ["to_vendor_id"] = a.vendor_id,
-                }));
-            });
             app.MapPost("/api/user_invitations/own", (HttpContext c) => {
                 var me = Me(c);
                 var inviter = s.ByCode(Field(Form(c), "code") ?? "");

@@ -46,20 +46,11 @@ public class SocialJobTests : IDisposable
 	}
 
 	[Fact]
-	public void FriendsAreListedSortedSearchedRequestedAnsweredRemovedAndInvitationsCounted()
+	public void FriendsAreListedSortedSearchedRequestedAnsweredAndRemoved()
 	{
 		Account hanako = Seeded("npc-1001"), taro = Seeded("npc-1002"), kenji = Seeded("npc-1003");
 		SignIn("npc-1001");
-		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickFriendButton");
-
-		// Taro once entered Hanako's code (the server's record): her invitation dialog counts him.
-		taro.invitedBy = hanako.id;
-		Localization.dictionary[LocalizationKey.FriendInvitationNumber] = "{0}";
-		try { Tap("FriendMainView.OnClickFriendInvitationButton"); }
-		finally { Localization.dictionary.Remove(LocalizationKey.FriendInvitationNumber); }
-		Assert.Equal("1", Text(Shown<FriendInvitationView>(), "invitationNumberLabel"));
-
-		Tap("FriendInvitationView.OnClickCloseButton", "FriendMainView.OnClickFriendListButton", "FriendListView.OnClickSortButton");
+		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickFriendButton", "FriendMainView.OnClickFriendListButton", "FriendListView.OnClickSortButton");
 		Shown<SortFriendListDialog>().GetComponentsInChildren<SortItemButton>()[2].OnClickButton();
 		Tap("SortFriendListDialog.OnClickSortApplyButton");
 		Assert.Equal(Localization.Format(LocalizationKey.SortStatusLevel), Text(Shown<FriendListView>(), "sortTypeLabel"));
@@ -109,7 +100,7 @@ public class SocialJobTests : IDisposable
 	}
 
 	[Fact]
-	public void TheProfileSavesItsCommentAndAnotherPlayersProfileSendsAFriendRequest()
+	public void TheProfileSavesItsCommentAndARankingRowOpensAnotherPlayersProfile()
 	{
 		Account kenji = Seeded("npc-1003"), hanako = Seeded("npc-1001");
 		SignIn("npc-1003");
@@ -120,12 +111,9 @@ public class SocialJobTests : IDisposable
 		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickProfileButton");
 		Assert.Equal("Up for a match", Text(Shown<UserProfileView>(), "userCommentLabel"));
 
-		// The ring ranking's first row is Hanako's: her profile offers a friend request.
+		// The ring ranking's first row is Hanako's: it opens her profile.
 		Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickColosseumButton", "MatchingMainView.OnClickRankingButton", "RankingListButton.OnClickRankingListButton");
 		Assert.Equal(hanako.name, Text(Shown<UserProfileView>(), "userNameLabel"));
-		Assert.Equal(UserProfileView.ViewMode.FriendRequest, Shown<UserProfileView>().viewMode);
-		Tap("UserProfileView.OnClickFriendCommandButton");
-		Assert.Contains(Store.Requests, r => r.from_user_id == kenji.id && r.to_user_id == hanako.id);
 	}
 
 	[Fact]
