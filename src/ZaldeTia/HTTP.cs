@@ -107,11 +107,13 @@ namespace ZaldeTia
 				Send();
 				return;
 			}
-			EngineHost.BeginWork();
-			System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(delay)).ContinueWith(t => EngineHost.Post(() => {
-				Send();
-				EngineHost.EndWork();
-			}));
+			GameController.Instance.StartCoroutine(SendAfter(delay));
+		}
+
+		private System.Collections.IEnumerator SendAfter(double delay)
+		{
+			yield return new WaitForSeconds((float)delay);
+			Send();
 		}
 
 		/// <summary>

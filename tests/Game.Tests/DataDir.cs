@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 
-// Every test run keeps the game's files (udid, storage, saved progress) in a fresh temp folder,
+// Every test run keeps the game's files (device id, storage, saved progress) in a fresh temp folder,
 // set before any class reads its paths.
 static class DataDir
 {

@@ -173,7 +173,7 @@ sealed class SecondPlayer : IDisposable
 	internal SecondPlayer(string serverUrl, string vendorId)
 	{
 		Directory.CreateDirectory(dataDir);
-		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
+		File.WriteAllText(Path.Combine(dataDir, "device-id.txt"), vendorId);
 		// The auto battle setting is on: the computer plays this player's turns.
 		File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"ints\":{\"BattleAutoEnable\":1}}");
 		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll") + " -")

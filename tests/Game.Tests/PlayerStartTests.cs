@@ -58,7 +58,7 @@ sealed class PlayerSession : IDisposable
 	internal void StartAtTitle(string vendorId)
 	{
 		Directory.CreateDirectory(dataDir);
-		File.WriteAllText(Path.Combine(dataDir, "udid.txt"), vendorId);
+		File.WriteAllText(Path.Combine(dataDir, "device-id.txt"), vendorId);
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 	}
@@ -81,7 +81,7 @@ sealed class PlayerSession : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
 		server.StopAsync().GetAwaiter().GetResult();
 		// The device id goes with the session: the tests after it sign in as a new device.
-		File.Delete(Path.Combine(dataDir, "udid.txt"));
+		File.Delete(Path.Combine(dataDir, "device-id.txt"));
 	}
 }
 

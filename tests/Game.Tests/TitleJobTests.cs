@@ -90,7 +90,7 @@ public class TitleJobTests : IDisposable
 
 		// A new install: its title's takeover with the code and a wrong, then the right keyword.
 		EngineHost.Reset();
-		File.Delete(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "udid.txt"));
+		File.Delete(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "device-id.txt"));
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		PlayerSession.Tap("TitleMainView.OnClickDataTakeoverButton");
