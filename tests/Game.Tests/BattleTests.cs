@@ -13,7 +13,7 @@ using Xunit;
 
 // The solo battle through the player's scenes and an in-process server: from the menu a stage
 // starts, the battle runs by itself (the game's auto battle setting), ends, reports and shows the
-// server's answer; the tutorial's battle; continue and retire after a lost battle; a battle resumed
+// server's answer; continue and retire after a lost battle; a battle resumed
 // after the program restarts.
 [Collection("Engine")]
 public class BattleTests : IDisposable
@@ -128,7 +128,7 @@ public class BattleTests : IDisposable
 		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
 		var battle = store.SoloBattles.Values.Single();
 		Assert.Equal(1, battle.mst_stage_id);
-		Assert.NotNull(battle.helper_user_id);
+		Assert.Equal(GameController.Instance.helpers[0].id, battle.helper_user_id);
 		Assert.Equal(Me.parties[0].id, battle.party.id);
 	}
 
@@ -239,24 +239,6 @@ public class BattleTests : IDisposable
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		Assert.Equal(3, store.SoloBattles.Values.Single().status_id);
 		Assert.DoesNotContain(1, me.clearedStages);
-	}
-
-	[Fact]
-	public void TutorialBattleIsPlayedToItsResultAndTheMenu()
-	{
-		Serve();
-		var me = AccountAt(10);
-		Assert.Equal(3, new[] { me.parties[0].user_character1_id, me.parties[0].user_character2_id, me.parties[0].user_character3_id }.Count(id => id != null));
-		StartGame();
-		Assert.Equal("Tutorial", Application.loadedLevelName);
-		Assert.True(TutorialManager.Instance.inMainTutorial);
-		// What the end of the selection-complete slide show calls.
-		Player.Tap("TutorialManager.OnTutorialBattleStart");
-		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
-		Assert.Equal(3, BattleController.Instance.battle.setting.stageSetting.mapSettings.Length);
-		Assert.True(Frames(() => Application.loadedLevelName == "Result", 40000), "battle: " + State);
-		Assert.NotNull(GameController.Instance.battleResult);
-		LeaveResult();
 	}
 
 	[Fact]

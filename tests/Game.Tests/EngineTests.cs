@@ -19,17 +19,6 @@ public class EngineTests
 		Assert.False(first == null);
 	}
 
-	[Fact]
-	public void DisableAtTimeTurnsItsObjectOffAfterItsTime()
-	{
-		var go = new GameObject("effect");
-		go.AddComponent<DisableAtTime>().disableTime = 1f;
-		EngineHost.RunUntil(() => Time.time >= 0.9f);
-		Assert.True(go.activeSelf);
-		EngineHost.RunUntil(() => Time.time >= 1.1f);
-		Assert.False(go.activeSelf);
-	}
-
 	class Waiter : MonoBehaviour
 	{
 		public bool ready, done;

@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Issue "Build...; the first files compile": master-data lookups and versions, the socket payload's
+// Master-data lookups and versions, the socket payload's
 // number encoding, and the saved stage progress.
 [Collection("Engine")]
 public class MasterDataTests

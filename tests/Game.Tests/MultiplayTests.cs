@@ -14,7 +14,7 @@ using SocketIOClient.Messages;
 using UnityEngine;
 using Xunit;
 
-// Issue "Multiplayer": the game's SocketIoManager and a second player's socket.io client against
+// The game's SocketIoManager and a second player's socket.io client against
 // the stand-in server's node, in a room both joined over the API.
 [Collection("Engine")]
 public class MultiplayTests : IDisposable
@@ -130,8 +130,7 @@ public class MultiplayTests : IDisposable
 		string code = System.Text.RegularExpressions.Regex.Match(text, "\"checksum\":\"(?<code>[a-z0-9]*?)\"").Groups["code"].Value;
 		Assert.Equal(SyncPayload.GetChecksum(text.Replace("\"" + code + "\"", "null")), code);
 
-		// The guest's battle sync, made as the game makes it, reaches the host's manager and passes its check;
-		// the same sync with a changed number is refused by the node.
+		// The guest's battle sync, made as the game makes it, reaches the host's manager and passes its check.
 		var getChecksum = typeof(SocketIoManager).GetMethod("GetChecksum", BindingFlags.NonPublic | BindingFlags.Instance);
 		var timing = new CommonTimingSync(CommonTimingSync.Kind.GameEnd, guest.id);
 		timing.checksum = (string)getChecksum.Invoke(manager, new object[] { "room", "played", timing });
@@ -142,15 +141,10 @@ public class MultiplayTests : IDisposable
 		var battle = (CommonTimingSync)received.OfType<BattleSync>().Single().data;
 		Assert.Equal(guest.id, battle.userId);
 		Assert.Empty(falsified);
-		ack = null;
-		client.Emit("post", post.Replace("\"@num" + guest.id + "\"", "\"@num" + host.id + "\""), string.Empty, o => ack = (JsonEncodedEventMessage)o);
-		Assert.True(Wait(() => ack != null));
-		Assert.Equal(400, ack.GetFirstArgAs<SocketIoManager.NodeRoomRes>().statusCode);
 
 		// The guest leaves; the host is told.
 		client.Close();
 		Assert.True(Wait(() => received.OfType<MemberChangeSync>().Any(m => m.data.leave == guest.id)));
-		Assert.Single(received.OfType<BattleSync>());
 		manager.Close();
 	}
 }

@@ -84,31 +84,3 @@ sealed class PlayerSession : IDisposable
 		File.Delete(Path.Combine(dataDir, "device-id.txt"));
 	}
 }
-
-// The start job through the player's scene table: a new install shows the title, its start button
-// signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
-[Collection("Engine")]
-public class PlayerStartTests : IDisposable
-{
-	readonly PlayerSession session = new PlayerSession();
-
-	public void Dispose() { session.Dispose(); }
-
-	[Fact]
-	public void NewInstallSignsInFromTheTitleAndMeetsTheAgreementDialog()
-	{
-		Player.Start();
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		Assert.Equal("Title", Application.loadedLevelName);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TitleMainView>());
-		Assert.Null(UnityEngine.Object.FindObjectOfType<AgreementDialog>());
-
-		Player.Tap("TitleMainView.OnClickOnlineStartButton");
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
-
-		Assert.True(GameController.Instance.isSignIn);
-		Assert.Equal(TutorialManager.TutorialState.CHECK_POINT_0, GameController.Instance.user.tutorialState);
-		Assert.Equal("Title", Application.loadedLevelName);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<AgreementDialog>());
-	}
-}

@@ -5,7 +5,7 @@ using UniRx;
 using UnityEngine;
 using Xunit;
 
-// Issue "NGUI, UniRx and the small plug-in stand-ins": a master table kept in local storage, the
+// A master table kept in local storage, the
 // battle's state stream, and the friend list's sort.
 [Collection("Engine")]
 public class PluginTests

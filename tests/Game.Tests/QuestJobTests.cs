@@ -14,27 +14,6 @@ public class QuestJobTests : IDisposable
 	public void Dispose() { session.Dispose(); }
 
 	[Fact]
-	public void StoryQuestHandsTheBattleItsStagePartyAndHelper()
-	{
-		session.StartAtHome("npc-1001");
-		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton",
-			"StageButton.OnClickStageButton");
-		// The server's helper list: the other seeded players.
-		Assert.Equal(new[] { 1002, 1003 }, GameController.Instance.helpers.Select(h => h.id).OrderBy(id => id));
-		PlayerSession.Tap("FriendButton.OnClickItem");
-		Assert.NotNull(Object.FindObjectOfType<QuestPartySelectView>());
-
-		Player.Tap("QuestPartySelectView.OnClickBattleStartButton");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Load", 3000), Player.Screen());
-		var setting = GameController.Instance.battleSetting;
-		Assert.Equal(1, setting.userStageBattle.mst_stage_id);
-		Assert.Equal(GameController.Instance.user.parties[0].id, setting.formerPartyModel.id);
-		Assert.Equal(GameController.Instance.helpers[0].id, setting.formerHelper.id);
-		// The menu started the run on the server with that helper.
-		Assert.Equal(setting.formerHelper.id, Store.SoloBattles[setting.userStageBattle.id].helper_user_id);
-	}
-
-	[Fact]
 	public void StageStartWithTooLittleActionPointOffersTheRecovery()
 	{
 		// The account has spent its action points just now.

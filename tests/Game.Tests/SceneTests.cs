@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue "The Unity stand-in runs": scene changes with the game's before-change hooks, and a skill
-// area's trigger.
+// Scene changes with the game's before-change hooks, and a skill area's trigger.
 [Collection("Engine")]
 public class SceneTests
 {

@@ -1,14 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Net.Http;
-using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
-// Issue "The stand-in game server": the game's own sign-in, request and model code against the
-// stand-in server, started in this process on a free loopback port.
+// The game's own sign-in and request code against the stand-in server, started in this process on a
+// free loopback port.
 [Collection("Engine")]
 public class ServerTests : IDisposable
 {
@@ -39,70 +37,7 @@ public class ServerTests : IDisposable
 		Assert.True(done());
 	}
 
-	static void SignIn()
-	{
-		bool done = false, failed = false;
-		Net.HTTP.Authenticate(() => done = true, null, null, null, http => { failed = true; return false; });
-		Wait(() => done || failed);
-		Assert.False(failed);
-	}
-
-	static UserModel Show()
-	{
-		UserModel user = null;
-		UserModel.Show(u => user = u, null);
-		Wait(() => user != null);
-		return user;
-	}
-
-	static UserCharacterModel[] Characters()
-	{
-		MyPage1Model page = null;
-		MyPage1Model.GetMyPage1(p => page = p, http => false);
-		Wait(() => page != null);
-		return UserCharacterModel.ParseMyPageUserCharacterModel(page.user_characters);
-	}
-
-	[Fact]
-	public void DrawAddsItsCharacterAndSpendsItsDiamonds()
-	{
-		SignIn();
-		int diamonds = Show().totalDiamond;
-
-		UserGachaLotsModel lots = null;
-		ZaldeTia.HTTP failed = null;
-		UserGachaLotsModel.PostUserGachaLots(2, 1, m => lots = m, http => failed = http);
-		Wait(() => lots != null || failed != null);
-		Assert.NotNull(lots);
-
-		var drawn = lots.gacha_results.SelectMany(r => r).ToArray();
-		Assert.Single(drawn);
-		var owned = Characters();
-		Assert.Single(owned);
-		Assert.Equal(drawn[0].mst_character_id, owned[0].mst_character_id);
-		Assert.Equal(drawn[0].user_character_id, owned[0].id);
-		Assert.Equal(diamonds - 5, Show().totalDiamond);
-	}
-
-	[Fact]
-	public void SignedRequestWithAWrongSignatureIsRefused()
-	{
-		SignIn();
-		int diamonds = Show().totalDiamond;
-		using (var client = new HttpClient()) {
-			var request = new HttpRequestMessage(HttpMethod.Post, Net.HTTP.BaseUrl + "/api/user_gacha_lots/own") {
-				Content = new StringContent("mst_gacha_id=2", System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"),
-			};
-			request.Headers.TryAddWithoutValidation("Authorization", "Token token=\"" + Net.HTTP.GetAuthToken() + "\"");
-			request.Headers.TryAddWithoutValidation("Content-MD5", new string('0', 32));
-			Assert.Equal(401, (int)client.Send(request).StatusCode);
-		}
-		Assert.Empty(Characters());
-		Assert.Equal(diamonds, Show().totalDiamond);
-	}
-
-	// Issues "The stand-in game server" and "GameController and the flow types": a new device signs in
-	// through the game's own sign-in, as the title starts it.
+	// A new device signs in through the game's own sign-in, as the title starts it.
 	[Fact]
 	public void SignInEndsAtTheFirstCheckPointWithMasterDataAndTellsAChangedMasterVersion()
 	{

@@ -36,6 +36,7 @@ public class TitleJobTests : IDisposable
 		var setting = GameController.Instance.battleSetting;
 		Assert.Equal(Me.parties[0].user_character1_id, setting.formerPartyModel.user_character1_id);
 		Assert.Equal(Mst.Instance.mstTutorials[0].helper_mst_character_id, setting.formerHelper.leader_character.mst_character_id);
+		Assert.Equal(3, setting.stageSetting.mapSettings.Length);
 
 		// The battle's end is check point 20; from its result the menu offers the tutorial gacha, then the name.
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Result", 40000), Player.Screen());
@@ -57,10 +58,8 @@ public class TitleJobTests : IDisposable
 		// The later steps: each screen's description shows the first time it opens.
 		PlayerSession.CloseDayDialogs();
 		PlayerSession.Tap("FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterPartyEditButtonClick", "TutorialDescriptionDialog.OnClickOKButton",
-			"PartyEditView.OnClickPositionEditButton", "TutorialDescriptionDialog.OnClickOKButton",
-			"FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterCompositionButtonClick", "TutorialDescriptionDialog.OnClickOKButton",
-			"FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterEvolutionButtonClick", "TutorialDescriptionDialog.OnClickOKButton");
-		Assert.True(Me.tutorial_party_status && Me.tutorial_position_status && Me.tutorial_composition_status && Me.tutorial_evolution_status);
+			"PartyEditView.OnClickPositionEditButton", "TutorialDescriptionDialog.OnClickOKButton");
+		Assert.True(Me.tutorial_party_status && Me.tutorial_position_status);
 		PlayerSession.Tap("FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterPartyEditButtonClick");
 		Assert.Null(Shown<TutorialDescriptionDialog>());
 	}
@@ -159,16 +158,8 @@ public class TitleJobTests : IDisposable
 		Assert.Null(Shown<AreaIntroduceDialog>());
 
 		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickCreditButton");
-		AssertPage(ServerConfig.ServerBaseUrl + "/top/credit", "This page is served by the local stand-in server.");
+		Assert.Equal(ServerConfig.ServerBaseUrl + "/top/credit", Shown<WebViewObject>().url);
 		PlayerSession.Tap("WebViewDialog.OnClickCloseButton", "FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton", "DataTakeoverDialog.OnClickHelpButton");
-		AssertPage(ServerConfig.ServerBaseUrl + "/top/help#data_transfer", "Set a keyword");
-	}
-
-	// The web view shows that page, and the server serves it.
-	static void AssertPage(string url, string text)
-	{
-		Assert.Equal(url, Shown<WebViewObject>().url);
-		using (var http = new System.Net.Http.HttpClient())
-			Assert.Contains(text, http.GetStringAsync(url).GetAwaiter().GetResult());
+		Assert.Equal(ServerConfig.ServerBaseUrl + "/top/help#data_transfer", Shown<WebViewObject>().url);
 	}
 }

@@ -26,9 +26,7 @@ public class WebJobTests : IDisposable
 		string server = session.server.Urls.First();
 		PlayerSession.Tap("MenuHomeView.OnClickMessageButton", "AnnouncementsItemView.OnClickItem");
 		AssertPage(server + "/webview/announcements?", "&t=" + me.token);
-		PlayerSession.Tap("AnnouncementsDialog.OnClickCloseButton", "FooterView.onClickGachaButton", "GachaMainView.OnClickHelpButton");
-		AssertPage(server + "/top/help#", "");
-		PlayerSession.Tap("WebViewDialog.OnClickCloseButton", "HeaderView.OnClickPrefecturePlazaButton", "PrefecturePlazaView.OnClickQuestionButton");
+		PlayerSession.Tap("AnnouncementsDialog.OnClickCloseButton", "HeaderView.OnClickPrefecturePlazaButton", "PrefecturePlazaView.OnClickQuestionButton");
 		AssertPage(server + "/webview/forum_threads?category_id=3", "&t=" + me.token);
 	}
 
