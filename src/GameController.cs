@@ -102,7 +102,8 @@ public class GameController : SingletonMonoBehaviour<GameController>, IInitializ
 	/// <summary>
 	/// Authenticates, loads the account (user, then characters, parties, items, friends, friend
 	/// requests and story stages from mypage1) and the master data, then sets isSignIn. A failed
-	/// step leaves isSignIn false; its error goes through the shared error handling.
+	/// step's error goes through the shared error handling, and the sign-in goes on when its
+	/// retry succeeds.
 	/// </summary>
 	public void SignIn()
 	{
@@ -114,10 +115,9 @@ public class GameController : SingletonMonoBehaviour<GameController>, IInitializ
 	{
 		SetupNetwork();
 
-		bool? authenticated = null;
-		Net.HTTP.Authenticate(() => { authenticated = true; }, null, null, null, http => { authenticated = false; return true; });
-		while (authenticated == null) yield return null;
-		if (!authenticated.Value) yield break;
+		bool authenticated = false;
+		Net.HTTP.Authenticate(() => { authenticated = true; });
+		while (!authenticated) yield return null;
 
 		UserModel signedInUser = null;
 		UserModel.Show(model => { signedInUser = model; }, null);
@@ -125,10 +125,8 @@ public class GameController : SingletonMonoBehaviour<GameController>, IInitializ
 		user = signedInUser;
 
 		MyPage1Model myPage = null;
-		bool failed = false;
-		MyPage1Model.GetMyPage1(model => { myPage = model; }, http => { failed = true; return true; });
-		while (myPage == null && !failed) yield return null;
-		if (failed) yield break;
+		MyPage1Model.GetMyPage1(model => { myPage = model; }, http => true);
+		while (myPage == null) yield return null;
 		// Characters come first: parties look their members up in them.
 		user.characters = UserCharacterModel.ParseMyPageUserCharacterModel(myPage.user_characters);
 		user.parties = UserPartyModel.ParseMyPagePartyModel(myPage.user_parties);

@@ -86,7 +86,7 @@ sealed class PlayerSession : IDisposable
 }
 
 // The start job through the player's scene table: a new install shows the title, its start button
-// signs in, and the new account lands on the tutorial's first checkpoint, the agreement dialog.
+// signs in (on a retry after a failed attempt), and the new account lands on the tutorial's first checkpoint, the agreement dialog.
 [Collection("Engine")]
 public class PlayerStartTests : IDisposable
 {
@@ -103,8 +103,13 @@ public class PlayerStartTests : IDisposable
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<TitleMainView>());
 		Assert.Null(UnityEngine.Object.FindObjectOfType<AgreementDialog>());
 
+		// With no server listening the sign-in's error dialog offers a retry, which carries the sign-in on.
+		session.server.StopAsync().GetAwaiter().GetResult();
 		Player.Tap("TitleMainView.OnClickOnlineStartButton");
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
+		Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<ErrorMessageDialog>() != null, 3000), Player.Screen());
+		using var restarted = GameServerStub.GameServer.Build(new[] { "--urls", session.server.Urls.First() });
+		restarted.StartAsync().GetAwaiter().GetResult();
+		PlayerSession.Tap("ErrorMessageDialog.OnClickRetryButton");
 
 		Assert.True(GameController.Instance.isSignIn);
 		Assert.Equal(TutorialManager.TutorialState.CHECK_POINT_0, GameController.Instance.user.tutorialState);
