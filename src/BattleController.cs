@@ -173,7 +173,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 
 		if (TutorialManager.Instance != null && TutorialManager.Instance.inMainTutorial)
 		{
-			yield return StartCoroutine(WaitCallback(done => guiController.ShowTutorialGameStartView(done, GAME_START_VIEW_SECONDS), GAME_START_VIEW_SECONDS + 1f));
+			yield return StartCoroutine(WaitCallback(done => guiController.ShowTutorialGameStartView(done, GAME_START_VIEW_SECONDS), float.PositiveInfinity));
 		}
 		else
 		{
@@ -760,6 +760,8 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 			if (TutorialManager.Instance != null && TutorialManager.Instance.inMainTutorial)
 			{
 				// The tutorial battle's end is the tutorial's check point 20; the user is reloaded at it.
+				// It leaves no battle to resume.
+				SerializeManager.Clear();
 				UserTutorialStatusModel.Update(TutorialManager.TutorialState.CHECK_POINT_2, onSuccess: _ =>
 					SingletonMonoBehaviour<GameController>.Instance.user.Reload(() => ToResult(BattleResult.CreateDataForTutorial(setting.userStageBattle))));
 				return;

@@ -98,7 +98,7 @@ public class BattleTests : IDisposable
 	{
 		store.SignIn(BundleInfo.Udid);
 		var leader = store.Data.Rows("MstCharacter").First(c => c.B("tutorial")).I("id");
-		var steps = new[] { "check_point=10&mst_character_id=" + leader + "&mst_prefecture_id=1", "check_point=20", "check_point=30", "check_point=40&user_name=Tester" };
+		var steps = new[] { "check_point=10&mst_character_id=" + leader + "&mst_prefecture_id=13", "check_point=20", "check_point=30", "check_point=40&user_name=Tester" };
 		foreach (var step in steps.Take(checkPoint / 10))
 			store.TutorialStep(Me, Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(step).ToDictionary(kv => kv.Key, kv => kv.Value));
 		return Me;
@@ -252,6 +252,9 @@ public class BattleTests : IDisposable
 		Assert.True(TutorialManager.Instance.inMainTutorial);
 		// What the end of the selection-complete slide show calls.
 		Player.Tap("TutorialManager.OnTutorialBattleStart");
+		// It starts when its description dialog is closed.
+		Assert.True(Frames(() => UnityEngine.Object.FindObjectOfType<TutorialDescriptionDialog>() != null, 3000), "battle: " + State);
+		Player.Tap("TutorialDescriptionDialog.OnClickOKButton");
 		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
 		Assert.Equal(3, BattleController.Instance.battle.setting.stageSetting.mapSettings.Length);
 		Assert.True(Frames(() => Application.loadedLevelName == "Result", 40000), "battle: " + State);

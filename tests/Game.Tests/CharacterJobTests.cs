@@ -30,7 +30,7 @@ public class CharacterJobTests : IDisposable
 		var store = session.Store;
 		store.SignIn("chara-tester");
 		me = store.Accounts.Values.First(a => a.vendor_id == "chara-tester");
-		me.name = "Tester"; me.mst_prefecture_id = 1; me.tutorial_status_id = 40; me.zeni = 50000; me.logged_in_at = me.campaign_logged_in_at = DateTime.UtcNow;
+		me.name = "Tester"; me.mst_prefecture_id = 13; me.tutorial_status_id = 40; me.zeni = 50000; me.logged_in_at = me.campaign_logged_in_at = DateTime.UtcNow;
 		me.tutorial_position_status = me.tutorial_party_status = true;
 		me.tutorial_composition_status = me.tutorial_evolution_status = subTutorialsDone;
 		bool isNew;

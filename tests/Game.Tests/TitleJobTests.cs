@@ -28,6 +28,9 @@ public class TitleJobTests : IDisposable
 			"TutorialAreaSelectView.OnClickKantoButton", "TutorialPrefectureButton.OnClickPrefectureButton", "TutorialLeaderSelectView.OnClickOKButton",
 			"TutorialLeaderConfirmView.OnClickYesButton");
 		Assert.Equal(10, Me.tutorial_status_id);
+		// Kanto's first prefecture and its first character, as the server stores them.
+		Assert.Equal((int)Prefecture.Tokyo, Me.mst_prefecture_id);
+		Assert.Equal(Me.mst_prefecture_id, MstCharacter.FindByID(session.Store.Leader(Me).mst_character_id).mst_prefecture_id);
 
 		// The selection's end hands the tutorial battle its party and the tutorial's helper; the computer plays it (auto battle).
 		PlayerPrefs.SetInt("BattleAutoEnable", 1);
@@ -36,10 +39,15 @@ public class TitleJobTests : IDisposable
 		var setting = GameController.Instance.battleSetting;
 		Assert.Equal(Me.parties[0].user_character1_id, setting.formerPartyModel.user_character1_id);
 		Assert.Equal(Mst.Instance.mstTutorials[0].helper_mst_character_id, setting.formerHelper.leader_character.mst_character_id);
+		// It starts when its description dialog is closed.
+		EngineHost.RunUntil(() => false, 600);
+		Assert.Equal(Battle.State.StartStep, BattleController.Instance.state);
+		Player.Tap("TutorialDescriptionDialog.OnClickOKButton");
 
-		// The battle's end is check point 20; from its result the menu offers the tutorial gacha, then the name.
+		// The battle's end is check point 20, and it leaves no battle to resume; from its result the menu offers the tutorial gacha, then the name.
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Result", 40000), Player.Screen());
 		Assert.Equal(20, Me.tutorial_status_id);
+		Assert.False(File.Exists(Application.persistentDataPath + "/progress.dat"));
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		for (int i = 0; i < 10 && Application.loadedLevelName == "Result"; i++) PlayerSession.Tap("QuestResultView.OnTapView");
 		Assert.Equal("Menu: 0_MenuHomeView(Clone) > 1_TutorialSlideShowView(Clone)", Player.Screen());
