@@ -114,7 +114,8 @@ namespace GameServerStub
             // ---- takeover: a keyword on the old device, then code + keyword on the new one ----
             app.MapGet("/api/user_takeover_keys/own", (HttpContext c) => {
                 var me = Me(c);
-                if (me.takeoverWord == null) return Conflict("No keyword is set.");
+                // No keyword yet is a plain null, which the game reads as its create mode.
+                if (me.takeoverWord == null) return Json(null);
                 return Json(new Dictionary<string, object> { ["id"] = me.id, ["code"] = me.code, ["word"] = me.takeoverWord });
             });
             foreach (string method in new[] { "POST", "PUT" }) {

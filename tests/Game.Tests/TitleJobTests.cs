@@ -90,6 +90,8 @@ public class TitleJobTests : IDisposable
 		session.StartAtHome("npc-1001");
 		var first = Me;
 		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton");
+		// With no keyword yet the dialog opens to make one, with no error.
+		Assert.Null(Shown<ErrorMessageDialog>());
 		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret1", "DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton", "ConfirmDialog.OnClickOkButton");
 		Assert.Equal("secret1", first.takeoverWord);
 		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret2", "DataTakeoverDialog.OnClickSendButton");
