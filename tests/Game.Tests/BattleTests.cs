@@ -98,7 +98,7 @@ public class BattleTests : IDisposable
 	{
 		store.SignIn(BundleInfo.Udid);
 		var leader = store.Data.Rows("MstCharacter").First(c => c.B("tutorial")).I("id");
-		var steps = new[] { "check_point=10&mst_character_id=" + leader + "&mst_prefecture_id=1", "check_point=20", "check_point=30", "check_point=40&user_name=Tester" };
+		var steps = new[] { "check_point=10&mst_character_id=" + leader + "&mst_prefecture_id=13", "check_point=20", "check_point=30", "check_point=40&user_name=Tester" };
 		foreach (var step in steps.Take(checkPoint / 10))
 			store.TutorialStep(Me, Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(step).ToDictionary(kv => kv.Key, kv => kv.Value));
 		return Me;

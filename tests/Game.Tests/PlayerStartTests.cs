@@ -9,7 +9,7 @@ using Xunit;
 // The folder is the run's own (DataDir): the game keeps some paths in statics, as a device's never change.
 sealed class PlayerSession : IDisposable
 {
-	internal readonly Microsoft.AspNetCore.Builder.WebApplication server;
+	internal Microsoft.AspNetCore.Builder.WebApplication server;
 	readonly string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 

@@ -24,10 +24,19 @@ public class TitleJobTests : IDisposable
 	{
 		Player.Start();
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		PlayerSession.Tap("TitleMainView.OnClickOnlineStartButton", "AgreementDialog.OnClickAgreeButton", "TutorialSlideShowView.OnClickNextButton",
+		// With no server listening the sign-in's error dialog offers a retry, which carries the sign-in on.
+		session.server.StopAsync().GetAwaiter().GetResult();
+		Player.Tap("TitleMainView.OnClickOnlineStartButton");
+		Assert.True(EngineHost.RunUntil(() => Shown<ErrorMessageDialog>() != null, 3000), Player.Screen());
+		session.server = GameServer.Build(new[] { "--urls", session.server.Urls.First() });
+		session.server.StartAsync().GetAwaiter().GetResult();
+		PlayerSession.Tap("ErrorMessageDialog.OnClickRetryButton", "AgreementDialog.OnClickAgreeButton", "TutorialSlideShowView.OnClickNextButton",
 			"TutorialAreaSelectView.OnClickKantoButton", "TutorialPrefectureButton.OnClickPrefectureButton", "TutorialLeaderSelectView.OnClickOKButton",
 			"TutorialLeaderConfirmView.OnClickYesButton");
 		Assert.Equal(10, Me.tutorial_status_id);
+		// Kanto's first prefecture and its first character, as the server stores them.
+		Assert.Equal((int)Prefecture.Tokyo, Me.mst_prefecture_id);
+		Assert.Equal(Me.mst_prefecture_id, MstCharacter.FindByID(session.Store.Leader(Me).mst_character_id).mst_prefecture_id);
 
 		// The selection's end hands the tutorial battle its party and the tutorial's helper; the computer plays it (auto battle).
 		PlayerPrefs.SetInt("BattleAutoEnable", 1);
@@ -37,10 +46,15 @@ public class TitleJobTests : IDisposable
 		Assert.Equal(Me.parties[0].user_character1_id, setting.formerPartyModel.user_character1_id);
 		Assert.Equal(Mst.Instance.mstTutorials[0].helper_mst_character_id, setting.formerHelper.leader_character.mst_character_id);
 		Assert.Equal(3, setting.stageSetting.mapSettings.Length);
+		// It starts when its description dialog is closed.
+		EngineHost.RunUntil(() => false, 600);
+		Assert.Equal(Battle.State.StartStep, BattleController.Instance.state);
+		Player.Tap("TutorialDescriptionDialog.OnClickOKButton");
 
-		// The battle's end is check point 20; from its result the menu offers the tutorial gacha, then the name.
+		// The battle's end is check point 20, and it leaves no battle to resume; from its result the menu offers the tutorial gacha, then the name.
 		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Result", 40000), Player.Screen());
 		Assert.Equal(20, Me.tutorial_status_id);
+		Assert.False(File.Exists(Application.persistentDataPath + "/progress.dat"));
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		for (int i = 0; i < 10 && Application.loadedLevelName == "Result"; i++) PlayerSession.Tap("QuestResultView.OnTapView");
 		Assert.Equal("Menu: 0_MenuHomeView(Clone) > 1_TutorialSlideShowView(Clone)", Player.Screen());
@@ -81,6 +95,8 @@ public class TitleJobTests : IDisposable
 		session.StartAtHome("npc-1001");
 		var first = Me;
 		PlayerSession.Tap("FooterView.onClickOtherButton", "OtherMenuDialog.OnClickPhoneChangeButton");
+		// With no keyword yet the dialog opens to make one, with no error.
+		Assert.Null(Shown<ErrorMessageDialog>());
 		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret1", "DataTakeoverDialog.InputComplete", "DataTakeoverDialog.OnClickSendButton", "ConfirmDialog.OnClickOkButton");
 		Assert.Equal("secret1", first.takeoverWord);
 		PlayerSession.Tap("DataTakeoverDialog.passwordInput=secret2", "DataTakeoverDialog.OnClickSendButton");
