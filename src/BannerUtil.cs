@@ -36,6 +36,7 @@ public static class BannerUtil
 		switch (link)
 		{
 		case BannerLink.Gacha:
+			GachaMainView.selectMstGachaId = mstGachaId;
 			guiController.ChangeRootView(RootMenuState.Gacha);
 			break;
 		case BannerLink.QuestSelect:

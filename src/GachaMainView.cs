@@ -144,8 +144,8 @@ public class GachaMainView : MenuNavigationView
 
 			if (selectMstGachaId != null)
 			{
-				// Falls back to Diamond when no gacha exists for the current mode.
-				var result = System.Array.Find(userGachas, ug => ug.gachaViewMode == viewMode);
+				// Opens the selected gacha's mode; falls back to Diamond when that gacha is no longer active.
+				var result = System.Array.Find(userGachas, ug => ug.mst_gacha_id == selectMstGachaId);
 				if (result != null)
 				{
 					viewMode = result.gachaViewMode;

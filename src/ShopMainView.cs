@@ -166,11 +166,12 @@ public class ShopMainView : NavigationView
 				});
 			isFinish = true;
 		};
-		// The generic error dialog shows first, and the result dialog still opens afterwards
-		// because onFinished runs in both cases.
+		// On an error only the generic error dialog shows: onFinished (the result dialog) runs
+		// after a success alone.
 		System.Action onError = () =>
 		{
 			ShowConfirmDialog(Localization.Format(LocalizationKey.ShopApiErrorTitle), Localization.Format(LocalizationKey.ShopApiErrorDetail));
+			onFinished = null;
 			isFinish = true;
 		};
 		switch (apiType)

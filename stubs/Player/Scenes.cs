@@ -231,6 +231,8 @@ namespace GamePlayer
 			["CharacterListStatusView.characterNameBgColor"] = Numbered("RegionColor", 8), ["CharacterDetailView.characterNameBgColor"] = Numbered("RegionColor", 8),
 			["EventQuestButton.frameBGColor"] = Numbered("Type", 6), ["EventQuestButton.keyInfoBGColor"] = Numbered("Type", 6),
 			["PartyMembersWidget.partyMembers"] = Numbered("Member", 3),
+			["CharacterDetailView.secondLaterWidget"] = Numbered("SecondLater", 2), ["CharacterDetailView.secondLaterName"] = Numbered("SecondLaterName", 2),
+			["CharacterDetailView.secondLaterPoint"] = Numbered("SecondLaterPoint", 2), ["HelperFriendRequestView.friendButtons"] = Numbered("Friend", 3),
 		};
 
 		// Outside components whose inspector references are filled as the game's are (an input field's label).
@@ -256,6 +258,7 @@ namespace GamePlayer
 			["SystemSettingContents.turnCutinAntiToggle"] = "OnValueChange_TurnCutinAnti", ["SystemSettingContents.skillCutinAntiToggle"] = "OnValueChange_SkillCutinAnti",
 			["SystemSettingContents.deadCutinAntiToggle"] = "OnValueChange_DeadCutinAnti", ["SystemSettingContents.reviveCutinAntiToggle"] = "OnValueChange_ReviveCutinAnti",
 			["SystemSettingContents.autoBattleToggle"] = "OnValueChange_AutoBattle",
+			["SystemSettingContents.pushNotifyToggle"] = "OnValueChange_AndroidNotificationToggle", ["SystemSettingContents.pushNotifyDialogToggle"] = "OnValueChange_AndroidNotificationDialogToggle",
 		};
 
 		// What a placeholder of these components (or the blank object of a "Class.field") carries besides them, as the scene's object would.

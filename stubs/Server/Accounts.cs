@@ -116,10 +116,10 @@ namespace GameServerStub
             a.code = s.S("code"); a.name = s.S("name"); a.comment = s.S("comment") ?? "";
             a.mst_prefecture_id = s.NI("mst_prefecture_id"); a.level = s.I("level", 1);
             a.ring_rank = s.I("ring_rank", 1); a.ring_rank_point = s.I("ring_rank_point"); a.ring_victory_count = s.I("ring_victory_count");
-            a.contribution = s.I("contribution");
+            a.contribution = s.I("contribution"); a.exp = s.I("exp", a.exp); a.friend_point = s.I("friend_point", a.friend_point);
             a.tutorial_status_id = 40;
             a.tutorial_position_status = a.tutorial_party_status = a.tutorial_composition_status = a.tutorial_evolution_status = true;
-            a.logged_in_at = DateTime.UtcNow.AddHours(-a.id % 30);
+            a.logged_in_at = DateTime.UtcNow.AddDays(-1);
             // A player who has logged in stands on a day of the login sheet (the first).
             a.mst_login_id = Data.Rows("MstLogin").OrderBy(l => l.I("mst_login_sheet_id")).ThenBy(l => l.I("day")).Select(l => (int?)l.I("id")).FirstOrDefault();
             foreach (var kv in s["fame_points"].AsObject()) a.famePoints[int.Parse(kv.Key)] = (int)kv.Value.GetValue<double>();

@@ -221,6 +221,7 @@ namespace GameServerStub
             var mst = MstCharacter(c.mst_character_id);
             var evolution = Data.Row("MstCharacterEvolution", mst.I("mst_character_evolution_id"));
             if (!mst.NI("mst_character_id").HasValue || evolution == null) return Conflict("This character does not evolve.");
+            if (c.level < mst.I("level_max")) return Conflict("The character is below its level limit.");
             var error = CheckMaterials(a, id, ids, out var materials);
             if (error != null) return error;
             var need = Enumerable.Range(1, 5).Select(n => evolution.NI("material_mst_character" + n + "_id")).Where(m => m.HasValue).Select(m => m.Value).OrderBy(m => m);
@@ -251,9 +252,10 @@ namespace GameServerStub
             foreach (var m in materials) {
                 var mm = MstCharacter(m.mst_character_id);
                 var rare = Data.Row("MstCharacterRare", mm.I("mst_character_rare_id"));
-                double e = mm.NI("strengthening_exp") ?? rare.I("strengthening_exp") + rare.I("strengthening_exp_level_coefficient") * (m.level - 1);
-                if (mm.I("mst_prefecture_id") == pref) e *= k.F("strengthing_same_prefecture_exp_rate");
-                exp += e;
+                // As the game previews it: a percentage bonus for the same prefecture, cut to a whole number per material.
+                float e = (mm.NI("strengthening_exp") ?? rare.I("strengthening_exp")) + rare.I("strengthening_exp_level_coefficient") * m.level_max_plus;
+                if (mm.I("mst_prefecture_id") == pref) e *= 1 + k.F("strengthing_same_prefecture_exp_rate") / 100;
+                exp += (int)e;
             }
             var campaign = Data.Active("MstCampaign").FirstOrDefault(x => x.NI("strengthing_great_success_rate").HasValue || x.F("strengthing_great_success_rate") > 0);
             bool great = campaign != null && Random.NextDouble() < campaign.F("strengthing_great_success_rate");
@@ -275,7 +277,7 @@ namespace GameServerStub
             foreach (var m in sold) {
                 var mm = MstCharacter(m.mst_character_id);
                 var rare = Data.Row("MstCharacterRare", mm.I("mst_character_rare_id"));
-                zeni += mm.NI("sale_zeni") ?? rare.I("sale_zeni") + rare.I("sale_zeni_level_coefficient") * (m.level - 1);
+                zeni += (mm.NI("sale_zeni") ?? rare.I("sale_zeni")) + rare.I("sale_zeni_level_coefficient") * m.level_max_plus;
             }
             a.characters.RemoveAll(sold.Contains);
             a.zeni = Math.Min(ZeniMax(), a.zeni + zeni);

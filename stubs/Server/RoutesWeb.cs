@@ -84,14 +84,15 @@ namespace GameServerStub
         /// Credits a store purchase as ServerReceipt: the receipt (the store's purchase JSON) must name
         /// an on-sale product, a completed purchase and an order not dispensed before, and the
         /// signature must be the store's base64 HMAC-SHA256 of the receipt with the key only the
-        /// store and this server hold (GAME_STORE_KEY, default "local-store-key").
+        /// store and this server hold (GAME_STORE_KEY; with none set, no purchase is credited).
         /// </summary>
         public IResult Dispense(Account a, Dictionary<string, Microsoft.Extensions.Primitives.StringValues> form)
         {
             string receipt = Field(form, "receipt") ?? "", signature = Field(form, "signature") ?? "";
             if (Field(form, "platform") != "google_play") return Conflict("Unknown platform.");
             string key = Environment.GetEnvironmentVariable("GAME_STORE_KEY");
-            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(key) ? "local-store-key" : key))) {
+            if (string.IsNullOrEmpty(key)) return Conflict("No store key is set.");
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key))) {
                 if (signature != Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(receipt)))) return Conflict("The receipt's signature does not verify.");
             }
             JsonObject r;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Threading;
 using GamePlayer;
 using GameServerStub;
@@ -21,38 +20,22 @@ public class BattleTests : IDisposable
 	WebApplication server;
 	Store store;
 	readonly string dataDir = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
-	readonly string serverData = Path.Combine(Path.GetTempPath(), "battle-data-" + Guid.NewGuid().ToString("N"));
 	readonly string oldServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 	readonly string oldDataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-	readonly string oldServerData = Environment.GetEnvironmentVariable("GAME_SERVER_DATA_DIR");
 
 	public void Dispose()
 	{
 		EngineHost.Reset();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", oldServerUrl);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDataDir);
-		Environment.SetEnvironmentVariable("GAME_SERVER_DATA_DIR", oldServerData);
 		if (server != null) server.StopAsync().GetAwaiter().GetResult();
 		foreach (var file in SavedBattleFiles) File.Delete(file);
-		foreach (var dir in new[] { dataDir, serverData })
-			try { if (Directory.Exists(dir)) Directory.Delete(dir, true); } catch (IOException) { }
+		try { if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true); } catch (IOException) { }
 	}
 
-	// Starts the server, on a copy of its data when the test changes a table (a new master version, so the game loads it again).
-	void Serve(Action<string> changeData = null)
+	// Starts the server on its shipped data.
+	void Serve()
 	{
-		if (changeData != null)
-		{
-			Directory.CreateDirectory(serverData);
-			foreach (var f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data"))) File.Copy(f, Path.Combine(serverData, Path.GetFileName(f)));
-			changeData(serverData);
-			var versions = Path.Combine(serverData, "MasterVersions.json");
-			var v = JsonNode.Parse(File.ReadAllText(versions)).AsObject();
-			foreach (var key in v.Select(kv => kv.Key).ToList())
-				if (v[key] is JsonValue value && value.TryGetValue<int>(out int n)) v[key] = n + 1000 + Environment.TickCount % 1000;
-			File.WriteAllText(versions, v.ToJsonString());
-			Environment.SetEnvironmentVariable("GAME_SERVER_DATA_DIR", serverData);
-		}
 		server = GameServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning" });
 		server.StartAsync().GetAwaiter().GetResult();
 		store = server.Services.GetRequiredService<Store>();
@@ -83,14 +66,6 @@ public class BattleTests : IDisposable
 		foreach (var file in SavedBattleFiles) Directory.CreateDirectory(Path.GetDirectoryName(file));
 	}
 
-	static void ChangeRows(string dir, string table, Action<JsonObject> change)
-	{
-		var file = Path.Combine(dir, table + ".json");
-		var rows = JsonNode.Parse(File.ReadAllText(file)).AsArray();
-		foreach (var row in rows) change(row.AsObject());
-		File.WriteAllText(file, rows.ToJsonString());
-	}
-
 	Account Me { get { return store.Accounts.Values.First(x => x.vendor_id == BundleInfo.Udid); } }
 
 	// This device's account at a tutorial check point (10: the leader is chosen; 40: the main tutorial is over).
@@ -114,11 +89,11 @@ public class BattleTests : IDisposable
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 	}
 
-	// From the menu's quest tab: the story, the first area, its first stage, the first helper offered, the first party's start button.
-	void StartFirstStage()
+	// From the menu's quest tab: the story, the first area, its first stage (or the given one), the first helper offered, the first party's start button.
+	void StartFirstStage(int stage = 1)
 	{
 		Assert.Equal("Menu", Application.loadedLevelName);
-		foreach (var tap in new[] { "FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton", "StageButton.OnClickStageButton", "FriendButton.OnClickItem" })
+		foreach (var tap in new[] { "FooterView.onClickQuestButton", "QuestModeSelectView.OnClickStoryButton", "AreaNameView.OnClickButton", "StageButton.OnClickStageButton#" + stage, "FriendButton.OnClickItem" })
 		{
 			Player.Tap(tap);
 			Assert.True(Player.RunUntilIdle(), Player.Busy());
@@ -127,7 +102,7 @@ public class BattleTests : IDisposable
 		Player.Tap("QuestPartySelectView.OnClickBattleStartButton");
 		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
 		var battle = store.SoloBattles.Values.Single();
-		Assert.Equal(1, battle.mst_stage_id);
+		Assert.Equal(stage, battle.mst_stage_id);
 		Assert.NotNull(battle.helper_user_id);
 		Assert.Equal(Me.parties[0].id, battle.party.id);
 	}
@@ -215,15 +190,11 @@ public class BattleTests : IDisposable
 	[Fact]
 	public void LostBattleContinuesForDiamondsThenRetiresToTheMenu()
 	{
-		// The first step is lost when its one turn is over; its enemies outlast that turn.
-		Serve(dir =>
-		{
-			ChangeRows(dir, "MstStageStep", r => { if ((int)r["id"] == 1) { r["limit_turn_count"] = 1; r["limit_turn_end_type_id"] = 2; } });
-			ChangeRows(dir, "MstCharacterEnemy", r => r["hp"] = 50000);
-		});
+		// The second stage is lost when its one turn is over; its enemy outlasts that turn.
+		Serve();
 		var me = AccountAt(40);
 		StartGame();
-		StartFirstStage();
+		StartFirstStage(2);
 
 		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConfirmDialog>());
@@ -238,7 +209,7 @@ public class BattleTests : IDisposable
 		Assert.True(Frames(() => Application.loadedLevelName == "Menu", 6000));
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		Assert.Equal(3, store.SoloBattles.Values.Single().status_id);
-		Assert.DoesNotContain(1, me.clearedStages);
+		Assert.DoesNotContain(2, me.clearedStages);
 	}
 
 	[Fact]

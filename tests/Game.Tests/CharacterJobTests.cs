@@ -108,8 +108,10 @@ public class CharacterJobTests : IDisposable
 		int zeni = me.zeni, exp = archer.exp;
 		// A rare material asks for confirmation first.
 		Tap("UnitCompositionView.OnClickCompositStartButton", "CharacterListConfirmDialog.OnClickYesButton", "CompositionAnimationView.OnClickSkipButton");
-		Assert.True(archer.exp > exp && archer.level > 1 && me.zeni < zeni);
 		var result = Object.FindObjectOfType<CharacterChangingResultView>();
+		// The exp the screen previews: each material's rarity exp (no raised level limit, no shared prefecture).
+		Assert.Equal(exp + (int)((50 + 100 + 150) * (Field<UserCharacterStrengthenModel>(result, "afterBase").strengthening_great_success ? 1.5 : 1)), archer.exp);
+		Assert.True(archer.level > 1 && me.zeni < zeni);
 		Assert.Equal(archer.level.ToString(), Field<UILabel>(result, "afterLevelLabel").text);
 		Assert.Equal(archer.exp, Field<UserCharacterStrengthenModel>(result, "afterBase").exp);
 		Tap("CharacterChangingResultView.OnTapBackgroundView");
@@ -123,12 +125,12 @@ public class CharacterJobTests : IDisposable
 	}
 
 	[Fact]
-	public void EvolutionShowsItsTutorialOnceAndEvolvesTheBaseWithItsMaterials()
+	public void EvolutionEvolvesASeededCharacterAtItsLevelLimitWithItsMaterials()
 	{
-		StartAtCharacterMenu(subTutorialsDone: false);
-		Tap("CharacterMainView.OnCharacterEvolutionButtonClick", "TutorialDescriptionDialog.OnClickOKButton");
-		Assert.True(me.tutorial_evolution_status);
-
+		me = session.Store.Accounts[1001];
+		UserCharacter swordsman = me.characters.Single(c => c.mst_character_id == 100101), guardian = me.characters.Single(c => c.mst_character_id == 100103);
+		session.StartAtHome("npc-1001");
+		Tap("FooterView.onClickCharacterButton", "CharacterMainView.OnCharacterEvolutionButtonClick");
 		Touch(() => Slot(swordsman).OnTap());
 		int zeni = me.zeni;
 		Tap("UnitEvolutionView.OnClickEvolutionButton");
@@ -155,7 +157,8 @@ public class CharacterJobTests : IDisposable
 		Assert.DoesNotContain(archer, me.characters);
 		Assert.DoesNotContain(lancer, me.characters);
 		Assert.Contains(mystic, me.characters);
-		Assert.Equal(zeni + 100 + 100 + 2 * 10, me.zeni);
+		// As the screen previews: the rarity's price, with no raised level limit.
+		Assert.Equal(zeni + 100 + 100, me.zeni);
 		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
 		Assert.Equal(me.characters.Count, Slots().Count);
 	}
@@ -163,7 +166,9 @@ public class CharacterJobTests : IDisposable
 	[Fact]
 	public void AReceivedCopyOfATrainedCharacterResonatesAndRaisesItsLevelLimit()
 	{
-		StartAtHome(more: a => { a.level = 5; mystic.level = 10; });
+		me = session.Store.Accounts[1001];
+		var mystic = me.characters.Single(c => c.mst_character_id == 200201);
+		session.StartAtHome("npc-1001");
 		Tap("MenuHomeView.OnClickMissionButton", "MissionListView.OnClickStationaryButton");
 		var button = Object.FindObjectsOfType<MissionListButton>().First(b => Field<UserMissionModel>(b, "missionModel").id == 5);
 		Touch(() => button.OnClickReceiveButton());
@@ -189,5 +194,9 @@ public class CharacterJobTests : IDisposable
 		Assert.Equal(me.books.Keys, shown.Select(i => i.character.userCharacterModel.mst_character_id).OrderBy(id => id));
 		Assert.Equal(new[] { 200102 }, shown.Where(i => i.isShaded).Select(i => i.character.userCharacterModel.mst_character_id));
 		Assert.Equal(me.books.Count(b => b.Value == 2).ToString(), Field<UILabel>(book, "characterHaveLabel").text);
+
+		// A character three players own: its detail ranks the first, then the second and third.
+		Touch(() => shown.First(i => i.character.userCharacterModel.mst_character_id == mystic.mst_character_id).OnTap());
+		Assert.Equal(2, Field<UILabel[]>(Object.FindObjectOfType<CharacterDetailView>(), "secondLaterName").Count(l => l.text != ""));
 	}
 }

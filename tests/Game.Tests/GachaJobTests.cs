@@ -17,8 +17,8 @@ public class GachaJobTests : IDisposable
 	{
 		var store = session.Store;
 		var me = store.Accounts.Values.Single(a => a.vendor_id == "npc-1001");
-		int diamonds = me.diamond + me.free_diamond, characters = me.characters.Count;
 		session.StartAtHome("npc-1001");
+		int diamonds = me.diamond + me.free_diamond, characters = me.characters.Count;
 		PlayerSession.Tap("FooterView.onClickGachaButton", "GachaItemView.OnClickRareRateButton");
 		Assert.NotNull(Object.FindObjectOfType<GachaRateDialog>());
 
@@ -40,9 +40,11 @@ public class GachaJobTests : IDisposable
 		Assert.Equal(3, GameController.Instance.user.characters.Sum(c => c.level_max_plus));
 		Assert.Equal(diamonds - 5 - 12, GameController.Instance.user.totalDiamond);
 
-		// The friend gacha with too few points: the server refuses and the draw's own error dialog says why.
+		// The friend gacha: the account's friend points pay for a draw.
+		int friendPoints = me.friend_point;
 		PlayerSession.Tap("GachaMainView.OnClickRightArrowButton", "GachaItemView.OnClickSingleDrawButton", "GachaConfirmDialog.OnClickYesButton");
-		Assert.Equal("Not enough friend points.", Object.FindObjectOfType<ConfirmDialog>().content);
-		Assert.Equal(characters + 1, me.characters.Count);
+		Assert.Equal("Gacha: 0_UnitGetView(Clone)", Player.Screen());
+		Assert.Equal(characters + 2, me.characters.Count);
+		Assert.Equal(friendPoints - 200, me.friend_point);
 	}
 }

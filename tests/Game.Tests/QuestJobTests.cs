@@ -53,9 +53,10 @@ public class QuestJobTests : IDisposable
 	[Fact]
 	public void EventQuestsListTheActiveEventsAndOpenAnEventsStages()
 	{
-		Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001").items[3] = 1;   // the key the first event asks
 		session.StartAtHome("npc-1001");
-		PlayerSession.Tap("FooterView.onClickQuestButton", "QuestModeSelectView.OnClickEventButton");
+		// The key the first event asks is a mission's reward (the third cleared one listed).
+		PlayerSession.Tap("MenuHomeView.OnClickMissionButton", "MissionListView.OnClickStationaryButton", "MissionListButton.OnClickReceiveButton#3",
+			"ItemConfirmDialog.OnClickOkButton", "MissionListView.OnClickBackButton", "FooterView.onClickQuestButton", "QuestModeSelectView.OnClickEventButton");
 		// One button for each event the server has active, the first playable with its key.
 		var buttons = Object.FindObjectsOfType<EventQuestButton>();
 		Assert.Equal(new[] { 1, 2 }, buttons.Select(b => b.eventID).OrderBy(id => id));

@@ -21,14 +21,16 @@ public class ShopJobTests : IDisposable
 	public void Dispose()
 	{
 		GoogleIAB.TestPurchaseSucceeds = false;
+		Environment.SetEnvironmentVariable("GAME_STORE_KEY", null);
 		session.Dispose();
 	}
 
 	[Fact]
 	public void RecoveriesAndTheBoxExtensionSpendDiamonds()
 	{
-		// Points spent just now, a box over its limit and diamonds for three uses.
+		// Points spent just now, a box over its limit and diamonds for three uses (the day's login bonus already had).
 		me.action_point = me.battle_point = 0;
+		me.logged_in_at = DateTime.UtcNow;
 		me.action_point_updated_at = me.battle_point_updated_at = DateTime.Now;
 		me.character_max = me.characters.Count - 1;
 		me.diamond = 0;
@@ -38,6 +40,10 @@ public class ShopJobTests : IDisposable
 			"ConfirmDialog.OnClickOkButton", "ShopMainView.OnClickRecoverBattlePointButton", "ConfirmDialog.OnClickYesButton", "ConfirmDialog.OnClickOkButton");
 		Assert.Equal(me.action_point_max, GameController.Instance.user.NowActionPoint());
 		Assert.Equal(me.battle_point_max, GameController.Instance.user.NowBattlePoint());
+		// A recovery the server refuses (the points are full) shows its error alone.
+		PlayerSession.Tap("ShopMainView.OnClickRecoverBattlePointButton", "ConfirmDialog.OnClickYesButton");
+		Assert.Equal(Localization.Format(LocalizationKey.ShopApiErrorDetail), Object.FindObjectsOfType<ConfirmDialog>().Single().content);
+		PlayerSession.Tap("ConfirmDialog.OnClickOkButton");
 
 		// A draw with the box over its limit offers the extension.
 		PlayerSession.Tap("FooterView.onClickGachaButton", "GachaItemView.OnClickSingleDrawButton", "CharacterHaveLimitDialog.OnClickLimitExtention",
@@ -61,6 +67,7 @@ public class ShopJobTests : IDisposable
 		Assert.Equal(diamonds, me.diamond + me.free_diamond);
 
 		GoogleIAB.TestPurchaseSucceeds = true;
+		Environment.SetEnvironmentVariable("GAME_STORE_KEY", "test-store-key");
 		PlayerSession.Tap("ConfirmDialog.OnClickOkButton", "DiamondPurchaseButton.OnClickPurchase");
 		Assert.Equal(Localization.Format(LocalizationKey.DiamondPurchaseComplete), Object.FindObjectOfType<ConfirmDialog>().content);
 		Assert.Equal(diamonds + 10, me.diamond + me.free_diamond);

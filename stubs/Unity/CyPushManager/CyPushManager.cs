@@ -24,6 +24,8 @@ public class CyPushManager : MonoBehaviour
 
     void Awake()
     {
+        // A plug-in's manager lives on past scene loads.
+        DontDestroyOnLoad(gameObject);
         isEnableNotifications = true;
         isEnableNotificationDialog = true;
     }

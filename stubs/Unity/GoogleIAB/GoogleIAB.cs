@@ -90,11 +90,12 @@ public class GoogleIAB
         GoogleIABManager.PurchaseSucceeded(purchase);
     }
 
-    // The store's signature of a purchase: base64 HMAC-SHA256 of its JSON with the key only the store and the game's server hold (GAME_STORE_KEY).
+    // The store's signature of a purchase: base64 HMAC-SHA256 of its JSON with the key only the store and the game's server hold (GAME_STORE_KEY; none with no key set).
     static string Sign(string json)
     {
         var key = Environment.GetEnvironmentVariable("GAME_STORE_KEY");
-        using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(string.IsNullOrEmpty(key) ? "local-store-key" : key)))
+        if (string.IsNullOrEmpty(key)) return "";
+        using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(key)))
         {
             return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(json)));
         }
