@@ -124,7 +124,7 @@ public class BattleTests : IDisposable
 		return done();
 	}
 
-	// Taps the result views until the menu is back.
+	// Taps the result views until the menu is back, sending the helper who is no friend a friend request.
 	static void LeaveResult(Action<QuestResultView> onQuestResult = null)
 	{
 		for (int i = 0; i < 20 && Application.loadedLevelName == "Result"; i++)
@@ -134,7 +134,8 @@ public class BattleTests : IDisposable
 			if (questResult != null && onQuestResult != null) { onQuestResult(questResult); onQuestResult = null; }
 			if (UnityEngine.Object.FindObjectOfType<FirstClearRewardView>() != null) Player.Tap("FirstClearRewardView.OnTapView");
 			else if (UnityEngine.Object.FindObjectOfType<CharacterEventRewardView>() != null) Player.Tap("CharacterEventRewardView.OnClickNextButton");
-			else if (UnityEngine.Object.FindObjectOfType<HelperFriendRequestView>() != null) Player.Tap("HelperFriendRequestView.OnTapView");
+			else if (UnityEngine.Object.FindObjectOfType<HelperFriendRequestView>() != null)
+				Player.Tap(UnityEngine.Object.FindObjectOfType<ConfirmDialog>() != null ? "ConfirmDialog.OnClickOkButton" : "FriendButton.OnClickFriendRequestButton");
 			else if (UnityEngine.Object.FindObjectOfType<QuestResultView>() != null) Player.Tap("QuestResultView.OnTapView");
 		}
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
@@ -185,6 +186,7 @@ public class BattleTests : IDisposable
 			Assert.Equal(battle.friend_point.ToString(), Label(view, "getFriendPointLabel"));
 		});
 		Assert.Equal(me.zeni, GameController.Instance.user.zeni);
+		Assert.Contains(store.Requests, r => r.from_user_id == me.id && r.to_user_id == battle.helper_user_id);
 	}
 
 	[Fact]
