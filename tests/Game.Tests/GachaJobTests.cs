@@ -46,5 +46,7 @@ public class GachaJobTests : IDisposable
 		Assert.Equal("Gacha: 0_UnitGetView(Clone)", Player.Screen());
 		Assert.Equal(characters + 2, me.characters.Count);
 		Assert.Equal(friendPoints - 200, me.friend_point);
+		PlayerSession.Tap("UnitGetView.OnUnitTap", "CharacterDetailView.OnClickBackButton");
+		Assert.Equal("Menu: 0_GachaMainView(Clone)", Player.Screen());
 	}
 }
