@@ -105,13 +105,12 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		castleWallMoveDistanceRate = 1f;
 		noDead = true;
 		battlePointList = new List<int>();
-		// The scene's store, or one of its own when the scene has none.
-		dataStore = SingletonMonoBehaviour<BattleDataStore>.Instance;
-		if (dataStore == null) dataStore = gameObject.AddComponent<BattleDataStore>();
 	}
 
 	void Start()
 	{
+		// The scene's store, looked up once every object of the scene is awake.
+		dataStore = SingletonMonoBehaviour<BattleDataStore>.Instance;
 		StartCoroutine(BattleRoutine());
 	}
 
@@ -159,7 +158,10 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		liveBattleReporter = new LiveBattleReporter();
 		SubscribeSyncs();
 		SingletonMonoBehaviour<BattleLogController>.Instance.Initialize(readable);
-		isScoreAttackEvent = readable.GetSharedData().isScoreAttackEvent;
+		// A new battle is a score attack when its stage has a fame difficulty; a resumed one keeps what was saved.
+		var mstStage = battle.setting.stageSetting.mstStage;
+		isScoreAttackEvent = battle.setting.restart ? readable.GetSharedData().isScoreAttackEvent : mstStage.mst_fame_difficulty_id.HasValue;
+		if (isScoreAttackEvent) battlePointController.Initialize(mstStage.mst_fame_difficulty_id.Value);
 		guiController.battleContinue = () => ContinueBattle();
 		guiController.returnToHome = () => RetireBattle();
 
@@ -169,6 +171,10 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		if (battle.setting.IsMultiPlay())
 		{
 			yield return StartCoroutine(WaitOtherPlayersRoutine(CommonTimingSync.Kind.StartingGate));
+			// Every player has joined the ring: the host's start call of a versus or friend battle confirms it to the server.
+			var multiPlay = SingletonMonoBehaviour<MultiPlayController>.Instance;
+			if (battle.setting.IsHost() && battle.setting.multiPlayMode == MultiPlayController.Mode.VsPlayers) multiPlay.StartBattle_VsMultiPlayers();
+			if (battle.setting.IsHost() && battle.setting.multiPlayMode == MultiPlayController.Mode.VsFriend) multiPlay.StartBattle_VsFriend();
 		}
 
 		if (TutorialManager.Instance != null && TutorialManager.Instance.inMainTutorial)
@@ -541,6 +547,7 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 		}
 
 		battle.turnFocus.Next();
+		battle.side = battle.turnFocus.focusedUnit.side;
 		leaderSkillManager.OnChangeTurn(battle.turnFocus.focusedUnit.side);
 		yield return StartCoroutine(WaitCallback(done => guiController.UpdateViewOnTurnChanged(done), CUTIN_LIMIT_SECONDS));
 		guiController.UpdateTurnWaitView();
@@ -686,12 +693,14 @@ public class BattleController : SingletonMonoBehaviour<BattleController>
 	/// </summary>
 	private void ContinueBattle()
 	{
+		// The user is reloaded for the diamonds the continue spent, which a later game over reads.
+		Action reload = () => SingletonMonoBehaviour<GameController>.Instance.user.Reload(ApplyContinue);
 		if (battle.setting.IsMultiPlay())
 		{
-			SingletonMonoBehaviour<MultiPlayController>.Instance.ContinueBattle_VsCpu(_ => ApplyContinue());
+			SingletonMonoBehaviour<MultiPlayController>.Instance.ContinueBattle_VsCpu(_ => reload());
 			return;
 		}
-		UserStageBattlesModel.BattleContinue(battle.setting.userStageBattle.id, _ => ApplyContinue());
+		UserStageBattlesModel.BattleContinue(battle.setting.userStageBattle.id, _ => reload());
 	}
 
 	private void ApplyContinue()

@@ -37,7 +37,6 @@ public interface BattleDataWritable
 	void SetStageLog(BattleStageLogForSerialize stageLog);
 	void SaveTurn(BattleController battleController);
 	void SaveNextStep(BattleController battleController);
-	void SetSharedData(StageProgressData.SharedData data);
 }
 
 /// <summary>
@@ -152,11 +151,6 @@ public class BattleDataStore : SingletonMonoBehaviour<BattleDataStore>, BattleDa
 	public void SetStageLog(BattleStageLogForSerialize stageLog)
 	{
 		progress.unshared.stageLog = stageLog;
-	}
-
-	public void SetSharedData(StageProgressData.SharedData data)
-	{
-		progress.shared = new StageProgressData.SharedData(data);
 	}
 
 	/// <summary>

@@ -231,13 +231,13 @@ public class UnitHealth
 	}
 
 	/// <summary>
-	/// 付与成功率 (%): the record's own rate, halved for each ailment of the same kind the unit
-	/// already has. A rate of 0 or less always succeeds.
+	/// 付与成功率 as a chance out of 1: the record's own rate (%), halved for each ailment of the same
+	/// kind the unit already has. A rate of 0 or less always succeeds.
 	/// </summary>
 	public static float CalcIncidenceRate(UnitHealth health, UnitHealth[] healths)
 	{
-		if (health.incidenceRate <= 0f) return 100f;
-		float rate = health.incidenceRate;
+		if (health.incidenceRate <= 0f) return 1f;
+		float rate = health.incidenceRate * 0.01f;
 		if (healths != null && health.healthMode == HelthMode.Ailment)
 		{
 			foreach (var h in healths)

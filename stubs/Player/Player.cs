@@ -13,6 +13,9 @@ namespace GamePlayer
 		public const string FirstScene = "Title";
 		// Frames the scene must stay quiet before it counts as idle, so polling loops and timers settle (the rank cut-in takes taps after 4 s).
 		public static int SettleFrames = 150;
+		// Whether a battle that plays itself keeps the scene busy (so with taps from the command line); the
+		// standard-input mode runs its frames on between taps anyway, at the pace the other player's moves arrive.
+		public static bool WaitForBattles = true;
 
 		// Asset bundles whose main asset is one of the game's data objects, served as JSON (bundle name -> type).
 		public static readonly Dictionary<string, string> DataBundles = new Dictionary<string, string>
@@ -68,7 +71,20 @@ namespace GamePlayer
 					if (list != null && list.Count > 0) return "input locked";
 				}
 			foreach (var t in Object.FindObjectsOfType<EMTransition>()) if (t.isPlaying) return "fading";
+			if (WaitForBattles && BattlePlaysItself()) return "battle playing";
 			return null;
+		}
+
+		// A battle plays itself (the computer's or the other player's turn, an auto battle, the cut-ins, the end)
+		// until it waits for the local player's shot or for an answer to its game over dialog.
+		static bool BattlePlaysItself()
+		{
+			var controller = Object.FindObjectOfType<BattleController>();
+			if (controller == null) return false;
+			var battle = controller.battle;
+			if (battle == null) return true;
+			if (battle.state == Battle.State.Suspend) return false;
+			return !(battle.state == Battle.State.Selecting && battle.currentPlayer.isLocalPlayer);
 		}
 
 		// A tap on a button: calls Type.Method on the first active object of that type (Type.Method#N: the Nth), with default arguments.

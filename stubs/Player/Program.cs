@@ -30,6 +30,7 @@ static void Settle()
 // most), so another player's moves reach this one meanwhile; an empty line prints the screen, the end of input stops.
 static int FromInput()
 {
+	Player.WaitForBattles = false;
 	var lines = new BlockingCollection<string>();
 	new Thread(() => { string line; while ((line = Console.ReadLine()) != null) lines.Add(line.Trim()); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 	string screen = Player.Screen();

@@ -188,6 +188,8 @@ public class BattleTests : IDisposable
 		var from = shot.transform.position;
 		Assert.True(Frames(() => State == Battle.State.Shooting, 600));
 		Assert.True(Frames(() => State == Battle.State.TurnChanging, 1800));
+		// The acting side follows the focus as soon as the turn moves on (the other side's unit is next).
+		Assert.Equal(bc.focusedUnit.side, bc.side);
 		Assert.NotEqual(from, shot.transform.position);
 		Assert.Contains(units, u => u.side != shot.side && u.unit.status.hp < hp[u]);
 		Assert.True(bc.remainTurn < turns);
@@ -223,22 +225,37 @@ public class BattleTests : IDisposable
 		});
 		var me = AccountAt(40);
 		StartGame();
+		// Diamonds for one continue (after the login's bonus).
+		int need = store.Data.Rows("MstConstant").First().I("continue_need_diamond");
+		me.free_diamond = need;
+		me.diamond = 0;
 		StartFirstStage();
 
 		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<ConfirmDialog>());
-		int diamonds = me.free_diamond + me.diamond;
 		Player.Tap("ConfirmDialog.OnClickYesButton");
 		Assert.True(Frames(() => State == Battle.State.Selecting, 3000), "battle: " + State);
-		Assert.Equal(diamonds - store.Data.Rows("MstConstant").First().I("continue_need_diamond"), me.free_diamond + me.diamond);
+		Assert.Equal(0, me.free_diamond + me.diamond);
 		Assert.Equal(1, BattleController.Instance.remainTurn);
 
+		// Lost again with no diamonds left: the shop is offered instead of a continue.
 		Assert.True(Frames(() => State == Battle.State.Suspend, 6000), "battle: " + State);
+		Assert.Equal(Localization.Format(LocalizationKey.QuestContinueDiamondNotEnoughMessage, need), UnityEngine.Object.FindObjectOfType<ConfirmDialog>().content);
 		Player.Tap("ConfirmDialog.OnClickNoButton");
 		Assert.True(Frames(() => Application.loadedLevelName == "Menu", 6000));
 		Assert.True(Player.RunUntilIdle(), Player.Busy());
 		Assert.Equal(3, store.SoloBattles.Values.Single().status_id);
 		Assert.DoesNotContain(1, me.clearedStages);
+	}
+
+	[Fact]
+	public void AnAilmentTakesHoldAtItsRateOutOfOneHalvedForEachOfItsKindHeld()
+	{
+		var poison = new UnitHealth(UnitHealth.AilmentKind.Poison, UnitHealth.BiasType.Rate, 10f, 3) { incidenceRate = 40f };
+		Assert.Equal(0.4, UnitHealth.CalcIncidenceRate(poison, null), 5);
+		Assert.Equal(0.2, UnitHealth.CalcIncidenceRate(poison, new[] { poison }), 5);
+		poison.incidenceRate = 0f;
+		Assert.Equal(1.0, UnitHealth.CalcIncidenceRate(poison, new[] { poison }), 5);
 	}
 
 	[Fact]

@@ -89,6 +89,8 @@ public class MultiplayJobTests : IDisposable
 	// One wins what the other loses, after the same number of turns.
 	void OneWinsWhatTheOtherLoses()
 	{
+		// The host's start call reached the server.
+		Assert.True(Store.RingBattles.Values.Single().ring.started);
 		var results = Store.RingBattles.Values.Single().results;
 		Assert.Equal(new[] { 1, 2 }, new[] { results[1001], results[1002] }.OrderBy(r => r));
 		Assert.Equal((int)Report(log.ToString())["clear_turn"], (int)Report(b.Log)["clear_turn"]);

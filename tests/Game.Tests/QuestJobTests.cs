@@ -113,6 +113,13 @@ public class QuestJobTests : IDisposable
 
 		PlayerSession.Tap("ScoreAttackEventRankingRewardListView.OnClickBackButton", "ScoreAttackEventMainView.OnClickChallengeButton");
 		Assert.Equal(new[] { 5 }, Object.FindObjectOfType<StageSelectView>().stages.Select(st => st.id));
+
+		// The stage, played by the computer (auto battle), reports its fame points; the result shows them in the score attack's view.
+		PlayerPrefs.SetInt("BattleAutoEnable", 1);
+		PlayerSession.Tap("StageButton.OnClickStageButton", "FriendButton.OnClickItem", "QuestPartySelectView.OnClickBattleStartButton");
+		for (int i = 0; i < 8 && Object.FindObjectOfType<ScoreAttackEventClearView>() == null; i++) PlayerSession.Tap("QuestResultView.OnTapView");
+		Assert.NotNull(Object.FindObjectOfType<ScoreAttackEventClearView>());
+		Assert.True(Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001").famePoints[1] > 250);
 	}
 
 	static string[] Texts<T>() where T : Component
