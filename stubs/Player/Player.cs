@@ -80,11 +80,8 @@ namespace GamePlayer
 		static bool BattlePlaysItself()
 		{
 			var controller = Object.FindObjectOfType<BattleController>();
-			if (controller == null) return false;
-			var battle = controller.battle;
-			if (battle == null) return true;
-			if (battle.state == Battle.State.Suspend) return false;
-			return !(battle.state == Battle.State.Selecting && battle.currentPlayer.isLocalPlayer);
+			if (controller == null || controller.state == Battle.State.Suspend) return false;
+			return !(controller.state == Battle.State.Selecting && controller.battle.currentPlayer.isLocalPlayer);
 		}
 
 		// A tap on a button: calls Type.Method on the first active object of that type (Type.Method#N: the Nth), with default arguments.
