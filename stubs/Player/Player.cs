@@ -43,15 +43,23 @@ namespace GamePlayer
 			return asset;
 		}
 
-		// Runs frames until nothing is pending for SettleFrames frames in a row; false when maxFrames ran out first.
+		// Runs frames until nothing is pending for SettleFrames frames in a row; false when maxFrames ran out first
+		// (for a battle that plays itself, maxFrames from its last change of state, so it stops only when it stops moving).
 		public static bool RunUntilIdle(int maxFrames = 9000)
 		{
 			int quiet = 0;
+			object battleState = null;
 			for (int i = 0; i < maxFrames; i++)
 			{
 				EngineHost.Frame();
-				if (Busy() != null) quiet = 0;
-				else if (++quiet >= SettleFrames) return true;
+				var busy = Busy();
+				if (busy == null) { if (++quiet >= SettleFrames) return true; continue; }
+				quiet = 0;
+				if (busy == "battle playing" && !Equals(Object.FindObjectOfType<BattleController>().state, battleState))
+				{
+					battleState = Object.FindObjectOfType<BattleController>().state;
+					i = 0;
+				}
 			}
 			return false;
 		}
@@ -76,11 +84,12 @@ namespace GamePlayer
 		}
 
 		// A battle plays itself (the computer's or the other player's turn, an auto battle, the cut-ins, the end)
-		// until it waits for the local player's shot or for an answer to its game over dialog.
+		// until it waits for the local player's shot, for an answer to its game over dialog or for its description dialog to be closed.
 		static bool BattlePlaysItself()
 		{
 			var controller = Object.FindObjectOfType<BattleController>();
 			if (controller == null || controller.state == Battle.State.Suspend) return false;
+			if (Object.FindObjectOfType<TutorialDescriptionDialog>() != null) return false;
 			return !(controller.state == Battle.State.Selecting && controller.battle.currentPlayer.isLocalPlayer);
 		}
 

@@ -40,23 +40,21 @@ public class TitleJobTests : IDisposable
 
 		// The selection's end hands the tutorial battle its party and the tutorial's helper; the computer plays it (auto battle).
 		PlayerPrefs.SetInt("BattleAutoEnable", 1);
-		Player.Tap("TutorialSlideShowView.OnClickNextButton");
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Battle", 3000), Player.Screen());
+		PlayerSession.Tap("TutorialSlideShowView.OnClickNextButton");
+		Assert.Equal("Battle: 0_TutorialDescriptionDialog(Clone)", Player.Screen());
 		var setting = GameController.Instance.battleSetting;
 		Assert.Equal(Me.parties[0].user_character1_id, setting.formerPartyModel.user_character1_id);
 		Assert.Equal(Mst.Instance.mstTutorials[0].helper_mst_character_id, setting.formerHelper.leader_character.mst_character_id);
 		Assert.Equal(3, setting.stageSetting.mapSettings.Length);
-		// It starts when its description dialog is closed.
-		EngineHost.RunUntil(() => false, 600);
+		// It starts when its description dialog is closed, and the player waits for it to play itself to its result.
 		Assert.Equal(Battle.State.StartStep, BattleController.Instance.state);
-		Player.Tap("TutorialDescriptionDialog.OnClickOKButton");
+		PlayerSession.Tap("TutorialDescriptionDialog.OnClickOKButton");
 
 		// The battle's end is check point 20, and it leaves no battle to resume; from its result the menu offers the tutorial gacha, then the name.
-		Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Result", 40000), Player.Screen());
+		Assert.Equal("Result: 0_QuestResultView(Clone) > 1_LevelupResultDialog(Clone)", Player.Screen());
 		Assert.Equal(20, Me.tutorial_status_id);
 		Assert.False(File.Exists(Application.persistentDataPath + "/progress.dat"));
-		Assert.True(Player.RunUntilIdle(), Player.Busy());
-		for (int i = 0; i < 10 && Application.loadedLevelName == "Result"; i++) PlayerSession.Tap("QuestResultView.OnTapView");
+		PlayerSession.Tap("LevelupResultDialog.OnTapView", "QuestResultView.OnTapView");
 		Assert.Equal("Menu: 0_MenuHomeView(Clone) > 1_TutorialSlideShowView(Clone)", Player.Screen());
 		PlayerSession.Tap("TutorialSlideShowView.OnClickNextButton", "TutorialGachaItemView.OnClickDrawButton");
 		Assert.Equal(30, Me.tutorial_status_id);
