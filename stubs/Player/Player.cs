@@ -55,11 +55,8 @@ namespace GamePlayer
 				var busy = Busy();
 				if (busy == null) { if (++quiet >= SettleFrames) return true; continue; }
 				quiet = 0;
-				if (busy == "battle playing" && !Equals(Object.FindObjectOfType<BattleController>().state, battleState))
-				{
-					battleState = Object.FindObjectOfType<BattleController>().state;
-					i = 0;
-				}
+				var state = busy == "battle playing" ? (object)Object.FindObjectOfType<BattleController>().state : null;
+				if (state != null && !state.Equals(battleState)) { battleState = state; i = 0; }
 			}
 			return false;
 		}
