@@ -555,6 +555,7 @@ public class AnnouncementsDialog : MenuNavigationView
 
         if (multiReceiveModels == null)
         {
+            SingletonMonoBehaviour<OperationLockManager>.Instance.UnrequestOperationLock(this.gameObject);
             yield break;
         }
 
