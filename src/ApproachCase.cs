@@ -329,8 +329,8 @@ public class ApproachCase {
 	/// <returns>true:自城にいて最もIDが小さい / false:相手 || 自分以外</returns>
 	private static bool IsNearyToOwnCastle (ApproachCase ac) {
 		// 味方と、その城を取る
-		Party ownParty = GetPartyAtOppositeSideOf (ac.fromUnit.side);	// 敵パーティ
-		// GetNearyUnit is given the party on the opposite side of fromUnit and the castle of
+		Party ownParty = GetPartyAtSideOf (ac.fromUnit.side);	// 味方パーティ
+		// GetNearyUnit is given the party on fromUnit's side and the castle of
 		// fromUnit's side. The result is true only when fromUnit is the unit it returns.
 		UnitController neary = null;
 		switch (ac.fromUnit.side) {
@@ -351,9 +351,9 @@ public class ApproachCase {
 	/// <returns>true:自陣で最も攻撃力が高い / false:相手 || 自分以外</returns>
 	private static bool IsHighestAttackUnit (ApproachCase ac) {
 		// 敵味方と、最大値を取る
-		Party ownParty = GetPartyAtOppositeSideOf (ac.fromUnit.side);	// 敵パーティ
+		Party ownParty = GetPartyAtSideOf (ac.fromUnit.side);	// 味方パーティ
 
-		// The scan runs over the alive units of the opposite side, comparing baseCastleAttack. On
+		// The scan runs over the alive units of fromUnit's side, comparing baseCastleAttack. On
 		// a tie the first unit found wins. With no alive units, rich stays null and the result is
 		// false for any non-null fromUnit.
 		int maxAttack = int.MinValue;
