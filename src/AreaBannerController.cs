@@ -42,8 +42,8 @@ public class AreaBannerController : ViewController
 	
 	IEnumerator LoadAreaBanner(System.Action<Texture> onComplete)
 	{
-		// A second call made during a load exits here, and its onComplete is never invoked.
-		if (state == LoadState.Loading) yield break;
+		// A call made during a load waits here until that load has finished, then loads the current area.
+		while (state == LoadState.Loading) yield return 0;
 		state = LoadState.Default;
 
 		Texture tex = null;
