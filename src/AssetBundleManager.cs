@@ -318,6 +318,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 		
 		if (bundle == null)
 		{
+			loadedAssetBundle.Remove(filename);
 			if (onComplete != null) onComplete(null);
 		}
 		else
