@@ -67,8 +67,8 @@ public class BattleCamera : MonoBehaviour {
 	/// edges as world offsets from the camera position, used later for clamping.
 	/// </summary>
 	public void Initialize(Rect fieldRect, Rect viewport) {
-		// This runs before fieldRect is assigned below, so the pivot is placed from the previous
-		// fieldRect value.
+		// The field is stored first so the pivot is placed at the new field's centre.
+		this.fieldRect = fieldRect;
 		cameraPivot.position = CalcPivotDefaultPosition();
 		
 		float screenRate = (float)Screen.width / (float)Screen.height;
