@@ -87,7 +87,7 @@ battleDataWritable.Initialize();
 var existingMaps = GameObject.FindObjectsOfType<MapInfo>();
 foreach(var existingMap in existingMaps)
 {
-GameObject.Destroy(existingMap);
+GameObject.Destroy(existingMap.gameObject);
 }
 self.mapInfos = null;
 // Only maps from the saved step onward are loaded. For example, 5 map settings with saved step 2
