@@ -134,7 +134,7 @@ public class BattleConversationDialog : NavigationView
         if (isActive) {
             dispSec += Time.deltaTime;
             if (dispSec > charaIntervalSec) {
-                while(dispSec > charaIntervalSec) {
+                while(isActive && dispSec > charaIntervalSec) {
                     stringBuilder.Append(addText[addCharIndex]);
                     addCharIndex++;
                     dispSec -= charaIntervalSec;
@@ -143,6 +143,7 @@ public class BattleConversationDialog : NavigationView
                     // At the end of a line: a click delimiter shows the arrow and waits for a tap;
                     // otherwise the owner is asked for the next line at once.
                     if (addCharIndex >= addText.Length) {
+                        isActive = false;
                         if (isClickDelimiter) {
                             serifArrow.cachedGameObject.SetActive(true);
                             isActive = false;
