@@ -684,6 +684,7 @@ public class BattleSceneGUIController : SceneGUIController
 			TapNavigationView(true);
 		};
 		unitSubWindowController.OnInterrupt = onUnitInterrupt;
+		unitSubWindowController.Show();
 }
 
 	public void ShowLeaderSkillDetailWindow(Battle.Side side, bool myOwnFlag, Action<ViewController> onAppeared = null, Action<ViewController> onDisappeared = null)
@@ -899,7 +900,7 @@ public class BattleSceneGUIController : SceneGUIController
 			} else {
 				// With no flip the own gate label sits 0.9 units along local +Y. In PvP the enemy
 				// label below mirrors these signs.
-				InstantiateCastleTextView ( battle.GetOwnCastle().gameObject, playerGateTextPrefab.gameObject , new Vector3(0 , offsetY, 0) , new Quaternion(0,0,0,0));
+				InstantiateCastleTextView ( battle.GetOwnCastle().gameObject, playerGateTextPrefab.gameObject , new Vector3(0 , offsetY, 0) , Quaternion.identity);
 			}
 
 		}
@@ -908,7 +909,7 @@ public class BattleSceneGUIController : SceneGUIController
 				// enemy
 				InstantiateCastleTextView ( battle.GetEnemyCastle().gameObject, enemyGateTextPrefab.gameObject , new Vector3(0 , offsetY, 0) , new Quaternion(0,0,180,0));
 			} else {
-				InstantiateCastleTextView ( battle.GetEnemyCastle().gameObject, enemyGateTextPrefab.gameObject , new Vector3(0 , -offsetY, 0) , new Quaternion(0,0,0,0));
+				InstantiateCastleTextView ( battle.GetEnemyCastle().gameObject, enemyGateTextPrefab.gameObject , new Vector3(0 , -offsetY, 0) , Quaternion.identity);
 			}
 
 		}
