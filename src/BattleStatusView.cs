@@ -89,14 +89,14 @@ public class BattleStatusView : ViewController
         bool isOwnSliderActive = enemyWinCondition.IsActive(WinCondition.State.KillCastle);
         ownCastleSlider.gameObject.SetActive(isOwnSliderActive);
         foreach (var unitPoint in ownUnitIconPoints) unitPoint.gameObject.SetActive(!isOwnSliderActive);
-        // The left icons are filled from the Former party's units, not from the own party.
-        if (!isOwnSliderActive) SetCharacterToUnitIcons(ownIcons, battle.match.former.units.ToArray());
+        // The left icons are filled from the own party's units.
+        if (!isOwnSliderActive) SetCharacterToUnitIcons(ownIcons, battle.match.GetOwnParty().units.ToArray());
 
         // enemy (right)
         isOwnSliderActive = ownWinCondition.IsActive(WinCondition.State.KillCastle);
         enemyCastleSlider.gameObject.SetActive(isOwnSliderActive);
         foreach (var unitPoint in enemyUnitIconPoints) unitPoint.gameObject.SetActive(!isOwnSliderActive);
-        if (!isOwnSliderActive) SetCharacterToUnitIcons(enemyIcons, battle.match.latter.units.ToArray());
+        if (!isOwnSliderActive) SetCharacterToUnitIcons(enemyIcons, battle.match.GetAntiParty().units.ToArray());
 
         ownLeaderButton.onPressStart = OnOwnCharacterClick;
         ownLeaderButton.onPressEnd = OnReleaseCharacterPress;
@@ -233,9 +233,9 @@ public class BattleStatusView : ViewController
     {
         for (int i = 0; i < ownIcons.Length; i++)
         {
-            // The guard counts units in the Former or Latter party, but the shaded state is read
-            // from the own or anti party at the same index.
-            if (battle.match.former.units.Count > i && ownIcons[i].gameObject.activeInHierarchy)
+            // The guard counts units in the own or anti party, and the shaded state is read
+            // from the same party at the same index.
+            if (battle.match.GetOwnParty().units.Count > i && ownIcons[i].gameObject.activeInHierarchy)
                 ownIcons[i].isShaded = battle.match.GetOwnParty().units[i].unit.status.isRetreat;
         }
     }
@@ -244,7 +244,7 @@ public class BattleStatusView : ViewController
     {
         for (int i = 0; i < enemyIcons.Length; i++)
         {
-            if (battle.match.latter.units.Count > i && enemyIcons[i].gameObject.activeInHierarchy)
+            if (battle.match.GetAntiParty().units.Count > i && enemyIcons[i].gameObject.activeInHierarchy)
                 enemyIcons[i].isShaded = battle.match.GetAntiParty().units[i].unit.status.isRetreat;
         }
     }
