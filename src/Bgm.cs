@@ -289,6 +289,12 @@ public class BgmManager : MonoBehaviour
     // 1つ前に再生されていたBGM
     private AudioClip mPrevBgm;
 
+    // アプリのポーズで一時停止したか
+    private bool pausedByApp = false;
+
+    // 抑制解除中のコルーチン
+    private Coroutine revertCoroutine;
+
 
     /// <summary>
     /// サウンドを抑制する (ダッキング対応)
@@ -297,7 +303,15 @@ public class BgmManager : MonoBehaviour
     public void PushSuppression(float scale)
     {
         // 最初の要素の時は抑制率を適用させる
-        if (suppressStack.Count == 0)
+        if (revertCoroutine != null)
+        {
+            // A push during the fade back stops it and ducks again from the pre-suppression volume.
+            StopCoroutine(revertCoroutine);
+            revertCoroutine = null;
+            suppressStack.Pop();
+            StartCoroutine(ChangeVolumeSmoothly(volumeBeforeSuppressed * scale));
+        }
+        else if (suppressStack.Count == 0)
         {
             // Only the first push lowers the volume, and it scales the current source volume.
             // Nested pushes only add to the depth and change nothing audible.
@@ -320,8 +334,8 @@ public class BgmManager : MonoBehaviour
         if (suppressStack.Count == 1)
         {
             // The last pop leaves the entry on the stack until the restore finishes, so a push
-            // during the fade back is only stacked and does not start a new duck.
-            StartCoroutine(RevertSuppression(volumeBeforeSuppressed));
+            // during the fade back stops the restore and ducks again.
+            revertCoroutine = StartCoroutine(RevertSuppression(volumeBeforeSuppressed));
         }
         else//上記以外は要素を削除する
         {
@@ -346,6 +360,7 @@ public class BgmManager : MonoBehaviour
 
         // The count only drops to zero after the volume is fully restored.
         suppressStack.Pop();
+        revertCoroutine = null;
     }
 
     /// <summary>
@@ -388,19 +403,21 @@ public class BgmManager : MonoBehaviour
         }
 
         // 再生していないときは処理しない
-        if (!mAudio.isPlaying)
+        if (pause && !mAudio.isPlaying)
         {
             return;
         }
 
-        // Only a source that is currently playing gets paused. After resuming, isPlaying is false,
-        // so the resume branch is reached only if the source is still reported as playing.
+        // Only a source that is currently playing gets paused, and only a source paused here is
+        // resumed.
         if (pause)
         {
             mAudio.Pause();
+            pausedByApp = true;
         }
-        else
+        else if (pausedByApp)
         {
+            pausedByApp = false;
             mAudio.Play();
         }
     }
@@ -869,7 +886,9 @@ public class SeManager : MonoBehaviour {
             float volume = request.fixedVolume ? request.volume : request.volume * group.masterVolume;
             Play(clip, volume);
             group.reserveCount--;
-            group.remainPlaySeconds = Mathf.Max(group.remainPlaySeconds, clip.length);
+            if (clip != null) {
+                group.remainPlaySeconds = Mathf.Max(group.remainPlaySeconds, clip.length);
+            }
         }
 
         yield break;
@@ -880,9 +899,8 @@ public class SeManager : MonoBehaviour {
             return null;
         }
 
-        // マスターボリュームを適用
-        volume *= soundVolume;
-        if (volume > 0.01f) {
+        // マスターボリュームはオーディオソースの音量で適用される
+        if (volume * soundVolume > 0.01f) {
             mAudio.PlayOneShot(clip, volume);
             return mAudio;
         }
