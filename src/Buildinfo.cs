@@ -46,9 +46,9 @@ public class Buildinfo : MonoBehaviour {
 			return ;			
 		} 
 
-		// Keys are the child names of the first node. Hashtable.Add throws on a duplicate name,
+		// Keys are the child names of the root element. Hashtable.Add throws on a duplicate name,
 		// and LoadRoutine's catch only logs it, so any later keys are dropped.
-		XmlNode infoNode = xml.FirstChild;
+		XmlNode infoNode = xml.DocumentElement;
 		
 		foreach (XmlNode node in infoNode.ChildNodes)
 		{
