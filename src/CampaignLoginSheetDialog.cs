@@ -133,7 +133,7 @@ public class CampaignLoginSheetDialog : NavigationView
         // 有効な期間内ログを取得
         this.todayMstLogin = MstCampaignLogins.FindById(SingletonMonoBehaviour<GameController>.Instance.user.mst_campaign_login_id.Value);
         // With no matching master row, itemCount and dayCount stay 0; the later steps then build
-        // no items, and BottomWidgetsInitialize still reads todayMstLogin.
+        // no items, and BottomWidgetsInitialize reads todayMstLogin only when it is set.
         if (this.todayMstLogin == null) 
         {
             return;
@@ -244,7 +244,7 @@ public class CampaignLoginSheetDialog : NavigationView
         }
 
         // スライダー(Scroll View)セットアップ
-        int id = this.todayMstLogin.mst_campaign_id;
+        int id = (this.todayMstLogin != null) ? this.todayMstLogin.mst_campaign_id : 0;
         for (int i = 0; i < this.itemCount; i++)
         {
             GameObject obj = NGUITools.AddChild(this.nextDayBonusScrollGrid.gameObject, this.loginNextDayBonusPrefab.gameObject);
