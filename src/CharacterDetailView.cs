@@ -1091,7 +1091,9 @@ public class CharacterDetailView : NavigationView
 		
 		guiController.onChangeView = OnChangeView;
 		guiController.onClickFooterButton = OnFooterButtonClicked;
+		SingletonMonoBehaviour<MultiPlayController>.Instance.onDestroyedRoom -= OnDestroyedRoom;
 		SingletonMonoBehaviour<MultiPlayController>.Instance.onDestroyedRoom += OnDestroyedRoom;
+		SingletonMonoBehaviour<MultiPlayController>.Instance.onBeginWaitingMatching -= OnBeginWaitingMatching;
 		SingletonMonoBehaviour<MultiPlayController>.Instance.onBeginWaitingMatching += OnBeginWaitingMatching;
 	}
 	
