@@ -946,10 +946,16 @@ public class CharacterIconSlot : ViewController
 				{
 					characterIcon.gameObject.SetActive(false);
 					loadRequest = true;
+					int requestedID = character.userCharacterModel.mstCharacter.image_id;
+					imageID = requestedID;
 					StartCoroutine(character.LoadIcon(this, delegate(Sprite spr)
 					{
 						// The callback checks character again because the slot may have been
 						// emptied while loading; in that case the sprite is dropped.
+						if (imageID != requestedID)
+						{
+							return;
+						}
 						loadRequest = false;
 						if (characterIcon != null && character != null)
 						{
@@ -958,7 +964,6 @@ public class CharacterIconSlot : ViewController
 							imageSptite = spr;
 						}
 					}));
-					imageID = character.userCharacterModel.mstCharacter.image_id;
 				}
 				// Enemy characters use the id from enemyCharacterModel. The else below reuses the
 				// cached sprite only when neither branch started a load.
@@ -978,7 +983,7 @@ public class CharacterIconSlot : ViewController
 					}));
 					imageID = character.enemyCharacterModel.image_id;
 				}
-				else if (imageSptite != null)
+				else if (!loadRequest && imageSptite != null)
 				{
 					characterIcon.gameObject.SetActive(true);
 					characterIcon.sprite2D = imageSptite;
@@ -1065,9 +1070,7 @@ public class CharacterIconSlot : ViewController
 				characterIcon.gameObject.SetActive(true);
 				characterIcon.sprite2D = spr;
 				imageSptite = spr;
-				// Reads the user model only; a character without userCharacterModel would throw
-				// here.
-				imageID = character.userCharacterModel.mstCharacter.image_id;
+				imageID = character.image_id;
 				this.character = character;
 				if (onComplete != null)
 				{
