@@ -97,10 +97,9 @@ public class CompositionAnimationView : NavigationView
 			}));
 		}
 
-		// This waits for every material, even those skipped for lack of slots; more materials than
-		// slots keeps the animation from starting.
+		// This waits for every material that has a slot, and for every base image.
 		while(
-			( loadMaterialCount < selectMaterials.Length ) ||
+			( loadMaterialCount < Mathf.Min( selectMaterials.Length, iconSlots.Length ) ) ||
 			(loadBaseCount < baseImages.Length )
 		)
 		{
