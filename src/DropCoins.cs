@@ -161,7 +161,7 @@ public class DropCoins : MonoBehaviour
 		// Eases in steps of 1/30 s: the remaining fraction is multiplied by 0.91 each step and
 		// interpolated between steps. t is then stretched by 1.2 and clamped. After 10 steps t ≈
 		// (1 − 0.39) × 1.2 ≈ 0.73, and t reaches 1 after about 19 steps, roughly 0.63 s.
-		while ((endPos - startPos).sqrMagnitude > 0.001f)
+		while ((endPos - coinParent.transform.position).sqrMagnitude > 0.001f)
 		{
 			timeSum += Time.deltaTime;
 			float div = timeSum / baseSeconds;
