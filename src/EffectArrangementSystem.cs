@@ -149,6 +149,7 @@ public class EffectArrangementSystem : MonoBehaviour {
 			
 			setting.prefabIndex = item.prefabIndex;
 			setting.delayTime = item.delayTime;
+			setting.rotation = item.rotation;
 			Transform eff_transform = effect.transform;
 			
 			eff_transform.localPosition = item.effectPosision;
@@ -185,6 +186,7 @@ public class EffectArrangementSystem : MonoBehaviour {
 			data.delayTime = effect.delayTime;
 			data.effectPosision = effect.transform.localPosition;
 			data.prefabIndex = effect.prefabIndex;
+			data.rotation = effect.rotation;
 			
 			effectDataList.Add(data);
 		}
