@@ -86,7 +86,7 @@ public class EntryRoomListView : NavigationView
 					selectedParty.id, selectedRoomItem.room_id, OnErrorJoinRoom);
 			}
 		};
-		entryRoomListController.Initialize (multiModeCategory, roomItems);
+		entryRoomListController.Initialize (multiModeCategory, roomItems ?? new RoomItemModel[0]);
 	}
 
 	/// <summary>
