@@ -78,6 +78,7 @@ public class EventCharactersWidget : ViewController {
 			icon.gameObject.SetActive(false);
 			return;
 		}
+		icon.gameObject.SetActive(true);
 		MstStageCharacterEvent mstEvent = MstStageCharacterEvent.FindByID(eventID.Value);
 		MstCharacter[] mstCharacter = MstCharacter.FindByGroupID(mstEvent.mst_character_group_id.Value);
 		icon.character = new Character(mstCharacter[0]);
