@@ -201,13 +201,12 @@ public class FirstClearRewardView : NavigationView
 
             if (reward.count != null)
             {
-                // The count label reads mstCharacter.name even when the lookup above returned
-                // null.
-                sfRewardCountLabel.text = mstCharacter.name + "x" + reward.count;
+                // The count label uses an empty name when the lookup above returned null.
+                sfRewardCountLabel.text = (mstCharacter != null ? mstCharacter.name : string.Empty) + "x" + reward.count;
             }
             else
             {
-                sfRewardCountLabel.text = mstCharacter.name;
+                sfRewardCountLabel.text = (mstCharacter != null ? mstCharacter.name : string.Empty);
             }
         }
         else if (reward.mst_item_id != null)
@@ -228,11 +227,11 @@ public class FirstClearRewardView : NavigationView
 
             if (reward.count != null)
             {
-                sfRewardCountLabel.text = mstItem.name + "x" + reward.count;
+                sfRewardCountLabel.text = (mstItem != null ? mstItem.name : string.Empty) + "x" + reward.count;
             }
             else
             {
-                sfRewardCountLabel.text = mstItem.name;
+                sfRewardCountLabel.text = (mstItem != null ? mstItem.name : string.Empty);
             }
         }
         else if (reward.zeni != null)
@@ -284,11 +283,11 @@ public class FirstClearRewardView : NavigationView
 
             if (reward.count != null)
             {
-                acRewardCountLabel.text = mstCharacter.name + "x" + reward.count;
+                acRewardCountLabel.text = (mstCharacter != null ? mstCharacter.name : string.Empty) + "x" + reward.count;
             }
             else
             {
-                acRewardCountLabel.text = mstCharacter.name;
+                acRewardCountLabel.text = (mstCharacter != null ? mstCharacter.name : string.Empty);
             }
         }
         else if (reward.mst_item_id != null)
@@ -306,11 +305,11 @@ public class FirstClearRewardView : NavigationView
 
             if (reward.count != null)
             {
-                acRewardCountLabel.text = mstItem.name + "x" + reward.count;
+                acRewardCountLabel.text = (mstItem != null ? mstItem.name : string.Empty) + "x" + reward.count;
             }
             else
             {
-                acRewardCountLabel.text = mstItem.name;
+                acRewardCountLabel.text = (mstItem != null ? mstItem.name : string.Empty);
             }
         }
         else if (reward.zeni != null)
