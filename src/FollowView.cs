@@ -16,7 +16,10 @@ public class FollowView : ViewController
             mTarget = value;
             // Positions the view as soon as the target is set, so it does not appear at a stale
             // position for a frame before Update runs.
-            ApplyPosition();
+            if (mTarget != null)
+            {
+                ApplyPosition();
+            }
         }
     }
 
