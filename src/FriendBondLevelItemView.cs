@@ -216,7 +216,7 @@ public class FriendBondLevelItemView : ViewController {
 					endRemainingPoint = 0;
 
 					//残りの獲得ポイント計算
-					totalGetBondPoint -= (rankUpNeedPoint - startRemainingPoint);
+					totalGetBondPoint -= rankUp;
 
 					//一つ次のレベルのスキルポイントを計算して次のアニメーションスキップする
 					beforeLevel++;
@@ -225,6 +225,7 @@ public class FriendBondLevelItemView : ViewController {
 					// whole next level's cost.
 					startRemainingPoint = mstBondLevelUp.need_exp;
 					rankUpNeedPoint = mstBondLevelUp.need_exp;
+					rankUp = mstBondLevelUp.need_exp;
 					levelUpCount--;
 
 					isRankUp = true;
