@@ -36,6 +36,7 @@ public class GachaAnimationView : NavigationView
 		
 		// Each effect type maps to an animator trigger of the same name; a type not listed fires
 		// no trigger.
+		if ( result != null )
 		switch ( result.effectType )
 		{
 			case GachaResultModel.EffectType.High:
@@ -90,6 +91,7 @@ public class GachaAnimationView : NavigationView
 		// This view is removed before the unit view opens; a tap and the natural end both route
 		// through here.
 		Remove ();
+		if ( GachaController.Instance.CurrentLoadGacha () == null ) { onNextGacha ( gameObject ); return; }
 		ShowUnitGetView ();
 	}
 
