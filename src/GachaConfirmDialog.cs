@@ -43,7 +43,8 @@ public class GachaConfirmDialog : NavigationView
 			// Find returns null when the player holds none of the item.
 			var item = System.Array.Find ( items, i => ( i.mst_item_id == userGacha.mst_item_id ) );
 			
-			text += ( "\n" + MstItem.FindByID ( item.mst_item_id ).name + " " + item.item_count + " → " + ( item.item_count - ( userGacha.item_count * count ) ) );
+			var itemCount = ( item != null ) ? item.item_count : 0;
+			text += ( "\n" + MstItem.FindByID ( userGacha.mst_item_id.Value ).name + " " + itemCount + " → " + ( itemCount - ( userGacha.item_count * count ) ) );
 		}
 
 		titleLabel.text = userGacha.name;
