@@ -37,7 +37,7 @@ public class GachaItemListView : ViewController
 			// Scrolls so the selected draw is at the top, clamped to the scrollable range; e.g.
 			// item at -600, content 1000, view 800 moves 200.
 			var y = -selectGacha.transform.localPosition.y;
-			var size = scrollView.bounds.size.y - scrollView.panel.GetViewSize ().y;
+			var size = Mathf.Max ( 0f, scrollView.bounds.size.y - scrollView.panel.GetViewSize ().y );
 			if ( size < y ) { y = size; }
 			scrollView.MoveRelative ( new Vector3 ( 0, y ) );
 			
