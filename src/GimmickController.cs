@@ -373,7 +373,9 @@ public class GimmickController : MonoBehaviour {
 		}
 
 		this.gimmick.Damage(baseDamage);
-		this.statusView.UpdateView();
+		if (this.statusView != null) {
+			this.statusView.UpdateView();
+		}
 
 		if (this.isDestroyed) {
 			BreakGimmick(unit);
