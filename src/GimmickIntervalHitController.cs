@@ -8,6 +8,8 @@ using System.Collections;
 public class GimmickIntervalHitController : MonoBehaviour {
 	private UnitController contactedUnit;
 
+	private Coroutine hitCoroutine;
+
 	[SerializeField]
 	private float hitResultInterval = 0.032f;
 
@@ -44,7 +46,7 @@ public class GimmickIntervalHitController : MonoBehaviour {
 
 	public void OnCollideEnter(UnitController contactedUnit) {
 		// A different unit resets the flag, so a new coroutine starts for that unit. The old one
-		// exits at its next check.
+		// is stopped before the new one starts.
 		if (this.contactedUnit != contactedUnit) {
 			this.isDamageValid = false;
 		}
@@ -52,7 +54,10 @@ public class GimmickIntervalHitController : MonoBehaviour {
 		if (!isDamageValid) {
 			this.isDamageValid = true;
 			this.contactedUnit = contactedUnit;
-			StartCoroutine(UpdateHit());
+			if (hitCoroutine != null) {
+				StopCoroutine(hitCoroutine);
+			}
+			hitCoroutine = StartCoroutine(UpdateHit());
 		}
 	}
 
