@@ -16,6 +16,8 @@ public class GimmickWindController : MonoBehaviour {
 
 	 private bool isValid = false;
 
+	private Coroutine windCoroutine = null;
+
 	private void Awake () {
 
 		Quaternion q = Quaternion.Euler (0, 0, direction);
@@ -53,7 +55,10 @@ public class GimmickWindController : MonoBehaviour {
 		if (!isValid) {
 			isValid = true;
 			this.contactedUnit = contactedUnit;
-			StartCoroutine (WindCoroutine ());
+			if (windCoroutine != null) {
+				StopCoroutine (windCoroutine);
+			}
+			windCoroutine = StartCoroutine (WindCoroutine ());
 		}
 
 	}
