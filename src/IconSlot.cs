@@ -109,6 +109,7 @@ public class IconSlot : ViewController {
 
                     }         
                 }
+                this.characterIconSlot.gameObject.SetActive(true);
                 if (this.itemIconSlot != null) {
                     this.itemIconSlot.gameObject.SetActive(false);
                 }
@@ -151,6 +152,7 @@ public class IconSlot : ViewController {
                         }                        
                     }  
                 }
+                this.itemIconSlot.gameObject.SetActive(true);
                 switch(this.iconType) {
                     case IconType.Item: {
                         this.itemIconSlot.item = this.item;
