@@ -109,14 +109,15 @@ public class ItemIconSlot : ViewController
                         }
                         else
                         {
-                            StartCoroutine(this.item.LoadIcon((Sprite spr) =>
+                            MstItem loadingItem = this.item;
+                            StartCoroutine(loadingItem.LoadIcon((Sprite spr) =>
                             {
                                 this.itemIcon.gameObject.SetActive(true);
                                 this.itemIcon.sprite2D = spr;
                                 this.cacheSprite = spr;
-                                // Reads the item field when the load finishes, so a later item
-                                // change records that item's id against this sprite.
-                                imageID = item.image_id;
+                                // Records the id of the item this load was started for, so a
+                                // later item change does not pair its id with this sprite.
+                                imageID = loadingItem.image_id;
                             }));
                         }
 
