@@ -132,8 +132,13 @@ public class LeaderSkillManager : MonoBehaviour {
 		yield return StartCoroutine(LoadLeaderSkills(latterIds.ToArray(), (GameObject[] loadedAssets)=>{ loadedLatterAssets = loadedAssets; }));	
 		List<LeaderSkillSetting> formerLeaderSkillList = new List<LeaderSkillSetting>();
 		List<LeaderSkillSetting> latterLeaderSkillList = new List<LeaderSkillSetting>();
+		List<UnitController> formerUnitList = new List<UnitController>();
+		List<UnitController> latterUnitList = new List<UnitController>();
+		int formerIndex = 0;
+		int latterIndex = 0;
 		//ロードしたリーダースキルをインスタンス化
 		foreach(var prefab in loadedFormerAssets) {
+			UnitController formerUnit = formerSkillUnits[formerIndex++];
 			// A load that failed gives a null prefab, which is skipped here and never
 			// instantiated.
 			if (prefab == null) {
@@ -143,9 +148,11 @@ public class LeaderSkillManager : MonoBehaviour {
 			go.transform.parent = this.transform;
 			LeaderSkillSetting skill = go.GetComponent<LeaderSkillSetting>();
 			formerLeaderSkillList.Add(skill);
+			formerUnitList.Add(formerUnit);
 		}
 
 		foreach(var prefab in loadedLatterAssets) {
+			UnitController latterUnit = latterSkillUnits[latterIndex++];
 			if(prefab == null ) {
 				continue;
 			}
@@ -153,6 +160,7 @@ public class LeaderSkillManager : MonoBehaviour {
 			go.transform.parent = this.transform;
 			LeaderSkillSetting skill = go.GetComponent<LeaderSkillSetting>();
 			latterLeaderSkillList.Add(skill);
+			latterUnitList.Add(latterUnit);
 		}
 
 		//インスタンスの初期化
@@ -160,14 +168,14 @@ public class LeaderSkillManager : MonoBehaviour {
 		foreach(var skill in formerLeaderSkillList) {
 			// Each skill instance is paired by position with the unit whose ID produced it: leader
 			// first, then the helper if it is a friend.
-			UnitController formerSkillUnit = formerSkillUnits[formerCount];
+			UnitController formerSkillUnit = formerUnitList[formerCount];
 			yield return StartCoroutine(skill.LoadingSkillParts(this,formerSkillUnit));
 			formerCount++;
 		}
 
 		int latterCount = 0;
 		foreach(var skill in latterLeaderSkillList) {
-			UnitController lattreSkillUnit = latterSkillUnits[latterCount];
+			UnitController lattreSkillUnit = latterUnitList[latterCount];
 			yield return StartCoroutine(skill.LoadingSkillParts(this,lattreSkillUnit));
 			latterCount++;
 		}
@@ -202,9 +210,12 @@ public class LeaderSkillManager : MonoBehaviour {
 
 	//指定リーダースキルのIDからリソースをロードしてくる
 	private IEnumerator LoadLeaderSkill(int mstLeaderSkillId, Action<GameObject> onLoadEnd) {
-		// ID 0 means no skill. No callback is made, so the array of loaded assets can be shorter
-		// than the list of IDs.
+		// ID 0 means no skill. The callback gets null, so the array of loaded assets keeps one
+		// entry per ID.
 		if(mstLeaderSkillId == 0) {
+			if (onLoadEnd != null ) {
+				onLoadEnd(null);
+			}
 			yield break;
 		}
 		string path = string.Format(leaderSkillFormat, mstLeaderSkillId);
