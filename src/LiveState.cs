@@ -37,7 +37,7 @@ public class LiveState : IDisposable
 		// When the count reaches the given frame, counting stops and progress becomes Stopped.
 		// Waiting events are then released.
 		fixedUpdateSinceShotSubject.Where(f => f.value >= frame).Take(1).Subscribe(_ => {
-			resource.Dispose();
+			resource.Disposable = Disposable.Empty;
 			progress.OnNext(AOTResolver.Wrap(LiveStateProgress.Stopped));
 		});
 	}
