@@ -113,6 +113,10 @@ public class LoginSheetDialog : NavigationView
 
         //現在のログインシート情報を取得
         GetLoginBonusData();
+        if (todayMstLogin == null)
+        {
+            return;
+        }
 
         // 画面の上半分
         TopWidgetsInitialize();
@@ -128,7 +132,7 @@ public class LoginSheetDialog : NavigationView
         if (!SingletonMonoBehaviour<GameController>.Instance.user.mst_login_id.HasValue)
         {
             // Leaving early keeps todayMstLogin and loginSheetData null and itemCount and dayCount
-            // at 0. The bottom half then reads nextLoginSheetData[0], which is still null.
+            // at 0. Initialize then skips both halves.
             return;
         }
 
