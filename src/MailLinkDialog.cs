@@ -100,8 +100,8 @@ public class MailLinkDialog : NavigationView {
 			break;
 		}
 
-		// Subject and body are appended as-is without URL encoding.
-		string url = "mailto:" + mail + "?subject=" + subject + "&body=" + body;
+		// Subject and body are percent-encoded before being appended.
+		string url = "mailto:" + mail + "?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(body);
 		Application.OpenURL(url);
 	}
 

@@ -127,7 +127,7 @@ public class TitleJobTests : IDisposable
 		PlayerSession.Tap("TitleMainView.OnClickContactButton");
 		var mail = Opened(() => PlayerSession.Tap("MailLinkDialog.OnClickOtherButton")).Single();
 		Assert.StartsWith("mailto:support@mail.example?subject=", mail);
-		Assert.Contains(Localization.Format(LocalizationKey.UserInfo_ID) + Me.code + "\n", mail);
+		Assert.Contains(Localization.Format(LocalizationKey.UserInfo_ID) + Me.code + "\n", Uri.UnescapeDataString(mail));
 
 		PlayerSession.Tap("TitleMainView.OnClickOnlineStartButton");
 		PlayerSession.CloseDayDialogs();
