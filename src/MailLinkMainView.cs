@@ -18,11 +18,11 @@ public class MailLinkMainView : NavigationView {
 		// The subject is the common inquiry prefix joined to the category text.
 		subject = Localization.Format(LocalizationKey.InquirySubject) + Localization.Format(LocalizationKey.InquirySubject_CategoryDiaBuy);
 
-		// Subject and body are added without URL encoding, so the spaces, newlines and any & or ?
-		// in them go into the mailto link as they stand.
+		// Subject and body are URL encoded, so the spaces, newlines and any & or ?
+		// in them are kept intact in the mailto link.
 		var MAIL_URL = "mailto:" + mail + 
-						"?subject=" + subject +
-						"&body=" + body;
+						"?subject=" + Uri.EscapeDataString(subject) +
+						"&body=" + Uri.EscapeDataString(body);
 
 		Application.OpenURL(MAIL_URL);
 	}
@@ -35,8 +35,8 @@ public class MailLinkMainView : NavigationView {
 		subject = Localization.Format(LocalizationKey.InquirySubject) + Localization.Format(LocalizationKey.InquirySubject_CategoryGameDemand);
 
 		var MAIL_URL = "mailto:" + mail + 
-						"?subject=" + subject +
-						"&body=" + body;
+						"?subject=" + Uri.EscapeDataString(subject) +
+						"&body=" + Uri.EscapeDataString(body);
 
 		Application.OpenURL(MAIL_URL);
 	}
@@ -49,8 +49,8 @@ public class MailLinkMainView : NavigationView {
 		subject = Localization.Format(LocalizationKey.InquirySubject) + Localization.Format(LocalizationKey.InquirySubject_CategoryOthers);
 
 		var MAIL_URL = "mailto:" + mail + 
-						"?subject=" + subject +
-						"&body=" + body;
+						"?subject=" + Uri.EscapeDataString(subject) +
+						"&body=" + Uri.EscapeDataString(body);
 
 		Application.OpenURL(MAIL_URL);
 	}
