@@ -123,7 +123,7 @@ public class MapSetting
         List<MstGimmick> list = new List<MstGimmick>();
         foreach (GimmickSpawnerSetting s in gimmickSettings)
         {
-            if (s.mstGimmick != null)
+            if (s != null && s.mstGimmick != null)
             {
                 list.Add(s.mstGimmick);
             }
