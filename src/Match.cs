@@ -60,7 +60,7 @@ public class Match
 	public BattleUser GetResponsibleUser()
 	{
 		var user = currentPlayer;
-		if (user.isRealPlayer)
+		if (user != null && user.isRealPlayer)
 			return user;
 		
 		return former.users.Concat(latter.users).Find(bu=>bu.IsGameMaster());
