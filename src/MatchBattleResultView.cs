@@ -157,7 +157,8 @@ public class MatchBattleResultView : NavigationView
                 {
                     UnitController[] unitControllers = battleResult.ownSideParty.unitParty.rawUnits.ToArray();
                     UnitController ownUserUnitController = Array.Find<UnitController>(unitControllers,
-                        (UnitController own) => own.unit.character.userCharacterModel.user_id ==
+                        (UnitController own) => own.unit.character.userCharacterModel != null &&
+                        own.unit.character.userCharacterModel.user_id ==
                         SingletonMonoBehaviour<GameController>.Instance.user.id);
                     if (ownUserUnitController != null && ownUserUnitController.unit.character.userCharacterModel != null)
                     {
