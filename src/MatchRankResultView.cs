@@ -256,6 +256,8 @@ public class MatchRankResultView : NavigationView
             {
                 // Opens the rank-up animation; its finish callback starts the next pass.
                 ShowRankUpAnimationView();
+                SeManager.instance.StopSound();
+                yield break;
             }
 
             SeManager.instance.StopSound();
@@ -263,14 +265,16 @@ public class MatchRankResultView : NavigationView
         else
         {
             // 以前の値のまま
-            currentRankPointSlider.value = 0;
-            nextRankUpNeedPointLabel.text =
-                MstRingRankUp.RankUpNeedPoint(SingletonMonoBehaviour<GameController>.Instance.user).ToString();
+            int keepRankUpNeedPoint =
+                MstRingRankUp.RankUpNeedPoint(SingletonMonoBehaviour<GameController>.Instance.user);
+            int keepCurrentRankGetPoint =
+                MstRingRankUp.CurrentRankGetPoint(SingletonMonoBehaviour<GameController>.Instance.user);
+            currentRankPointSlider.value = (float)keepCurrentRankGetPoint / (float)keepRankUpNeedPoint;
+            nextRankUpNeedPointLabel.text = (keepRankUpNeedPoint - keepCurrentRankGetPoint).ToString();
             userRingRankLabel.text = SingletonMonoBehaviour<GameController>.Instance.user.ring_rank.ToString();
         }
 
-        // This also runs right after a rank-up, so a later tap while isRankUp is still set opens
-        // the animation again.
+        // This is not reached right after a rank-up, since the animation has already been opened.
         sceneState = SceneState.ViewRankPointFinished;
         yield break;
     }
