@@ -44,9 +44,9 @@ public class MatchingMainView : NavigationView
 		this.toRankUpPointLabel.text = ((int)nextpt).ToString ();
 
 		Dictionary<int,string> identifierDictionary = MstPrefecture.prefectureIdentifiers;
-		// mst_prefecture_id is nullable. Value throws when it is null, so this assumes the user
-		// has a prefecture set.
-		if (identifierDictionary.ContainsKey (SingletonMonoBehaviour<GameController>.Instance.user.mst_prefecture_id.Value)) {
+		// mst_prefecture_id is nullable. Value throws when it is null, so it is checked for a
+		// value first.
+		if (SingletonMonoBehaviour<GameController>.Instance.user.mst_prefecture_id.HasValue && identifierDictionary.ContainsKey (SingletonMonoBehaviour<GameController>.Instance.user.mst_prefecture_id.Value)) {
 			// The aspect ratio is freed to take the sprite's native size, then locked to its
 			// height and scaled to 166 px tall.
 			this.userPrefectureSprite.keepAspectRatio = UIWidget.AspectRatioSource.Free;
