@@ -221,7 +221,8 @@ public class MissionListView : NavigationView {
 			}
 		
 			if (isError) {
-				// Leaves while the operation lock is still held.
+				// Releases the operation lock before leaving.
+				SingletonMonoBehaviour<OperationLockManager>.Instance.UnrequestOperationLock(gameObject);
 				yield break;
 			}
 			
@@ -240,7 +241,8 @@ public class MissionListView : NavigationView {
 				}
 				
 				if (isError) {
-					// Leaves while the operation lock is still held.
+					// Releases the operation lock before leaving.
+					SingletonMonoBehaviour<OperationLockManager>.Instance.UnrequestOperationLock(gameObject);
 					yield break;
 				}
 			}
