@@ -936,9 +936,8 @@ public class MultiPlayController : SingletonMonoBehaviour<MultiPlayController>
 					}, (HTTP http) => {
 					   	var e = MultiPlayController.JoinError.Unknown;
 					   	// A 400 from the API is reported as RoomNotFound and any other status as
-					   	// Unknown. This path reads http.response without a null check, unlike
-					   	// JoinRoom.
-					   	if(http.response.StatusCode == 400) { 
+					   	// Unknown. http.response may be null on this path, so it is checked first.
+					   	if(http.response != null && http.response.StatusCode == 400) { 
 							e = MultiPlayController.JoinError.RoomNotFound;
 					   	}
 
@@ -950,7 +949,7 @@ public class MultiPlayController : SingletonMonoBehaviour<MultiPlayController>
 			}, 
 			(HTTP http) => {
 				var e = MultiPlayController.JoinError.Unknown;
-				if(http.response.StatusCode == 400) { 
+				if(http.response != null && http.response.StatusCode == 400) { 
 					e = MultiPlayController.JoinError.RoomNotFound;
 				}
 				if (onError != null) {
