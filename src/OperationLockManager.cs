@@ -38,9 +38,10 @@ public class OperationLockManager : SingletonMonoBehaviour<OperationLockManager>
 		}
 		
 		// Also runs when the caller held no lock, calling Remove on the current overlay whenever
-		// the list is empty.
-		if (retainCountList.Count == 0) {
+		// the list is empty and an overlay is still shown.
+		if (retainCountList.Count == 0 && lockView != null) {
 			lockView.Remove();
+			lockView = null;
 		}
 	}
 }
