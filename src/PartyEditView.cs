@@ -335,6 +335,9 @@ public class PartyEditView : NavigationView
 	/// </summary>
     public void OnCharacterLongPress(CharacterIconSlot characterIconSlot)
 	{
+		if (characterIconSlot.character == null) {
+			return;
+		}
 		toCharacterDetail = true;
 		// Multiplayer room hooks stay off while character details are open and come back in
 		// OnBackFromCharacterDetail.
