@@ -312,9 +312,9 @@ public class PartyMembersWidget : ViewController {
 
 	void UpdatePartyMemberWidget() {
 		for (int i = 0; i < partyMembers.Length; i++) {
-			// Indexes party.partyMembers by the controller count, so the member array must be at
-			// least as long as the controller array.
-			if (party.partyMembers[i] == null) {
+			// Slots beyond the party's member array, or with no member, get an empty entry so
+			// every controller is redrawn.
+			if (party.partyMembers.Length <= i || party.partyMembers[i] == null) {
 				partyMembers[i].Initialize(new PartyMember(false, false, i));
 				continue;
 			}
