@@ -60,8 +60,8 @@ public class PrefecturePlazaContentView : NavigationView {
 			if (parser.request.Equals("user") && parser.requestParams.Count > 0 &&
 				parser.requestParams.ContainsKey(REQUEST_PARAM_USER_CODE)) {
 				string userCode = parser.requestParams[REQUEST_PARAM_USER_CODE];
-				// Only the user code key is checked, so a request without thread_id throws here.
-				string currentThreadId = parser.requestParams[REQUEST_PARAM_THREAD_ID];
+				// A request without thread_id, such as from a board list page, leaves it null.
+				string currentThreadId = parser.requestParams.ContainsKey(REQUEST_PARAM_THREAD_ID) ? parser.requestParams[REQUEST_PARAM_THREAD_ID] : null;
 				ViewUserProfileAction(userCode, currentThreadId);
 			}
 		} else if (parser.responseStatus == "close") {
@@ -123,7 +123,8 @@ public class PrefecturePlazaContentView : NavigationView {
 				webViewWindowController.SetVisibility(true);
 
 				webViewWindowController.onClickWebViewContent = OnClickWebViewContent;
-				string url = string.Format(THREAD_DETAIL_URL, currentThreadId, ZaldeTia.HTTP.GetAuthToken());
+				UpdateMainUI();
+				string url = string.IsNullOrEmpty(currentThreadId) ? loadingUrl : string.Format(THREAD_DETAIL_URL, currentThreadId, ZaldeTia.HTTP.GetAuthToken());
 				webViewWindowController.SetUrl(url);
 			};
 			guiController.ShowPlayerProfileView(initialized, notInitialized, true);
