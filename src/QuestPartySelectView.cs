@@ -719,9 +719,10 @@ public class QuestPartySelectView : NavigationView
 		
 		SingletonMonoBehaviour<OperationLockManager>.Instance.UnrequestOperationLock(gameObject);
 		
-		// On success the timeout coroutine is not stopped here, so it can still fire later and
-		// show a timeout error.
+		// On success the timeout coroutine is stopped here, so it cannot fire later and show a
+		// timeout error.
 		if (roomMembers != null) {
+			StopCreateRoomTimeoutCoroutine();
 			Action<ViewController> onAppeared = (viewController) =>
 			{
 				EntryReceptionView receptionView = viewController as EntryReceptionView;
