@@ -227,6 +227,8 @@ public class RankingListView : NavigationView
 		}
 		else
 		{
+			gotoNextButton.isEnabled = false;
+			gotoBackButton.isEnabled = false;
 			StartCoroutine(GetCountryRingRank( nowPage, delegate(RankingRingRankModel[] models)
 			{
 				countryRankingModels = models;
