@@ -155,9 +155,9 @@ public class RuntimeAtlas : MonoBehaviour {
 			
 			Rect pixelRect = new Rect( ){
 				x = part.cachedUvRect.x * textureSize,
-				y = part.cachedUvRect.y * textureSize,
+				y = part.cachedUvRect.y * atlasTexture.height,
 				width  = part.cachedUvRect.width * textureSize,
-				height = part.cachedUvRect.height * textureSize
+				height = part.cachedUvRect.height * atlasTexture.height
 			};
 			
 			Debug.Log( "cachedUvRect:" + part.cachedUvRect );
