@@ -64,16 +64,17 @@ public class ScoreAttackEventRewardListView : MenuNavigationView
 		var endRank = 1;
 		var rankFlg = true;
 
-		// The loop ends only when the last band placed stops at the largest stop rank; if no band
-		// starts at 1 or the bands leave a gap, endRank never reaches maxRank and the loop keeps
-		// going.
+		// The loop ends when the last band placed stops at the largest stop rank; if no band
+		// starts at 1 or the bands leave a gap, the loop stops at the first rank no band starts at.
 		while(rankFlg)
 		{
 			Debug.Log("99:---------------------------------");
+			var bandFound = false;
 			foreach(var rewardModel in rewardModels)
 			{
 				if(nowRank == rewardModel.start_rank)
 				{
+					bandFound = true;
 					nowRank = rewardModel.start_rank;
 					endRank = rewardModel.stop_rank;
 					Debug.Log("startRank:" + nowRank);
@@ -83,6 +84,10 @@ public class ScoreAttackEventRewardListView : MenuNavigationView
 					nowRank = endRank+1;
 					break;
 				}
+			}
+			if(!bandFound)
+			{
+				rankFlg = false;
 			}
 			if(maxRank == endRank)
 			{  
