@@ -41,7 +41,7 @@ public class SectorDrawing : MonoBehaviour
 		if(renderer != null)
 		{
 			renderer.sortingLayerName = "SkillArea";
-			renderer.materials[0].color = new Vector4(areaColor.r, areaColor.g, areaColor.b, 0.5f);
+			renderer.materials[0].color = new Vector4(areaColor.r / 255f, areaColor.g / 255f, areaColor.b / 255f, 0.5f);
 		}
 		if(usingSkill)
 		{
@@ -53,7 +53,7 @@ public class SectorDrawing : MonoBehaviour
 	{
 		// Skill-area sectors are drawn once in Initialize; other sectors are drawn on the first
 		// Update.
-		if(usingSkill) return;
+		if(usingSkill || mesh == null) return;
 		if(isDrawing == false)
 		{
 			ShowSkillSectorRange();
