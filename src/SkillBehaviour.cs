@@ -1255,10 +1255,10 @@ public class SkillBehaviour : MonoBehaviour
             if (hitResult.valueTarget == SkillHitResult.ValueTarget.HealthAndDamage && !doUnitPickUp)
             {
                 doUnitPickUp = true;
+                healthHitUnit = 0;
 
                 CharacterType[] charactorTypes = hitFillter.unitFilter.hittableCharacterTypes;
-                // With an empty type list nothing is counted, and healthHitUnit stays at its
-                // previous value.
+                // With an empty type list nothing is counted, and healthHitUnit stays at 0.
                 if (charactorTypes.Length != 0)
                 {
                     for (int i = 0; i < owner.willHitUnits.Length; i++)
@@ -2066,8 +2066,8 @@ public class SkillBehaviour : MonoBehaviour
                 if(callCount >= healthHitUnit)
                 {
                     owner.DealFixedDamage(Mathf.CeilToInt(owner.unit.hp * (healthHitUnit * 0.2f)), false, false, false);
-                    // Only callCount is reset. healthHitUnit keeps its value, and the next emit
-                    // adds to it again.
+                    // Only callCount is reset here. healthHitUnit is reset when the next emit
+                    // starts counting.
                     callCount = 0;
                 }
                 break;
