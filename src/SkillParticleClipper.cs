@@ -24,8 +24,8 @@ public class SkillParticleClipper : MonoBehaviour {
 		
 		// なんか回転してると思い通りに動かないので諦めて実装
 		ParticleSystem.Particle[] ps = new ParticleSystem.Particle[system.maxParticles];
-	    system.GetParticles(ps);
-	    for(var i = 0; i < system.maxParticles; ++i) {
+	    int count = system.GetParticles(ps);
+	    for(var i = 0; i < count; ++i) {
 	        ParticleSystem.Particle cp = ps[i];
 	        
 	        // slowの設定だと0座標の粒子が出てしまうので0座標は無視する
@@ -49,7 +49,7 @@ public class SkillParticleClipper : MonoBehaviour {
 				if(area.polygonCollider != null) if(!area.polygonCollider.OverlapPoint(transform.TransformPoint(cp.position)))  ps[i].lifetime = 0;
 			}
 	    }
-	    system.SetParticles(ps, system.maxParticles);
+	    system.SetParticles(ps, count);
 	}
 	
 	void OnDrawGizmos() {
