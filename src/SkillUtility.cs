@@ -15,9 +15,9 @@ public class SkillUtility
 		var amount = skillSetting.GetSkillDegreeInterval();
 		var angle = skillSetting.GetSkillAngleDegree();
 		if (treeNum > 1) {
-			// Moves the first direction back so the fan starts before the base angle. For example,
-			// treeNum 3, interval 10 and angle 0 give -25, then -15, then -5.
-			angle -= (amount * (treeNum - 0.5f));
+			// Moves the first direction back so the fan is centred on the base angle. For example,
+			// treeNum 3, interval 10 and angle 0 give -10, then 0, then 10.
+			angle -= (amount * (treeNum - 1) / 2f);
 		}
 		var rot = Quaternion.Euler(0, 0, angle);
 		direction = rot * direction;
