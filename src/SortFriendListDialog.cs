@@ -23,7 +23,7 @@ public class SortFriendListDialog : NavigationView
 		// If there are fewer buttons than modes, no button is set up at all.
 		if (sortItemButtonList != null && sortItemButtonList.Length >= friendStatusSortModes.Length)
 		{
-			for (int roopCount = 0; roopCount < sortItemButtonList.Length; roopCount++)
+			for (int roopCount = 0; roopCount < friendStatusSortModes.Length; roopCount++)
 			{
 				sortItemButtonList[roopCount].Initialize(friendStatusSortModes[roopCount]);
 				sortItemButtonList[roopCount].isSelected = (friendStatusSortModes[roopCount] == friendStatusSortMode);
