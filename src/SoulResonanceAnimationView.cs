@@ -32,6 +32,7 @@ public class SoulResonanceAnimationView : NavigationView
     private SceneContext sceneContext;
     private SceneGUIController guiController;
     private SoulResonanceModel currentSoulResonanace;
+    private bool isAnimationFinished;
     
 
     public void Initialize(SoulResonanceModel _soulResonance, SceneContext _sceneContext, SceneGUIController _guiController)
@@ -101,12 +102,16 @@ public class SoulResonanceAnimationView : NavigationView
             }
         }
 
-        // The timer is not cancelled, so a tap followed by the timeout runs this twice.
+        // The timer is not cancelled; the finish flow itself runs only once.
         OnFinishedAnimation();
     }
 
     private void OnFinishedAnimation()
     {
+        if (isAnimationFinished)
+        { return; }
+        isAnimationFinished = true;
+
         UpdateUserCharacterBySoulResonance(currentSoulResonanace);
 
         // A change in efficiency shows the before-and-after result; otherwise only the bonus
