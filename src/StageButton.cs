@@ -153,8 +153,7 @@ public class StageButton : ViewController
 		}
 
 		if (mstStage.mst_stage_event_id != null) {
-			// Relies on stagesModel being found for event stages; a null model throws here.
-			var mstStageEvent = stagesModel.mstStageEvent;
+			var mstStageEvent = MstStageEvent.FindByID(mstStage.mst_stage_event_id.Value);
 			if (mstStageEvent.item_count != null && mstStageEvent.item_count.Value > 0) {
 				eventKeyWidget.gameObject.SetActive(true);
 				UserItemModel userItem = UserItemModel.FindByItemID(mstStageEvent.mst_item_id.Value);
