@@ -81,7 +81,7 @@ public class StageProgressData
             List<GimmickSpawnerSetting> result = new List<GimmickSpawnerSetting>();
 
             if( gimmickControllers != null && gimmickDatas != null ){
-                for (int c = 0; c < gimmickDatas.Length; c++)
+                for (int c = 0; c < gimmickControllers.Length; c++)
                 {
                     var d = FindGimmickDataByInstanceID(gimmickDatas, gimmickControllers[c].instanceID);
 
