@@ -22,12 +22,13 @@ public class SubTypeIcon : MonoBehaviour {
 	}
 
 	public void UpdateView() {
-		// A null subtype hides the sprite, and nothing here activates it again, so a later valid
-		// subtype stays hidden.
+		// A null subtype hides the sprite; a later valid
+		// subtype shows it again.
 		if (mstCharacterSubtype == null) {
 			subtypeIconSprite.gameObject.SetActive(false);
 			return;
 		}
+		subtypeIconSprite.gameObject.SetActive(true);
 		Debug.Log("TODO:'SubTypeIcon.cs' Change SpriteName");
 		// Ids 1 to 3 each map to a sprite name; any other id hides the badge.
 		switch (mstCharacterSubtype.id) {
