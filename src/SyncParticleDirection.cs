@@ -7,7 +7,7 @@ public class SyncParticleDirection : MonoBehaviour {
 	/// </summary>
 	void Start () 
 	{
-		particleSystem.startRotation = transform.rotation.z;
+		particleSystem.startRotation = transform.eulerAngles.z * Mathf.Deg2Rad;
 		Debug.Log ("SyncDegree : " + transform.rotation.z);
 	}
 }
