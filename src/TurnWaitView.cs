@@ -253,7 +253,7 @@ public class TurnWaitView : ViewController {
 	{
 		// Matches by side and entity id together, since both sides can hold units with the same
 		// id.
-		int index = units.FindIndex( (UnitController uc) => {
+		int index = units.FindAll( (UnitController uc) => !uc.unit.status.isRetreat ).FindIndex( (UnitController uc) => {
 			return uc.side == unitController.side && uc.unit.character.entityId == unitController.unit.character.entityId;
 		});
 
@@ -262,7 +262,7 @@ public class TurnWaitView : ViewController {
 			return null;
 		}
 		
-		// Indexes slots by position in the full list, retreated units included.
+		// Indexes slots by position among the visible units, retreated units left out.
 		return slots[index].gameObject.GetComponent<TurnWaitSlot>();
 	}
 
