@@ -194,9 +194,9 @@ public class UnitCompositionView : NavigationView
             return;
         }
 
-        // totalMaxLevel here holds whatever LevelUpNeedExp returns for the base and is passed as
-        // the after-bar's maximum; it is unrelated to selectedBaseCharacter.totalMaxLevel used in
-        // AfterCompositionParameter.
+        // totalMaxLevel here holds whatever LevelUpNeedExp returns for the base (or, below, the
+        // previewed level's span) and is passed as the after-bar's maximum; it is unrelated to
+        // selectedBaseCharacter.totalMaxLevel used in AfterCompositionParameter.
         int totalMaxLevel = MstCharacterLevelUp.LevelUpNeedExp(this.selectedBaseCharacter);
         int afterLevel = this.selectedBaseCharacter.level;
         int afterExp = this.selectedBaseCharacter.exp;
@@ -207,13 +207,19 @@ public class UnitCompositionView : NavigationView
             {
                 AfterCompositionParameter(ref afterLevel, ref afterExp);
             }
-            // Turns the cumulative exp into exp within the current level by subtracting the
-            // threshold of the base's current level, not of afterLevel. Example: base at level 5,
-            // threshold 400, previewed exp 650 gives 250 for the after bar. Without a level-up
+            // Turns the cumulative exp into exp within the previewed level by subtracting the
+            // threshold of afterLevel. Example: previewed level 5, threshold 400, previewed exp
+            // 450 gives 50 for the after bar. Without a level-up
             // group, afterExp stays the raw exp.
             afterExp -= MstCharacterLevelUp.LevelNeedExp(
                 this.selectedBaseCharacter.mstCharacter.mstLevelUpGroupID.Value,
-                this.selectedBaseCharacter.level);
+                afterLevel);
+            // A raised level also takes that level's span as the after bar's maximum.
+            if (afterLevel > this.selectedBaseCharacter.level)
+            {
+                totalMaxLevel = MstCharacterLevelUp.LevelNeedExp(this.selectedBaseCharacter.mstCharacter.mstLevelUpGroupID.Value, afterLevel + 1)
+                    - MstCharacterLevelUp.LevelNeedExp(this.selectedBaseCharacter.mstCharacter.mstLevelUpGroupID.Value, afterLevel);
+            }
         }
 
         this.nowLevelLabel.text = (this.selectedBaseCharacter.level).ToString();
