@@ -42,8 +42,8 @@ public class UnitDebugger : MonoBehaviour {
 
     private void Awake()
     {
-        // The component removes itself as soon as it wakes.
-        Destroy(this);
+        // The component looks up its sibling UnitController as soon as it wakes.
+        unitController = GetComponent<UnitController>();
     }
 
     private void Update()
@@ -69,6 +69,11 @@ public class UnitDebugger : MonoBehaviour {
     /// </summary>
     private void OnValidate()
     {
+        if (unitController == null)
+        {
+            unitController = GetComponent<UnitController>();
+        }
+
         if (specialSkillTest)
         {
             if (unitController.specialSkill != null)
