@@ -99,6 +99,9 @@ public class UnitEvolutionView : NavigationView
 
         isEvolvable = false;
         requiredZeni = 0;
+        currentSelectedBaseCharacter = null;
+        currentBaseCharacterIcon = null;
+        materialCharacters.Clear();
         evolvableCharacters.Clear();
         // Only characters whose master data has a post-evolution character are listed. Whether one
         // can actually evolve now is judged later by UnitEvolvableCheck, which only shades the
