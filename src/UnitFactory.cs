@@ -30,9 +30,19 @@ public class UnitFactory : MonoBehaviour
     private GameObject comboSkillAsset;
     private GameObject smashAsset;
 
+    private Action<UnitController> onLoadedCallback;
+
+    private void FailLoad()
+    {
+        var callback = onLoadedCallback;
+        onLoadedCallback = null;
+        if (callback != null) callback(null);
+        Destroy(this.gameObject);
+    }
+
     /// <summary>
     /// Each subscription starts a new build, emits one controller (null for a null unit) and
-    /// completes. Disposing does not stop the build.
+    /// completes, or errors if an asset is missing. Disposing does not stop the build.
     /// </summary>
     public static IObservable<UnitController> CreateUnitController(Unit unit, bool isLatter)
     {
@@ -40,6 +50,11 @@ public class UnitFactory : MonoBehaviour
         {
             CreateUnit(unit, isLatter, uc =>
             {
+                if (unit != null && uc == null)
+                {
+                    observer.OnError(new Exception("UnitFactory : unit asset not found"));
+                    return;
+                }
                 observer.OnNext(uc);
                 observer.OnCompleted();
             });
@@ -57,6 +72,7 @@ public class UnitFactory : MonoBehaviour
 
         var go = new GameObject("UnitFactory");
         var factory = go.AddComponent<UnitFactory>();
+        factory.onLoadedCallback = onLoaded;
         factory.StartCoroutine(factory.CreateUnitRoutine(unit, isLatter, onLoaded));
     }
 
@@ -213,9 +229,9 @@ public class UnitFactory : MonoBehaviour
             if (go == null)
             {
                 Debug.LogError("UnitFactory : assetNotfoud : " + path);
-                // A missing asset destroys the factory object, which ends the coroutine that hosts
-                // the build.
-                Destroy(this.gameObject);
+                // A missing asset reports a null controller and destroys the factory object, which
+                // ends the coroutine that hosts the build.
+                FailLoad();
             }
             this.unitAsset = go;
         });
@@ -229,7 +245,7 @@ public class UnitFactory : MonoBehaviour
             if (go == null)
             {
                 Debug.LogError("UnitFactory : assetNotfoud : " + path);
-                Destroy(this.gameObject);
+                FailLoad();
             }
             this.turnSkillAsset = go;
         });
@@ -243,7 +259,7 @@ public class UnitFactory : MonoBehaviour
             if (go == null)
             {
                 Debug.LogError("UnitFactory : assetNotfoud : " + path);
-                Destroy(this.gameObject);
+                FailLoad();
             }
             this.comboSkillAsset = go;
         });
