@@ -45,7 +45,7 @@ public class UnitHealthController : MonoBehaviour
         var beforeMaxHp = uc.unit.bufferedMaxHp;
 
         uc.unit.status.healths = healths;
-        if (uc.unit.status.healths.Length == 0)
+        if (uc.unit.status.healths != null && uc.unit.status.healths.Length == 0)
             uc.unit.status.healths = null;
 
         // 最大HPが増えた
