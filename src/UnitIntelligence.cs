@@ -48,18 +48,23 @@ public class UnitIntelligence : MonoBehaviour
 	/// <param name="ac">Approach case.</param>
 	private IEnumerator CheckTapRoutine(ApproachCase ac)
 	{
-		// Runs once: it stops the tap only if the unit is already within TapMargin of the target
-		// when the coroutine starts, then ends after one frame without checking again.
-		Vector3 ws = ac.toPosition;
-
-		ws -= ac.fromUnit.transform.position;
-		float distance = ws.magnitude;
-		if (distance < TapMargin)
+		// Checks every frame until the unit's attack is over and stops the tap once the unit is
+		// within TapMargin of the target.
+		bool attacked = false;
+		while (!attacked || ac.fromUnit.unit.status.isAttack)
 		{
-			ac.fromUnit.TapStop();
-			yield break;
+			attacked = attacked || ac.fromUnit.unit.status.isAttack;
+			Vector3 ws = ac.toPosition;
+
+			ws -= ac.fromUnit.transform.position;
+			float distance = ws.magnitude;
+			if (distance < TapMargin)
+			{
+				ac.fromUnit.TapStop();
+				yield break;
+			}
+			yield return 0;
 		}
-		yield return 0;
 	}
 
 	private UnitController GetNearyUnit(Battle battle, bool isAntiSide)
