@@ -138,9 +138,12 @@ public class UnitPositionEditView : NavigationView
 	
 	public void OnClickSaveButton ()
 	{
-		// Only the success callback is passed, and it ignores the flag, so the saved dialog and
-		// the return also follow a failed request.
+		// Only the success callback is passed, and the saved dialog and the return follow only a
+		// successful request.
 		StartCoroutine (CallAPI (success => {
+			if (!success) {
+				return;
+			}
 			ClearUIDelegate ();
 			ConfirmDialog dialog = ConfirmDialog.Generate (guiController.navigationController, Localization.Get (LocalizationKey.UnitPositionEditSave), ConfirmDialog.ButtonStyle.NotCloseOk, true);
 			dialog.DidDisappearDelegate = (vc) => {
