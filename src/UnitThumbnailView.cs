@@ -13,6 +13,8 @@ public class UnitThumbnailView : FollowView
 
 	private UnitController currentUnitController;
 
+	private int thumbLoadRequestId;
+
 	private bool isSpriteLoaded
 	{
 		get
@@ -41,8 +43,12 @@ public class UnitThumbnailView : FollowView
 			// The asset ID is zero-padded to six digits, so ID 42 loads Thumb000042.
 			var path = string.Format(format, unitcController.unit.assetID);
 			this.GetComponent<Animator>().ResetTrigger("hide");
+			// Drops the previous sprite, so after a load that Hide cancels it is not reused for this unit.
+			this.thumb.sprite2D = null;
+			var requestId = ++thumbLoadRequestId;
 			AssetBundleManager.Instance.Load<Texture2D>(path, (texture) =>
 			{
+				if (requestId != thumbLoadRequestId) return;
 				var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 120f);
 				this.thumb.sprite2D = sprite;
 				this.thumb.MakePixelPerfect();
@@ -124,6 +130,7 @@ public class UnitThumbnailView : FollowView
 
 	public void Hide ()
 	{
+		thumbLoadRequestId++;
 		this.GetComponent<Animator>().SetTrigger("hide");
     }
 
