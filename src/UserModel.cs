@@ -194,9 +194,9 @@ public class UserModel : BaseModel {
 		// 回復分を計算
 		var timeSpan = (System.DateTime.Now - this.battle_point_updated_at.Value);
 		double recoverMinutes = Mst.Instance.mstConstants[0].battle_point_recover_minute;
-		// Unlike the action point path, elapsed time is not clamped here. A clock behind
-		// battle_point_updated_at gives negative minutes and can return less than battle_point.
-		var recoverPoint = (int)Math.Floor(timeSpan.TotalMinutes / recoverMinutes);
+		// As in the action point path, a negative elapsed time is clamped to zero so the stored
+		// value is never reduced.
+		var recoverPoint = (int)Math.Floor(Math.Max(timeSpan.TotalMinutes, 0) / recoverMinutes);
 
 		// 合わせた値を返す
 		return Mathf.Min(this.battle_point + recoverPoint, this.battle_point_max);
@@ -311,8 +311,13 @@ public class UserModel : BaseModel {
 			onSuccess(model);
 			return true;
 		};
-		// onError is accepted but never wired up, so a failed request calls neither callback.
-		Net.HTTP.GetAndParse<UserModel>(ResourcePath + "/own", null, wrappedOnSuccess, null);
+		// A failed request calls onError when one is given.
+		Net.HTTP.GetAndParse<UserModel>(ResourcePath + "/own", null, wrappedOnSuccess, null, delegate(HTTP http) {
+			if(onError != null) {
+				onError();
+			}
+			return true;
+		});
 	}
 
 	public static void CharacterBoxExtension(System.Action<UserModel> onSuccess, Action onError) {
