@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using ZaldeTia;
 
@@ -144,7 +145,13 @@ public class UserPartyModel : BaseModel {
 			onSuccess(userParties);
 			return true;
 		};
-		Net.HTTP.GetAndParse<UserPartyModel[]>(path, null, wrappedOnSuccess);
+		Func<HTTP, bool> wrappedOnError = delegate (HTTP http) {
+			if (onError != null) {
+				onError();
+			}
+			return true;
+		};
+		Net.HTTP.GetAndParse<UserPartyModel[]>(path, null, wrappedOnSuccess, null, wrappedOnError);
 	}
 
 	public static UserPartyModel[] ParseMyPagePartyModel(object[][] data) {
@@ -196,16 +203,16 @@ public class UserPartyModel : BaseModel {
 		param.AddField("user_character1_id", party.user_character1_id.HasValue ? party.user_character1_id.Value.ToString() : String.Empty );
 		param.AddField("user_character2_id", party.user_character2_id.HasValue ? party.user_character2_id.Value.ToString() : String.Empty );
 		param.AddField("user_character3_id", party.user_character3_id.HasValue ? party.user_character3_id.Value.ToString() : String.Empty );
-		// float.ToString uses the current culture, so the decimal separator depends on the device
-		// locale.
-		param.AddField("character1_position_x", party.character1_position_x.ToString());
-		param.AddField("character1_position_y", party.character1_position_y.ToString());
-		param.AddField("character2_position_x", party.character2_position_x.ToString());
-		param.AddField("character2_position_y", party.character2_position_y.ToString());
-		param.AddField("character3_position_x", party.character3_position_x.ToString());
-		param.AddField("character3_position_y", party.character3_position_y.ToString());
-		param.AddField("helper_character_position_x", party.helper_character_position_x.ToString());
-		param.AddField("helper_character_position_y", party.helper_character_position_y.ToString());
+		// Positions are formatted with the invariant culture, so the decimal separator does not
+		// depend on the device locale.
+		param.AddField("character1_position_x", party.character1_position_x.ToString(CultureInfo.InvariantCulture));
+		param.AddField("character1_position_y", party.character1_position_y.ToString(CultureInfo.InvariantCulture));
+		param.AddField("character2_position_x", party.character2_position_x.ToString(CultureInfo.InvariantCulture));
+		param.AddField("character2_position_y", party.character2_position_y.ToString(CultureInfo.InvariantCulture));
+		param.AddField("character3_position_x", party.character3_position_x.ToString(CultureInfo.InvariantCulture));
+		param.AddField("character3_position_y", party.character3_position_y.ToString(CultureInfo.InvariantCulture));
+		param.AddField("helper_character_position_x", party.helper_character_position_x.ToString(CultureInfo.InvariantCulture));
+		param.AddField("helper_character_position_y", party.helper_character_position_y.ToString(CultureInfo.InvariantCulture));
 
 		Func<HTTP, bool> wrappedOnError = delegate (HTTP http) {
 			if(onError != null) {
