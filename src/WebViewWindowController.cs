@@ -57,6 +57,10 @@ public class WebViewWindowController : ViewController {
 		webView.Init (
 			(message) => {
 				Debug.Log(message);
+				if (_onClickWebViewContent != null)
+				{
+					_onClickWebViewContent(message);
+				}
 			}
 		);
 		SetVisibility (true);
