@@ -715,8 +715,7 @@ public class PartyEditView : NavigationView
 		
 		guiController.onChangeView = OnChangeView;
 		guiController.onClickFooterButton = OnFooterButtonClicked;
-        // Uses += here and -= in ClearUIDelegate, so every set needs a matching clear, or
-        // OnDestroyedRoom is registered twice.
+        SingletonMonoBehaviour<MultiPlayController>.Instance.onDestroyedRoom -= OnDestroyedRoom;
         SingletonMonoBehaviour<MultiPlayController>.Instance.onDestroyedRoom += OnDestroyedRoom;
 	}
 
