@@ -292,8 +292,7 @@ public class UnitPositionEditView : NavigationView
 		
 		guiController.onChangeView = this.OnChangeView;
 		guiController.onClickFooterButton = OnFooterButtonClicked;
-		// ClearUIDelegate removes this handler with -=; the += runs on every call, including after
-		// a No answer.
+		SingletonMonoBehaviour<MultiPlayController>.Instance.onDestroyedRoom -= OnDestroyedRoom;
 		SingletonMonoBehaviour<MultiPlayController>.Instance.onDestroyedRoom += OnDestroyedRoom;
 	}
 	
