@@ -165,11 +165,11 @@ public class CharacterEventRewardViewItem
 
                 if (reward.count != null)
                 {
-                    builder.AppendLine(mstCharacter.name + "x" + reward.count);
+                    builder.AppendLine((mstCharacter != null ? mstCharacter.name : string.Empty) + "x" + reward.count);
                 }
                 else
                 {
-                    builder.AppendLine(mstCharacter.name);
+                    builder.AppendLine(mstCharacter != null ? mstCharacter.name : string.Empty);
                 }
                 rewardCount++;
             }
@@ -189,11 +189,11 @@ public class CharacterEventRewardViewItem
 
                 if (reward.count != null)
                 {
-                    builder.AppendLine(item.name + "x" + reward.count);
+                    builder.AppendLine((item != null ? item.name : string.Empty) + "x" + reward.count);
                 }
                 else
                 {
-                    builder.AppendLine(item.name);
+                    builder.AppendLine(item != null ? item.name : string.Empty);
                 }
                 rewardCount++;
 
