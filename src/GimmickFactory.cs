@@ -26,6 +26,10 @@ public class GimmickFactory : MonoBehaviour {
 	/// delivered.
 	/// </summary>
 	public static void CreateGimmick(GimmickSpawnerSetting spawner, Action<GimmickSpawnerSetting, GimmickController> onLoaded) {
+		if (spawner == null) {
+			if (onLoaded != null) onLoaded.Invoke(spawner, null);
+			return;
+		}
 		GameObject go = new GameObject("GimmickFactory");
 		GimmickFactory factory = go.AddComponent<GimmickFactory>();
 		factory.StartCoroutine(factory.CreateGimmickRoutine(spawner, onLoaded));
