@@ -128,6 +128,7 @@ public class TitleJobTests : IDisposable
 		var mail = Opened(() => PlayerSession.Tap("MailLinkDialog.OnClickOtherButton")).Single();
 		Assert.StartsWith("mailto:support@mail.example?subject=", mail);
 		Assert.Contains(Localization.Format(LocalizationKey.UserInfo_ID) + Me.code + "\n", Uri.UnescapeDataString(mail));
+		Assert.DoesNotContain("\n", mail);
 
 		PlayerSession.Tap("TitleMainView.OnClickOnlineStartButton");
 		PlayerSession.CloseDayDialogs();
@@ -135,6 +136,7 @@ public class TitleJobTests : IDisposable
 		mail = Opened(() => PlayerSession.Tap("MailLinkMainView.OnClickDiamondInformButton")).Single();
 		Assert.StartsWith("mailto:support@inquiry.example?subject=", mail);
 		Assert.Contains(Me.code, mail);
+		Assert.DoesNotContain("\n", mail);
 	}
 
 	[Fact]
