@@ -599,7 +599,7 @@ public partial class SocketIoManager : SingletonMonoBehaviour<SocketIoManager>
             null,
             (ZaldeTia.HTTP http) =>
             {
-                if (http.response.StatusCode == 401 || http.response.StatusCode == 409)
+                if (http.response != null && (http.response.StatusCode == 401 || http.response.StatusCode == 409))
                 {
                     if (onSuccess != null)
                         onSuccess(http.response.DataAsText);
