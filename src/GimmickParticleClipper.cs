@@ -19,11 +19,10 @@ public class GimmickParticleClipper :MonoBehaviour {
 			return;
 		}
 		var particles = new ParticleSystem.Particle[system.maxParticles];
-		system.GetParticles(particles);
+		int count = system.GetParticles(particles);
 		
-		// Particles are read up to maxParticles. Slots that are unused read back as zero and are
-		// skipped by the zero-position check.
-		for(int index = 0; index < system.maxParticles; index++) {
+		// Only the live particles are read and written back.
+		for(int index = 0; index < count; index++) {
 			var particle = particles[index];
 			//Rendererが切られているとき
 			if(Mathf.Approximately(particle.position.x,0)) {
@@ -43,6 +42,6 @@ public class GimmickParticleClipper :MonoBehaviour {
 				}
 			}
 		}
-		system.SetParticles(particles, system.maxParticles);
+		system.SetParticles(particles, count);
 	}
 }
