@@ -105,6 +105,9 @@ public class CharacterJobTests : IDisposable
 		Assert.True(me.tutorial_composition_status);
 
 		foreach (var c in new[] { archer, lancer, mystic, sage }) Touch(() => Slot(c).OnTap());
+		// The preview: the materials' 300 exp raise level 1 to 2, with 200 of level 2's 300 toward 3.
+		var bar = Field<ExpBarController>(Object.FindObjectOfType<UnitCompositionView>(), "afterExpBar");
+		Assert.Equal("200/300", Field<UILabel>(bar, "expLabel").text + "/" + Field<UILabel>(bar, "needExpLabel").text);
 		int zeni = me.zeni, exp = archer.exp;
 		// A rare material asks for confirmation first.
 		Tap("UnitCompositionView.OnClickCompositStartButton", "CharacterListConfirmDialog.OnClickYesButton", "CompositionAnimationView.OnClickSkipButton");
