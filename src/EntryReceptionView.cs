@@ -948,9 +948,7 @@ public class EntryReceptionView : NavigationView
 		MstStage mst = MstStage.FindByID(mstStageId);
 		if (mst != null && mst.mst_stage_event_id.HasValue)
 		{
-			UserStagesModel userStagesModel = UserStagesModel.FindByMstStageID_Event(mstStageId);
-			// Assumes an event stage always has a user stage record.
-			MstStageEvent mstStageEvent = userStagesModel.mstStageEvent;
+			MstStageEvent mstStageEvent = MstStageEvent.FindByID(mst.mst_stage_event_id.Value);
 			if (mstStageEvent != null)
 			{
 				System.DateTime stopAt = System.DateTime.Parse(mstStageEvent.stop_at);
