@@ -538,15 +538,12 @@ public class QuestPartySelectView : NavigationView
 	}
 
 	/// <summary>
-	/// Returns true when the event has ended. userStageData is dereferenced without a null check,
-	/// so the event stage must have user data.
+	/// Returns true when the event has ended.
 	/// </summary>
 	private bool EventTimeOutCheck()
 	{
-		var userStageData = UserStagesModel.FindByMstStageID_Event(mstStageId);
-
 		//終了時間チェック（期間終了の場合はタイムアウトとして処理）
-		MstStageEvent eventData = userStageData.mstStageEvent;
+		MstStageEvent eventData = MstStageEvent.FindByID(mstStage.mst_stage_event_id.Value);
 		if(eventData != null){
 			// stop_at is parsed in the current culture and compared with local time. A value that
 			// cannot be parsed throws.
