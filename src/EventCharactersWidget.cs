@@ -53,17 +53,17 @@ public class EventCharactersWidget : ViewController {
 
 	private void UpdateVisual() {
 		if (this.mstStage.mst_stage_character_event1_id.HasValue) {
-			UpdateCharaIcon(this.characterIconSlots[0], this.mstStage.mst_stage_character_event1_id, !this.userStage.character_event1_cleared);
+			UpdateCharaIcon(this.characterIconSlots[0], this.mstStage.mst_stage_character_event1_id, this.userStage == null || !this.userStage.character_event1_cleared);
 		} else {
 			UpdateCharaIcon(this.characterIconSlots[0], null);
 		}
 		if (this.mstStage.mst_stage_character_event2_id.HasValue) {
-			UpdateCharaIcon(this.characterIconSlots[1], this.mstStage.mst_stage_character_event2_id, !this.userStage.character_event2_cleared);
+			UpdateCharaIcon(this.characterIconSlots[1], this.mstStage.mst_stage_character_event2_id, this.userStage == null || !this.userStage.character_event2_cleared);
 		} else {
 			UpdateCharaIcon(this.characterIconSlots[1], null);
 		}
 		if (this.mstStage.mst_stage_character_event3_id.HasValue) {
-			UpdateCharaIcon(this.characterIconSlots[2], this.mstStage.mst_stage_character_event3_id, !this.userStage.character_event3_cleared);
+			UpdateCharaIcon(this.characterIconSlots[2], this.mstStage.mst_stage_character_event3_id, this.userStage == null || !this.userStage.character_event3_cleared);
 		} else {
 			UpdateCharaIcon(this.characterIconSlots[2], null);
 		}
