@@ -42,10 +42,10 @@ public class GimmickFactory : MonoBehaviour {
 		// completion order.
 		var instanceID = currentinstanceID;
 
-		LoadGimmick(spawner.gimmickPrefabId);
+		LoadGimmick(spawner.gimmickPrefabId, () => { if (onLoaded != null) onLoaded.Invoke(spawner, null); });
 
-		// This waits until the load callback sets the asset. If the asset is not found, the
-		// factory object is destroyed and the coroutine stops with it.
+		// This waits until the load callback sets the asset. If the asset is not found, onLoaded
+		// gets a null controller, the factory object is destroyed and the coroutine stops with it.
 		while (gimmickAsset == null) {
 			yield return 0;
 		}
@@ -73,12 +73,13 @@ public class GimmickFactory : MonoBehaviour {
 		Destroy(gameObject);
 	}
 
-	private void LoadGimmick(int mstGimmickID) {
+	private void LoadGimmick(int mstGimmickID, Action onNotFound) {
 		//ギミック本体をロードする
 		var path = string.Format(gimmickFormat,mstGimmickID);
 		SingletonMonoBehaviour<AssetBundleManager>.Instance.Load<GameObject>(path, (GameObject go) => {
 			if (go == null) {
 				Debug.LogError("GimmickInstance : assetNotfoud : " + path);
+				onNotFound();
 				Destroy(gameObject);
 			}
 
