@@ -147,6 +147,9 @@ public class CharacterJobTests : IDisposable
 		Assert.Equal(100102, Object.FindObjectOfType<CharacterDetailView>().characterModel.mst_character_id);
 		Tap("CharacterDetailView.OnClickBackButton");
 		Assert.Equal("Menu: 0_CharacterMainView(Clone) > 1_UnitEvolutionView(Clone)", Player.Screen());
+		// The screen starts over with no base: a sort selects none again.
+		Tap("UnitEvolutionView.OnClickSortButton", "SortListDialog.OnClickSortButton");
+		Assert.False(Field<GameObject>(Object.FindObjectOfType<UnitEvolutionView>(), "selectedBaseCharacterView").activeSelf);
 	}
 
 	[Fact]
