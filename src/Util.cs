@@ -62,7 +62,7 @@ public static class Util
 	/// <summary>True with the chance rate out of max (rate 0.3 of 1 succeeds 30% of the time).</summary>
 	public static bool IsSuccessRate(float rate, int max)
 	{
-		return UnityEngine.Random.Range(0f, (float)max) < rate;
+		return UnityEngine.Random.Range(0f, max) < rate;
 	}
 
 	/// <summary>Resets the local position, rotation and scale.</summary>
