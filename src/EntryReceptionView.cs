@@ -442,8 +442,7 @@ public class EntryReceptionView : NavigationView
 		{
 			GameObject gameObject = slotContainers[i];
 			EntryReceptionItemView[] componentsInChildren = gameObject.GetComponentsInChildren<EntryReceptionItemView>();
-			EntryReceptionItemView[] array = componentsInChildren;
-			foreach (EntryReceptionItemView entryReceptionItemView in array)
+			foreach (EntryReceptionItemView entryReceptionItemView in componentsInChildren)
 			{
 				Object.Destroy(entryReceptionItemView.gameObject);
 			}

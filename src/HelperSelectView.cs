@@ -102,8 +102,7 @@ public class HelperSelectView : NavigationView
 		{
 			List<HelperModel> list = new List<HelperModel>();
 			List<HelperModel> list2 = new List<HelperModel>();
-			HelperModel[] array = helpers;
-			foreach (HelperModel helperModel in array)
+			foreach (HelperModel helperModel in helpers)
 			{
 				if (helperModel.friend)
 				{
@@ -122,8 +121,7 @@ public class HelperSelectView : NavigationView
 			List<HelperModel> list3 = new List<HelperModel>();
 			List<HelperModel> list4 = new List<HelperModel>();
 			int level = SingletonMonoBehaviour<GameController>.Instance.user.level;
-			HelperModel[] array = helpers;
-			foreach (HelperModel helperModel2 in array)
+			foreach (HelperModel helperModel2 in helpers)
 			{
 				if (level - 10 <= helperModel2.level && helperModel2.level <= level + 10)
 				{
