@@ -55,9 +55,9 @@ public class BattleUsersSetupper
 
 	private void MultiPlaySetupForVsPlayers(Battle battle, RoomHostData formerHost, RoomUserData[] formerUsers, RoomHostData latterHost, RoomUserData[] latterUsers)
 	{
-		List<BattleUser> list = this.CreateUserList(battle, formerHost, formerUsers, battle.setting.formerCharacters, battle.setting.ownSide == Battle.Side.Former, Battle.Side.Former);
-		List<BattleUser> list2 = this.CreateUserList(battle, latterHost, latterUsers, battle.setting.latterCharacters, battle.setting.ownSide == Battle.Side.Latter, Battle.Side.Latter);
-		battle.match = new Match(new Party(list), new Party(list2));
+		List<BattleUser> formerBattleUsers = this.CreateUserList(battle, formerHost, formerUsers, battle.setting.formerCharacters, battle.setting.ownSide == Battle.Side.Former, Battle.Side.Former);
+		List<BattleUser> latterBattleUsers = this.CreateUserList(battle, latterHost, latterUsers, battle.setting.latterCharacters, battle.setting.ownSide == Battle.Side.Latter, Battle.Side.Latter);
+		battle.match = new Match(new Party(formerBattleUsers), new Party(latterBattleUsers));
 	}
 
 	/// <summary>
@@ -84,28 +84,28 @@ public class BattleUsersSetupper
 		else
 		{
 			List<BattleUser> list = new List<BattleUser>();
-			List<int> list2 = new List<int>();
+			List<int> userIds = new List<int>();
 			foreach (UserCharacterModel userCharacterModel in characters)
 			{
 				if (userCharacterModel != null)
 				{
-					if (!list2.Contains(userCharacterModel.user_id))
+					if (!userIds.Contains(userCharacterModel.user_id))
 					{
-						list2.Add(userCharacterModel.user_id);
+						userIds.Add(userCharacterModel.user_id);
 					}
 				}
 			}
-			foreach (int num in list2)
+			foreach (int userId in userIds)
 			{
 				// The local player keeps the GameController's own model rather than a dummy,
 				// whichever side it is on.
-				if (num == SingletonMonoBehaviour<GameController>.Instance.user.id)
+				if (userId == SingletonMonoBehaviour<GameController>.Instance.user.id)
 				{
 					list.Add(new BattleUser(battle, SingletonMonoBehaviour<GameController>.Instance.user, BattleUser.UserType.LocalPlayer, side));
 				}
 				else
 				{
-					list.Add(new BattleUser(battle, this.CreateRemoteUser(num), BattleUser.UserType.RemotePlayer, side));
+					list.Add(new BattleUser(battle, this.CreateRemoteUser(userId), BattleUser.UserType.RemotePlayer, side));
 				}
 			}
 			return list;
@@ -136,7 +136,7 @@ public class BattleUsersSetupper
 		else
 		{
 			List<BattleUser> list = new List<BattleUser>();
-			List<RoomSlotModel.User> list2 = new List<RoomSlotModel.User>();
+			List<RoomSlotModel.User> usersInOrder = new List<RoomSlotModel.User>();
 			foreach (UserCharacterModel userCharacterModel in characters)
 			{
 				if (userCharacterModel != null)
@@ -145,22 +145,22 @@ public class BattleUsersSetupper
 					{
 						// The Contains check stops a user who owns several characters from being
 						// added more than once.
-						if (userCharacterModel.user_id == user.id && !list2.Contains(user))
+						if (userCharacterModel.user_id == user.id && !usersInOrder.Contains(user))
 						{
-							list2.Add(user);
+							usersInOrder.Add(user);
 						}
 					}
 				}
 			}
-			foreach (RoomSlotModel.User user2 in list2)
+			foreach (RoomSlotModel.User user in usersInOrder)
 			{
-				if (user2.id == SingletonMonoBehaviour<GameController>.Instance.user.id)
+				if (user.id == SingletonMonoBehaviour<GameController>.Instance.user.id)
 				{
 					list.Add(new BattleUser(battle, SingletonMonoBehaviour<GameController>.Instance.user, BattleUser.UserType.LocalPlayer, side));
 				}
 				else
 				{
-					list.Add(new BattleUser(battle, this.CreateRemoteUser(user2), BattleUser.UserType.RemotePlayer, side));
+					list.Add(new BattleUser(battle, this.CreateRemoteUser(user), BattleUser.UserType.RemotePlayer, side));
 				}
 			}
 			return list;

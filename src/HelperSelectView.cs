@@ -100,40 +100,40 @@ public class HelperSelectView : NavigationView
 		// 41 one.
 		if (questMode == QuestMode.Solo)
 		{
-			List<HelperModel> list = new List<HelperModel>();
-			List<HelperModel> list2 = new List<HelperModel>();
+			List<HelperModel> friendsFirst = new List<HelperModel>();
+			List<HelperModel> otherHelpers = new List<HelperModel>();
 			foreach (HelperModel helperModel in helpers)
 			{
 				if (helperModel.friend)
 				{
-					list.Add(helperModel);
+					friendsFirst.Add(helperModel);
 				}
 				else
 				{
-					list2.Add(helperModel);
+					otherHelpers.Add(helperModel);
 				}
 			}
-			list.AddRange(list2);
-			helpersList = list.ToArray();
+			friendsFirst.AddRange(otherHelpers);
+			helpersList = friendsFirst.ToArray();
 		}
 		else
 		{
-			List<HelperModel> list3 = new List<HelperModel>();
-			List<HelperModel> list4 = new List<HelperModel>();
+			List<HelperModel> nearLevelFirst = new List<HelperModel>();
+			List<HelperModel> farLevelHelpers = new List<HelperModel>();
 			int level = SingletonMonoBehaviour<GameController>.Instance.user.level;
-			foreach (HelperModel helperModel2 in helpers)
+			foreach (HelperModel helperModel in helpers)
 			{
-				if (level - 10 <= helperModel2.level && helperModel2.level <= level + 10)
+				if (level - 10 <= helperModel.level && helperModel.level <= level + 10)
 				{
-					list3.Add(helperModel2);
+					nearLevelFirst.Add(helperModel);
 				}
 				else
 				{
-					list4.Add(helperModel2);
+					farLevelHelpers.Add(helperModel);
 				}
 			}
-			list3.AddRange(list4);
-			helpersList = list3.ToArray();
+			nearLevelFirst.AddRange(farLevelHelpers);
+			helpersList = nearLevelFirst.ToArray();
 		}
 		float campaignHelperCoefficient = CampaignUtil.GetCampaignHelperCoefficient(questMode, multiModeCategory);
 		helperListController.Initialize(guiController, helpersList, questMode, roomMode, mstStageId, campaignHelperCoefficient);
