@@ -344,47 +344,47 @@ public class EntryReceptionView : NavigationView
 		}
 		else if (roomSlots.Length == 2)
 		{
-			RoomSlotModel roomSlotModel2 = roomSlots[0];
-			RoomSlotModel roomSlotModel3 = roomSlots[1];
-			if (isValidSlotCharacter(roomSlotModel2) && isValidSlotCharacter(roomSlotModel3))
+			RoomSlotModel firstSlot = roomSlots[0];
+			RoomSlotModel secondSlot = roomSlots[1];
+			if (isValidSlotCharacter(firstSlot) && isValidSlotCharacter(secondSlot))
 			{
-				List<UserCharacterModel> list2 = new List<UserCharacterModel>(roomSlotModel2.party_characters);
-				candidateBattleCharacters.Add(list2[roomSlotModel2.leader_number - 1]);
-				List<UserCharacterModel> list3 = new List<UserCharacterModel>(roomSlotModel3.party_characters);
-				candidateBattleCharacters.Add(list3[roomSlotModel3.leader_number - 1]);
-				list2.RemoveAt(roomSlotModel2.leader_number - 1);
-				candidateBattleCharacters.Add(list2[0]);
-				list3.RemoveAt(roomSlotModel3.leader_number - 1);
-				candidateBattleCharacters.Add(list3[0]);
+				List<UserCharacterModel> firstParty = new List<UserCharacterModel>(firstSlot.party_characters);
+				candidateBattleCharacters.Add(firstParty[firstSlot.leader_number - 1]);
+				List<UserCharacterModel> secondParty = new List<UserCharacterModel>(secondSlot.party_characters);
+				candidateBattleCharacters.Add(secondParty[secondSlot.leader_number - 1]);
+				firstParty.RemoveAt(firstSlot.leader_number - 1);
+				candidateBattleCharacters.Add(firstParty[0]);
+				secondParty.RemoveAt(secondSlot.leader_number - 1);
+				candidateBattleCharacters.Add(secondParty[0]);
 			}
 		}
 		else if (roomSlots.Length == 3)
 		{
-			RoomSlotModel roomSlotModel4 = roomSlots[0];
-			RoomSlotModel roomSlotModel5 = roomSlots[1];
-			RoomSlotModel roomSlotModel6 = roomSlots[2];
-			if (isValidSlotCharacter(roomSlotModel4) && isValidSlotCharacter(roomSlotModel5) && isValidSlotCharacter(roomSlotModel6))
+			RoomSlotModel firstSlot = roomSlots[0];
+			RoomSlotModel secondSlot = roomSlots[1];
+			RoomSlotModel thirdSlot = roomSlots[2];
+			if (isValidSlotCharacter(firstSlot) && isValidSlotCharacter(secondSlot) && isValidSlotCharacter(thirdSlot))
 			{
-				List<UserCharacterModel> list4 = new List<UserCharacterModel>(roomSlotModel4.party_characters);
-				candidateBattleCharacters.Add(list4[roomSlotModel4.leader_number - 1]);
-				candidateBattleCharacters.Add(roomSlotModel5.party_characters[roomSlotModel5.leader_number - 1]);
-				candidateBattleCharacters.Add(roomSlotModel6.party_characters[roomSlotModel6.leader_number - 1]);
-				list4.RemoveAt(roomSlotModel4.leader_number - 1);
-				candidateBattleCharacters.Add(list4[0]);
+				List<UserCharacterModel> firstParty = new List<UserCharacterModel>(firstSlot.party_characters);
+				candidateBattleCharacters.Add(firstParty[firstSlot.leader_number - 1]);
+				candidateBattleCharacters.Add(secondSlot.party_characters[secondSlot.leader_number - 1]);
+				candidateBattleCharacters.Add(thirdSlot.party_characters[thirdSlot.leader_number - 1]);
+				firstParty.RemoveAt(firstSlot.leader_number - 1);
+				candidateBattleCharacters.Add(firstParty[0]);
 			}
 		}
 		else if (roomSlots.Length == 4)
 		{
-			RoomSlotModel roomSlotModel7 = roomSlots[0];
-			RoomSlotModel roomSlotModel8 = roomSlots[1];
-			RoomSlotModel roomSlotModel9 = roomSlots[2];
-			RoomSlotModel roomSlotModel10 = roomSlots[3];
-			if (isValidSlotCharacter(roomSlotModel7) && isValidSlotCharacter(roomSlotModel8) && isValidSlotCharacter(roomSlotModel9) && isValidSlotCharacter(roomSlotModel10))
+			RoomSlotModel firstSlot = roomSlots[0];
+			RoomSlotModel secondSlot = roomSlots[1];
+			RoomSlotModel thirdSlot = roomSlots[2];
+			RoomSlotModel fourthSlot = roomSlots[3];
+			if (isValidSlotCharacter(firstSlot) && isValidSlotCharacter(secondSlot) && isValidSlotCharacter(thirdSlot) && isValidSlotCharacter(fourthSlot))
 			{
-				candidateBattleCharacters.Add(roomSlotModel7.party_characters[roomSlotModel7.leader_number - 1]);
-				candidateBattleCharacters.Add(roomSlotModel8.party_characters[roomSlotModel8.leader_number - 1]);
-				candidateBattleCharacters.Add(roomSlotModel9.party_characters[roomSlotModel9.leader_number - 1]);
-				candidateBattleCharacters.Add(roomSlotModel10.party_characters[roomSlotModel10.leader_number - 1]);
+				candidateBattleCharacters.Add(firstSlot.party_characters[firstSlot.leader_number - 1]);
+				candidateBattleCharacters.Add(secondSlot.party_characters[secondSlot.leader_number - 1]);
+				candidateBattleCharacters.Add(thirdSlot.party_characters[thirdSlot.leader_number - 1]);
+				candidateBattleCharacters.Add(fourthSlot.party_characters[fourthSlot.leader_number - 1]);
 			}
 		}
 		// The helper fills a spare slot, so with four players it is never shown.
@@ -414,10 +414,10 @@ public class EntryReceptionView : NavigationView
 			}
 			if (roomSlots.Length > 1)
 			{
-				RoomSlotModel roomSlotModel2 = roomSlots[1];
-				if (isValidSlotCharacter(roomSlotModel2))
+				RoomSlotModel secondSlot = roomSlots[1];
+				if (isValidSlotCharacter(secondSlot))
 				{
-					candidateBattleCharacters.Add(roomSlotModel2.party_characters[roomSlotModel2.leader_number - 1]);
+					candidateBattleCharacters.Add(secondSlot.party_characters[secondSlot.leader_number - 1]);
 				}
 			}
 		}
@@ -446,8 +446,8 @@ public class EntryReceptionView : NavigationView
 			{
 				Object.Destroy(entryReceptionItemView.gameObject);
 			}
-			GameObject gameObject2 = NGUITools.AddChild(gameObject, entryReceptionItemPrefab.gameObject);
-			EntryReceptionItemView componentInChildren = gameObject2.GetComponentInChildren<EntryReceptionItemView>();
+			GameObject itemObject = NGUITools.AddChild(gameObject, entryReceptionItemPrefab.gameObject);
+			EntryReceptionItemView componentInChildren = itemObject.GetComponentInChildren<EntryReceptionItemView>();
 			entryReceptionItems.Add(componentInChildren);
 			if (componentInChildren != null)
 			{
@@ -1188,9 +1188,9 @@ public class EntryReceptionView : NavigationView
 		BattleSetting battleSetting = new BattleSetting(roomStageBattle, playerType, userLeftEventStockController);
 		SerializeManager.responseData.response = BattleSetting.CreateSerializableData(battleSetting);
 		SerializeManager.Serialize();
-		BattleSetting battleSetting2 = BattleSetting.CreateBattleSetting(SerializeManager.responseData.response);
-		battleSetting2.userLeftEventStock = userLeftEventStockController;
-		SingletonMonoBehaviour<GameController>.Instance.BeginBattle(battleSetting2);
+		BattleSetting deserializedSetting = BattleSetting.CreateBattleSetting(SerializeManager.responseData.response);
+		deserializedSetting.userLeftEventStock = userLeftEventStockController;
+		SingletonMonoBehaviour<GameController>.Instance.BeginBattle(deserializedSetting);
 	}
 
 	private void OnBeginVsPlayersBattle(RoomRingBattleModel roomRingBattle, SocketIoManager.PlayersInRingModel players)
@@ -1448,10 +1448,10 @@ public class EntryReceptionView : NavigationView
 			};
 			System.Action<ViewController> updated = delegate(ViewController vc)
 			{
-				CharacterDetailView characterDetailView2 = vc as CharacterDetailView;
-				if (characterDetailView2.IsBackButtonClick())
+				CharacterDetailView characterDetailView = vc as CharacterDetailView;
+				if (characterDetailView.IsBackButtonClick())
 				{
-					if (characterDetailView2.IsAlreadyDestroyedRoom())
+					if (characterDetailView.IsAlreadyDestroyedRoom())
 					{
 						if (onLeaveRoom != null)
 						{
@@ -1465,7 +1465,7 @@ public class EntryReceptionView : NavigationView
 						SetUIDelegate();
 					}
 				}
-				else if (characterDetailView2.IsBeginWaitingMatching() && !IsRoomHost())
+				else if (characterDetailView.IsBeginWaitingMatching() && !IsRoomHost())
 				{
 					ShowMatchReadyDialog();
 				}
