@@ -24,24 +24,24 @@ public class GimmickArea
 	{
 		// Box takes precedence over circle, and circle over polygon. If none is found, primitive
 		// keeps its previous value, so a fresh instance always answers false.
-		BoxCollider2D componentInChildren = target.GetComponentInChildren<BoxCollider2D>();
-		if (componentInChildren != null)
+		BoxCollider2D box = target.GetComponentInChildren<BoxCollider2D>();
+		if (box != null)
 		{
-			this.boxRect = new Rect(-componentInChildren.size.x / 2f, -componentInChildren.size.y / 2f, componentInChildren.size.x, componentInChildren.size.y);
+			this.boxRect = new Rect(-box.size.x / 2f, -box.size.y / 2f, box.size.x, box.size.y);
 			this.primitive = GimmickArea.ColliderPrimitive.Box;
 			return;
 		}
-		CircleCollider2D componentInChildren2 = target.GetComponentInChildren<CircleCollider2D>();
-		if (componentInChildren2 != null)
+		CircleCollider2D circle = target.GetComponentInChildren<CircleCollider2D>();
+		if (circle != null)
 		{
-			this.radius = componentInChildren2.radius;
+			this.radius = circle.radius;
 			this.primitive = GimmickArea.ColliderPrimitive.Circle;
 			return;
 		}
-		PolygonCollider2D componentInChildren3 = target.GetComponentInChildren<PolygonCollider2D>();
-		if (componentInChildren3 != null)
+		PolygonCollider2D polygon = target.GetComponentInChildren<PolygonCollider2D>();
+		if (polygon != null)
 		{
-			this.polygonCollider = componentInChildren3;
+			this.polygonCollider = polygon;
 			this.primitive = GimmickArea.ColliderPrimitive.Polygon;
 		}
 	}
