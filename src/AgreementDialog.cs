@@ -32,14 +32,13 @@ public class AgreementDialog : NavigationView
 
 		SingletonMonoBehaviour<AssetBundleManager>.Instance.Load<TextAsset>("Texts/PolicyDescription",(TextAsset asset)=>
 		{
-			// The wait icon is hidden before the destroyed check, so it goes away even when the
-			// load yields nothing.
-			waitIconView.SetActive(false);
 			// Unity's overloaded == treats a destroyed component as null, so a load finishing
 			// after the dialog closed does nothing.
 			if (this == null) {
 				return;
 			}
+			// The wait icon is hidden even when the load yields nothing.
+			waitIconView.SetActive(false);
 			if (asset != null && !string.IsNullOrEmpty(asset.text)) {
 				this.mainText = asset.text;
 				// Literal backslash-r and backslash-t sequences in the text file become a newline
