@@ -167,8 +167,8 @@ public class BattleAnalyzer : MonoBehaviour {
     case Target.ComboNum:
       return bc.combo;
     case Target.TrunNum:
-      // TrunNum reads the remaining turn count, not the number of turns played.
-      return bc.remainTurn;
+      // TrunNum reads the number of turns played, as the battle's saved currentTurn does.
+      return bc.maxTurn - bc.remainTurn;
     case Target.OwnCastleHpRate:
     case Target.AntiCastleHpRate:
       CastleController castle;

@@ -169,6 +169,8 @@ public class BattleTests : IDisposable
 		Assert.NotEqual(from, shot.transform.position);
 		Assert.Contains(units, u => u.side != shot.side && u.unit.status.hp < hp[u]);
 		Assert.True(bc.remainTurn < turns);
+		// A leader skill's turn condition reads the turns played, not the turns left.
+		Assert.Equal((float)(turns - bc.remainTurn), BattleAnalyzer.PickupTargetValue(bc, new BattleAnalyzer.BattleCondition { target = BattleAnalyzer.Target.TrunNum }, shot.side));
 
 		bool computerShot = false;
 		Assert.True(Frames(() => (computerShot |= State == Battle.State.Shooting && bc.battle.currentPlayer.isComputer) && State == Battle.State.TurnChanging, 6000));
