@@ -105,6 +105,8 @@ public class CharacterListController : ViewController
     {
       characterList.Add(new Character(characterModel));
     }
+    // No full list: sorting works on these characters alone, not on an earlier user list.
+    allCharacters = null;
     Initialize(characterList.ToArray());
   }
 
@@ -115,6 +117,7 @@ public class CharacterListController : ViewController
     {
       characterList.Add(new Character(characterModel));
     }
+    allCharacters = null;
     Initialize(characterList.ToArray());
   }
 
