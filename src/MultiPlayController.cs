@@ -1468,12 +1468,17 @@ public class MultiPlayController : SingletonMonoBehaviour<MultiPlayController>
 		friendBattleModel.result_type_id = (int)result;
 		friendBattleModel.clearTurn = clearTurn;
 
-		// Unlike the VsPlayers path, this reads all four slots, so ownUnits must hold at least 4
-		// entries.
+		// As on the VsPlayers path, slots 2 to 4 are filled only when present.
 		friendBattleModel.chara1 = log.GetMultiBattleUnitLog(ownUnits[0]);
-		friendBattleModel.chara2 = log.GetMultiBattleUnitLog(ownUnits[1]);
-		friendBattleModel.chara3 = log.GetMultiBattleUnitLog(ownUnits[2]);
-		friendBattleModel.chara4 = log.GetMultiBattleUnitLog(ownUnits[3]);
+		if(ownUnits.Length > 1) {
+			friendBattleModel.chara2 = log.GetMultiBattleUnitLog(ownUnits[1]);
+		}
+		if(ownUnits.Length > 2) {
+			friendBattleModel.chara3 = log.GetMultiBattleUnitLog(ownUnits[2]);
+		}
+		if(ownUnits.Length > 3) {
+			friendBattleModel.chara4 = log.GetMultiBattleUnitLog(ownUnits[3]);
+		}
 
 		RoomFriendBattleModel.End(friendBattleModel, reason, (string text) => {
 
