@@ -31,7 +31,8 @@ public class PrefectureContentPanel : ViewController {
 
 		foreach (RankingPrefectureModel ranking in prefectureRanking) {
 			PrefectureRankingCell prefecturePlazaCell = InstantiateView(uiGrid.gameObject, prefectureRankingCellPrefab.gameObject) as PrefectureRankingCell;
-			prefecturePlazaCell.Initialize(ranking.rank.Value, ranking.score, ranking.mst_prefecture_id);
+			// A prefecture with no rank is shown last, as PrefectureButton shows it.
+			prefecturePlazaCell.Initialize(ranking.rank.GetValueOrDefault(47), ranking.score, ranking.mst_prefecture_id);
 		}
 
 		// The grid orders children by the rank stored on each cell, not by creation order, so rows
