@@ -8,10 +8,10 @@ public class UserDisconnectMessageView : ViewController
 	[SerializeField] private UILabel messageLabel;
 
 	/// <summary>
-	/// Picks the message from the play mode and disconnect kind; some pairs leave the label
-	/// untouched.
+	/// Picks the message from the play mode and disconnect kind; returns false for the pairs that
+	/// show no message.
 	/// </summary>
-	public void Initialize(UserDisconnectMessageData data)
+	public bool Initialize(UserDisconnectMessageData data)
 	{
 		Battle battle = SingletonMonoBehaviour<BattleController>.Instance.battle;
 		Party party = battle.match.GetOwnParty ();
@@ -41,7 +41,7 @@ public class UserDisconnectMessageView : ViewController
 			switch (data.kind) {
 				case UserDisconnectMessageData.Kind.DisconnectHost:
 				case UserDisconnectMessageData.Kind.GiveupHost:
-					return; // メッセージを表示しないパターン
+					return false; // メッセージを表示しないパターン
 				case UserDisconnectMessageData.Kind.DisconnectGuest:
 					message = string.Format (Localization.Get (LocalizationKey.BattleDisconnectGuestGiveup), party.FindUserById (data.leaveUserID).model.name,
 						party.FindUserById (data.takeoverUserID).model.name);
@@ -55,7 +55,7 @@ public class UserDisconnectMessageView : ViewController
 				case UserDisconnectMessageData.Kind.DisconnectHost:
 				case UserDisconnectMessageData.Kind.DisconnectGuest:
 				case UserDisconnectMessageData.Kind.GiveupHost:
-					return; // メッセージを表示しないパターン
+					return false; // メッセージを表示しないパターン
 				default:
 					break;
 				}
@@ -64,6 +64,7 @@ public class UserDisconnectMessageView : ViewController
 
 		// Any mode not listed above sets the label to null.
 		messageLabel.text = message;
+		return true;
 	}
 
 	public void OnClickOKButton()

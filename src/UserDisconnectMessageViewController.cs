@@ -63,7 +63,11 @@ public class UserDisconnectMessageViewController : SingletonMonoBehaviour<UserDi
 
 		UserDisconnectMessageData data = dataQueue.Dequeue ();
 
-		viewCtrl.Initialize (data);
+		if (!viewCtrl.Initialize (data))
+		{
+			Destroy (obj);
+			return;
+		}
 		viewCtrl.Show ();
 		dispView = true;
 	}
