@@ -187,8 +187,16 @@ public class EventQuestSelectView : NavigationView
 		EventQuestButton targetButton = eventQuestButtons [eventItemIndex];
 		// Only playable events reopen automatically; otherwise the saved stage step is dropped.
 		if (targetButton.playableEvent && guiController.VerifyCanGetCharacter ()) {
+			bool scoreAttack = MstStageEvent.FindByID (step.eventId).type_id == (int)MstStageEventTypeId.ScoreAttack; // スコア特務
 			Action<ViewController> prepareViewCallback = delegate(ViewController vc) {
 				MstStage[] stages = MstStage.FindByEventID (step.eventId);
+				if (scoreAttack) {
+					ScoreAttackEventMainView scoreAttackView = vc as ScoreAttackEventMainView;
+					if (stages != null) {
+						scoreAttackView.stages = stages;
+					}
+					return;
+				}
 				StageSelectView nextView = vc as StageSelectView;
 				if (stages != null) {
 					nextView.stages = stages;
@@ -213,7 +221,11 @@ public class EventQuestSelectView : NavigationView
 			};
 
 			guiController.questSelectNavigator.Add (new QuestSelectStep (eventQuestButtons [eventItemIndex].eventID, SingletonMonoBehaviour<GameController>.Instance.viewMapCycle));
-			guiController.onTransitionView = guiController.ShowStageSelectView;
+			if (scoreAttack) {
+				guiController.onTransitionView = guiController.ShowScoreAttackEventMainView;
+			} else {
+				guiController.onTransitionView = guiController.ShowStageSelectView;
+			}
 			guiController.ChangeView (prepareViewCallback, transitionCompleteCallback);
 		} else {
 			SingletonMonoBehaviour<GameController>.Instance.questSelectNavigator

@@ -100,6 +100,12 @@ public class QuestJobTests : IDisposable
 		for (int i = 0; i < 8 && Object.FindObjectOfType<ScoreAttackEventClearView>() == null; i++) PlayerSession.Tap("QuestResultView.OnTapView");
 		Assert.NotNull(Object.FindObjectOfType<ScoreAttackEventClearView>());
 		Assert.True(Store.Accounts.Values.Single(a => a.vendor_id == "npc-1001").famePoints[1] > 250);
+
+		// Back in the menu, the event list reopens the score attack's own view.
+		for (int i = 0; i < 12 && Application.loadedLevelName == "Result"; i++)
+			PlayerSession.Tap(Object.FindObjectOfType<HelperFriendRequestView>() == null ? "ScoreAttackEventClearView.OnTapView"
+				: Object.FindObjectOfType<ConfirmDialog>() != null ? "ConfirmDialog.OnClickOkButton" : "FriendButton.OnClickFriendRequestButton");
+		Assert.NotNull(Object.FindObjectOfType<ScoreAttackEventMainView>());
 	}
 
 	static string[] Texts<T>() where T : Component
