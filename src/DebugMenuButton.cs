@@ -32,12 +32,12 @@ public class DebugMenuButton : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns whether the button is still active, and calls onDisabled only in that case.
+	/// Returns whether the button is still active, and calls onDisabled only when it is not.
 	/// </summary>
 	public bool SwitchingEnable(Action onDisabled = null)
 	{
 		bool result = SwitchingButtonEnable();
-		if (result && onDisabled != null)
+		if (!result && onDisabled != null)
 		{
 			onDisabled();
 		}
