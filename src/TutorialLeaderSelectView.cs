@@ -63,13 +63,13 @@ public class TutorialLeaderSelectView : NavigationView
         }
 
         // Rotates the list so it starts at the first character of the chosen prefecture. For
-        // example, [A,B,C,D] with C matching becomes [C,D,A,B]. If nothing matches,
-        // afterStartIndex stays 0 and the list is unchanged.
+        // example, [A,B,C,D] with C matching becomes [C,D,A,B]. If nothing matches, every
+        // character stays in previousCharacters and the list is unchanged.
         initialCharacters = MstCharacter.TutorialInitialCharactersByRegionID(selectPrefecture.mst_prefecture_region_id);
 
         List<MstCharacter> previousCharacters = new List<MstCharacter>();
         List<MstCharacter> afterCharacters = new List<MstCharacter>();
-        int afterStartIndex = 0;
+        int afterStartIndex = initialCharacters.Length;
         for (int i = 0; i < initialCharacters.Length; i++)
         {
             if(selectPrefecture.id == initialCharacters[i].mst_prefecture_id)
